@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class DefenceScene : StageScene 
+{
+    public int mTotalWaves = 0;
+    public override void InitUI()
+    {
+        base.InitUI();
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Logic;
+using GameMessageID;
+
+public class ProvingStageScene : StageScene
+{
+    public ProvingStageScene()
+    {
+    }
+
+    public override void InitUI()
+    {
+        base.InitUI();
+        CharacterGameData.Self.meTownSceneGotoWindowIndex = eGotoWindowIndex.eClimbTower;
+    }
+}

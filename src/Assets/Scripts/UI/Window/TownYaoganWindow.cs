@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TownYaoganWindow : tWindow
+{
+    public TownYaoganWindow()
+    {
+
+    }
+}

@@ -1,0 +1,4 @@
+using Logic;
+
+public class CS_HeartBeat : Logic.CEvent
+{}

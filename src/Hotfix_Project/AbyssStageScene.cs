@@ -1,0 +1,14 @@
+class AbyssStageScene : StageScene
+{
+    public AbyssStageScene()
+       :base()
+	{
+	}
+
+	public override void InitUI()
+	{
+        base.InitUI();
+
+        UI.OpenWindow("KingRuinPromptWindow");
+	}
+}

@@ -1,0 +1,11 @@
+public class SceneAIObject : ActiveObject
+{
+    public SceneAIObject()
+    {
+    }
+
+    public override void Start()
+    {
+        SetVisible(true);
+    }
+}

@@ -1,0 +1,7 @@
+public enum ACTIVETY_JOIN_TYPE
+{
+	eOpenWindow,
+	eMoveNpc,
+	eJustShow,
+	eDirectFunc
+}

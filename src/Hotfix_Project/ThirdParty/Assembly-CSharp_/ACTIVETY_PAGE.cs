@@ -1,0 +1,6 @@
+public enum ACTIVETY_PAGE
+{
+	eCommon = 1,
+	eOperate,
+	eSoonOpen
+}

@@ -1,0 +1,7 @@
+public enum ActionState
+{
+	eMoveStop,
+	eMoveLeft,
+	eMoveRight,
+	eJump
+}

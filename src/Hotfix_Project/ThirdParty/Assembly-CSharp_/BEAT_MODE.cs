@@ -1,0 +1,9 @@
+public enum BEAT_MODE
+{
+	eStiffBeat,
+	eHangBeat,
+	eDeadBeat,
+	eChargeBeat,
+	eAssaultWind,
+	eGeDangHitBeat
+}

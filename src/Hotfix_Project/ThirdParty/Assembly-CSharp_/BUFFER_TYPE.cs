@@ -1,0 +1,9 @@
+public enum BUFFER_TYPE
+{
+	eBuffAttribute,
+	eBuffAbnormalState,
+	eBuffTrigger,
+	eBuffDamageAlter,
+	eBuffSkillAlter,
+	eBuffChangeModel
+}

@@ -1,0 +1,6 @@
+public enum CHAR_GENDER
+{
+	GENDER_MALE = 1,
+	GENDER_FEMAIL,
+	GENDER_OTHER
+}

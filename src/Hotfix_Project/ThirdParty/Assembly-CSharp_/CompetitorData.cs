@@ -1,0 +1,10 @@
+public struct CompetitorData
+{
+	private int mPoints;
+
+	private int mUsedPoins;
+
+	private int mBuyCount;
+
+	private bool mIsTreasureBoxOpened;
+}

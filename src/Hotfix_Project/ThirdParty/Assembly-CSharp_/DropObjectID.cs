@@ -1,0 +1,5 @@
+internal enum DropObjectID
+{
+	MinID = 301,
+	MaxID = 400
+}

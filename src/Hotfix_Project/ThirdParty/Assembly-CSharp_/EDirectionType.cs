@@ -1,0 +1,8 @@
+public enum EDirectionType
+{
+	NONE,
+	BONE,
+	OTHER,
+	OWNER,
+	LINE
+}

@@ -1,0 +1,8 @@
+public enum ELocationType
+{
+	POSITION,
+	BONE,
+	OBJECT_POS,
+	OBJECT_BOX,
+	CENTER
+}

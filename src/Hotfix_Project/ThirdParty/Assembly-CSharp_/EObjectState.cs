@@ -1,0 +1,8 @@
+public enum EObjectState
+{
+	IDLE,
+	MOVING,
+	ATTACK,
+	Hit,
+	DEAD
+}

@@ -1,0 +1,6 @@
+public struct EffectData
+{
+	public int effectId;
+
+	public float effectScale;
+}

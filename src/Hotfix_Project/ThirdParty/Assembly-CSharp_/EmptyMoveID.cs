@@ -1,0 +1,5 @@
+internal enum EmptyMoveID
+{
+	MinID = 401,
+	MaxID = 450
+}

@@ -1,0 +1,8 @@
+internal struct EquipActivatedGroupInfo
+{
+	private int mGroupIndex;
+
+	private int mGroupQuality;
+
+	private int mActivatedNum;
+}

@@ -1,0 +1,10 @@
+using Logic;
+using UnityEngine;
+
+// EliteStageInfoWindow
+public class EliteStageInfoWindow : tWindow
+{
+    public EliteStageInfoWindow()
+    {
+    }
+};

@@ -1,0 +1,10 @@
+using Logic;
+using GameDefine;
+using ClientServerCommon;
+
+class GuildScene : StageScene
+{
+	public GuildScene():base()
+    {
+	}
+}

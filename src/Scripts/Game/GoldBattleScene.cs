@@ -1,0 +1,10 @@
+using UnityEngine;
+using Logic;
+
+public class GoldBattleScene : GameScene
+{
+    public GoldBattleScene()
+        : base()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Logic;
+using shared;
+
+public class CS_SceneSettlementDone : NetRequest
+{
+
+    public override bool _DoEvent()
+    {
+        return true;
+    }
+}

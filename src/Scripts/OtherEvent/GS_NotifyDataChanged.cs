@@ -1,0 +1,13 @@
+using Logic;
+using shared;
+using UnityEngine;
+using DataTable;
+
+public class GS_NotifyDataChanged : DefaultEvent
+{
+    public override bool _DoEvent()
+    {
+        uint result = (byte)get("ID");
+        return true;
+    }
+};

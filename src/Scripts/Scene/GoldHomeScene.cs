@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using Logic;
+
+public class GoldHomeScene : GameScene
+{
+    public GoldHomeScene()
+        : base()
+    { }
+
+    public override void InitUI()
+    {
+        UI.CloseAllWindow();
+    }
+}

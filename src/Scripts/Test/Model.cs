@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Model
+{
+    GameObject mModelObject;
+    public Model()
+    {
+
+    }
+
+    public bool Create(string skeletonDataName)
+    {
+        return true;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine; 
+
+public class AutoMoveWindow : tWindow
+{
+    public AutoMoveWindow()
+    {
+       
+    }
+}

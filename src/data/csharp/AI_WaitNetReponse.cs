@@ -1,0 +1,7 @@
+internal class AI_WaitNetReponse : ObjectAI
+{
+    public override bool _DoEvent()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+public class EquipDropObject : ItemDropObject
+{
+}

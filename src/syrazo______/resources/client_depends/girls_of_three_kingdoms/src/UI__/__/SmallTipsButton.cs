@@ -1,0 +1,9 @@
+using UnityEngine;
+using Logic;
+
+public class SmallTipsButton : UIButtonEvent
+{
+    public SmallTipsButton()
+    {
+    }
+}

@@ -1,0 +1,81 @@
+using Logic;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GuildMemberTitleWindow : tWindow
+{
+	public GuildMemberTitleWindow()
+	{
+	}
+
+	public override void Init()
+	{
+		EventCenter.StaticRegister("Button_member_title_modify_button", new WindowEventFactory(this, "ModifyButton"));
+	}
+
+	public override void OnOpen()
+	{
+		base.PlayTweenAlphaAnim("black_background", true, null, null);
+		base.PlayTweenScaleAnim(this.mWinPrefabName, true, null, null);
+		this.Refresh(true);
+	}
+
+	private void RefreshTileNames(List<string> titles, bool bResetPosition)
+	{
+		int count = titles.Count;
+		UIGrid uIGrid = this.GetComponent<UIGrid>("grid");
+		uIGrid.MaxCount = count;
+		List<Transform> childList = uIGrid.GetChildList();
+		GameObject gameObject = null;
+		string str = string.Empty;
+		for (int i = 0; i < count; i++)
+		{
+			gameObject = childList[i].gameObject;
+			str = titles[i];
+			int num = i + 1;
+			GameCommon.SetUIText(gameObject, "name", str);
+			GameCommon.SetUIText(gameObject, "level", string.Format("Lv.{0}", num));
+			GameCommon.GetButtonData(gameObject, "member_title_modify_button").@set("LEVEL", num);
+			GameCommon.SetUIVisiable(gameObject, "bg", num % 2 == 0);
+		}
+		if (bResetPosition)
+		{
+			UIScrollView uIScrollView = NGUITools.FindInParents<UIScrollView>(uIGrid.gameObject);
+			if (uIScrollView != null)
+			{
+				uIScrollView.ResetPosition();
+			}
+		}
+	}
+
+	public override bool Refresh(object param)
+	{
+		bool flag = false;
+		if (param.GetType() == typeof(bool))
+		{
+			flag = (bool)param;
+		}
+		CharacterGameData.Self.mRoleGuildData.GetMemberTitleNameList((List<string> nameList) => {
+			if (!this.IsOpen())
+			{
+				return;
+			}
+			this.RefreshTileNames(nameList, flag);
+		});
+		return true;
+	}
+
+	public void ModifySuccess()
+	{
+		if (base.IsOpen())
+		{
+			this.Refresh(false);
+		}
+	}
+
+	public void ModifyButton(NiceData data)
+	{
+		int num = (int)data.@get("LEVEL");
+		UI.OpenWindow("GuildMemberTitleModifyWindow", num);
+	}
+}

@@ -1,0 +1,28 @@
+using Logic;
+using UnityEngine;
+
+internal class SC_NotifyGuildPVPResult : CEvent
+{
+	public SC_NotifyGuildPVPResult()
+	{
+	}
+
+	public override bool _DoEvent()
+	{
+		base.WaitTime((float)2);
+		return true;
+	}
+
+	public override void _OnTimeOver()
+	{
+		bool flag = (bool)base.get("WIN");
+		if (!flag)
+		{
+			UI.OpenWindow("GuildBattleSingleFailWindow", this);
+		}
+		else
+		{
+			UI.OpenWindow("GuildBattleSingleWinWindow", this);
+		}
+	}
+}
