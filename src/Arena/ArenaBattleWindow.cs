@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ResoureObject;
 using Logic;
 
 public class ArenaBattleWindow : tWindow

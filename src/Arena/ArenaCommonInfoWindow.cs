@@ -1,4 +1,3 @@
-using ResoureObject;
 using Logic;
 using UnityEngine;
 

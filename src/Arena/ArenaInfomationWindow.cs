@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ResoureObject;
 using Logic;
 
 public class ArenaReportWindow : tWindow

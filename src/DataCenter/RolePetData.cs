@@ -214,7 +214,7 @@ public class PetData
 		int attrType = (int)record["ATTR_TYPE_1"];
 
 		bool bPercent = false;
-		if (attrType == (int)PlayerProperty.UseBufferProp)
+		if (attrType == (int)CHAR_ATTR_INDEX.ATTR_BUFF_ATTR)
 		{
 			int bufferID = (int)record["BUFFER_ID"];
 			DataTable.DataRecord bufferRecord = DataCenter.mBufferConfig.GetRecord(bufferID);

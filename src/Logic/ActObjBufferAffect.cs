@@ -1,8 +1,5 @@
 using UnityEngine;
-using Data;
 using DataTable;
-using ProtoObject;
-using GRandom = MathUtils.GRandomer;
 using Logic;
 
 public class AbnormalStateBuffer : AffectBuffer
@@ -151,7 +148,7 @@ public class ABStateBurn : AbnormalStateBuffer
             return originDamage;
 
         BaseAttributeData attData = owner.GetAttributeData();
-        float protection = attData.mBaseAttr[(int)ATTRIBUTE_ENUM.ATTR_BURN_PROTECT];
+        float protection = attData.mBaseAttr[(int)CHAR_ATTR_INDEX.ATTR_FIRE_IMMUNITY];
         if (protection > 0 || protection < 0)
         {
             originDamage -= originDamage * Mathf.Min(0.75f, (float)protection * 0.01f);
@@ -207,7 +204,7 @@ public class ABStateElectric : AbnormalStateBuffer
             return originDamage;
 
         BaseAttributeData attData = owner.GetAttributeData();
-        float protection = attData.mBaseAttr[(int)ATTRIBUTE_ENUM.ATTR_SHOCK_PROTECT];
+        float protection = attData.mBaseAttr[(int)CHAR_ATTR_INDEX.ATTR_LIGHT_IMMUNITY];
         if (protection > 0 || protection < 0)
         {
             originDamage -= originDamage * Mathf.Min(0.75f, (float)protection * 0.01f);
@@ -360,7 +357,7 @@ public class ABStatePoison : AbnormalStateBuffer
             return originDamage;
 
         BaseAttributeData attData = owner.GetAttributeData();
-        float protection = attData.mBaseAttr[(int)ATTRIBUTE_ENUM.ATTR_POISON_PROTECT];
+        float protection = attData.mBaseAttr[(int)CHAR_ATTR_INDEX.ATTR_DARK_IMMUNITY];
         if (protection > 0 || protection < 0)
         {
             originDamage -= originDamage * Mathf.Min(0.75f, (float)protection * 0.01f);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DataTable;
-using MathUtils;
 using Logic;
 
 public class AffectBuffer : GameBuffer
@@ -275,7 +274,7 @@ public class ValueBuffer : AffectBuffer
         int mainAttrIndex = (valueType + 1) / 2;
         switch (mainAttrIndex)
         {
-            case (int)ATTRIBUTE_ENUM.ATTR_PHY_ATT:
+            case (int)CHAR_ATTR_INDEX.ATTR_ATT:
             {
                 //修改物攻
                 if (incrementFlag)
@@ -288,7 +287,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_PHY_DEF:
+            case (int)CHAR_ATTR_INDEX.ATTR_DEF:
             {
                 //修改物防
                 if (incrementFlag)
@@ -301,7 +300,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_CRIT_RATE:
+            case (int)CHAR_ATTR_INDEX.ATTR_CRIT:
             {
                 //修改暴击
                 if (incrementFlag)
@@ -314,7 +313,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_HP_TOTAL:
+            case (int)CHAR_ATTR_INDEX.ATTR_MAX_HP:
             {
                 //修改血量
                 if (incrementFlag)
@@ -327,7 +326,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_HIT_RATE:
+            case (int)CHAR_ATTR_INDEX.ATTR_HIT:
             {
                 //修改命中
                 if (incrementFlag)
@@ -340,7 +339,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_DODGE_RATE:
+            case (int)CHAR_ATTR_INDEX.ATTR_MISS:
             {
                 //修改闪避
                 if (incrementFlag)
@@ -353,7 +352,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_SPEED:
+            case (int)CHAR_ATTR_INDEX.ATTR_MOVE_SPEED:
             {
                 //修改移速
                 if (incrementFlag)
@@ -366,7 +365,7 @@ public class ValueBuffer : AffectBuffer
                 }
             }
                 break;
-            case (int)ATTRIBUTE_ENUM.ATTR_ATK_SPEED:
+            case (int)CHAR_ATTR_INDEX.ATTR_ATT_SPEED:
             {
                 //修改攻速
                 if (incrementFlag)

@@ -484,7 +484,7 @@ public class RoleGuildData : GuildData
 		}
 		int AttrType = (int)rec[ "ATTR_TYPE" ];
 		int AttrID = (int)rec[ "ATTR_VALUE" ];
-		if ( AttrType == ( int )RolePeculiarProperty.GangFightingSkill )
+		if ( AttrType == ( int )CHAR_ATTR_INDEX.ATTR_BUFF_ATTR )
 		{
 			rec = DataCenter.mBufferConfig.GetRecord( AttrID );
 			if ( rec == null )
@@ -1000,7 +1000,7 @@ public class RoleGuildData : GuildData
 	public static void RequestMyTreasure( Action<ERROR_CODE, GuildTreasureData> OnResult )
 	{
 		NetRequest request = Net.StartEvent( "CS_RequestGuildTreasureList" ) as NetRequest;
-		request.set( "WITCH_LIST", (int)GUILD_TREASURE_LIST_TYPE.GLTL_MY );
+		request.set( "WITCH_LIST", (int)GuildTreasureData.TreasuerRequestType.eMyTreasure );
 		request.Start( delegate( Logic.tEvent rsp )
 		{
 			int error = (int)rsp[ "RESULT" ];
@@ -1034,7 +1034,7 @@ public class RoleGuildData : GuildData
 	public static void RequestTreasureListToJoin( Action<ERROR_CODE, List<GuildTreasureData>> OnResult )
 	{
 		NetRequest request = Net.StartEvent( "CS_RequestGuildTreasureList" ) as NetRequest;
-		request.set( "WITCH_LIST", (int)GUILD_TREASURE_LIST_TYPE.GLTL_ALL_JOIN );
+		request.set( "WITCH_LIST", (int)GuildTreasureData.TreasuerRequestType.eJoinableTreasures );
 		request.Start( delegate( Logic.tEvent rsp )
 		{
 			int error = (int)rsp[ "RESULT" ];
@@ -1077,7 +1077,7 @@ public class RoleGuildData : GuildData
 	public static void RequestTreasureListToPickup( Action<ERROR_CODE, List<GuildTreasureData>> OnResult )
 	{
 		NetRequest request = Net.StartEvent( "CS_RequestGuildTreasureList" ) as NetRequest;
-		request.set( "WITCH_LIST", (int)GUILD_TREASURE_LIST_TYPE.GLTL_CAN_PICKUP );
+		request.set( "WITCH_LIST", (int)GuildTreasureData.TreasuerRequestType.ePickUpableTreasures );
 		request.Start( delegate( Logic.tEvent rsp )
 		{
 			int error = (int)rsp[ "RESULT" ];
@@ -1119,7 +1119,7 @@ public class RoleGuildData : GuildData
 	public static void RequestTreasureListToRob( int pageIndex, int recCount, Action<ERROR_CODE, List<GuildTreasureData>, bool> OnResult )
 	{
 		NetRequest request = Net.StartEvent( "CS_RequestGuildTreasureList" ) as NetRequest;
-		request.set( "WITCH_LIST", (int)GUILD_TREASURE_LIST_TYPE.GLTL_CAN_ROB );
+		request.set( "WITCH_LIST", (int)GuildTreasureData.TreasuerRequestType.eRobableTreasures );
 		request.set( "PAGE", pageIndex );
 		request.set( "COUNT", recCount );
 		request.Start( delegate( Logic.tEvent rsp )

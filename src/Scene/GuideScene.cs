@@ -1,6 +1,5 @@
 using Logic;
 using GameDefine;
-using ClientServerCommon;
 
 class SC_GuideExitNotify : CEvent
 {

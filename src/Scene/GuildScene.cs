@@ -1,6 +1,5 @@
 using Logic;
 using GameDefine;
-using ClientServerCommon;
 
 class GuildScene : StageScene
 {

@@ -71,11 +71,11 @@ public class FestivalExchangeShopInfoWindow : tWindow
             //物品描述
             describe12 = UICommon.GetResDescribe(resReward.mRewardID, resReward.mRewardType);
             //物品代码
-            if (resReward.mRewardType == (int)eResourceType.RES_PROP)
+            if (resReward.mRewardType == (int)RESOURCE_TYPE.RESOURCE_ITEM)
             {
                 partCode12 = (string)DataCenter.mItemConfig.GetData(resReward.mRewardID, "DES_TYPE");
             }
-            else if (resReward.mRewardType == (int)eResourceType.RES_EQUIPMENT)
+            else if (resReward.mRewardType == (int)RESOURCE_TYPE.RESOURCE_EQUIP)
             {
                 partCode12 = UICommon.GetEquipPartName(resReward.mRewardID, false);
             }
@@ -142,7 +142,7 @@ public class FestivalExchangeShopInfoWindow : tWindow
             return;
         }
         int price = mActivityData.mParam3 * mCurBuyCount;
-        bool enough = UICommon.EnoughResource((eResourceType)resource.meType,
+        bool enough = UICommon.EnoughResource((RESOURCE_TYPE)resource.meType,
               resource.mIndex, price, false);
         string s = enough ? GameCommon.GetStrColorByRGB(255, 210, 60) : GameCommon.GetStrColorByRGB(255, 0, 0);
         SetText("label_price", (s + price.ToString()));
@@ -207,10 +207,10 @@ public class FestivalExchangeShopInfoWindow : tWindow
         if (mCurBuyCount <= 0) { return; }
 
         ResourceData resource = mActivityData.mCostData;
-        if (resource != null && resource.meType != eResourceType.RES_NOTHING)
+        if (resource != null && resource.meType != RESOURCE_TYPE.RESOURCE_NONE)
         {
             if (!UICommon.EnoughResource(
-                (eResourceType)resource.meType,
+                (RESOURCE_TYPE)resource.meType,
                 resource.mIndex,
                 mActivityData.mParam3 * mCurBuyCount, true))
             {

@@ -141,8 +141,8 @@ public class LimitTaskGainScoreGuideWindow : tWindow
                 gotoObj.SetActiveBetter(!justText);//不用前往的不显示按钮
                 if (!justText)
                 {
-                    eButtonLabelOutlineColor textColor = haveCount ? eButtonLabelOutlineColor.eBLOC_BLUE
-                                                                  : eButtonLabelOutlineColor.eBLOC_RED;
+                    eButtonLabelOutlineColor textColor = haveCount ? eButtonLabelOutlineColor.eBlue
+                                                                  : eButtonLabelOutlineColor.eRed;
                     UICommon.SetButtonInfo(gotoObj, textColor);
                     GameCommon.GetButtonData(gotoObj).set("RECORD", r);
                     GameCommon.GetButtonData(gotoObj).set("HAVE_COUNT", haveCount);

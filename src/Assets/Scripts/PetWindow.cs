@@ -582,7 +582,7 @@ public class PetWindow : tWindow
             {
                 GameCommon.SetAllLabelText(petComposeBtn, strLabel);
                 GameCommon.GetButtonData(petComposeBtn).set("CAN_CLICK", enoughFragment);
-                eButtonLabelOutlineColor color = enoughFragment ? eButtonLabelOutlineColor.Blue : eButtonLabelOutlineColor.Disable;
+                eButtonLabelOutlineColor color = enoughFragment ? eButtonLabelOutlineColor.eBlue : eButtonLabelOutlineColor.eGray;
                 UICommon.SetButtonInfo(petComposeBtn, color, enoughFragment);
             }
         }
@@ -1490,7 +1490,7 @@ public class PetWindow : tWindow
         int needPlayerLevel = (int)geniusRecord["LEARN_LEVEL"] + level * (int)geniusRecord["LEARN_LEVEL_UP"];
         bool bReach = mCurPetData.mLevel >= needPlayerLevel;
         bool canUpgrade = haveEnough && bReach && !haveMaxLevel && bHaveAttr;
-        eButtonLabelOutlineColor color = canUpgrade ? eButtonLabelOutlineColor.Blue : eButtonLabelOutlineColor.Disable;
+        eButtonLabelOutlineColor color = canUpgrade ? eButtonLabelOutlineColor.eBlue : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(skillUpBtn, color, canUpgrade);
         if (canUpgrade)
         {

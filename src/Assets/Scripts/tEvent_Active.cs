@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using DataTable;
-using Skill;
 using Logic;
 
 // 某个对象消失
@@ -584,7 +583,7 @@ public class SC_ActiveMove : tArrayDataNetEvent
             }
 
             string anim = (string)mData["ANIM"];
-            Skill.Skill sk = act.mCurrentAI as Skill.Skill;
+            Skill sk = act.mCurrentAI as Skill;
             if (sk == null || sk.mbApplyFinish || !sk.AllowMove())
             {
                 act.StopAI();

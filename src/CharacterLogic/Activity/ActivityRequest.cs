@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Module.Log;
 using UnityEngine;
 using Logic;
 
@@ -29,7 +28,7 @@ public class ActivityRequest : NetRequest
             return;
         }
         int result = (int)respEvent.get("RESULT");
-        if (result != (int)GAME_ERROR_CODE.SUCCESS)
+        if (result != (int)ERROR_CODE.ERROR_NONE)
         {
             AdjustAutoDoTask.ResetAutoDoTaskFlag();
         }

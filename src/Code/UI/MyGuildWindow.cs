@@ -28,7 +28,7 @@ public class MyGuildWindow : tWindow
         RolePropertyWindow windows = UI.GetWindow( "RolePropertyWindow" ) as RolePropertyWindow;
         if( windows != null )
         {
-            windows.SetPropertyDataList( new int[] { (int)PROPERTY.EXP, (int)PROPERTY.GOLD } );
+            windows.SetPropertyDataList( new int[] { (int)RESOURCE_TYPE.RESOURCE_EXP, (int)RESOURCE_TYPE.RESOURCE_GOLD } );
             windows.Open( true, this );
         }
 

@@ -86,7 +86,7 @@ public class GoldAndExpSettlementWindow : tWindow
 			return;
 		}
 
-		eButtonLabelOutlineColor color = isEnable ? eButtonLabelOutlineColor.e_Button_Orange : eButtonLabelOutlineColor.e_Button_Gray;
+		eButtonLabelOutlineColor color = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
 		UICommon.SetButtonInfo(btn, color, isEnable);
 	}
 

@@ -197,8 +197,8 @@ public class WorldBossSettlementWindow : tWindow
     public void UnavailableReturnButton(bool bCanClick)
     {
         eButtonLabelOutlineColor eColor = bCanClick ?
-            eButtonLabelOutlineColor.e_Button_Orange :
-            eButtonLabelOutlineColor.e_Button_Gray
+            eButtonLabelOutlineColor.eYellow :
+            eButtonLabelOutlineColor.eGray
             ;
 
         UnityEngine.GameObject button = GetSub("world_boss_back_town_button");

@@ -13,13 +13,13 @@ class Button_small_tips_button : Logic.CEvent
     {
        
         int iType = (int)get("TYPE");
-        if (iType == (int)SMALL_TIPS_TYPE.TYPE_NULL)
+        if (iType == (int)RESOURCE_TYPE.RESOURCE_NONE)
         {
             return false;
         }
         int iIndex = (int)get("INDEX");
 
-        if (iType == (int)SMALL_TIPS_TYPE.TYPE_PET)
+        if (iType == (int)RESOURCE_TYPE.RESOURCE_PET)
         {//宠物tips
             PetData pData = new PetData(iIndex);
             UI.OpenWindow("PetTipsWindow", pData);

@@ -5,7 +5,6 @@ using DataTable;
 using Core;
 using Logic;
 using GameDefine;
-using ClientServerCommon;
 
 public abstract class GameScene
 {

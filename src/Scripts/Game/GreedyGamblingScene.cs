@@ -2,7 +2,6 @@ using UnityEngine;
 using DataTable;
 using Logic;
 using GameDefine;
-using ClientServerCommon;
 
 public class GreedyGamblingScene : StageScene
 {

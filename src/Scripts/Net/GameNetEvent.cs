@@ -12,6 +12,8 @@ public class GameNetEvent
 
         //登录与转服
         Net.Register("LoginGameServerEvent", new Logic.DefineFactory<LoginGameServerEvent>(0, true));
+        Net.Register("Net_CloseEvent", new Logic.DefineFactory<Net_CloseEvent>(0, true));
+        Net.Register("Net_ConnectGSFailEvent", new Logic.DefineFactory<Net_ConnectGSFailEvent>(0, true));
         Net.Register("CS_QuestEnterGame", new Logic.DefineFactory<CS_QuestEnterGame>(0, true));
         Net.Register("SC_NotifyChangeServerInfo", new Logic.DefineFactory<SC_NotifyChangeServerInfo>(0, true));
         Net.Register("CS_CheckChangeServer", new Logic.DefineFactory<CS_CheckChangeServer>(0, true));

@@ -1,7 +1,5 @@
 using Logic;
-using shared;
 using LuaInterface;
-using GameStruct;
 
 
 #region 获取角色基本信息

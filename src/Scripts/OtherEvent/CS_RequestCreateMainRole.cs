@@ -1,6 +1,4 @@
-using GameStruct;
 using Logic;
-using shared;
 using LuaInterface;
 
 public class CS_RequestCreateMainRole : tNetEvent

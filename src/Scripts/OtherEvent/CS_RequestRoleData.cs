@@ -1,10 +1,6 @@
 using Logic;
-using shared;
 using UnityEngine;
 using DataTable;
-using GameStruct;
-using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 
 public class CS_RequestRoleData : tNetEvent
 {

@@ -1,5 +1,4 @@
 using Logic;
-using shared;
 
 public class CS_SceneSettlementDone : NetRequest
 {

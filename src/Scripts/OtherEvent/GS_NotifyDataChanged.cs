@@ -1,5 +1,4 @@
 using Logic;
-using shared;
 using UnityEngine;
 using DataTable;
 

@@ -1,5 +1,4 @@
 using Logic;
-using shared;
 
 public class SC_SceneSettlement : CEvent
 {

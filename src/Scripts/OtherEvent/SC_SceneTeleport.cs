@@ -1,7 +1,5 @@
 using Logic;
-using shared;
 using UnityEngine;
-using GameStruct;
 
 // 转地图
 

@@ -649,7 +649,7 @@ public class RoleSkillWindow : tWindow
         GameObject lUpgradeButton = GameCommon.FindObject(lParent, "skill_upgrade_button");
 
         bool ShowRed = !string.IsNullOrEmpty(lUpgradeMessage) && !resourceNotEnough;
-        eButtonLabelOutlineColor lLabelColorType = ShowRed ? eButtonLabelOutlineColor.eDarkRed : eButtonLabelOutlineColor.eGreen;
+        eButtonLabelOutlineColor lLabelColorType = ShowRed ? eButtonLabelOutlineColor.eRed : eButtonLabelOutlineColor.eGreen;
 
         UICommon.SetButtonInfo(lUpgradeButton, lLabelColorType);
         UILabel[] lLabel = lUpgradeButton.GetComponentsInChildren<UILabel>();
@@ -824,7 +824,7 @@ public class RoleSkillWindow : tWindow
 
             GameCommon.SetAllLabelText(evolveSkillButton, GameCommon.Translate("解封"));
             bool resourceIsEnough = mCurSelectedSkill.EnoughCost(costList, false);
-            eButtonLabelOutlineColor lLabelColorType = (!string.IsNullOrEmpty(mAddInfo) || !resourceIsEnough) ? eButtonLabelOutlineColor.eDarkRed : eButtonLabelOutlineColor.eGreen;
+            eButtonLabelOutlineColor lLabelColorType = (!string.IsNullOrEmpty(mAddInfo) || !resourceIsEnough) ? eButtonLabelOutlineColor.eRed : eButtonLabelOutlineColor.eGreen;
             UICommon.SetButtonInfo(evolveSkillButton, lLabelColorType);
             GameCommon.GetButtonData(evolveSkillButton).set("MESSAGE", mAddInfo);
             GameCommon.GetButtonData(evolveSkillButton).set("REOCRD", record);

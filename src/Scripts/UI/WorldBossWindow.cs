@@ -231,7 +231,7 @@ public class WorldBossWindow : tWindow
     {
         GameObject buttonRoot = GetSub("world_boss_fight_button");
         eButtonLabelOutlineColor e = bActive ? 
-            eButtonLabelOutlineColor.NGUI_YELLOW_SCOLOR : eButtonLabelOutlineColor.NGUI_GARY_SCOLOR;
+            eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(buttonRoot, e);
     }
 

@@ -1,4 +1,3 @@
-using GCGame.Table;
 
 /// <summary>
 /// ui显示的道具数据结构

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using Logic;
-using Protocol;
-using GCGame;
 
 public class MyGuildChatInfoWindow : tWindow
 {

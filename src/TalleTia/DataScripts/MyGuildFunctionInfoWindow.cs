@@ -4,7 +4,6 @@ using UnityEngine;
 using Logic;
 using DataTable;
 using GuildFunctions;
-using Protocol;
 
 public class MyGuildFunctionInfoWindow : tWindow
 {

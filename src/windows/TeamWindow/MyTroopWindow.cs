@@ -235,7 +235,7 @@ public class MyTroopWindow : tWindow
 		bool bFreezeTime = Time.realtimeSinceStartup < offTime;
 		GameCommon.SetUIVisiable(mEnlistButton, !bFreezeTime, "common_info");
 		GameCommon.SetUIVisiable(mEnlistButton, bFreezeTime, "cd_info");
-		eButtonLabelOutlineColor outColor = bFreezeTime?eButtonLabelOutlineColor.Blue:eButtonLabelOutlineColor.Orange;
+		eButtonLabelOutlineColor outColor = bFreezeTime?eButtonLabelOutlineColor.eBlue:eButtonLabelOutlineColor.eYellow;
 		UICommon.SetButtonInfo(mEnlistButton, outColor);
 		
 		// 如果在倒计时,刷新
@@ -296,7 +296,7 @@ public class MyTroopWindow : tWindow
 		int teamChannel = (int)DataCenter.mTeamConfig.GetData(troopType, "TYPE_1");
 		bool isGuild = (teamChannel==4);
 		
-		CHAT_CHANNEL messageChannel = isGuild ? CHAT_CHANNEL.CC_GUILD : CHAT_CHANNEL.CC_WORLD;
+		CHAT_CHANNEL messageChannel = isGuild ? CHAT_CHANNEL.CHAT_GUILD : CHAT_CHANNEL.CHAT_WORLD;
 		ChatMessage message = new ChatMessage(messageChannel, (ulong)CharacterGameData.Self.mRoleBaseData.mDBID);
 		message.SetSelfBaseInfo();
 		message.AddTeam(typeString, CharacterGameData.Self.mRoleTroopData.mTeamID, minLevel, maxLevel);
@@ -342,7 +342,7 @@ public class MyTroopWindow : tWindow
 			{
 				LOG.logError("TeamConfig DataRecord is null >>> "+troopIndex.ToString());
 			}
-			win.set("TROOP_TYPE", CREATE_TROOP_TYPE.CTT_MODIFY);
+			win.set("TROOP_TYPE", eTroopWindowPage.eModify);
 			win.Open("CreateTroopWindow");
 		}
 	}

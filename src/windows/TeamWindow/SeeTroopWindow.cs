@@ -75,7 +75,7 @@ public class SeeTroopWindow : tWindow
 		GameCommon.GetButtonData(enterButton).set("TEAM_ID", troopData.mTeamID);
 		GameCommon.GetButtonData(enterButton).set("MESSAGE", message);
 		GameCommon.SetAllLabelText(enterButton, bLevelAndCount && isApply ? GameCommon.Translate("申请中") : GameCommon.Translate("申请入队"));
-		eButtonLabelOutlineColor outColor = bLevelAndCount ? eButtonLabelOutlineColor.Orange : eButtonLabelOutlineColor.Blue;
+		eButtonLabelOutlineColor outColor = bLevelAndCount ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eBlue;
 		UICommon.SetButtonInfo(enterButton, outColor, bLevelAndCount);
 		
 		

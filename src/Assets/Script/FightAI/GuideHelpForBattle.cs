@@ -2,7 +2,6 @@ using System;
 using Logic;
 using DataTable;
 using UnityEngine;
-using Data;
 
 // 战役引导专用
 public class GuideHelpForBattle

@@ -372,19 +372,19 @@ public class MailAccessoryListWindow : FadeInOutWindow
         {
             return reward1.mRewardType.CompareTo(reward2.mRewardType);
         }
-        if (reward1.mRewardType == (int)ResourceType.RES_PET)
+        if (reward1.mRewardType == (int)RESOURCE_TYPE.RESOURCE_PET)
         {
             int rewardPetLevel1 = (int)DataCenter.mPetConfig.GetData(reward1.mRewardID, "QUALITY_LEVEL");
             int rewardPetLevel2 = (int)DataCenter.mPetConfig.GetData(reward2.mRewardID, "QUALITY_LEVEL");
             return rewardPetLevel1.CompareTo(rewardPetLevel2);
         }
-        if (reward1.mRewardType == (int)ResourceType.RES_EQUIP)
+        if (reward1.mRewardType == (int)RESOURCE_TYPE.RESOURCE_EQUIP)
         {
             int rewardEquipLevel1 = (int)DataCenter.mEquipConfig.GetData(reward1.mRewardID, "QUALITY");
             int rewardEquipLevel2 = (int)DataCenter.mEquipConfig.GetData(reward2.mRewardID, "QUALITY");
             return rewardEquipLevel1.CompareTo(rewardEquipLevel2);
         }
-        if (reward1.mRewardType == (int)ResourceType.RES_ITEM)
+        if (reward1.mRewardType == (int)RESOURCE_TYPE.RESOURCE_ITEM)
         {
             int rewardItemLevel1 = (int)DataCenter.mItemConfig.GetData(reward1.mRewardID, "QUALITY");
             int rewardItemLevel2 = (int)DataCenter.mItemConfig.GetData(reward2.mRewardID, "QUALITY");

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Protocol;
 using UnityEngine;
 
 public class EquipHandbookWindow : HandbookWindow

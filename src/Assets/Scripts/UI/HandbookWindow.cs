@@ -1,6 +1,5 @@
 using System;
 using Logic;
-using Protocol;
 using UnityEngine;
 
 class Button_handbook_type_button : CEvent

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DataTable;
 using Logic;
-using Protocol;
 using UnityEngine;
 
 public class LuckDrawResultWindow : tWindow

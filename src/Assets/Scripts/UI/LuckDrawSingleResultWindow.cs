@@ -1,5 +1,4 @@
 using Logic;
-using Protocol;
 using UnityEngine;
 
 public class LuckDrawSingleResultWindow : tWindow

@@ -104,7 +104,7 @@ public class LuckDrawWindow : tWindow
             GameCommon.SetUIText(item, "ten_cost_num", ten_cost.ToString());
             UICommon.SetResSprite(item, "ten_cost_icon", costType);
 
-            eButtonLabelOutlineColor outlineColor = bOpenFunction? eButtonLabelOutlineColor.Green : eButtonLabelOutlineColor.Gray;
+            eButtonLabelOutlineColor outlineColor = bOpenFunction? eButtonLabelOutlineColor.eGreen : eButtonLabelOutlineColor.eGray;
             
             GameObject bt = GameCommon.FindObject(item, "single_luck_draw_button");
             if(bt != null)

@@ -1,9 +1,7 @@
 using System;
 
 using Core;
-using Core.DataCenter;
 using Logic;
-using Net;
 
 
 public class CL_ALYSDKRequestLogin : CL_QuickSDKRequestLogin

@@ -1,9 +1,7 @@
 using System;
 using Logic;
-using Net;
 
 using Core;
-using Core.DataTable;
 
 public class CL_RequestCreateAccount:tNetEvent
 {

@@ -1,8 +1,6 @@
 using System;
-using Net;
 using Core;
 using Logic;
-using Core.DataCenter;
 
 public class CL_RequestLogin:tNetEvent
 {

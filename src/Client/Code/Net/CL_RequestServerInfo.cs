@@ -1,9 +1,6 @@
 using Logic;
-using Net;
 using MyTest;
 using Core;
-using Core.DataCenter;
-using Core.DataTable;
 using UnityEngine;
 
 public class CL_RequestServerInfo:tNetEvent

@@ -1,5 +1,4 @@
 using Core;
-using Net;
 
 class CS_RequestCheckSDK : tNetEvent
 {

@@ -1,11 +1,8 @@
 using System;
 using UnityEngine;
 using System.IO;//for files
-using Net;
 using Logic;
 using Core;
-using Core.DataCenter;
-using Core.DataTable;
 using DataTable;
 
 public class LoginGameServerEvent:Logic.CEvent

@@ -1,4 +1,3 @@
-using Core.DataCenter;
 
 public class TM_TickTestNet : Logic.CEvent
 {
@@ -10,7 +9,7 @@ public class TM_TickTestNet : Logic.CEvent
 
     public override void _OnTimeOver()
     {
-        Logic.tEvent e = Net.Net.StartEvent("CS_HeartBeat");
+        Logic.tEvent e = Net.StartEvent("CS_HeartBeat");
         e.Send();
         SetFinished(false);
         DoEvent();

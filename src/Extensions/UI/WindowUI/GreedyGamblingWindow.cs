@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DataTable;
-using DG.Tweening;
-using GameMessage;
 using Logic;
 using UnityEngine;
 

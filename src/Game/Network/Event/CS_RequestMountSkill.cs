@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Logic;
-using Network;
 
 class CS_RequestMountSkill : tNetEvent
 {

@@ -1,5 +1,4 @@
 using Logic;
-using Network;
 
 class CS_RequestSkillReset : tNetEvent
 {

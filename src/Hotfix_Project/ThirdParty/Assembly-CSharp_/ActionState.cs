@@ -3,5 +3,7 @@ public enum ActionState
 	eMoveStop,
 	eMoveLeft,
 	eMoveRight,
-	eJump
+	eJump,
+	eIdle,
+	ACTION_HIT_FLY_STIFF
 }

@@ -5,5 +5,7 @@ public enum BEAT_MODE
 	eDeadBeat,
 	eChargeBeat,
 	eAssaultWind,
-	eGeDangHitBeat
+	eGeDangHitBeat,
+	eHitBeat = eStiffBeat,
+	GE = eGeDangHitBeat
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Logic;
-using GameData;
 using DataTable;
 using System.Collections;
 using System.Collections.Generic;

@@ -303,11 +303,11 @@ public class GuildDonateSelectWindow : tWindow
             result = (int)kvp.Value["DONATE"] == 0;
             if (result)
                 continue;
-            if ((int)kvp.Value["TYPE"] == (int)MAIN_TYPE.WEAPON)
+            if ((int)kvp.Value["TYPE"] == (int)EQUIP_LOCATION.EQUIP_WEAPON)
             {
                 int subType = (int)kvp.Value["WEAPON_TYPE"];
                 int qua = (int)kvp.Value["QUALITY"];
-                if (typeList.Contains(subType) && qua >= (int)PLAYER_ITEM_QUALITY.ORANGE)
+                if (typeList.Contains(subType) && qua >= (int)QUALITY_TYPE.ORANGE)
                 {
                     if (mWeaponDic.ContainsKey(subType))
                     {
@@ -335,7 +335,7 @@ public class GuildDonateSelectWindow : tWindow
             if (result)
                 continue;
             int qua = (int)kvp.Value["QUALITY"];
-            if (qua >= (int)PLAYER_ITEM_QUALITY.ORANGE)
+            if (qua >= (int)QUALITY_TYPE.ORANGE)
             {
                 if (mDefenseDic.ContainsKey(qua))
                 {

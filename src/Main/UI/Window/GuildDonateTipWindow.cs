@@ -36,9 +36,9 @@ public class GuildDonateTipWindow : tWindow
             {
                 int qua = (int)record["QUALITY"];
                 int type = (int)record["TYPE"];
-                if (type == (int)MAIN_TYPE.WEAPON)
+                if (type == (int)EQUIP_LOCATION.EQUIP_WEAPON)
                 {
-                    if (qua == (int)PLAYER_ITEM_QUALITY.ORANGE)
+                    if (qua == (int)QUALITY_TYPE.ORANGE)
                     {
                         maxCount = (int)DataCenter.mGlobalConfig.GetData("GUILD_REQUEST_COUNT_WEAPON_1", "VALUE");
                     }
@@ -49,7 +49,7 @@ public class GuildDonateTipWindow : tWindow
                 }
                 else
                 {
-                    if (qua == (int)PLAYER_ITEM_QUALITY.ORANGE)
+                    if (qua == (int)QUALITY_TYPE.ORANGE)
                     {
                         maxCount = (int)DataCenter.mGlobalConfig.GetData("GUILD_REQUEST_COUNT_DEFENSE_1", "VALUE");
                     }

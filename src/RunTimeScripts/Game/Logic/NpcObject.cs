@@ -99,7 +99,7 @@ public class NpcObject : ActiveObject
 		}
 		if( bRet && bv )
 		{
-			if(mType == (int)EMONSTER_TYPE.EMT_WORLD_BOSS)
+			if(mType == (int)ACTIVITY_TYPE.WORLD_BOSS)
 			{
 				Logic.EventCenter.WaitAction( this, "UpdateWorldBossHp", null, 0.8f );
 			}
@@ -122,7 +122,7 @@ public class NpcObject : ActiveObject
 
 		base.SetVisible( true );
 		
-		if(mType == (int)EMONSTER_TYPE.EMT_WORLD_BOSS)
+		if(mType == (int)ACTIVITY_TYPE.WORLD_BOSS)
 		{
 			Logic.EventCenter.WaitAction( this, "UpdateWorldBossHp", null, 0.8f );
 			Logic.EventCenter.WaitUpdate( this, "UpdateRequest", null, 10.0f );

@@ -1207,7 +1207,7 @@ public class RoleObject : ActiveObject
 
     public int GetUsingFashionHeadIndex()
     {
-        int type = (int)eEquipLocation.Equip_Fashion_Head;
+        int type = (int)EQUIP_LOCATION.FASHION_HEAD;
         if (mUseEquipDic.ContainsKey(type))
         {
             int equipId = mUseEquipDic[type];

@@ -13,6 +13,7 @@ public enum eButtonLabelOutlineColor
     eYellow,
     ePurple,
     ePurpleRed,
+    eGreen,
 };
 
 public class UICommon

@@ -1822,7 +1822,7 @@ public class RoleFashionWindow : tWindow
                 if (updatePos != -1)
                 {
                     int quality = (int)DataCenter.mItemConfig.GetData(index, "QUALITY");
-                    if (quality == (int)ITEMQUALITY.LEVEL_7)
+                    if (quality == (int)QUALITY_TYPE.ORANGE_PLUS)
                     {
                         UI.ShowTopMessage(GameCommon.Translate("此符文已是最高等级,不能作为融合材料"));
                         return;

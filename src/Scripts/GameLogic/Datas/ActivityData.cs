@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ClientLocalMessages;
 using DataTable;
-using GameClient;
 
 public class ActivityData
 {
@@ -180,7 +179,7 @@ public class ActivityData
         return tCount;
     }
 
-    void OnRefreshResponse(GameClient.Logic.tEvent resp)
+    void OnRefreshResponse(Logic.tEvent resp)
     {
         mActivityPoint = (Int32)resp.get("ACTIVITY_POINT");
         mActivityPointAwardFlag = (Int32)resp.get("ACTIVITY_AWARD_FLAG");
@@ -194,7 +193,7 @@ public class ActivityData
     public void RefreshByRequestServerData(Action onRefreshOK = null)
     {
         NetRequest tRequest = Net.Start("CS_RequestActiveData") as NetRequest;
-        tRequest.Start((GameClient.Logic.tEvent resp) => {
+        tRequest.Start((Logic.tEvent resp) => {
             mIsNeeReGetFromServer = false;
             OnRefreshResponse(resp);
 
@@ -210,7 +209,7 @@ public class ActivityData
     {
         NetRequest tRequest = Net.Start("CS_RequestActiveData") as NetRequest;
         tRequest.set("ACTIVITY_ID", activityId);
-        tRequest.Start((GameClient.Logic.tEvent resp) => {
+        tRequest.Start((Logic.tEvent resp) => {
             OnRefreshResponse(resp);
 
             if (null != onRefreshOK)
@@ -223,7 +222,7 @@ public class ActivityData
     public void RefreshByRequestServerData_Lua(string windowName, string luaFunction)
     {
         NetRequest tRequest = Net.Start("CS_RequestActiveData") as NetRequest;
-        tRequest.Start((GameClient.Logic.tEvent resp) =>
+        tRequest.Start((Logic.tEvent resp) =>
         {
             mIsNeeReGetFromServer = false;
             OnRefreshResponse(resp);
@@ -244,7 +243,7 @@ public class ActivityData
     {
         NetRequest tRequest = Net.Start("CS_RequestActiveData") as NetRequest;
         tRequest.set("ACTIVITY_ID", activityId);
-        tRequest.Start((GameClient.Logic.tEvent resp) => {
+        tRequest.Start((Logic.tEvent resp) => {
             OnRefreshResponse(resp);
 
             if (!string.IsNullOrEmpty(windowName) && !string.IsNullOrEmpty(luaFunction))

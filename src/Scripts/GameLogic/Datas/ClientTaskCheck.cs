@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using GameClient;
 using DataTable;
 
 public class AdjustAutoDoTask

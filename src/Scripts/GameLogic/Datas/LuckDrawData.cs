@@ -1,5 +1,4 @@
 using DataTable;
-using GameClient;
 
 public class LuckDrawData
 {

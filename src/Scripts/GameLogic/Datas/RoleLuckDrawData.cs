@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DataTable;
-using GameClient;
 
 /// <summary>
 /// 抽卡类型枚举.

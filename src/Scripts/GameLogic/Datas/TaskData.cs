@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameClient;
 using DataTable;
 
 public enum TASK_TYPE

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Logic;
-using Games.GlobalDefine;
 using DataTable;
 
 public class DailyMissionsWindow : tWindow

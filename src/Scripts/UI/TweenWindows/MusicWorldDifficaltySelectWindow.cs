@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Logic;
-using Games.GlobalDefine;
 using DataTable;
 
 public class MusicWorldDifficaltySelectWindow : tWindow

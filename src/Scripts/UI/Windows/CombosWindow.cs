@@ -1,6 +1,4 @@
 using UnityEngine;
-using ProtoTable;
-using Protocol;
 using GameDefine;
 using Utility;
 

@@ -34,7 +34,7 @@ public class ChatMessage
 {
     public ulong SenderDBId;
     public string SenderName;
-    public PROFESSION SenderProfession;
+    public CHAR_PROFESSION SenderProfession;
     public int FashionHeadIndex;
     public int SenderLevel;
     public int SenderVipLevel;
@@ -84,7 +84,7 @@ public class ChatMessage
     public void SetSelfBaseInfo()
     {
         SenderDBId = (ulong)CharacterGameData.Self.mRoleBaseData.mDBID;
-        SenderProfession = (PROFESSION)CharacterGameData.Self.mRoleBaseData.mProfession;
+        SenderProfession = (CHAR_PROFESSION)CharacterGameData.Self.mRoleBaseData.mProfession;
         SenderName = CharacterGameData.Self.mRoleBaseData.mPlayerName;
         SenderLevel = CharacterGameData.Self.mRoleBaseData.mLevel;
         SenderVipLevel = CharacterGameData.Self.mRoleBaseData.mVipLevel;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DataTable;
 using Logic;
-using GameFramework;
 
 class PVPPlayerWindow : tWindow
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DataTable;
 using Logic;
-using GameFramework;
 
 public class PVPWindow : tWindow
 {
@@ -72,7 +71,7 @@ public class PVPWindow : tWindow
             {
                 win.Close();
             }
-            win.SetPropertyDataList(new int[] {(int)UPDATE_ATTR.ATTACK,(int)UPDATE_ATTR.HP});
+            win.SetPropertyDataList(new int[] {(int)CHAR_ATTR_INDEX.ATTR_ATT,(int)CHAR_ATTR_INDEX.ATTR_MAX_HP});
             win.Open(true,this);
         }
     }
@@ -163,7 +162,7 @@ public class PVPWindow : tWindow
                 UI.OpenWindow("PVPWindow");
             };
         }
-        UI.OpenWindow("RankingWindow", (int)RANKING_SHOW_TYPE.ePlayer);
+        UI.OpenWindow("RankingWindow", (int)RankingWindow.eRankType.ePVP);
         return true;
     }
 

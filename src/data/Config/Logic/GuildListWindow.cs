@@ -379,7 +379,7 @@ public class GuildListWindow : tWindow
             }
         }
         GameCommon.SetAllLabelText(info1,btnText);
-        eButtonLabelOutlineColor btnColor = bUesd ? eButtonLabelOutlineColor.Green : eButtonLabelOutlineColor.Gray;
+        eButtonLabelOutlineColor btnColor = bUesd ? eButtonLabelOutlineColor.eGreen : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(info1,btnColor,bUesd);
         GameCommon.GetButtonData(info1).set("GUILD_ID",data.mID);
     }

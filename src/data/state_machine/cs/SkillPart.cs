@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using DataTable;
 using UnityEngine;
 using Logic;
-using Process;
-using Net;
-using EventSystem;
 
 public class SkillPart : Logic.BaseEvent
 {

@@ -304,7 +304,7 @@ public class GuildDonateFrangmentWindow : tWindow
         }
         if (!bSelf)
         {
-            eButtonLabelOutlineColor color = haveCount > 0?eButtonLabelOutlineColor.GREEN:eButtonLabelOutlineColor.GREY;
+            eButtonLabelOutlineColor color = haveCount > 0?eButtonLabelOutlineColor.eGreen:eButtonLabelOutlineColor.eGray;
             UICommon.SetButtonInfo(selfDonate, color);
             NiceData m_data = GameCommon.GetButtonData(selfDonate);
             m_data.set("INFO", info);

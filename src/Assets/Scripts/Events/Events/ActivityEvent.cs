@@ -1,6 +1,5 @@
 using UnityEngine;
 using DataTable;
-using CalmevexCommon;
 
 public class SC_AddExp : Logic.CEvent
 {

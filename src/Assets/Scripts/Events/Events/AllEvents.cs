@@ -2,8 +2,6 @@ using UnityEngine;
 using Logic;
 using DataTable;
 using System;
-using CalmevexCommon;
-using UI_Enhance;
 
 class SC_MergeMsgEvent : Logic.CEvent
 {

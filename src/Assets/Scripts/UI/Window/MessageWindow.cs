@@ -7,6 +7,7 @@ public enum MsgWinButtonType
     eCANCEL_BUTTON = 2,                 // 存在取消按钮
     eCLOSE_BUTTON = 4,                  // 存在右上角关闭按钮
     eBACK_GROUND_CLOSE_BUTTON = 8,      // 存在按黑色碗覆盖按钮
+    eCLOSE_FRIENDLY = eCLOSE_BUTTON | eBACK_GROUND_CLOSE_BUTTON,
 };
 //! 消息弹出框配置
 public class MsgWinOptions

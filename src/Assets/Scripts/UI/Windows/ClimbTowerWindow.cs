@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ProtoTable;
 
 // 闯塔界面
 public class ClimbTowerWindow : tWindow

@@ -4,7 +4,6 @@ using Logic;
 using DataTable;
 using System.Collections.Generic;
 using Core;
-using ProtoBuf;
 
 
 

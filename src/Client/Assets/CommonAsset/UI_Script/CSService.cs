@@ -1,8 +1,5 @@
 using UnityEngine;
-using JaldeLio;
-using JaldeLio.Table;
 using Logic;
-using JaldeLio.Manager;
 
 //--------------------------------------
 public class CS_SellItem : tNetEvent

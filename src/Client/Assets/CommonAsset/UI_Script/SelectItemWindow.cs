@@ -1,8 +1,5 @@
 using UnityEngine;
-using JaldeLio;
-using JaldeLio.Table;
 using Logic;
-using JaldeLio.Manager;
 /// <summary>
 /// 出售物品界面
 /// </summary>

@@ -1,8 +1,5 @@
 using UnityEngine;
-using JaldeLio;
-using JaldeLio.Table;
 using Logic;
-using JaldeLio.Manager;
 /// <summary>
 /// 小Tips弹出窗口
 /// </summary>

@@ -181,7 +181,7 @@ public class StageStarAwardWindow : tWindow
                     GameCommon.GetButtonData(button_get).set("CHAPTER", mCurChapter);
                 }
 
-                eButtonLabelOutlineColor color = can_get ? eButtonLabelOutlineColor.BLUE : eButtonLabelOutlineColor.DEEP_GRAY;
+                eButtonLabelOutlineColor color = can_get ? eButtonLabelOutlineColor.eBlue : eButtonLabelOutlineColor.eGray;
                 UICommon.SetButtonInfo(button_get, color, can_get);
             }
         }

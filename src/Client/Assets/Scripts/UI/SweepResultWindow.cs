@@ -200,10 +200,10 @@ public class SweepResultWindow : tWindow
 
                 bool isVisibleNum = resourceCount > 1;
                 //--额外显示（指碎片）
-                if (isTargetData && type == (int)SClass.eBaseResource.Item)
+                if (isTargetData && type == (int)RESOURCE_TYPE.RESOURCE_ITEM)
                 {
                     int itemType = (int)DataCenter.mItemConfig.GetData(index, "TYPE");
-                    if (itemType == (int)eItemType.Equip_Chip || itemType == (int)eItemType.Pet_Chip)
+                    if (itemType == (int)ITEM_TYPE.ITEM_EQUIP_FRANGMENT || itemType == (int)ITEM_TYPE.ITEM_PET_FRANGMENT)
                     {
                         int haveCount = CharacterGameData.Self.mRoleItemData.GetItemCountByID(index);
                         int surplusCount = surplusCountDic[couldsweepTimes][j];
@@ -211,7 +211,7 @@ public class SweepResultWindow : tWindow
 
                         int needCount = 1000;
                         //--需要的碎片数量
-                        if (itemType == (int)eItemType.Equip_Chip)
+                        if (itemType == (int)ITEM_TYPE.ITEM_EQUIP_FRANGMENT)
                         {
                             foreach (DataTable.DataRecord record in DataCenter.mEquipComposition.GetAllRecord().Values)
                             {

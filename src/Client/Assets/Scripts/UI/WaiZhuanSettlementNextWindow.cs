@@ -139,7 +139,7 @@ public class WaiZhuanSettlementNextWindow : tWindow
     public void Btn_NextScene(NiceData data)
     {
         ActivityDataEntry activityEntry = null; 
-        CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)SClass.eActivityType.Activity_WaiZhuan, ref activityEntry);
+        CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)ACTIVITY_TYPE.WAIZHUAN, ref activityEntry);
         if (activityEntry != null)
         {
             mViewData.set("BIO_ID", WaiZhuanWindow.mBiographyID);

@@ -44,7 +44,7 @@ public class WelfareWindow : tWindow
 
     public override void Open(object param)
     {
-        if (!CharacterGameData.Self.mWelfareData.CheckActivitiesDataNonEmpty((int)CASH_TYPE.CASH_NONE))
+        if (!CharacterGameData.Self.mWelfareData.CheckActivitiesDataNonEmpty((int)CASH_TYPE.CASH_BEGIN))
         {
             LOG.logError("welfare data is null");
             return;
@@ -851,7 +851,7 @@ public class WelfareWindow : tWindow
 
         CASH_TYPE eNewType = CharacterGameData.Self.mWelfareData.GetCashTypeByWelfareIDFromConfig(nNewID);
         int nType = (int)eNewType;
-        if (nType <= (int)CASH_TYPE.CASH_NONE || nType >= (int)CASH_TYPE.CASH_MAX)
+        if (nType <= (int)CASH_TYPE.CASH_BEGIN || nType >= (int)CASH_TYPE.CASH_END)
         {
             return;
         }

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Logic;
 using DataTable;
-using GameFramework;
 
 public class CS_RequestStartPVP : tNetEvent
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DataTable;
 using Logic;
-using Spine.Unity;
 
 public class GoldMineWindow : tWindow {
 
@@ -122,7 +121,7 @@ public class GoldMineWindow : tWindow {
 
         bool bEnoughCount = digCount < mTotalCount;
         bool bEnoughDiamond = UICommon.EnoughResource(RESOURCE_TYPE.RESOURCE_DIAMOND, 0, costCount, false);
-        eButtonLabelOutlineColor btnLabelOutlinecolor = bEnoughCount && bEnoughDiamond ? eButtonLabelOutlineColor.BUTTON_YELLOW : eButtonLabelOutlineColor.BUTTON_GRAY;
+        eButtonLabelOutlineColor btnLabelOutlinecolor = bEnoughCount && bEnoughDiamond ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
         GameObject goldMineButton = GetSub("gold_mine_button");
         UICommon.SetButtonInfo(goldMineButton, btnLabelOutlinecolor);    
         GameCommon.GetButtonData(goldMineButton).set("ENOUGH_COUNT", bEnoughCount);

@@ -264,7 +264,7 @@ public class WelfareCommonSlot
 		{
 			GameObject obj = GameCommon.FindObject(mObj, "welfare_right_slot_btn");
 			obj.transform.localPosition = string.IsNullOrEmpty(label) ? Vector3.zero : new Vector3(0, -10, 0);
-			UICommon.SetButtonInfo(obj, grayed ? eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv3 : eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv4, true);
+			UICommon.SetButtonInfo(obj, grayed ? eButtonLabelOutlineColor.eGray : eButtonLabelOutlineColor.eYellow, true);
 			GameCommon.SetAllLabelText(obj, btnText);
 			obj.GetButtonData().set("WELFARE_ACTIVITY", mWelfareActivity);
 		}
@@ -360,7 +360,7 @@ public class WelfareGrowthFundSlot
 		if( ! mWelfareActivity.HadGet )
 		{
 			GameObject obj = GameCommon.FindObject(mObj, "welfare_right_slot_btn");
-			eButtonLabelOutlineColor outColor = ! mWelfareActivity.CanGet ? eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv3 : eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv4;
+			eButtonLabelOutlineColor outColor = ! mWelfareActivity.CanGet ? eButtonLabelOutlineColor.eGray : eButtonLabelOutlineColor.eYellow;
 			UICommon.SetButtonInfo(obj, outColor, true);
 			GameCommon.SetAllLabelText(obj, GameCommon.Translate("领取"));
 			obj.GetButtonData().set("WELFARE_ACTIVITY", mWelfareActivity);
@@ -472,7 +472,7 @@ public class WelfareWeekMontForeverSlot
 		GameCommon.SetUIVisiable(mObj, "un_get", canGet && ! hadGet);
 		
 		GameObject rightBtn = GameCommon.FindObject(mObj, "welfare_right_slot_btn");
-		eButtonLabelOutlineColor tempColor = ( canGet && hadGet ) ? eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv3 : eButtonLabelOutlineColor.eButtonLabelOutlineColor_lv4;
+		eButtonLabelOutlineColor tempColor = ( canGet && hadGet ) ? eButtonLabelOutlineColor.eGray : eButtonLabelOutlineColor.eYellow;
 		string btnText = ! canGet ? GameCommon.Translate("去充值") : GameCommon.Translate("领取");
 		UICommon.SetButtonInfo(rightBtn, tempColor, true);
 		UILabel[] tempLabels = rightBtn.GetComponentsInChildren<UILabel>();

@@ -142,7 +142,7 @@ public class GemUpgratedWindow : tWindow {
         }
         
         var upGradeGameObj = GetSub("upgrated_ok_button");
-        var btnLabelOutlinecolor = !bMaxLevel && bSatisfy ? eButtonLabelOutlineColor.BUTTON_YELLOW : eButtonLabelOutlineColor.BUTTON_GRAY;
+        var btnLabelOutlinecolor = !bMaxLevel && bSatisfy ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(upGradeGameObj, btnLabelOutlinecolor);
     }
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Logic;
-using Module;
 
 /// <summary>
 /// 战斗主界面

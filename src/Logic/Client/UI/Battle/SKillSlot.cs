@@ -1,6 +1,5 @@
 using UnityEngine;
 using Logic;
-using Module;
 
 public class SKillSlot
 {

@@ -65,7 +65,7 @@ public class TalentWindow : tWindow
         RolePropertyWindow rolePropWindow = UI.GetWindow("RolePropertyWindow") as RolePropertyWindow;
         if (rolePropWindow != null)
         {
-            rolePropWindow.SetPropertyDataList(new int[] { (int)EPOP.EPOP_GENIUS_POINT }); //职业点
+            rolePropWindow.SetPropertyDataList(new int[] { (int)RESOURCE_TYPE.RESOURCE_PRESTIGE_POINT }); //职业点
             rolePropWindow.Open(true, this);
         }
     }
@@ -642,7 +642,7 @@ public class TalentWindow : tWindow
             temp.spacingX = spaceX;
             temp.text = upgradeStr;
         }
-        eButtonLabelOutlineColor color = bCanUpgrade ? eButtonLabelOutlineColor.Green : eButtonLabelOutlineColor.Gray;
+        eButtonLabelOutlineColor color = bCanUpgrade ? eButtonLabelOutlineColor.eGreen : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(buttonObj, color);
         GameCommon.GetButtonData(buttonObj).set("ID", data.mID);
         GameCommon.GetButtonData(buttonObj).set("MESSAGE", message);

@@ -1,7 +1,6 @@
 using DataTable;
 using Logic;
 using UnityEngine;
-using CalmevexCommon;
 
 /// <summary>
 /// 注销账号

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DataTable;
-using UI_Enhance;
 using System.Collections.Generic;
-using CalmevexCommon;
 using Logic;
 
 public class LoginAddress

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Logic;
-using GameMessageID;
 
 public class ProvingStageScene : StageScene
 {

@@ -108,7 +108,7 @@ public class ActivityDataEntry
 
 
 		//体力回复
-		if (mType == (int)ACTIVETY_TYPE.PHYSICAL_EXP_RECOVER)
+		if (mType == (int)ACTIVITY_TYPE.DRAW_PHY_POWER)
 		{
 			DateTime nowTime = GameCommon.NowServerDateTime();
 			
@@ -176,7 +176,7 @@ public class ActivityDataEntry
     {
         DateTime utc = DateTime.Now;
         //体力回复
-        if (mType == (int)ACTIVETY_TYPE.PHYSICAL_EXP_RECOVER)
+        if (mType == (int)ACTIVITY_TYPE.DRAW_PHY_POWER)
         {
             DateTime nowTime = GameCommon.NowServerDateTime();
             if (nowTime.Hour < 10)
@@ -210,7 +210,7 @@ public class ActivityDataEntry
     public virtual bool CanEnterNow()
     {
         //体力回复
-        if (mType == (int)ACTIVETY_TYPE.PHYSICAL_EXP_RECOVER)
+        if (mType == (int)ACTIVITY_TYPE.DRAW_PHY_POWER)
         {
             DateTime nowTime = GameCommon.NowServerDateTime();
             int wave = 0;
@@ -249,7 +249,7 @@ public class ActivityDataEntry
 
 	public virtual void OnFunctionCalled(Action OnFunctionCompleted = null)
 	{
-        if (mType == (int)ACTIVETY_TYPE.PHYSICAL_EXP_RECOVER && !CanEnterNow())
+        if (mType == (int)ACTIVITY_TYPE.DRAW_PHY_POWER && !CanEnterNow())
         {
             UI.ShowTopMessage(GameCommon.Translate("请等到活动时间再来领取哦"));
             return;
@@ -268,7 +268,7 @@ public class ActivityDataEntry
 		        }
 		        int effectId = (int) DataCenter.mGlobalConfig.GetData("GetPower", "VALUE");
 		        Sound.PlayAudioInMainCamera(effectId, "_GetPower", 0f, true);
-		        if (mType == (int) ACTIVETY_TYPE.PHYSICAL_EXP_RECOVER)
+		        if (mType == (int) ACTIVITY_TYPE.DRAW_PHY_POWER)
 		        {
 		            int powerAdd = (int) resp["POWER_ADD"];
 		            UI.ShowTopMessage(string.Format(GameCommon.Translate("获得{0}点体力"), powerAdd));

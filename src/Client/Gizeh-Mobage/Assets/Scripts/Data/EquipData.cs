@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NetMessages;
 using DataTable;
 
 public class EquipData
@@ -252,7 +251,7 @@ public class EquipData
 
 	public bool CanEnchantment()
 	{
-		int needQuality = (int)EQUIP_QUALITY.EQUIP_QUALITY_BLUE;
+		int needQuality = (int)QUALITY_TYPE.BLUE;
 		if (mQuality >= needQuality)
 		{
 			foreach (EquipData equipdata in CharacterGameData.Self.mRoleEquipData.mEquipDataList)
@@ -356,7 +355,7 @@ public class EquipData
 
 	float GetScoreByTypeAndNum(int attrType, float attrNum)
 	{
-		if (attrType == (int)ITEM_EFFECT.ITEM_EFFECT_ADD_BUFF)
+		if (attrType == (int)CHAR_ATTR_INDEX.ATTR_BUFF_ATTR)
 		{
 			int buffID = (int)attrNum;
 			DataRecord record = DataCenter.mBufferConfig.GetRecord(buffID);

@@ -1,6 +1,5 @@
 using DataTable;
 using ClientLocalMessages;
-using NetMessages;
 public class ItemData
 {
 	#region Variable define

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DataTable;
 using ClientLocalMessages;
-using NetMessages;
 public class RoleItemData
 {
 	public List<ItemData> mItemDataList

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using NetWork;
 using Logic;
 using DataTable;
-using _ClientTableDefine;
 
 public class ActivetyWindow : tWindow
 {
@@ -29,7 +27,7 @@ public class ActivetyWindow : tWindow
     {
         RolePropertyWindow rolePropertyWindow = UI.GetWindow("RolePropertyWindow") as RolePropertyWindow;
         if (rolePropertyWindow != null) {
-            rolePropertyWindow.SetPropertyDataList(new int[] { (int)ROLE_PROPERTY_TYPE.DIAMOND, (int)ROLE_PROPERTY_TYPE.GOLD});
+            rolePropertyWindow.SetPropertyDataList(new int[] { (int)RESOURCE_TYPE.RESOURCE_DIAMOND, (int)RESOURCE_TYPE.RESOURCE_GOLD});
             rolePropertyWindow.Open(true, this);
         }
         //奏画点击打开动画
@@ -300,7 +298,7 @@ public class ActivetyWindow : tWindow
             bool canGetNow = activitez && data.CanEnterNow();
             GameCommon.SetUIVisiable(ico, canGetNow, "effect");
 
-            eButtonLabelOutlineColor color = unOpenColour ? eButtonLabelOutlineColor.RED : eButtonLabelOutlineColor.GREEN;
+            eButtonLabelOutlineColor color = unOpenColour ? eButtonLabelOutlineColor.eRed : eButtonLabelOutlineColor.eGreen;
             UICommon.SetButtonInfo(ico, color);
             NiceData nd = GameCommon.GetButtonData(ico);
             if (null != nd)

@@ -113,9 +113,9 @@ public class ArenaMainWindow : tWindow
         SetVisible("arena_search_button", true);
         SetSearchState(false, false);
         int result = (int)p["RESUTL"];
-        if (result == (int)ARENA_RESULT.BATTLE_ACTIVITY_NOT_START) {
+        if (result == (int)ARENA_REQUEST_RESUTL.ARENA_NO_START) {
             UI.ShowTopMessage(GameCommon.Translate("斗兽场活动还未开始"));
-        } else if (result == (int)ARENA_RESULT.ARENA_SAME_ARENA_ID) {
+        } else if (result == (int)ARENA_REQUEST_RESUTL.ARENA_ALREADY_SUCCEED) {
             UI.ShowTopMessage(GameCommon.Translate("您本次已经占领过一个擂台，请给其他玩家留个机会吧"));
         } else {
             UI.ShowTopMessage(GameCommon.Translate("请继续搜索挑战"));

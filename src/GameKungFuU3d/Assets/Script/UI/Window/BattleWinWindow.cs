@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using TableTool;
 using System.Data;
-using Config;
 using Logic;
 
 //战斗胜利窗口
@@ -772,7 +770,7 @@ public class BattleWinWindow : tWindow {
             if (mb != null)
             {
                 GameObjectExt.SetActiveBetter(mb, true);
-                eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.YellowOrange : eButtonLabelOutlineColor.Gray;
+                eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
                 UICommon.SetButtonInfo(mb, olc, isEnable);
             }
         }
@@ -789,14 +787,14 @@ public class BattleWinWindow : tWindow {
                 var okButton = GetSub("win_fight_again");
                 if (okButton != null)
                 {
-                    eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.YellowOrange : eButtonLabelOutlineColor.Gray;
+                    eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
                     UICommon.SetButtonInfo(okButton, olc, isEnable);
                 }
 
                 var okButton1 = GetSub("fight_again_goto_town_button");
                 if (okButton1 != null)
                 {
-                    eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.YellowOrange : eButtonLabelOutlineColor.Gray;
+                    eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
                     UICommon.SetButtonInfo(okButton1, olc, isEnable);
                 }
             }

@@ -24,7 +24,7 @@ public class BattleFailWindow : tWindow
     {
         GameObject returnButton = GetSub("goto_town_button");
         GameObject returnButton2 = GetSub("fight_again_and_goto_town_button");
-        eButtonLabelOutlineColor enableColor = isEnable?eButtonLabelOutlineColor.eBOLC_Buttton_ReturnEnable:eButtonLabelOutlineColor.eBOLC_Buttton_ReturnDisable;
+        eButtonLabelOutlineColor enableColor = isEnable?eButtonLabelOutlineColor.eYellow:eButtonLabelOutlineColor.eGray;
         
         int stageRetryNum = (int)GameScene.Self.mConfig["RETRY"];
         if (stageRetryNum <= 0)
@@ -64,7 +64,7 @@ public class BattleFailWindow : tWindow
         GameObject btnObj = GetSub("goto_cultivate_button");
         bool functionIsOpen = OpenFunction.FunctionIsOpen(eFunctionIndex.eCultivate);
         btnObj.SetActiveBetter(true);
-        enableColor = functionIsOpen && isEnable ? eButtonLabelOutlineColor.eBOLC_Buttton_ReturnEnable : eButtonLabelOutlineColor.eBOLC_Buttton_ReturnDisable;      
+        enableColor = functionIsOpen && isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;      
         UICommon.SetButtonInfo(btnObj, enableColor, functionIsOpen && isEnable);
 
         btnObj = GetSub("goto_skill_button");

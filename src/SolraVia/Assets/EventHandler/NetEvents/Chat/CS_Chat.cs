@@ -1,4 +1,3 @@
-using LitJson;
 using UnityEngine;
 using ChatInfo = SC_Chat;
 using Logic;

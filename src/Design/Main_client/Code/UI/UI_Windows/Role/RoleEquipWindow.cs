@@ -129,7 +129,7 @@ public class RoleEquipWindow : tWindow
     {
 		// 前主窗口战力显示
 		SetText("hp_label", Character.Self.mAttributeData.mMaxHp.ToString());
-		SetText("attack_label", Character.Self.mAttributeData.mBaseAttr[(int)PropertyModify.Attack].ToString());
+		SetText("attack_label", Character.Self.mAttributeData.mBaseAttr[(int)CHAR_ATTR_INDEX.ATTR_ATT].ToString());
 
 		foreach(int dbid in mNewEquipDBIDHadSeeList)
 		{
@@ -242,7 +242,7 @@ public class RoleEquipWindow : tWindow
                 int currentAttackNum;
                 if (int.TryParse(attackLabel.text.Trim(), out currentAttackNum))
                 {
-                    this.StartCoroutine(NumberAnim(2.0f, currentAttackNum, (int)Character.Self.mAttributeData.mBaseAttr[(int)PropertyModify.Attack], (text) =>
+                    this.StartCoroutine(NumberAnim(2.0f, currentAttackNum, (int)Character.Self.mAttributeData.mBaseAttr[(int)CHAR_ATTR_INDEX.ATTR_ATT], (text) =>
                     {
                         attackLabel.text = text;
                     }));
@@ -898,7 +898,7 @@ public class RoleEquipWindow : tWindow
                     InheritSuccess(equipData, removeEquip);
 
                 // 切换武器攻击类型
-                if (equipData.mType == (int)eWearEquipType.eWeapon)
+                if (equipData.mType == (int)EQUIP_LOCATION.EQUIP_WEAPON)
 				{
                     int type = (int)equipData.mConfigRecord["WEAPON_TYPE"];
                     int removeType = (int)removeEquip.mConfigRecord["WEAPON_TYPE"];
@@ -911,7 +911,7 @@ public class RoleEquipWindow : tWindow
         }
 		else
         {
-			if (equipData.mType == (int)eWearEquipType.eWeapon)
+			if (equipData.mType == (int)EQUIP_LOCATION.EQUIP_WEAPON)
 			{
 				// 更换到空的武器
 				needLog = true;

@@ -160,7 +160,7 @@ public class ActivityCommonWindow : tWindow
     {
         string openTime = GameCommon.Translate("全天");
 
-        if (mActivityData.mType == (int)eActivityType.eWorldBoss)
+        if (mActivityData.mType == (int)ACTIVITY_TYPE.WORLD_BOSS)
         {
             openTime = string.Empty;
 

@@ -93,7 +93,7 @@ public class ActivityFightBossWindow : tWindow
         foreach (DataRecord record in DataCenter.mActivetyConfig.GetAllRecord().Values)
         {
             int type = (int)record["TYPE"];
-            if (type == (int)eActivityType.eBattleFortDaily)
+            if (type == (int)ACTIVITY_TYPE.TEAM_BOSS_STAGE)
             {
                 return (int)record["ID"];
             }
@@ -105,7 +105,7 @@ public class ActivityFightBossWindow : tWindow
     private void InitActivityData()
     {
         List<ActivityDataEntry> list = new List<ActivityDataEntry>();
-        int count = CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)eActivityType.eBattleFortDaily, ref list);
+        int count = CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)ACTIVITY_TYPE.TEAM_BOSS_STAGE, ref list);
         if (count != 0)
         {
             mActivityData = list[0];

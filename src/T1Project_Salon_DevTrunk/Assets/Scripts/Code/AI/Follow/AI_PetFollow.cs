@@ -1,5 +1,4 @@
 using UnityEngine;
-using SPELLTABLE;
 
 public class AI_PetFollow : AI_Follow
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Cross;
 using DataTable;
 using Logic;
-using Module.Log;
 using UnityEngine;
 
 public class UIEffectWindow : tWindow

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Cross;
-using Module.Log;
 using Logic;
 using DataTable;
 
@@ -32,7 +30,7 @@ public class VIPRechargeWindow : tWindow
         RolePropertyWindow window = UI.GetWindow("RolePropertyWindow") as RolePropertyWindow;
         if (window != null)
         {
-            window.SetPropertyDataList((int)ePlayerProperty.PP_Diamond, (int)ePlayerProperty.PP_Gold);
+            window.SetPropertyDataList((int)RESOURCE_TYPE.RESOURCE_DIAMOND, (int)RESOURCE_TYPE.RESOURCE_GOLD);
             window.Open(true, this);
         }
         PlayTweenScaleAnim(mWinPrefabName);

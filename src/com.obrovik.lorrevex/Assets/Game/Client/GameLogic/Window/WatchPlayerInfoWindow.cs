@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Logic;
 using UnityEngine;
-using Module.ObjPool;
-using Module.Log;
 using DataTable;
 
 public class WatchPlayerInfoWindow : tWindow

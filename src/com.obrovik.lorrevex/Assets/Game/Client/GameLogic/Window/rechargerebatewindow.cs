@@ -1,9 +1,6 @@
-using Module.Log;
 using Logic;
 using DataTable;
 using UnityEngine;
-using GCGame.Table;
-using Module.ObjPool;
 
 public class RechargeRebateWindow : tWindow
 {

@@ -1,6 +1,5 @@
 using DataTable;
 using Logic;
-using uTools;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -363,7 +362,7 @@ public class ItemTipsWindow : tWindow
             return;
         }
 
-        eEquipPage eType = mCurItemData.IsFrangment() ? eEquipPage.GEt_Frangement : eEquipPage.Get_Equip;
+        eEquipPage eType = mCurItemData.IsFrangment() ? eEquipPage.eFrangment : eEquipPage.eEquip;
 
         NiceData gainWayData = gainWayBtn.GetComponent<UIButtonEvent>().mData;
         

@@ -1,0 +1,7 @@
+namespace GameDefine
+{
+	public enum eNpcCampType
+	{
+		Camp_StaticPeace
+	}
+}

@@ -1,0 +1,8 @@
+public enum eAlterAffectType
+{
+	eBeforeHit,
+	eInAttackValue,
+	eAfterAttackValue,
+	eAfterShield,
+	eAfterAnti
+}

@@ -1,0 +1,12 @@
+public enum eGotoWindowIndex
+{
+	eNone,
+	eEquipStrengthen,
+	eSKillUpgrate,
+	ePet,
+	eFashion,
+	eGuildStage,
+	eGuildBattle,
+	eClimbTower,
+	ePVP
+}

@@ -1,0 +1,4 @@
+public enum ACTIVITY_TIME_TYPE
+{
+	WEEK = 2
+}

@@ -1,0 +1,5 @@
+public enum eAutoTweenType
+{
+	eApplyTeam,
+	eInviteTeam
+}

@@ -1,0 +1,6 @@
+public enum eTroopWindowPage
+{
+	eAll,
+	eCreat,
+	eModify
+}

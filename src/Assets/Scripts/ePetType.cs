@@ -1,0 +1,7 @@
+public enum ePetType
+{
+	eAttack,
+	eDefense,
+	eReply,
+	eHelp
+}

@@ -1,0 +1,4 @@
+public enum CHECK_SIGN_TYPE
+{
+	CHECK_MONTH
+}

@@ -1,0 +1,26 @@
+public enum LOGIN_INFO
+{
+	eLogin_Succeed,
+	eLogin_NoExist_GameServer,
+	eLogin_NoExist_ResourcesServer,
+	eLogin_Version_Too_Old,
+	eLogin_Resources_Too_Old,
+	eLogin_Account_NoExist,
+	eSDKUID_CHECK_FAIL,
+	eSDK_REQUST_DNS_FAIL,
+	eLogin_PassWord_Error,
+	eLogin_CreateAccount_Succeed,
+	eLogin_Account_Repeat,
+	eLogin_Account_Ban,
+	eLogin_Need_PassWord,
+	eLogin_CreateDBData_Fail,
+	eLogin_RequestDB_OverTime,
+	eLogin_SQL_function_Error,
+	eLogin_Account_NoSet,
+	eLogin_ServerMemoryUNENOUGH,
+	eLogin_PlayerFull,
+	eLogin_DBData_NoExist,
+	eLogin_CheckEnterCodeFail,
+	eLogic_NoSetSID,
+	eLogic_NoLogicUC
+}

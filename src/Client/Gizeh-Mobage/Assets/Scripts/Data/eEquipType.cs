@@ -1,0 +1,6 @@
+public enum eEquipType
+{
+	eEquip = 1,
+	eJewelry,
+	eFashion
+}

@@ -1,0 +1,7 @@
+public enum eGuildPage
+{
+	eInfo,
+	eMember,
+	eFunction,
+	eChat
+}

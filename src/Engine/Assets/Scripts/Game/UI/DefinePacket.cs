@@ -1,0 +1,4 @@
+public static class DefinePacket
+{
+	public const int CLIENT_SERVER = 0;
+}

@@ -1,0 +1,11 @@
+public enum SDK_TYPE
+{
+	NONE,
+	UC,
+	SDK360,
+	QUICK,
+	ALYSDK,
+	ALYSDK_IOS,
+	TW_ANDROID,
+	TW_IOS
+}

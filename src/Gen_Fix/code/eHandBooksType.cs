@@ -1,0 +1,6 @@
+public enum eHandBooksType
+{
+	eNone,
+	eFashion,
+	ePet
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// 日志级别
+/// </summary>
+public enum LOG_LEVEL
+{
+    GENERAL,
+    WARN,
+    ERROR,
+}

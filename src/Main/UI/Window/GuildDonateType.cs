@@ -1,0 +1,4 @@
+// the GuildDonateConfig index, from 1
+public enum GuildDonateType
+{
+}

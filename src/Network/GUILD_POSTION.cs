@@ -1,0 +1,6 @@
+public enum GUILD_POSTION
+{
+	NORMAL,
+	ELDER,
+	LEADER
+}

@@ -1,0 +1,4 @@
+public enum EGUIDE_FUNCTION_TYPE
+{
+	GUIDE_INVALID
+}

@@ -1,0 +1,5 @@
+public enum eDailyMissionsTag
+{
+	eCommon,
+	eGuild
+}

@@ -1,0 +1,6 @@
+public enum eEquipShowPriority
+{
+	eEmpty,
+	eEquipJewelry,
+	eFashion
+}

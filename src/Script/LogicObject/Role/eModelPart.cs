@@ -1,0 +1,10 @@
+public enum eModelPart
+{
+	eMain,
+	eHair,
+	eWeapon,
+	eFace,
+	eTrousers,
+	eBody,
+	eTotal
+}

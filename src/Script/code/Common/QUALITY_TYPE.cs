@@ -1,0 +1,10 @@
+public enum QUALITY_TYPE
+{
+	WHITE = 1,
+	GREEN,
+	BLUE,
+	PURPLE,
+	PURPLE_PLUS,
+	ORANGE,
+	ORANGE_PLUS
+}

@@ -1,0 +1,9 @@
+public enum STRENGTHEN_LEVEL
+{
+	IRON = 1,
+	BRONZE,
+	SILVER,
+	GOLD,
+	WHITE_GOLD,
+	DIAMONDS
+}

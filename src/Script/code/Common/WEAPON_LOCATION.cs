@@ -1,0 +1,9 @@
+public enum WEAPON_LOCATION
+{
+	eJuJian = 1,
+	eTaiDao,
+	eZhanFu,
+	eFaZhang,
+	eMoZhang,
+	eLianDao
+}

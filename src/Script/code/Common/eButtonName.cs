@@ -1,0 +1,6 @@
+// index of StringList
+public enum eButtonName
+{
+	eReceive = 10101,
+	eGo
+}

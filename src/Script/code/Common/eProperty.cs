@@ -1,0 +1,8 @@
+public enum eProperty
+{
+	eNone,
+	eIce,
+	eFire,
+	eLight,
+	eDark
+}

@@ -1,0 +1,9 @@
+public enum eTroopType
+{
+	eStage,
+	eEliteStage,
+	eHeroStage,
+	eWaiZhuan,
+	eActivety,
+	eGuild
+}

@@ -1,0 +1,7 @@
+// index of StringList
+public enum eUIMessageCode
+{
+	UIM_MODIFY_SUCCESS = 10001,
+	UIM_FRAGMENT_DONATED,
+	UIM_ALREADY_JOINED_OTHER_GUILD
+}

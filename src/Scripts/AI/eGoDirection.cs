@@ -1,0 +1,10 @@
+public enum eGoDirection
+{
+	eDummy,
+	eGoLeft,
+	eGoRight,
+	eLeftGoUp,
+	eLeftGoDown,
+	eRightGoUp,
+	eRightGoDown
+}

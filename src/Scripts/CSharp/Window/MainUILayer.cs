@@ -1,0 +1,4 @@
+public enum MainUILayer
+{
+	RoleFashion = -510
+}

@@ -1,0 +1,6 @@
+public enum UseSkillMode
+{
+	eAlwaySkill,
+	eFreeSkill,
+	eMustExistAI
+}

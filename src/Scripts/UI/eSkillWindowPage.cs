@@ -1,0 +1,5 @@
+public enum eSkillWindowPage
+{
+	eUpgrate,
+	eEvolve
+}

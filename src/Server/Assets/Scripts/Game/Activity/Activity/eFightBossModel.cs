@@ -1,0 +1,5 @@
+public enum eFightBossModel
+{
+	eCommon,
+	eHero
+}

@@ -1,0 +1,4 @@
+public enum POSE_TYPE
+{
+	eNORMAL = 1
+}

@@ -1,0 +1,5 @@
+public enum eGuildAgendaTag
+{
+	eCommon,
+	eActivity
+}

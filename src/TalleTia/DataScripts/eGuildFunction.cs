@@ -1,0 +1,12 @@
+public enum eGuildFunction
+{
+	eShop,
+	eSkill,
+	ePrivateDonate,
+	eFrangmentDonate,
+	eMemberLevel,
+	eTreasure,
+	eStage,
+	eBattle,
+	eFestivalCake
+}

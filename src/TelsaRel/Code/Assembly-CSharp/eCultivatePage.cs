@@ -1,0 +1,10 @@
+public enum eCultivatePage
+{
+	eStrengthen,
+	eRefine,
+	eGem,
+	eJewelryStengthen,
+	eEnchantment,
+	eAwake,
+	eClose
+}

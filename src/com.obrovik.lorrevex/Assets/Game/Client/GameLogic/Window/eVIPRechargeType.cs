@@ -1,0 +1,5 @@
+public enum eVIPRechargeType
+{
+	eRecharge,
+	eVIP
+}

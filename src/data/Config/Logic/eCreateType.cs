@@ -1,0 +1,4 @@
+public static class eCreateType
+{
+	public const int OnlyWindow = 0;
+}

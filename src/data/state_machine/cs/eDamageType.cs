@@ -1,0 +1,7 @@
+public enum eDamageType
+{
+	eDamageRect,
+	eDamageCircle,
+	eDamageSector,
+	eBulletHit
+}

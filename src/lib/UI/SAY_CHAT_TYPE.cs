@@ -1,0 +1,5 @@
+public enum SAY_CHAT_TYPE
+{
+	eMonsterSay,
+	eRoleChat
+}

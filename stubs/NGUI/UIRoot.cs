@@ -1,0 +1,12 @@
+// Stands in for NGUI's UIRoot: the top of the interface and its virtual screen height.
+using UnityEngine;
+
+public class UIRoot : MonoBehaviour
+{
+    public int manualHeight = 720;
+
+    public int activeHeight
+    {
+        get { return manualHeight; }
+    }
+}

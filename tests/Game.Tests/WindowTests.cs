@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using DataTable;
+using UnityEngine;
+using Xunit;
+
+// A window opens from its view (WindowConfig row -> Resources/UI/Prefab/<PREFAB>) under UIRoot,
+// and a click on a button reaches the method the window registered for Button_<button name>.
+public class WindowTests : IDisposable
+{
+    readonly string mResourcesRoot = EngineHost.ResourcesRoot;
+
+    public void Dispose()
+    {
+        EngineHost.ResourcesRoot = mResourcesRoot;
+    }
+
+    static string ViewsRoot([CallerFilePath] string file = "")
+    {
+        return Path.Combine(Path.GetDirectoryName(file), "Views");
+    }
+
+    static MessageWindow OpenMessage(Action<bool> onAnswer)
+    {
+        EngineHost.ResourcesRoot = ViewsRoot();
+        Logic.EventCenter.Self = new Logic.EventCenter();
+        if (GameObject.Find("UIRoot") == null)
+        {
+            new GameObject("UIRoot");
+        }
+        NiceTable config = new NiceTable();
+        config.LoadTableFromText("INDEX\tPREFAB\tBUNDLE\tROOT\tANCHOR\tCACHE\tTYPE\tOPEN_SOUND\tCLOSE_SOUND\n"
+            + "STRING\tSTRING\tSTRING\tSTRING\tSTRING\tINT\tINT\tINT\tINT\n"
+            + "MessageWindow\ttest_message_window\t\t\t\t0\t0\t0\t0\n");
+        DataCenter.mWindowConfig = config;
+        UI.InitReadyWindow();
+        return UI.OpenMessageWindow("Leave the guild?", onAnswer);
+    }
+
+    [Fact]
+    public void MessageWindowOpensFromItsViewAndOkReachesItsHandler()
+    {
+        bool? answer = null;
+        MessageWindow win = OpenMessage(ok => answer = ok);
+
+        Assert.True(win.IsOpen());
+        Assert.Equal("UIRoot", win.mGameObjUI.transform.parent.name);
+        Assert.Equal("Leave the guild?", win.GetText("text"));
+
+        win.GetSub("message_ok_button").SendMessage("OnClick");
+        Assert.True(answer);
+
+        for (int i = 0; i < 100 && win.IsOpen(); ++i)
+        {
+            EngineHost.RunFrame(0.05f);
+        }
+        Assert.False(win.IsOpen());
+        Assert.False(win.mGameObjUI.activeSelf);
+    }
+
+    [Fact]
+    public void CancelButtonAnswersNo()
+    {
+        bool? answer = null;
+        MessageWindow win = OpenMessage(ok => answer = ok);
+
+        win.GetSub("message_cancel_button").SendMessage("OnClick");
+        Assert.False(answer);
+    }
+
+    [Fact]
+    public void DisabledButtonDoesNothing()
+    {
+        bool? answer = null;
+        MessageWindow win = OpenMessage(ok => answer = ok);
+
+        GameObject ok = win.GetSub("message_ok_button");
+        ok.GetComponent<UIButtonEvent>().enabled = false;
+        ok.SendMessage("OnClick");
+        Assert.Null(answer);
+        Assert.True(win.IsOpen());
+    }
+}
