@@ -809,7 +809,7 @@ public class ActiveObject : BaseObject
         }
         return false;
     }
-    public override bool MoveTo(Vector3 targetPos, ObjectAI finishAI, WalkPath targetPath)
+    public override bool MoveTo(Vector3 targetPos, ObjectAI finishAI = null, WalkPath targetPath = null)
     {
         if (LockMove())
             return false;
@@ -1060,7 +1060,7 @@ public class ActiveObject : BaseObject
         }
     }
 
-    public override void ImmPlayAnim(string anim, bool bLoop)
+    public override void ImmPlayAnim(string anim, bool bLoop = true)
     {
         if (HoldAnim())
         {
@@ -1314,7 +1314,7 @@ public class ActiveObject : BaseObject
         mShowHpBar.SetPos(pos);
     }
 
-    public override void StopMove(bool bStopJump, bool bCallBack = true)
+    public override void StopMove(bool bStopJump = false, bool bCallBack = true)
     {
         if (mMoveComponent != null)
         {
@@ -1378,7 +1378,7 @@ public class ActiveObject : BaseObject
         }
         return false;
     }
-    public override void PlayNextAnim(string animName, bool bLoop)
+    public override void PlayNextAnim(string animName, bool bLoop = true)
     {
         if (HoldAnim())
         {
@@ -1514,7 +1514,7 @@ public class ActiveObject : BaseObject
 
     }
 
-    public GameBuffer AppendBuffer(int bufferIndex, float keepTime, int level)
+    public GameBuffer AppendBuffer(int bufferIndex, float keepTime, int level = 1)
     {
 
         GameBuffer buffer = GameBuffer.CreateBuffer(bufferIndex, 0, keepTime, level);

@@ -39,6 +39,12 @@ namespace Logic
             set { getData()[key] = value; }
         }
 
+        public Data this[int index]
+        {
+            get { return get(index); }
+            set { getData()[index] = value; }
+        }
+
         public Data get(string key)
         {
             return getData().get(key);

@@ -66,6 +66,11 @@ public abstract class tNiceData
         return getObject(key) != null;
     }
 
+    public bool Contains(int index)
+    {
+        return getObject(index) != null;
+    }
+
     public int getInt(string key)
     {
         return get(key).Int();

@@ -60,6 +60,7 @@ public class SkeletonRenderer : MonoBehaviour
 public class SkeletonAnimation : SkeletonRenderer
 {
     public bool loop;
+    public float timeScale = 1;
 
     Spine.AnimationState mState;
     string mAnimationName;
@@ -105,7 +106,7 @@ public class SkeletonAnimation : SkeletonRenderer
 
     void Update()
     {
-        state.Update(Time.deltaTime);
+        state.Update(Time.deltaTime * timeScale);
     }
 
     // poses the skeleton at once: the plain animations have no timelines to apply

@@ -24,11 +24,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static string persistentDataPath
         {
             get
@@ -57,11 +52,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
     }
@@ -185,10 +177,7 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full,
-        Minimal,
-        CancelOnInput,
-        Hidden
+        CancelOnInput = 2
     }
 
     public static class RenderSettings

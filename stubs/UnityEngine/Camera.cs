@@ -10,16 +10,13 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
 
         public static Camera main
         {
             get
             {
                 foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.CompareTag("MainCamera"))
+                    if (c.enabled && c.gameObject.tag == "MainCamera")
                         return c;
                 return null;
             }

@@ -29,35 +29,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return mGameObject.CompareTag(tag);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return mGameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return mGameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(string type)
-        {
-            return mGameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return mGameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>()
@@ -78,26 +52,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return mGameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return mGameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            mGameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            mGameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            mGameObject.SendMessage(methodName, value, options);
         }
     }
 

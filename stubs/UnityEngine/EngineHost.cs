@@ -194,6 +194,8 @@ namespace UnityEngine
         internal static bool SendMessage(GameObject go, string name, object value)
         {
             bool received = false;
+            if (!go.activeInHierarchy)
+                return true;
             foreach (Component c in go.mComponents.ToArray())
                 if (c is MonoBehaviour mb && !mb.mDestroyed && Invoke(mb, FindMethod(mb.GetType(), name), value))
                     received = true;

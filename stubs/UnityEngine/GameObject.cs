@@ -21,12 +21,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -88,11 +82,6 @@ namespace UnityEngine
             UpdateActiveState();
         }
 
-        public bool CompareTag(string tag)
-        {
-            return mTag == tag;
-        }
-
         internal void UpdateActiveState()
         {
             bool active = !mIsAsset && !mDestroyed && activeInHierarchy;
@@ -142,14 +131,6 @@ namespace UnityEngine
         {
             Component c = GetComponent(typeof(T));
             return c == null ? default(T) : (T)(object)c;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in mComponents)
-                if (c.GetType().Name == type && !c.mDestroyed)
-                    return c;
-            return null;
         }
 
         public T[] GetComponents<T>()
@@ -210,11 +191,6 @@ namespace UnityEngine
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!EngineHost.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -237,26 +213,6 @@ namespace UnityEngine
                     return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in EngineHost.SceneObjects())
-                if (go.activeInHierarchy && go.mTag == tag)
-                    found.Add(go);
-            return found.ToArray();
         }
     }
 }

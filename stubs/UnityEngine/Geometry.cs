@@ -1,6 +1,5 @@
 // Stands in for UnityEngine.Rect, Bounds and Ray.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -17,22 +16,6 @@ namespace UnityEngine
             this.y = y;
             this.width = width;
             this.height = height;
-        }
-
-        public float xMin { get { return x; } }
-        public float yMin { get { return y; } }
-        public float xMax { get { return x + width; } }
-        public float yMax { get { return y + height; } }
-        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
         }
     }
 
@@ -81,17 +64,6 @@ namespace UnityEngine
         {
             mExtents = (max - min) * 0.5f;
             mCenter = min + mExtents;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
         }
 
         public bool Contains(Vector3 point)
@@ -147,12 +119,6 @@ namespace UnityEngine
         Vector3 mOrigin;
         Vector3 mDirection;
 
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            mOrigin = origin;
-            mDirection = direction.normalized;
-        }
-
         public Vector3 origin
         {
             get { return mOrigin; }
@@ -163,11 +129,6 @@ namespace UnityEngine
         {
             get { return mDirection; }
             set { mDirection = value.normalized; }
-        }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return mOrigin + mDirection * distance;
         }
     }
 }

@@ -1,23 +1,25 @@
-// Stands in for the rest of the Unity engine that the game names: asset bundles, navigation agents and inspector attributes.
+// Stands in for the rest of the Unity engine that the game names: asset bundles, navigation agents and the inspector attribute.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
     public class AssetBundle : Object
     {
+        public static AssetBundle LoadFromFile(string path)
+        {
+            return File.Exists(path) ? new AssetBundle { name = Path.GetFileNameWithoutExtension(path) } : null;
+        }
+
         public Object LoadAsset(string name, Type type)
         {
+            // the stand-in cannot read Unity's bundle format, so a bundle yields no assets
             return null;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
     {
     }
 }

@@ -40,30 +40,10 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine(this, routine, null);
+            Coroutine co = new Coroutine(this, routine);
             mCoroutines.Add(co);
             EngineHost.AddCoroutine(co);
             co.Step(EngineHost.Phase.Now);
-            return co;
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = EngineHost.FindMethod(GetType(), methodName);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value });
-            Coroutine co = StartCoroutine(routine);
-            if (co != null)
-                co.mMethodName = methodName;
             return co;
         }
 
@@ -80,22 +60,10 @@ namespace UnityEngine
                     co.Stop();
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in mCoroutines.ToArray())
-                if (co.mMethodName == methodName)
-                    co.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in mCoroutines.ToArray())
                 co.Stop();
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -144,18 +112,16 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour mOwner;
         internal readonly IEnumerator mRoutine;
-        internal string mMethodName;
         internal bool mDone;
         readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         object mWait;
         int mFrame;
         float mUntil;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             mOwner = owner;
             mRoutine = routine;
-            mMethodName = methodName;
             mStack.Push(routine);
         }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool receiveShadows;
         public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         Material[] mMaterials = new Material[] { new Material((Shader)null) };
 
         public Material material
@@ -26,12 +25,6 @@ namespace UnityEngine
         }
 
         public Material[] materials
-        {
-            get { return mMaterials; }
-            set { mMaterials = value; }
-        }
-
-        public Material[] sharedMaterials
         {
             get { return mMaterials; }
             set { mMaterials = value; }
@@ -55,7 +48,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh;
     }
 
     public class Mesh : Object
@@ -67,7 +59,6 @@ namespace UnityEngine
         public Shader shader;
         public Color color = Color.white;
         public Texture mainTexture;
-        public int renderQueue = -1;
         Dictionary<string, float> mFloats = new Dictionary<string, float>();
 
         public Material(Shader shader)
@@ -81,7 +72,6 @@ namespace UnityEngine
             shader = source.shader;
             color = source.color;
             mainTexture = source.mainTexture;
-            renderQueue = source.renderQueue;
             mFloats = new Dictionary<string, float>(source.mFloats);
             name = source.name;
         }
@@ -108,11 +98,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Font : Object
@@ -123,8 +108,7 @@ namespace UnityEngine
     {
         Normal,
         Bold,
-        Italic,
-        BoldAndItalic
+        Italic
     }
 
     public struct LayerMask
@@ -140,11 +124,6 @@ namespace UnityEngine
                 index = msNames.Count - 1;
             }
             return index;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < msNames.Count ? msNames[layer] : "";
         }
     }
 
@@ -172,9 +151,6 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
-        Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        Off
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
-        public static float unscaledTime { get; private set; }
-
         public static float unscaledDeltaTime { get; private set; }
 
         public static float realtimeSinceStartup { get; private set; }
@@ -27,7 +25,6 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
             deltaTime = dt * msTimeScale;
             time += deltaTime;

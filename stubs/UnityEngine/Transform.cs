@@ -23,11 +23,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, mParent))
@@ -54,17 +49,6 @@ namespace UnityEngine
         static float Div(float a, float b)
         {
             return b == 0f ? a : a / b;
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.mParent != null)
-                    t = t.mParent;
-                return t;
-            }
         }
 
         public int childCount
@@ -108,37 +92,6 @@ namespace UnityEngine
             return mChildren.ToArray().GetEnumerator();
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.mParent)
-                if (ReferenceEquals(t, p))
-                    return true;
-            return false;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (mParent == null)
-                return;
-            mParent.mChildren.Remove(this);
-            mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public Vector3 localPosition
         {
             get { return mLocalPosition; }
@@ -175,30 +128,9 @@ namespace UnityEngine
             set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -214,36 +146,11 @@ namespace UnityEngine
             return new Vector3(Div(v.x, mLocalScale.x), Div(v.y, mLocalScale.y), Div(v.z, mLocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            mLocalRotation = mLocalRotation * Quaternion.Euler(eulers);
-        }
-
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
             if (dir != Vector3.zero)
-                rotation = Quaternion.LookRotation(dir);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
+                rotation = Quaternion.LookRotation(dir, Vector3.up);
         }
     }
 }

@@ -499,7 +499,7 @@ public class PetWindow : tWindow
             int petIndex = mCurPetData.mIndex;
 
             eGainWayGiudeIndex showEquip = (eGainWayGiudeIndex)((int)eGainWayGiudeIndex.ePetEquip1 + i);
-            bool bShowTut = GainWayGuide.ShowGainWayGuide(gTutorialIndex: showEquip, resType: (int)RESOURCE_TYPE.RESOURCE_ITEM, resIndex: petEquipIndex, bNeedShow: bCanShowTutorial, obj: specialButton, talkBoxObj: specialButton, callBack: (bool bBack) =>
+            bool bShowTut = GainWayGuide.ShowGainWayGuide(showEquip, (int)RESOURCE_TYPE.RESOURCE_ITEM, petEquipIndex, bCanShowTutorial, specialButton, specialButton, (bool bBack) =>
             {
                 // 打开宠物界面
                 if (bBack)
@@ -1151,7 +1151,7 @@ public class PetWindow : tWindow
 
             GameObject firstItem = transformList[0].gameObject;
 
-            GainWayGuide.ShowGainWayGuide(gTutorialIndex: eGainWayGiudeIndex.ePetFood, resType: (int)RESOURCE_TYPE.RESOURCE_ITEM, resIndex: foodIndexList[0], bNeedShow: !bHaveFood, obj: firstItem, talkBoxObj: firstItem, callBack: (bool bBack) =>
+            GainWayGuide.ShowGainWayGuide(eGainWayGiudeIndex.ePetFood, (int)RESOURCE_TYPE.RESOURCE_ITEM, foodIndexList[0], !bHaveFood, firstItem, firstItem, (bool bBack) =>
             {
                 // 打开宠物界面
                 if (bBack)
@@ -1462,7 +1462,7 @@ public class PetWindow : tWindow
         int petIndex = mCurPetData.mIndex;
         int petSkillSlot = mCurPetSkillSlot;
 
-        GainWayGuide.ShowGainWayGuide(gTutorialIndex: eGainWayGiudeIndex.ePetSkillBook, resType: (int)resType, resIndex: bookIndex, bNeedShow: !enough, obj: iconObj, talkBoxObj: iconObj, callBack: (bool bBack) =>
+        GainWayGuide.ShowGainWayGuide(eGainWayGiudeIndex.ePetSkillBook, (int)resType, bookIndex, !enough, iconObj, iconObj, (bool bBack) =>
         {
             // 打开宠物界面
             if (bBack)

@@ -251,7 +251,7 @@ public class SC_CreateActive : tArrayDataNetEvent
                         activeObjectList.Add(obj);
 
                         // 配置
-                        obj.Init((int)tableRecord[(int)ECREATE_OBJECT.CONFIG]);
+                        obj.Init((int)tableRecord[(int)ECREATE_OBJECT.CONFIG], (int)tableRecord[(int)ECREATE_OBJECT.LEVEL]);
 
                         GameMonster mobj = obj as GameMonster;
                         if (mobj != null)
@@ -786,11 +786,11 @@ internal class SC_ActiveStop : CEvent
             int nPath = (int)mData["PATH"];
             if (nPath > 0)
             {
-                act.ResetWalkPath(nPath);
+                act.ResetWalkPath(nPath, true);
             }
             else
             {
-                act.ModifyGroundHeight();
+                act.ModifyGroundHeight(null);
             }
             act.ResetAnim();
         }
@@ -814,7 +814,7 @@ public class SC_ActiveAttack : CEvent
         if (op != null && target != null)
         {
             op.PlayAnim(CommonParam.AttackAnimName, false);
-            op.DoSkill(1000, target);            
+            op.DoSkill(1000, target, null, 1);            
         }
 
         return true;
@@ -1026,7 +1026,7 @@ public class SC_Equipment : CEvent
                                     int oldPart = (int)oldEquipRec["CHANGE_PART"];
                                     if (oldPart != 0)
                                     {
-                                        obj.AddOrRemoveChangeModelPartData(oldPart, priority);
+                                        obj.AddOrRemoveChangeModelPartData(oldPart, priority, 0);
                                         obj.StartChangeModelPart(oldPart);
                                     }
                                 }

@@ -67,7 +67,7 @@ public class CS_QuestEnterGame : Logic.tNetEvent
             case LOGIN_INFO.eLogin_PassWord_Error:
 			UI.ShowTopMessage(GameCommon.Translate("账号不存在, 或密码错误"));
                 LoginGameServerEvent.DeleteSaveAccount();
-                if (CommonParam.UseSDKType == CommonParam.SDKType.eSDK_NET_Server)
+                if (CommonParam.UseSDKType == SDK_TYPE.NONE)
                 {
                     UI.OpenWindow("ChangeAccountWindow", true);
                     mbSucceed = true;

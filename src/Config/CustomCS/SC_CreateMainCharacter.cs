@@ -31,7 +31,7 @@ public class SC_CreateMainCharacter : Logic.CEvent
 		BaseObject ret = ObjectManager.Self.CreateObject(OBJECT_TYPE.eCHARACTER, id);
 		if (ret != null)
 		{
-            ((CameraTrack)Camera.main.GetComponent<CameraTrack>()).enabled = true;
+            ((CameraTrack)UnityEngine.Camera.main.GetComponent<CameraTrack>()).enabled = true;
 
 			int gender = (int)@get("GENDER");
 			if (ret is RoleObject)

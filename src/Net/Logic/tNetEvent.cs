@@ -13,6 +13,9 @@ namespace Logic
     {
         public delegate void OnResponse(tEvent respEvent, tEvent requestEvent);
 
+        // the key a request sets true when the server answers it from its DB
+        public const string TARGET_DB_FLAG = "TARGET_DB_FLAG";
+
         public OnResponse mOnResponseCallBack = null;
 
         public override void Start()

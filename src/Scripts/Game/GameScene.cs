@@ -477,6 +477,18 @@ public abstract class GameScene
         return false;
     }
 
+    public virtual bool ModifyGroundHeight(Vector3 pos, Collider2D currentColl, out Vector3 resultPos, out Collider2D resultColl)
+    {
+        float height;
+        resultPos = pos;
+        if (ActiveObject.CheckGroundHeight(pos, currentColl, out height, out resultColl))
+        {
+            resultPos.y = height;
+            return true;
+        }
+        return false;
+    }
+
     public virtual void ActiveEnterScene(ActiveObject obj)
     {
         obj.mMoveComponent = new PathMoveComponent();

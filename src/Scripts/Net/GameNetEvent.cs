@@ -12,6 +12,7 @@ public class GameNetEvent
 
         //登录与转服
         Net.Register("LoginGameServerEvent", new Logic.DefineFactory<LoginGameServerEvent>(0, true));
+        Net.Register("CS_RequestResourcesList", new Logic.DefineFactory<CS_RequestResourcesList>(0, true));
         Net.Register("Net_CloseEvent", new Logic.DefineFactory<Net_CloseEvent>(0, true));
         Net.Register("Net_ConnectGSFailEvent", new Logic.DefineFactory<Net_ConnectGSFailEvent>(0, true));
         Net.Register("CS_QuestEnterGame", new Logic.DefineFactory<CS_QuestEnterGame>(0, true));

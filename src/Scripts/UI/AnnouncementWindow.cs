@@ -21,7 +21,7 @@ public class AnnouncementWindow : tWindow
             return;
         }
 
-        DateTime curTime = GameCommon.ServerUTCTimeToLocalTime(GameCommon.TotalSeconds2DateTime(Logic.CommonParam.NowServerTime()));
+        DateTime curTime = GameCommon.ServerUTCTimeToLocalTime(GameCommon.TotalSeconds2DateTime(CommonParam.NowServerTime()));
         foreach (KeyValuePair<int, DataRecord> pair in msAnnouncementTableFromServer.GetAllRecord())
         {
             DataRecord dataRecord = pair.Value;

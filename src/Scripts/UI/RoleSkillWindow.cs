@@ -1279,10 +1279,10 @@ public class RoleSkillWindow : tWindow
         UI.OpenWindow("SkillEvolveSuccessWindow", mCurSelectedSkill);
         mbShowJustEvolveInfo = true;
 
-        DataTable.DataRecord lRecord = DataCenter.mSkillConfigTable.GetRecord(skillid);
-        if (lRecord != null)
+        DataTable.DataRecord lNewRecord = DataCenter.mSkillConfigTable.GetRecord(skillid);
+        if (lNewRecord != null)
         {
-            ShowEvolveInfo(lRecord);
+            ShowEvolveInfo(lNewRecord);
         }
         else
         {

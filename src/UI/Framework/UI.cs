@@ -327,6 +327,12 @@ public class UI
         ShowTopMessage(LocalizedLanguage.Self.GetStrString(code));
     }
 
+    static public void ShowTopMessage(eUIMessageCode code, params object[] param)
+    {
+        string text = LocalizedLanguage.Self.GetStrString(code);
+        ShowTopMessage(param.Length > 0 ? string.Format(text, param) : text);
+    }
+
     static public void ShowTopMessage(LOGIN_INFO code)
     {
         ShowTopMessage(GetErrorText((int)code));

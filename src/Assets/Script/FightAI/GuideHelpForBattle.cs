@@ -231,7 +231,7 @@ public class GuideHelpForBattle
             return false;
         }
 
-        if (isFinishWhenBreak && Character.Self.mMoveState == AutonomyPlayer.EMoveState.PATH_STATE_IDLE)
+        if (isFinishWhenBreak && !Character.Self.IsMoving())
         {
             if (onComplete != null)
                 onComplete();
@@ -248,7 +248,7 @@ public class GuideHelpForBattle
         {
             if (!isFinishWhenBreak)
             {
-                if (Character.Self.mMoveState == AutonomyPlayer.EMoveState.PATH_STATE_IDLE)
+                if (!Character.Self.IsMoving())
                 {
                     WalkPath path = Character.Self.mWalkGround != null ? Character.Self.mWalkGround.mWalkPath : null;
                     Character.Self.MoveTo(targetPos);

@@ -320,7 +320,7 @@ public class BaseObject : System.IDisposable
 	/// <summary>
 	/// 播出表情动作
 	/// </summary>
-	public virtual ulong PlayExpression(int nExpressionIndex, int priority)
+	public virtual ulong PlayExpression(int nExpressionIndex, int priority = 0)
 	{
 		return 0;
 	}
@@ -337,7 +337,7 @@ public class BaseObject : System.IDisposable
 	/// </summary>
 	/// <param name="effectIndex">技能特效id</param>
 	/// <param name="targetObject">击打对象</param>
-	public virtual BaseEffect PlayEffect(int effectIndex, BaseObject targetObject)
+	public virtual BaseEffect PlayEffect(int effectIndex, BaseObject targetObject = null)
 	{
 		try
 		{
@@ -400,7 +400,7 @@ public class BaseObject : System.IDisposable
 	/// <summary>
 	/// 释放技能
 	/// </summary>
-	public virtual Skill DoSkill(int skillIndex, BaseObject target, Logic.tEvent extData, int skillLevel)
+	public virtual Skill DoSkill(int skillIndex, BaseObject target = null, Logic.tEvent extData = null, int skillLevel = 1)
 	{
 		if (mAINode == null)
 		{
@@ -451,7 +451,7 @@ public class BaseObject : System.IDisposable
 		return 1.5f;
 	}
 
-	public virtual void StopMove(bool bStopJump, bool bCallBack = true)
+	public virtual void StopMove(bool bStopJump = false, bool bCallBack = true)
 	{}
 
 	public virtual void OnMapScaleOrMoved()
@@ -851,7 +851,7 @@ public class BaseObject : System.IDisposable
 		return false;
 	}
 
-    public virtual void PlayNextAnim(string animName, bool bLoop)
+    public virtual void PlayNextAnim(string animName, bool bLoop = true)
     {
     }
 
@@ -869,7 +869,7 @@ public class BaseObject : System.IDisposable
 	{ 
 	}
 
-	public virtual void ImmPlayAnim(string anim, bool bLoop)
+	public virtual void ImmPlayAnim(string anim, bool bLoop = true)
 	{
 	}
 
@@ -1217,7 +1217,7 @@ public class BaseObject : System.IDisposable
 	/// <summary>
 	/// 移动到指定坐标
 	/// </summary>
-	public virtual bool MoveTo(Vector3 targetPos, ObjectAI finishAI, WalkPath targetPath)
+	public virtual bool MoveTo(Vector3 targetPos, ObjectAI finishAI = null, WalkPath targetPath = null)
 	{
 		return false;
 	}
@@ -1449,7 +1449,7 @@ public class BaseObject : System.IDisposable
         }
 	}
 
-    public virtual void PlayBattleIdleAnim(bool bNext)
+    public virtual void PlayBattleIdleAnim(bool bNext = true)
     {
         if (GetCurrentAnimName() == GetBattleAnim())
         {

@@ -84,7 +84,7 @@ public class LuckDrawSingleResultWindow : tWindow
             {
                 petPoint.SetActiveBetter(true);
                 ClearPetObject();
-                PetObject petObj = UICommon.CreatUIPetObject(index, 1, -570, petPoint);
+                PetObject petObj = UICommon.CreatUIPetObject(index, 1, -570, petPoint, 0);
                 UIGrid startGrid = GameCommon.FindComponent<UIGrid>(obj, "star_grid");
                 startGrid.MaxCount = petData.mStar;
                 float width = startGrid.GetChildList()[0].GetComponentInChildren<UISprite>().width / 2;

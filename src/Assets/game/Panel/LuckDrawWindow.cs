@@ -302,7 +302,7 @@ public class LuckDrawWindow : tWindow
             MainWindow mainWin = UI.GetWindow("MainWindow") as MainWindow;
             if(mainWin != null && mainWin.IsOpen())
             {
-                mainWin.LuckDrawNewIcon();
+                mainWin.LuckDrawNewIcon(null);
             }
 
             if(!IsOpen())

@@ -291,6 +291,10 @@ public class CallBack
         mFunction = fun;
         mParam = param;
     }
+    public CallBack(System.Object obj, string fun)
+        : this(obj, fun, null)
+    {
+    }
     public System.Object Run()
     {
         if (mObject == null)

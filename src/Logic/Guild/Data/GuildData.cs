@@ -121,6 +121,15 @@ public class GuildStageInfoItem
 /// </summary>
 public class GuildTreasureEventData
 {
+    public enum eType
+    {
+        OccurEvent = 0,         // 触发事件
+        OtherPickupMe,          // 其他玩家帮我拾取
+        RobSuccessed,           // 打劫成功(打劫其他人)
+        RobFailed,              // 打劫失败(打劫其他人)
+        DagovernorSuccessed,    // 被打劫成功(被打劫)
+        DagovernorFailed        // 被打劫失败(被打劫)
+    }
     public int mIndex;
     public int mType;
     public int mOccurTime;

@@ -27,7 +27,7 @@ public class GuildTreasureData
     public int mCurGainNum;
     public int mRobableResNum;
     public List<GuildTreasureEventData> mEventList = new List<GuildTreasureEventData>();//自己宝藏拾取事件
-    public GuildTreasureData(DataBuffer serverData,int evtLogCount)
+    public GuildTreasureData(DataBuffer serverData,int evtLogCount = 0)
     {
         serverData.read(out mID);
         serverData.read(out mIndex);

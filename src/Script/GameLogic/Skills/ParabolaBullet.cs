@@ -40,11 +40,11 @@ public class ParabolaBullet : Logic.BaseEvent
         mEffect = null;
     }
 
-    public override void setData(Logic.tNiceData data)
+    public override void setData(tNiceData data)
     {
     }
 
-    public override Logic.tNiceData getData()
+    public override tNiceData getData()
     {
         return null;
     }

@@ -534,7 +534,7 @@ public class RoleObject : ActiveObject
     }
 
     //播放角色表情动画
-    public override ulong PlayExpression(int nExpressionIndex, int priority)
+    public override ulong PlayExpression(int nExpressionIndex, int priority = 0)
     {
         //高优先级打断低优先级
         if (priority < mExpressionPriority)

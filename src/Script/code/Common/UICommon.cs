@@ -744,7 +744,7 @@ public class UICommon
         return false;
     }
 
-    public static void ShowSuitEffect(GameObject effectParentObj, int groupID, int order)
+    public static void ShowSuitEffect(GameObject effectParentObj, int groupID, int order = 0)
     {
         if (effectParentObj.transform.childCount > 0)
         {
@@ -1073,7 +1073,7 @@ public class UICommon
     }
 
     //创建角色并应用装备
-    public static RoleObject CreatUIRoleObject(int configIndex, int id, CHAR_GENDER gender, Dictionary<int, Dictionary<eEquipShowPriority, int>> changeEquipDic, GameObject parentObj, int sortingOrder)
+    public static RoleObject CreatUIRoleObject(int configIndex, int id, CHAR_GENDER gender, Dictionary<int, Dictionary<eEquipShowPriority, int>> changeEquipDic, GameObject parentObj, int sortingOrder = 0)
     {
         RoleObject roleObj = ObjectManager.Self.CreateObject(OBJECT_TYPE.eROLE, id) as RoleObject;
         roleObj.mCharGender = gender;
@@ -1114,7 +1114,7 @@ public class UICommon
         return roleObj;
     }
     //创建角色并应用装备
-    public static RoleObject CreatUIRoleObject(int configIndex, int id, RoleObject copyRoleObject, GameObject parentObj, int sortingOrder)
+    public static RoleObject CreatUIRoleObject(int configIndex, int id, RoleObject copyRoleObject, GameObject parentObj, int sortingOrder = 0)
     {
         return CreatUIRoleObject(configIndex, id, copyRoleObject.mCharGender, copyRoleObject.GetChangeEquipDic(), parentObj, sortingOrder);
     }
@@ -2488,6 +2488,11 @@ public class UICommon
         SetResSprite(resSprite, resType, resIndex);
     }
 		
+    public static void SetResSprite(GameObject resSprite, RESOURCE_TYPE eResType, int resIndex)
+    {
+        SetResSprite(resSprite, (int)eResType, resIndex);
+    }
+
     public static void SetResSprite(GameObject resSprite, int resType, int resIndex)
     {
         string atlasName = string.Empty;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
+using DataTable;
 
 /// <summary>
 /// 角色时装系统界面

@@ -23,6 +23,12 @@ public class ClientTask
 
     //任务上面的npc编号 used to delete npc of having finished task
     public int mNpcID;
+
+    public enum TaskType
+    {
+        MainTask = 1,
+        Activity = 2,
+    }
 }
 
 public class ClientTaskData
@@ -99,7 +105,7 @@ public class ClientTaskData
 					continue;
                 
 				npcTarget.mHaveDoTask = true;
-				npcTarget.ShowNpcTopInfo();
+				npcTarget.ShowNpcTopInfo(null);
 			}
 		} 
 
@@ -437,7 +443,7 @@ public class ClientTaskData
 			if( null != npc )
 			{
 				npc.mHaveAcceptTask = true;
-				npc.ShowNpcTopInfo();
+				npc.ShowNpcTopInfo(null);
 			}
 
 			if( tNewTaskList.Exists( x=> x.mFileName == tNewTask.mFileName ) )

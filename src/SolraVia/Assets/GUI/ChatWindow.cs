@@ -674,13 +674,13 @@ public class ChatWindow : tWindow
 
             DataTable.DataRecord currentCostData = null;
             int minRange = int.MaxValue;
-            foreach (DataTable.DataRecord data in DataCenter.mWorldChatCost.GetAllRecord().Values)
+            foreach (DataTable.DataRecord costData in DataCenter.mWorldChatCost.GetAllRecord().Values)
             {
-                int maxCount = (int)data["MAX_COUNT"];
+                int maxCount = (int)costData["MAX_COUNT"];
                 if (currentWorldChatCount <= maxCount && maxCount < minRange)
                 {
                     minRange = maxCount;
-                    currentCostData = data;
+                    currentCostData = costData;
                 }
             }
             if (currentCostData != null)

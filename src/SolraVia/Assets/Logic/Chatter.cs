@@ -41,11 +41,18 @@ public class ChatMessage
     public CHAT_CHANNEL Channel;
     public ulong SendTime;
     public List<tMsgFragment> MsgFragments;
+    public CHAR_GENDER SenderGender;
+    public ulong TargetDBID;
     public ChatMessage(CHAT_CHANNEL channel, ulong senderDBId)
     {
         SenderDBId = senderDBId;
         Channel = channel;
         MsgFragments = new List<tMsgFragment>();
+    }
+    public ChatMessage(CHAT_CHANNEL channel, ulong senderDBId, ulong targetDBId)
+        : this(channel, senderDBId)
+    {
+        TargetDBID = targetDBId;
     }
     public void AddText(string text)
     {
@@ -69,6 +76,12 @@ public class ChatMessage
         frag.Load(id, leader, memberCount, minlevel, maxLevel, conferType, haveApply);
         MsgFragments.Add(frag);
     }
+    public void AddTeam(string typeDes, int id, int minlevel, int maxLevel)
+    {
+        TroopData troop = CharacterGameData.Self.mRoleTroopData.mTroopData;
+        AddText(typeDes);
+        AddTeam(id, SenderName, troop.mMemberCount, minlevel, maxLevel, troop.mbAutoAccept ? 0 : 1, false);
+    }
     public void AddHero(int monsterID, string name)
     {
         MsgFragmentHero frag = new MsgFragmentHero();
@@ -85,10 +98,108 @@ public class ChatMessage
     {
         SenderDBId = (ulong)CharacterGameData.Self.mRoleBaseData.mDBID;
         SenderProfession = (CHAR_PROFESSION)CharacterGameData.Self.mRoleBaseData.mProfession;
-        SenderName = CharacterGameData.Self.mRoleBaseData.mPlayerName;
+        SenderName = CharacterGameData.Self.mRoleBaseData.mName;
         SenderLevel = CharacterGameData.Self.mRoleBaseData.mLevel;
         SenderVipLevel = CharacterGameData.Self.mRoleBaseData.mVipLevel;
         FashionHeadIndex = PlayerInfoWindow.GetUsedHead(CharacterGameData.Self.mFashionHeadList);
+    }
+
+    // 消息片段写入数据: 片段数, 每段 类型 和 内容
+    public void SerializeTo(DataBuffer buffer)
+    {
+        buffer.write(MsgFragments.Count);
+        foreach (tMsgFragment frag in MsgFragments)
+        {
+            buffer.write((byte)frag.GetMsgFragmentType());
+            switch (frag.GetMsgFragmentType())
+            {
+                case MsgFragmentType.Text:
+                    buffer.writeString(((MsgFragmentText)frag).Text);
+                    break;
+                case MsgFragmentType.Sound:
+                    buffer.writeString(((MsgFragmentSound)frag).Voice);
+                    break;
+                case MsgFragmentType.Team:
+                    MsgFragmentTeam team = (MsgFragmentTeam)frag;
+                    buffer.write(team.TeamId);
+                    buffer.writeString(team.Leader);
+                    buffer.write(team.MemberCount);
+                    buffer.write(team.MinLevel);
+                    buffer.write(team.MaxLevel);
+                    buffer.write(team.ConferType);
+                    buffer.write(team.bHaveApply);
+                    break;
+                case MsgFragmentType.Guild:
+                    MsgFragmentGuild guild = (MsgFragmentGuild)frag;
+                    buffer.write(guild.Id);
+                    buffer.writeString(guild.Name);
+                    buffer.write(guild.Level);
+                    break;
+                case MsgFragmentType.Hero:
+                    MsgFragmentHero hero = (MsgFragmentHero)frag;
+                    buffer.write(hero.HeroID);
+                    buffer.writeString(hero.Name);
+                    break;
+            }
+        }
+    }
+
+    // 从 SerializeTo 写的数据读出消息片段
+    public bool RestoreFrom(DataBuffer buffer)
+    {
+        int count;
+        if (!buffer.read(out count))
+            return false;
+        for (int i = 0; i < count; ++i)
+        {
+            byte type;
+            if (!buffer.read(out type))
+                return false;
+            string text;
+            int id, memberCount, minLevel, maxLevel, conferType, level;
+            bool haveApply;
+            switch ((MsgFragmentType)type)
+            {
+                case MsgFragmentType.Text:
+                    if (!buffer.readString(out text))
+                        return false;
+                    AddText(text);
+                    break;
+                case MsgFragmentType.Sound:
+                    if (!buffer.readString(out text))
+                        return false;
+                    MsgFragmentSound sound = new MsgFragmentSound();
+                    sound.Load(text);
+                    MsgFragments.Add(sound);
+                    break;
+                case MsgFragmentType.Team:
+                    if (!buffer.read(out id) || !buffer.readString(out text) || !buffer.read(out memberCount)
+                        || !buffer.read(out minLevel) || !buffer.read(out maxLevel) || !buffer.read(out conferType)
+                        || !buffer.read(out haveApply))
+                        return false;
+                    AddTeam(id, text, memberCount, minLevel, maxLevel, conferType, haveApply);
+                    break;
+                case MsgFragmentType.Guild:
+                    if (!buffer.read(out id) || !buffer.readString(out text) || !buffer.read(out level))
+                        return false;
+                    AddGuild(id, text, level);
+                    break;
+                case MsgFragmentType.Hero:
+                    if (!buffer.read(out id) || !buffer.readString(out text))
+                        return false;
+                    AddHero(id, text);
+                    break;
+                case MsgFragmentType.Emoji:
+                    MsgFragments.Add(new MsgFragmentEmoji());
+                    break;
+                case MsgFragmentType.ResourceObject:
+                    MsgFragments.Add(new MsgFragmentResourceObject());
+                    break;
+                default:
+                    return false;
+            }
+        }
+        return true;
     }
 
     public override string ToString()
@@ -312,6 +423,10 @@ public class Chatter
 
 	public Dictionary<CHAT_CHANNEL, List<ChatMessage>> mDicMessages;
 
+    // 最近收到的消息 (聊天小窗显示最新的)
+    public LinkedList<ChatMessage> TopMessageList = new LinkedList<ChatMessage>();
+    const int MAX_TOP_MESSAGE_COUNT = 10;
+
     private Dictionary<ulong, int> mDicUnreadWhisperCount;
     public int mWorldChatCount;
     public bool mbNeedPrompt;
@@ -356,6 +471,44 @@ public class Chatter
         list.Add(msg);
         return msg;
     }
+    // 收到别人的消息: 按发送者信息和 SerializeTo 写的数据建立消息, 放进它的频道
+    public ChatMessage MessageReceive(int senderDBID, string senderName, int level, int vipLevel, int channel, int profession, DataBuffer msgData, ulong time, int headIconIndex)
+    {
+        ChatMessage msg = new ChatMessage((CHAT_CHANNEL)channel, (ulong)senderDBID);
+        msg.SenderName = senderName;
+        msg.SenderLevel = level;
+        msg.SenderVipLevel = vipLevel;
+        msg.SenderProfession = (CHAR_PROFESSION)profession;
+        msg.SenderGender = UICommon.GetGenderTypeByPrfession(msg.SenderProfession);
+        msg.SendTime = time;
+        msg.FashionHeadIndex = headIconIndex;
+        if (!msg.RestoreFrom(msgData))
+        {
+            LOG.logError("Chat message data restore fail >" + senderName);
+        }
+        MessageAdd_Local(msg);
+
+        TopMessageList.AddLast(msg);
+        while (TopMessageList.Count > MAX_TOP_MESSAGE_COUNT)
+        {
+            TopMessageList.RemoveFirst();
+        }
+        return msg;
+    }
+
+    public LinkedList<ChatMessage> GetMessageListOfChannel(CHAT_CHANNEL channel)
+    {
+        List<ChatMessage> list = GetMessageList(channel);
+        return list == null ? null : new LinkedList<ChatMessage>(list);
+    }
+
+    // 重新开始游戏时清空
+    public void Clear()
+    {
+        Refresh();
+        TopMessageList.Clear();
+    }
+
     public void TruncateMessageCountTo(CHAT_CHANNEL channel, int count)
     {
         List<ChatMessage> list;

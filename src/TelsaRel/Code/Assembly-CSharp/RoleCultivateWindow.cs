@@ -4523,7 +4523,7 @@ public class RoleCultivateWindow : tWindow
             DataTable.DataRecord record = resp.getObject("NEW_EQUIP") as DataTable.DataRecord;
             EquipData newData = RoleEquipData.InitEquipDataByServerRecord(record);
 
-            UICommon.AddCharacterItemAndEquipBag(RESOURCE_TYPE.RESOURCE_EQUIP, newData.mID, newData.mIndex, 1);
+            UICommon.AddCharacterItemAndEquipBag(RESOURCE_TYPE.RESOURCE_EQUIP, newData.mID, newData.mIndex, 1, true);
 
             if (newData.mUseSlot != 0)
             {

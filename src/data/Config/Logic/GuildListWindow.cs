@@ -111,6 +111,7 @@ public class GuildListWindow : tWindow
         Net.Register("SC_GuildAcceptInvite",new DefineFactory<SC_GuildAcceptInvite>());
         Net.Register("SC_GuildAcceptApply",new DefineFactory<SC_GuildAcceptApply>());
         Net.Register("SC_LeaveGuild",new DefineFactory<SC_LeaveGuild>());
+        Net.Register("SC_DismissGuild",new DefineFactory<SC_DismissGuild>());
         Net.Register("SC_KickGuildMember",new DefineFactory<SC_KickGuildMember>());
         Net.Register("SC_SetGuildPosition",new DefineFactory<SC_SetGuildPosition>());
         Net.Register("SC_ModifyGuild",new DefineFactory<SC_ModifyGuild>());

@@ -226,7 +226,7 @@ class SC_StageState : CEvent
 {
     public override bool _DoEvent()
     {
-        byte state = getData();
+        tNiceData state = getData();
         GameScene.Self.SetStageCurrentRunState(state);
         return true;
     }

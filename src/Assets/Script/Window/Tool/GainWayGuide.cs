@@ -102,7 +102,7 @@ public static class GainWayGuide
         }
     }
 
-    public static bool ShowGainWayGuide(eGainWayGiudeIndex eType, int resType, int resIndex, bool visible,GameObject obj,GameObject parentObj, Action<bool> action)
+    public static bool ShowGainWayGuide(eGainWayGiudeIndex eType, int resType = 0, int resIndex = 0, bool visible = false, GameObject obj = null, GameObject parentObj = null, Action<bool> action = null)
     {
         if (visible == false)
         {

@@ -269,7 +269,7 @@ public class Attack : Skill
   {
     if (GetFinished())
       return false;
-    if (ady == EStateStage.FINISH)
+    if (mStage == EStateStage.FINISH)
     {
       Finish();
       return true;
@@ -295,7 +295,7 @@ public class Attack : Skill
     if (pSkill == null)
       return null;
 
-    if (!pSkill.Init(GetOwner(), mTarget, skillIndex))
+    if (!pSkill.Init(GetOwner(), mTarget, skillIndex, mSkillLevel))
     {
       Log("Error: skill init fail > " + skillIndex.ToString());
       Finish();
@@ -321,7 +321,7 @@ public class Attack : Skill
   {
      if (!IsNowAI() || o != mCurrentSkill)
     {
-        ady = EStateStage.FINISH;
+        mStage = EStateStage.FINISH;
     }
     else if (mCurrentSkill != null)
     {

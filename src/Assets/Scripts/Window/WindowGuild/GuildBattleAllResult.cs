@@ -13,7 +13,7 @@ public class GuildBattleAllResultWindow : tWindow
         NetRequest request = Net.StartEvent("CD_RequestGuildBattleRecord") as NetRequest;
         request.Start((resp) =>
         {
-            string error = resp.get("ERROR") as string;
+            string error = (string)resp.get("ERROR");
             if (!string.IsNullOrEmpty(error))
             {
                 UI.ShowTopMessage(error);
@@ -39,7 +39,7 @@ public class GuildBattleAllResultWindow : tWindow
         DataBuffer buffer = resp.getObject("RECORD_DATA") as DataBuffer;
         if (buffer == null)
         {
-            string error = resp.get("ERROR") as string;
+            string error = (string)resp.get("ERROR");
             if (!string.IsNullOrEmpty(error)) UI.ShowTopMessage(error);
             TweenWindowClose();
             return false;

@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using DataTable;
 
 public class FriendChatWindow : tWindow
 {

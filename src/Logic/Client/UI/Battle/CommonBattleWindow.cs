@@ -560,7 +560,7 @@ public class CommonBattleWindow : tWindow
             return;
         }
 
-        if (Logic.Character.msNowAutoBattle)
+        if (Character.msNowAutoBattle)
         {
             UI.ShowTopMessage(GameCommon.Translate("自动战斗中,无法使用技能"));
             return;
@@ -657,7 +657,7 @@ public class CommonBattleWindow : tWindow
             GameObject skillButton = GetSub("skill_button" + (i + 1).ToString());
             if (skillButton != null)
             {
-                UICommon.SetUISpriteGrayState(skillButton, "skill_icon", mbUnableDoSkill || Logic.Character.msNowAutoBattle);
+                UICommon.SetUISpriteGrayState(skillButton, "skill_icon", mbUnableDoSkill || Character.msNowAutoBattle);
             }
         }
     }
@@ -693,7 +693,7 @@ public class CommonBattleWindow : tWindow
         {
             foreach (var sprite in sprites)
             {
-                UICommon.SetUISpriteGrayState(sprite, Logic.Character.msNowAutoBattle);
+                UICommon.SetUISpriteGrayState(sprite, Character.msNowAutoBattle);
             }
         }
 
@@ -703,7 +703,7 @@ public class CommonBattleWindow : tWindow
         {
             foreach (var sprite in sprites)
             {
-                UICommon.SetUISpriteGrayState(sprite, Logic.Character.msNowAutoBattle);
+                UICommon.SetUISpriteGrayState(sprite, Character.msNowAutoBattle);
             }
         }
     }
@@ -714,11 +714,11 @@ public class CommonBattleWindow : tWindow
         {
             return;
         }
-        Logic.Character.msNowAutoBattle = !Logic.Character.msNowAutoBattle;
+        Character.msNowAutoBattle = !Character.msNowAutoBattle;
         UpdateAutoBattleButton();
 
         tEvent evt = EventCenter.Self.StartDefaultEvent("CS_NotifyAutoButtle");
-        evt.set("AUTO", Logic.Character.msNowAutoBattle);
+        evt.set("AUTO", Character.msNowAutoBattle);
         evt.Start();
     }
 }

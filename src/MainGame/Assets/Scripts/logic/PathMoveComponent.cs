@@ -13,9 +13,9 @@ public abstract class Move2DComponent
     {
 
     }
-    public abstract void StartJump(ActiveObject owner, float jumpHeight, float jumpOffX, float speed,float dropSpeed, LinePath targetPath,float targetX,float dropXSpeed,float delayTime);
+    public abstract void StartJump(ActiveObject owner, float jumpHeight, float jumpOffX, float speed,float dropSpeed, LinePath targetPath = null,float targetX = 0,float dropXSpeed = 0,float delayTime = 0);
     public abstract void StartJump(ActiveObject owner, float jumpHeight, float jumpOffX, float useTime,bool bCallJumpFinish = true);
-    public abstract void StartDrop(BaseObject obj, float dropSpeed, LinePath targetLine,float moveXSpeed,float targetX);
+    public abstract void StartDrop(BaseObject obj, float dropSpeed, LinePath targetLine,float moveXSpeed = -1,float targetX = 0);
     public abstract void Stop(BaseObject ownerObject, bool bStopJump, bool bCallBack = true);
 }
 

@@ -28,6 +28,7 @@ public enum OBJECT_TYPE
 	eWORLDBOSS,
 	eStoryLineMonitor,
 	eSceneAIObject,
+	ePVP_PLAYER,
 	OBJ_DROP_MONEY = eResourceDrop,
 	OBJ_DROP_EQUIP = eEquipDrop,
 	OBJ_DROP_ITEM = eItemDrop

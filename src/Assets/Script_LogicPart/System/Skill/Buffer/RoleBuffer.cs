@@ -361,7 +361,7 @@ public class SkillAlter : AffectBuffer
     return BUFFER_TYPE.eBuffSkillAlter;
   }
 
-  public virtual bool HaveAffect(int skillId, bool isPassive)
+  public virtual bool HaveAffect(int skillId, bool isPassive = false)
   {
     if (mIsPassive != isPassive)
       return false;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Logic;
 
 internal class CS_RequestPetList : NetRequest
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using DataTable;
+using Logic;
 
 public class GuildCreateTreasureConfirmWindow : tWindow
 {

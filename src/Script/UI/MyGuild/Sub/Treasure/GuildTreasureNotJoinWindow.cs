@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DataTable;
+using Logic;
 using System;
 
 public class GuildTreasureNotJoinWindow : tWindow

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// 下落的数值: 从起点静止开始匀加速到终点
+/// </summary>
+public class DropValue : ValueOperate
+{
+    protected float mFrom;
+    protected float mTo;
+    protected float mUseTime;
+    protected float mNowTime;
+
+    public override void Start(float from, float to, float useTime)
+    {
+        mFrom = from;
+        mTo = to;
+        mUseTime = useTime;
+        mNowTime = 0f;
+    }
+
+    /// <summary>
+    /// speed 为下落的加速度
+    /// </summary>
+    public override void StartBySpeed(float from, float to, float speed)
+    {
+        Start(from, to, speed > 0.001f ? Mathf.Sqrt(2f * Mathf.Abs(to - from) / speed) : 0f);
+    }
+
+    public float GetUseTime()
+    {
+        return mUseTime;
+    }
+
+    public override bool IsFinish()
+    {
+        return mNowTime >= mUseTime;
+    }
+
+    public override bool Update(float secondTime, out float value)
+    {
+        mNowTime += secondTime;
+        if (mNowTime >= mUseTime)
+        {
+            value = mTo;
+            return true;
+        }
+        float rate = mNowTime / mUseTime;
+        value = mFrom + (mTo - mFrom) * rate * rate;
+        return false;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 宠物的 AI 节点
+/// </summary>
+public class Node_PetAINode : Node_DefaultAINode
+{
+}

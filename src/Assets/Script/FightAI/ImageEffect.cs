@@ -1,0 +1,6 @@
+/// <summary>
+/// 图片特效
+/// </summary>
+public class ImageEffect : BaseEffect
+{
+}

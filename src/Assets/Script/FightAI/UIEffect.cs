@@ -1,0 +1,6 @@
+/// <summary>
+/// 界面上的特效
+/// </summary>
+public class UIEffect : BaseEffect
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 吞噬的 Buffer
+/// </summary>
+public class DevourBuffer : GameBuffer
+{
+}

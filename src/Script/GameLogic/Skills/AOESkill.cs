@@ -1,0 +1,6 @@
+/// <summary>
+/// 范围技能
+/// </summary>
+public class AOESkill : BaseSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 黑洞技能
+/// </summary>
+public class BlackHoleSkill : CombinationSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 子弹
+/// </summary>
+public class Bullet : ParabolaBullet
+{
+}

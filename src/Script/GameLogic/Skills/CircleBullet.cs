@@ -1,0 +1,6 @@
+/// <summary>
+/// 环形子弹
+/// </summary>
+public class CircleBullet : Bullet
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 旋风技能
+/// </summary>
+public class CycloneSkill : CombinationSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 吞噬的辅助技能
+/// </summary>
+public class DevourAidsSkill : CombinationSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 吞噬部件
+/// </summary>
+public class DevourPart : SkillPart
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 吞噬技能
+/// </summary>
+public class DevourSkill : CombinationSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 飞行技能
+/// </summary>
+public class FlySkill : BaseSkill
+{
+}

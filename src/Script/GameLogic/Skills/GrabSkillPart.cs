@@ -1,0 +1,6 @@
+/// <summary>
+/// 抓取部件
+/// </summary>
+public class GrabSkillPart : SkillPart
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 悬停部件
+/// </summary>
+public class HoverPart : SkillPart
+{
+}

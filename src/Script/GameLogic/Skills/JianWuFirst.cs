@@ -1,0 +1,6 @@
+/// <summary>
+/// 剑舞的第一段
+/// </summary>
+public class JianWuFirst : SkillPart
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 潜伏技能
+/// </summary>
+public class LurkerSkill : BaseSkill
+{
+}

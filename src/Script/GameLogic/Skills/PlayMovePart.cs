@@ -1,0 +1,6 @@
+/// <summary>
+/// 播放移动的部件
+/// </summary>
+public class PlayMovePart : SkillPart
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 随机全部技能
+/// </summary>
+public class RandAllSkill : BaseSkill
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 吸血部件
+/// </summary>
+public class SuckBloodPart : SkillPart
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 龙卷技能
+/// </summary>
+public class TwisterSkill : BaseSkill
+{
+}

@@ -1,0 +1,106 @@
+using Logic;
+using UnityEngine;
+
+/// <summary>
+/// 点击玩家头像后弹出的操作列表: 查看信息 私聊 加为好友 邀请组队
+/// 窗口数据 FORCE_CHECK_INFO: 不在线也可以查看信息
+/// </summary>
+public class ClickHeadPopupListWindow : tWindow
+{
+    PlayerBasicInfo mPlayer = null;
+
+    public override void Init()
+    {
+        EventCenter.StaticRegister("Button_popup_check_info_button", new WindowEventFactory(this, "CheckInfoButton"));
+        EventCenter.StaticRegister("Button_popup_whisper_button", new WindowEventFactory(this, "WhisperButton"));
+        EventCenter.StaticRegister("Button_popup_add_friend_button", new WindowEventFactory(this, "AddFriendButton"));
+        EventCenter.StaticRegister("Button_popup_invite_troop_button", new WindowEventFactory(this, "InviteTroopButton"));
+    }
+
+    public override void Open(object param)
+    {
+        set("FORCE_CHECK_INFO", false);
+        base.Open(param);
+        if (IsOpen())
+        {
+            Refresh(param);
+        }
+    }
+
+    public override void OnClose()
+    {
+        mPlayer = null;
+        if (mClickCloseCallBack != null)
+        {
+            mClickCloseCallBack();
+            mClickCloseCallBack = null;
+        }
+    }
+
+    public override bool Refresh(object param)
+    {
+        mPlayer = param as PlayerBasicInfo;
+        if (mPlayer == null)
+        {
+            Close();
+            return false;
+        }
+
+        SetText("popup_name", mPlayer.mName);
+        SetText("popup_level", "Lv." + mPlayer.mLevel.ToString());
+        SetVisible(mPlayer.mOnLine, "popup_whisper_button", "popup_invite_troop_button");
+        SetVisible("popup_add_friend_button", !CharacterGameData.Self.mFriendData.IsFriend(mPlayer.mID));
+        return true;
+    }
+
+    /// <summary>
+    /// 列表放到点击的位置
+    /// </summary>
+    public void SetPosition(Vector3 worldPos)
+    {
+        mGameObjUI.transform.position = worldPos;
+    }
+
+    public void CheckInfoButton(NiceData data)
+    {
+        if (!mPlayer.mOnLine && !(bool)get("FORCE_CHECK_INFO"))
+        {
+            UI.ShowTopMessage(GameCommon.Translate("该玩家不在线"));
+            return;
+        }
+        UI.OpenWindow("SeePlayerWindow", (int)mPlayer.mID);
+        Close();
+    }
+
+    public void WhisperButton(NiceData data)
+    {
+        FriendChatWindow chatWindow = UI.GetWindow("FriendChatWindow") as FriendChatWindow;
+        chatWindow.mStranger = mPlayer;
+        Close();
+        UI.OpenWindow("FriendChatWindow");
+    }
+
+    public void AddFriendButton(NiceData data)
+    {
+        tEvent addFriendEvent = Net.StartEvent("CS_RequestAddFriend");
+        addFriendEvent.set("FRIEND_ID", (int)mPlayer.mID);
+        addFriendEvent.set("CLICK_NAME", mPlayer.mName);
+        addFriendEvent.Start();
+        Close();
+    }
+
+    public void InviteTroopButton(NiceData data)
+    {
+        if (CharacterGameData.Self.mRoleTroopData.IsTroopMember((int)mPlayer.mID))
+        {
+            UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家'{0}'已和您在同一队伍中"), mPlayer.mName));
+            return;
+        }
+        tEvent evt = Net.StartEvent("CS_InviteMember");
+        evt.set("PLAYER_ID", (int)mPlayer.mID);
+        evt.set("PLAYER_NAME", mPlayer.mName);
+        evt.set("TYPE", CharacterGameData.Self.mRoleTroopData.HaveTroop() ? CharacterGameData.Self.mRoleTroopData.mTroopData.mTroopIndex : 10101);
+        evt.Start();
+        Close();
+    }
+}
