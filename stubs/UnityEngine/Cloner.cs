@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original)
         {
             if (original == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -24,19 +24,8 @@ namespace UnityEngine
                 if (pair.Key is Component c && !(c is Transform))
                     CopyFields(c, pair.Value, c.GetType(), typeof(Component), map, 0);
             clone.name = source.name + "(Clone)";
-            Transform t = clone.mTransform;
-            if (parent != null)
-                t.SetParent(parent, worldSpace);
-            else if (source.mTransform.mParent != null)
-            {
-                t.mLocalPosition = source.mTransform.position;
-                t.mLocalRotation = source.mTransform.rotation;
-            }
-            if (position.HasValue)
-            {
-                t.position = position.Value;
-                t.rotation = rotation.Value;
-            }
+            clone.mTransform.mLocalPosition = source.mTransform.position;
+            clone.mTransform.mLocalRotation = source.mTransform.rotation;
             clone.UpdateActiveState();
             return map[original];
         }

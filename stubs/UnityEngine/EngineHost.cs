@@ -20,7 +20,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> msBehaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> msCoroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> msDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> msMethods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> msMethods = new Dictionary<(Type, string), MethodInfo>();
 
         public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -148,9 +148,8 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
             MethodInfo found;
-            if (msMethods.TryGetValue(key, out found))
+            if (msMethods.TryGetValue((type, name), out found))
                 return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -159,7 +158,7 @@ namespace UnityEngine
                         if (found == null || m.GetParameters().Length == 0)
                             found = m;
                     }
-            msMethods[key] = found;
+            msMethods[(type, name)] = found;
             return found;
         }
 

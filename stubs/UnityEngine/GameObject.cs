@@ -203,7 +203,7 @@ namespace UnityEngine
             bool fromRoot = name.StartsWith("/");
             foreach (GameObject go in EngineHost.SceneObjects())
             {
-                if (!go.activeInHierarchy)
+                if (go.name != path[path.Length - 1] || !go.activeInHierarchy)
                     continue;
                 Transform t = go.mTransform;
                 int i = path.Length - 1;

@@ -37,7 +37,7 @@ namespace UnityEngine
         {
             if (!mGameObject.activeInHierarchy || mDestroyed)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine co = new Coroutine(this, routine);

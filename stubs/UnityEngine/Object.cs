@@ -65,12 +65,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Clone(original, null, false, null, null);
+            return Cloner.Clone(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, null, null);
+            return (T)Cloner.Clone(original);
         }
 
         public static void Destroy(Object obj, float t)
