@@ -1,0 +1,205 @@
+// Stands in for the Unity player: loads the start scene, runs its frames and touches the screen.
+using System.Collections.Generic;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Host
+{
+    // the start scene as the Unity scene holds it: the root objects that the code finds by name
+    public static void LoadStartScene()
+    {
+        UnloadScene();
+        new GameObject("MainScene");
+        GameObject uiRoot = new GameObject(CommonParam.msUIRootName);
+        uiRoot.AddComponent<UIRoot>();
+        GameObject uiCamera = new GameObject("Camera");
+        uiCamera.transform.SetParent(uiRoot.transform, false);
+        uiCamera.AddComponent<Camera>().orthographic = true;
+        uiCamera.AddComponent<UICamera>();
+        GameObject background = new GameObject("common_background_panel");
+        background.transform.SetParent(uiRoot.transform, false);
+        background.AddComponent<UITexture>();
+        new GameObject("EffectNode");
+        GameObject mainCamera = new GameObject("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<CameraTrack>();
+        new GameObject("MainStart").AddComponent<MainStart>();
+    }
+
+    // a scene loads into an empty world: the objects of the one before are destroyed
+    public static void UnloadScene()
+    {
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+        {
+            if (t.parent == null)
+            {
+                Object.Destroy(t.gameObject);
+            }
+        }
+        EngineHost.RunFrame(0f);
+    }
+
+    // one frame lasts as long as the code's frame rate says (a phone runs 30 when it says none)
+    public static float FrameTime
+    {
+        get { return 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30); }
+    }
+
+    // runs the frames of that much game time as fast as the machine allows; while a connection is open,
+    // each frame leaves the network a moment of real time, so that a server's answers come in as they would
+    public static void Wait(float seconds)
+    {
+        int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
+        for (int i = 0; i < frames; i++)
+        {
+            EngineHost.RunFrame(FrameTime);
+            if (Net.gNetEventCenter != null && Net.gNetEventCenter.mNetTool != null)
+            {
+                Thread.Sleep(1);
+            }
+        }
+    }
+
+    // the screen: each active object that shows something, under the objects that hold it
+    public static string Show()
+    {
+        StringBuilder text = new StringBuilder();
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+        {
+            if (t.parent == null)
+            {
+                Show(t, 0, text);
+            }
+        }
+        return text.ToString();
+    }
+
+    static bool Show(Transform t, int level, StringBuilder text)
+    {
+        int start = text.Length;
+        string shown = Shows(t.gameObject);
+        text.Append(' ', level * 2).Append(t.name).Append(shown).Append('\n');
+        bool any = shown.Length > 0;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform child = t.GetChild(i);
+            if (child.gameObject.activeSelf && Show(child, level + 1, text))
+            {
+                any = true;
+            }
+        }
+        if (!any)
+        {
+            text.Length = start;
+        }
+        return any;
+    }
+
+    static string Shows(GameObject go)
+    {
+        StringBuilder shown = new StringBuilder();
+        UILabel label = go.GetComponent<UILabel>();
+        if (label != null)
+        {
+            shown.Append(" label \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+        }
+        UIInput input = go.GetComponent<UIInput>();
+        if (input != null)
+        {
+            shown.Append(" input \"").Append(input.value).Append('"');
+        }
+        UISprite sprite = go.GetComponent<UISprite>();
+        if (sprite != null)
+        {
+            shown.Append(" sprite \"").Append(sprite.spriteName).Append('"');
+        }
+        UITexture texture = go.GetComponent<UITexture>();
+        if (texture != null)
+        {
+            shown.Append(" texture");
+        }
+        UIToggle toggle = go.GetComponent<UIToggle>();
+        if (toggle != null)
+        {
+            shown.Append(" toggle ").Append(toggle.value ? "on" : "off");
+        }
+        UISlider slider = go.GetComponent<UISlider>();
+        if (slider != null)
+        {
+            shown.Append(" slider ").Append(slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+        }
+        return shown.ToString();
+    }
+
+    // the first active object of that name, or of that path's end (window/child/...), in the order show prints
+    public static GameObject Find(string name)
+    {
+        string[] path = name.Split('/');
+        List<Transform> open = new List<Transform>();
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+        {
+            if (t.parent == null)
+            {
+                open.Add(t);
+            }
+        }
+        while (open.Count > 0)
+        {
+            Transform t = open[0];
+            open.RemoveAt(0);
+            int i = path.Length - 1;
+            for (Transform p = t; p != null && i >= 0 && p.name == path[i]; p = p.parent)
+            {
+                i--;
+            }
+            if (i < 0)
+            {
+                return t.gameObject;
+            }
+            List<Transform> children = new List<Transform>();
+            for (int c = 0; c < t.childCount; c++)
+            {
+                if (t.GetChild(c).gameObject.activeSelf)
+                {
+                    children.Add(t.GetChild(c));
+                }
+            }
+            open.InsertRange(0, children);
+        }
+        return null;
+    }
+
+    public static bool Click(string name)
+    {
+        GameObject go = Find(name);
+        if (go != null)
+        {
+            UICamera.Click(go);
+        }
+        return go != null;
+    }
+
+    public static bool Type(string name, string text)
+    {
+        GameObject go = Find(name);
+        UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+        if (input != null)
+        {
+            input.value = text;
+        }
+        return input != null;
+    }
+
+    public static bool Drag(string name, string targetName)
+    {
+        GameObject go = Find(name);
+        GameObject target = Find(targetName);
+        if (go != null && target != null)
+        {
+            UICamera.Drag(go, target);
+        }
+        return go != null && target != null;
+    }
+}
