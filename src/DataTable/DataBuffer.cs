@@ -78,7 +78,6 @@ public class DataBuffer
     public void write(bool value) { _Write(1)[0] = (byte)(value ? 1 : 0); }
     public void write(byte value) { _Write(1)[0] = value; }
     public void write(short value) { BinaryPrimitives.WriteInt16LittleEndian(_Write(2), value); }
-    public void write(ushort value) { BinaryPrimitives.WriteUInt16LittleEndian(_Write(2), value); }
     public void write(int value) { BinaryPrimitives.WriteInt32LittleEndian(_Write(4), value); }
     public void write(uint value) { BinaryPrimitives.WriteUInt32LittleEndian(_Write(4), value); }
     public void write(long value) { BinaryPrimitives.WriteInt64LittleEndian(_Write(8), value); }
@@ -110,85 +109,26 @@ public class DataBuffer
             write(value[i]);
     }
 
-    public bool read(out bool value)
+    delegate T ReadFunc<T>(ReadOnlySpan<byte> span);
+
+    bool _Read<T>(int count, ReadFunc<T> func, out T value)
     {
         ReadOnlySpan<byte> s;
-        bool ok = _Read(1, out s);
-        value = ok && s[0] != 0;
+        bool ok = _Read(count, out s);
+        value = ok ? func(s) : default(T);
         return ok;
     }
 
-    public bool read(out byte value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(1, out s);
-        value = ok ? s[0] : (byte)0;
-        return ok;
-    }
-
-    public bool read(out short value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(2, out s);
-        value = ok ? BinaryPrimitives.ReadInt16LittleEndian(s) : (short)0;
-        return ok;
-    }
-
-    public bool read(out ushort value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(2, out s);
-        value = ok ? BinaryPrimitives.ReadUInt16LittleEndian(s) : (ushort)0;
-        return ok;
-    }
-
-    public bool read(out int value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(4, out s);
-        value = ok ? BinaryPrimitives.ReadInt32LittleEndian(s) : 0;
-        return ok;
-    }
-
-    public bool read(out uint value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(4, out s);
-        value = ok ? BinaryPrimitives.ReadUInt32LittleEndian(s) : 0;
-        return ok;
-    }
-
-    public bool read(out long value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(8, out s);
-        value = ok ? BinaryPrimitives.ReadInt64LittleEndian(s) : 0;
-        return ok;
-    }
-
-    public bool read(out ulong value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(8, out s);
-        value = ok ? BinaryPrimitives.ReadUInt64LittleEndian(s) : 0;
-        return ok;
-    }
-
-    public bool read(out float value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(4, out s);
-        value = ok ? BinaryPrimitives.ReadSingleLittleEndian(s) : 0;
-        return ok;
-    }
-
-    public bool read(out double value)
-    {
-        ReadOnlySpan<byte> s;
-        bool ok = _Read(8, out s);
-        value = ok ? BinaryPrimitives.ReadDoubleLittleEndian(s) : 0;
-        return ok;
-    }
+    public bool read(out bool value) { return _Read(1, s => s[0] != 0, out value); }
+    public bool read(out byte value) { return _Read(1, s => s[0], out value); }
+    public bool read(out short value) { return _Read(2, BinaryPrimitives.ReadInt16LittleEndian, out value); }
+    public bool read(out ushort value) { return _Read(2, BinaryPrimitives.ReadUInt16LittleEndian, out value); }
+    public bool read(out int value) { return _Read(4, BinaryPrimitives.ReadInt32LittleEndian, out value); }
+    public bool read(out uint value) { return _Read(4, BinaryPrimitives.ReadUInt32LittleEndian, out value); }
+    public bool read(out long value) { return _Read(8, BinaryPrimitives.ReadInt64LittleEndian, out value); }
+    public bool read(out ulong value) { return _Read(8, BinaryPrimitives.ReadUInt64LittleEndian, out value); }
+    public bool read(out float value) { return _Read(4, BinaryPrimitives.ReadSingleLittleEndian, out value); }
+    public bool read(out double value) { return _Read(8, BinaryPrimitives.ReadDoubleLittleEndian, out value); }
 
     public bool readString(out string value)
     {

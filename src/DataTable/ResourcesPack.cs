@@ -6,13 +6,10 @@ using System.Collections.Generic;
 /// </summary>
 public class ResourcesPack
 {
-    public string mPackName = string.Empty;
-
     protected Dictionary<string, DataBuffer> mResourceMap = new Dictionary<string, DataBuffer>();
 
     public bool load(string packName, DataBuffer packData)
     {
-        mPackName = packName;
         mResourceMap.Clear();
         packData.seek(0);
         int count;

@@ -101,17 +101,13 @@ public class Data
     static public implicit operator int(Data d) { return d.Int(); }
     static public implicit operator uint(Data d) { return unchecked((uint)d.Long()); }
     static public implicit operator short(Data d) { return unchecked((short)d.Long()); }
-    static public implicit operator ushort(Data d) { return unchecked((ushort)d.Long()); }
     static public implicit operator byte(Data d) { return unchecked((byte)d.Long()); }
     static public implicit operator long(Data d) { return d.Long(); }
     static public implicit operator ulong(Data d) { return unchecked((ulong)d.Long()); }
     static public implicit operator float(Data d) { return d.Float(); }
-    static public implicit operator double(Data d) { return d.Double(); }
     static public implicit operator bool(Data d) { return d.Bool(); }
     static public implicit operator string(Data d) { return d.String(); }
 
     static public implicit operator Data(int v) { return new Data(v); }
-    static public implicit operator Data(float v) { return new Data(v); }
     static public implicit operator Data(string v) { return new Data(v); }
-    static public implicit operator Data(bool v) { return new Data(v); }
 }

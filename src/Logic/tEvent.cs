@@ -60,11 +60,6 @@ namespace Logic
             return getData().get(key, out value);
         }
 
-        public bool get(string key, out float value)
-        {
-            return getData().get(key, out value);
-        }
-
         public bool get(string key, out bool value)
         {
             return getData().get(key, out value);

@@ -38,11 +38,6 @@ namespace Logic
             return mEventName;
         }
 
-        public EventCenter GetEventCenter()
-        {
-            return mEventCenter;
-        }
-
         /// <summary>
         /// 事件名字对应的 ID, 各端一样 (FNV-1a)
         /// </summary>

@@ -93,13 +93,6 @@ public abstract class tNiceData
         return !d.Empty();
     }
 
-    public bool get(string key, out float value)
-    {
-        Data d = get(key);
-        value = d.Float();
-        return !d.Empty();
-    }
-
     public bool get(string key, out bool value)
     {
         Data d = get(key);

@@ -1,16 +1,46 @@
 // Stands in for the game's login and game server: accepts the client on 127.0.0.1, decodes its events with the
 // client's own net classes (Logic.EventCenter.RestoreMsg/SerializeMsg) and answers its requests
+using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using Logic;
 
-public class GameServer
+public partial class GameServer
 {
+    // fills the answer (its fields, RESULT) to a request of one client; may send the client other events first
+    // (client.SendEvent) or after the answer (client.mAfterAnswerList)
+    public delegate void AnswerFunction(GameClientNet client, tEvent request, tEvent resp);
+
     public EventCenter mEventCenter = new EventCenter();
+    public LoginServer mLoginServer = null;
+
+    Dictionary<string, AnswerFunction> mAnswerMap = new Dictionary<string, AnswerFunction>();
 
     TcpListener mListener = null;
     List<GameClientNet> mClientList = new List<GameClientNet>();
+
+    public GameServer()
+    {
+        mLoginServer = new LoginServer(this);
+        RegisterRoleServer();
+        RegisterMiscServer();
+    }
+
+    // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs)
+    partial void RegisterRoleServer();
+    partial void RegisterMiscServer();
+
+    // a second answer registered under a name runs after the first, on the same answer event
+    public void Register(string requestName, AnswerFunction answer)
+    {
+        AnswerFunction first;
+        if (mAnswerMap.TryGetValue(requestName, out first))
+        {
+            answer = first + answer;
+        }
+        mAnswerMap[requestName] = answer;
+    }
 
     // listens on port (0: a free one) and returns the port it listens on
     public int Start(int port)
@@ -22,8 +52,39 @@ public class GameServer
         return port;
     }
 
+    // the address that the client connects to, as the login server sends it (Net.ParseIp): IPv4 low, port above
+    public ulong GetNetAddress()
+    {
+        IPEndPoint address = (IPEndPoint)mListener.LocalEndpoint;
+        return BitConverter.ToUInt32(address.Address.GetAddressBytes(), 0) | ((ulong)address.Port << 32);
+    }
+
+    public string GetAddressText()
+    {
+        return mListener.LocalEndpoint.ToString();
+    }
+
+    // the players in the game: the connections that entered it with an account
+    public int GetOnlineCount()
+    {
+        int count = 0;
+        foreach (GameClientNet client in mClientList)
+        {
+            if (client.mAccount != null)
+            {
+                ++count;
+            }
+        }
+        return count;
+    }
+
+    // a stopped server (Stop, until Start again) processes nothing
     public void Process(float secondTime)
     {
+        if (mListener == null)
+        {
+            return;
+        }
         while (mListener.Pending())
         {
             GameClientNet client = new GameClientNet(this, mListener.AcceptSocket());
@@ -49,14 +110,21 @@ public class GameServer
         }
         mClientList.Clear();
         mListener.Stop();
+        mListener = null;
     }
 
     // the answer to a request, under the request's id
-    public tEvent Answer(tEvent request)
+    public tEvent Answer(GameClientNet client, tEvent request)
     {
         tEvent resp = mEventCenter.StartDefaultEvent(request.GetEventName());
         resp.mNetID = request.mNetID;
         resp.mbNetResp = true;
+        AnswerFunction answer;
+        if (mAnswerMap.TryGetValue(request.GetEventName(), out answer))
+        {
+            answer(client, request, resp);
+            return resp;
+        }
         LOG.logWarn("No answer for > " + request.GetEventName());
         resp.set("RESULT", (int)ERROR_CODE.ERROR_INVALID_REQUEST);
         resp.set("ERROR", "Server has no answer for " + request.GetEventName());
@@ -68,6 +136,10 @@ public class GameServer
 public class GameClientNet : TcpClientNet
 {
     GameServer mServer;
+    // the account this connection logged in (LoginServer), null before
+    public LoginAccount mAccount = null;
+    // events an answer sends after itself (made with StartDefaultEvent; freed once sent)
+    public List<tEvent> mAfterAnswerList = new List<tEvent>();
 
     public GameClientNet(GameServer server, Socket socket)
     {
@@ -91,9 +163,15 @@ public class GameClientNet : TcpClientNet
         bool bSucceed = true;
         if (evt.mNetID != 0 && !evt.mbNetResp)
         {
-            tEvent resp = mServer.Answer(evt);
+            tEvent resp = mServer.Answer(this, evt);
             bSucceed = SendEvent(resp);
             resp.Free();
+            foreach (tEvent after in mAfterAnswerList)
+            {
+                bSucceed = SendEvent(after) && bSucceed;
+                after.Free();
+            }
+            mAfterAnswerList.Clear();
         }
         evt.Free();
         return bSucceed;

@@ -21,11 +21,6 @@ public class JsonData
         get { return Wrap(mNode.AsObject()[prop_name]); }
     }
 
-    public JsonData this[int index]
-    {
-        get { return Wrap(mNode.AsArray()[index]); }
-    }
-
     public static explicit operator string(JsonData data)
     {
         return data == null ? null : data.mNode.GetValue<string>();

@@ -54,17 +54,23 @@ public class UIDragDropItem : MonoBehaviour
         mParent = mTrans.parent;
         mGrid = NGUITools.FindInParents<UIGrid>(mParent);
         mTable = NGUITools.FindInParents<UITable>(mParent);
-        if (mButton != null)
-            mButton.isEnabled = false;
-        else if (mCollider != null)
-            mCollider.enabled = false;
-        else if (mCollider2D != null)
-            mCollider2D.enabled = false;
+        SetTouchable(false);
         if (mDragScrollView != null)
             mDragScrollView.enabled = false;
         UIRoot root = NGUITools.FindInParents<UIRoot>(mParent);
         if (root != null)
             mTrans.parent = root.transform;
+    }
+
+    // the item takes touches again (or stops taking them while dragged)
+    void SetTouchable(bool bTouchable)
+    {
+        if (mButton != null)
+            mButton.isEnabled = bTouchable;
+        else if (mCollider != null)
+            mCollider.enabled = bTouchable;
+        else if (mCollider2D != null)
+            mCollider2D.enabled = bTouchable;
     }
 
     void OnDrag(Vector2 delta)
@@ -91,12 +97,7 @@ public class UIDragDropItem : MonoBehaviour
             NGUITools.Destroy(gameObject);
             return;
         }
-        if (mButton != null)
-            mButton.isEnabled = true;
-        else if (mCollider != null)
-            mCollider.enabled = true;
-        else if (mCollider2D != null)
-            mCollider2D.enabled = true;
+        SetTouchable(true);
         UIDragDropContainer container = surface != null ? NGUITools.FindInParents<UIDragDropContainer>(surface) : null;
         mTrans.parent = container == null ? mParent : container.reparentTarget != null ? container.reparentTarget : container.transform;
         mParent = mTrans.parent;

@@ -9,6 +9,8 @@ public static class Host
     // the start scene as the Unity scene holds it: the root objects that the code finds by name
     public static void LoadStartScene()
     {
+        // the player stands for the phone that the game is built for (its SDK: TW_ANDROID)
+        Application.platform = RuntimePlatform.Android;
         UnloadScene();
         new GameObject("MainScene");
         GameObject uiRoot = new GameObject(CommonParam.msUIRootName);
@@ -181,6 +183,7 @@ public static class Host
         return go != null;
     }
 
+    // sets that input's text, or that slider's value (as a drag of its thumb would)
     public static bool Type(string name, string text)
     {
         GameObject go = Find(name);
@@ -189,7 +192,26 @@ public static class Host
         {
             input.value = text;
         }
+        UISlider slider = go != null ? go.GetComponent<UISlider>() : null;
+        float value;
+        if (slider != null && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+        {
+            slider.value = value;
+            return true;
+        }
         return input != null;
+    }
+
+    // presses a key of the device (a KeyCode name, e.g. Escape: Android's back key): it is down in the next frame
+    public static bool Key(string name)
+    {
+        KeyCode key;
+        if (!System.Enum.TryParse(name, out key))
+        {
+            return false;
+        }
+        Input.PressKey(key);
+        return true;
     }
 
     public static bool Drag(string name, string targetName)

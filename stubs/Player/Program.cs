@@ -4,8 +4,9 @@
 // Commands, one a line, from standard input or from the file named as the argument:
 //   show                 prints the screen: each active object that shows something (label, input, sprite, toggle, slider)
 //   click NAME           clicks that object as a touch would (NAME: a name or a path window/child/...)
-//   type NAME TEXT       sets that input's text
+//   type NAME TEXT       sets that input's text (or that slider's value, 0..1)
 //   drag NAME NAME       drags the first object onto the second
+//   key KEY              presses that device key (a KeyCode name: Escape is Android's back key) for the next frame
 //   wait SECONDS         runs the frames of that much game time
 //   quit
 // The game's log (LOG, which writes only when CommonParam.LogToFile says so) goes to standard error.
@@ -46,6 +47,9 @@ public static class Program
                     break;
                 case "type":
                     done = words.Length >= 2 && Host.Type(words[1], words.Length == 3 ? words[2] : string.Empty);
+                    break;
+                case "key":
+                    done = words.Length == 2 && Host.Key(words[1]);
                     break;
                 case "drag":
                     words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);

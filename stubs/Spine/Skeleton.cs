@@ -6,12 +6,6 @@ namespace Spine
 {
     public class Attachment
     {
-        public Attachment(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
     }
 
     public class Skin
@@ -46,11 +40,6 @@ namespace Spine
 
     public class SlotData
     {
-        public SlotData(string name)
-        {
-            Name = name;
-        }
-
         public string Name { get; private set; }
     }
 

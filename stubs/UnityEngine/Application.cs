@@ -10,10 +10,8 @@ namespace UnityEngine
     {
         public static int targetFrameRate = -1;
 
-        public static RuntimePlatform platform
-        {
-            get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
-        }
+        // the host may stand for the device that the game is built for
+        public static RuntimePlatform platform = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
         public static string version
         {

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Input: plain device state with nothing pressed.
+// Stands in for UnityEngine.Input: plain device state; a key the host presses is down for the next frame.
 namespace UnityEngine
 {
     public static class Input
@@ -6,9 +6,18 @@ namespace UnityEngine
         public static bool multiTouchEnabled;
         public static Vector3 mousePosition;
 
+        static KeyCode msPressedKey;
+        static int msPressedFrame = -1;
+
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return key == msPressedKey && Time.frameCount == msPressedFrame;
+        }
+
+        public static void PressKey(KeyCode key)
+        {
+            msPressedKey = key;
+            msPressedFrame = Time.frameCount + 1;
         }
     }
 

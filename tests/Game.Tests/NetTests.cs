@@ -26,8 +26,8 @@ public class NetTests
     {
         EventCenter.Self = new EventCenter();
         Net.Init();
-        Net.Register("CS_RequestRoleData", new DefineFactory<TestRequest>());
-        TestRequest request = Net.StartEvent("CS_RequestRoleData") as TestRequest;
+        Net.Register("CS_RequestNobodyAnswers", new DefineFactory<TestRequest>());
+        TestRequest request = Net.StartEvent("CS_RequestNobodyAnswers") as TestRequest;
         request.set("INDEX", 2);
         return request;
     }
@@ -50,7 +50,7 @@ public class NetTests
 
         Assert.NotNull(request.mResp);
         Assert.Equal((int)ERROR_CODE.ERROR_INVALID_REQUEST, (int)request.mResp["RESULT"]);
-        Assert.Equal("Server has no answer for CS_RequestRoleData", (string)request.mResp["ERROR"]);
+        Assert.Equal("Server has no answer for CS_RequestNobodyAnswers", (string)request.mResp["ERROR"]);
         Assert.False(request.mbOverTime);
     }
 

@@ -21,10 +21,22 @@ public class WindowTests : IDisposable
         return Path.Combine(Path.GetDirectoryName(file), "Views");
     }
 
+    // every window is made (Init) at UI.InitReadyWindow, and their Init read the game's tables
+    static void LoadShippedTables()
+    {
+        ResourcesPack pack = new ResourcesPack();
+        pack.load("t_configtable.bytes", new DataBuffer(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "t_configtable.bytes"))));
+        TableManager.GetMe().ClearAll();
+        TableManager.Self._LoadConfigFromPack(pack, "Config/ConfigTable.bytes", "ConfigTable.pak");
+        DataCenter.Self.LoadConfigData();
+    }
+
     static MessageWindow OpenMessage(Action<bool> onAnswer)
     {
+        LoadShippedTables();
         EngineHost.ResourcesRoot = ViewsRoot();
         Logic.EventCenter.Self = new Logic.EventCenter();
+        Net.Init();
         if (GameObject.Find("UIRoot") == null)
         {
             new GameObject("UIRoot");

@@ -95,6 +95,8 @@ public class CS_QuestEnterGame : Logic.tNetEvent
                 break;
             case LOGIN_INFO.eLogin_Succeed:
                 {
+                    mTestTickNetkEvent = Net.StartEvent("TM_TickTestNet");
+                    mTestTickNetkEvent.DoEvent();
                     {
                         UInt64 server_now_time = (UInt64)respEvent.get("SERVER_TIME");
                         Log("Now set server time >" + server_now_time.ToString());

@@ -16,6 +16,8 @@ public class GameNetEvent
         Net.Register("Net_CloseEvent", new Logic.DefineFactory<Net_CloseEvent>(0, true));
         Net.Register("Net_ConnectGSFailEvent", new Logic.DefineFactory<Net_ConnectGSFailEvent>(0, true));
         Net.Register("CS_QuestEnterGame", new Logic.DefineFactory<CS_QuestEnterGame>(0, true));
+        Net.Register("TM_TickTestNet", new Logic.DefineFactory<TM_TickTestNet>(0, true));
+        Net.Register("CS_HeartBeat", new Logic.DefineFactory<CS_HeartBeat>(0, true));
         Net.Register("SC_NotifyChangeServerInfo", new Logic.DefineFactory<SC_NotifyChangeServerInfo>(0, true));
         Net.Register("CS_CheckChangeServer", new Logic.DefineFactory<CS_CheckChangeServer>(0, true));
         Net.Register("SC_MergeMsgEvent", new Logic.DefineEventPoolFactory<SC_MergeMsgEvent>(0, true));
@@ -227,6 +229,8 @@ public class GameNetEvent
         Net.Register("SC_NotifyAcceptedTask", new Logic.DefineFactory<SC_NotifyAcceptedTask>(0, true));
         Net.Register("SC_NodifyTaskFinish", new Logic.DefineFactory<SC_NodifyTaskFinish>(0, true));
         Net.Register("SC_NotifyConditionChange", new Logic.DefineFactory<SC_NotifyConditionChange>(0, true));
+        Net.Register("CS_RequestTaskTable", new Logic.DefineFactory<Logic.CEvent>(0, true));
+        Net.Register("CS_RequestCanAcceptTaskTable", new Logic.DefineFactory<Logic.CEvent>(0, true));
 
         //强制设置同步AI
         Net.Register("SC_SyncStopAI", new Logic.DefineFactory<SC_SyncStopAI>(0, true));

@@ -66,7 +66,7 @@ public class CS_RequestRoleData : tNetEvent
                 roleBaseData.mGuildTotalContribution = nodeData.get((int)PLAYER_DATA.GUILD_CONTRIBUTION_LEFT);
                 roleBaseData.mRoleCreateTime = nodeData.get((int)PLAYER_DATA.REGISTER_TIME);
 
-                Chatter.Instance.mWorldChatCount = nodeData.get((int)PLAYER_DATA.UDPATE_TIME);
+                Chatter.Instance.AfterLogin(nodeData.get((int)PLAYER_DATA.UDPATE_TIME));
 
                 DataTable.NiceTable skillData = nodeData.getObject((int)PLAYER_DATA.SKILL_DATA) as DataTable.NiceTable;
 

@@ -60,6 +60,12 @@ public class UI
                 }
             }
         }
+
+        // 窗口一开始就都建好: 它们在 Init 中注册的按钮和网络事件, 别处也要用 (CS_RequestRoleData 发 WelfareWindow 注册的 CS_RequestCashData)
+        foreach (WindowFactory factory in msWindowFactory.Values)
+        {
+            factory.GetWindow();
+        }
     }
 
     static private void RegisterWindow(string winName, Type windowType)
@@ -109,11 +115,15 @@ public class UI
         }
     }
 
+    // 顶部飘字不关, 它自己淡出 (先飘字再关全部窗口时, 飘字要留在屏幕上)
     static public void CloseAllWindow()
     {
         foreach (tWindow win in msOpenWindowList.ToArray())
         {
-            win.Close();
+            if (!(win is TopMessageWindow))
+            {
+                win.Close();
+            }
         }
     }
 
@@ -331,11 +341,6 @@ public class UI
     {
         string text = LocalizedLanguage.Self.GetStrString(code);
         ShowTopMessage(param.Length > 0 ? string.Format(text, param) : text);
-    }
-
-    static public void ShowTopMessage(LOGIN_INFO code)
-    {
-        ShowTopMessage(GetErrorText((int)code));
     }
 
     // 获得物品飘字: 前文字, 物品图标, 后文字

@@ -28,8 +28,6 @@ public class tWindow : CEvent
     public const int HOST_WINDOW = 1;
     public const int TASK_REWARD_WINDOW = 2;
 
-    private bool mbOpen = false;
-
     public tWindow()
     {
     }
@@ -49,7 +47,6 @@ public class tWindow : CEvent
         DataRecord config = DataCenter.mWindowConfig == null ? null : DataCenter.mWindowConfig.GetRecord(winName);
         if (config == null)
         {
-            LOG.logWarn("Window config no exist >" + winName);
             return;
         }
         mWinPrefabName = (string)config["PREFAB"];
@@ -123,7 +120,6 @@ public class tWindow : CEvent
             return;
         }
 
-        mbOpen = true;
         mGameObjUI.SetActiveBetter(true);
         UI.OnWindowOpen(this);
         PlayOpenSound();
@@ -142,7 +138,6 @@ public class tWindow : CEvent
             return;
         }
 
-        mbOpen = false;
         StopUpdate();
         if (mGameObjUI != null)
         {
@@ -177,9 +172,10 @@ public class tWindow : CEvent
         return Refresh(null);
     }
 
+    // 界面物体显示着就是打开的 (关闭全部窗口后再 SetActive(true) 的加载界面也是)
     public bool IsOpen()
     {
-        return mbOpen && mGameObjUI != null;
+        return mGameObjUI != null && mGameObjUI.activeSelf;
     }
 
     // 打开的窗口占住操作
@@ -404,13 +400,7 @@ public class tWindow : CEvent
     // 按钮上的数据
     public bool SetButtonData(string buttonName, string key, object value)
     {
-        NiceData data = GameCommon.GetButtonData(mGameObjUI, buttonName);
-        if (data == null)
-        {
-            return false;
-        }
-        data.set(key, value);
-        return true;
+        return SetBtnData(mGameObjUI, buttonName, key, value);
     }
 
     public bool SetBtnData(GameObject parent, string buttonName, string key, object value)

@@ -7,34 +7,22 @@ public class SubSpeedMove
 {
     private Vector3 mFrom = Vector3.zero;
     private Vector3 mTo = Vector3.zero;
-    private float mUseTime = 0;
-    private float mNowTime = 0;
-    private bool mbFinish = true;
+    private SubSpeedValue mRate = new SubSpeedValue();
 
     public void SetPos(Vector3 from, Vector3 to, float subSpeed)
     {
         mFrom = from;
         mTo = to;
         float distance = Vector3.Distance(from, to);
-        mUseTime = subSpeed > 0.0001f ? Mathf.Sqrt(2.0f * distance / subSpeed) : 0;
-        mNowTime = 0;
-        mbFinish = false;
+        mRate.Start(0, 1, subSpeed > 0.0001f ? Mathf.Sqrt(2.0f * distance / subSpeed) : 0);
     }
 
     // 返回是否已到达
     public bool Update(float secondTime, out Vector3 pos)
     {
-        if (!mbFinish)
-        {
-            mNowTime += secondTime;
-            if (mNowTime >= mUseTime)
-            {
-                mNowTime = mUseTime;
-                mbFinish = true;
-            }
-        }
-        float rate = mUseTime > 0 ? mNowTime / mUseTime : 1;
-        pos = mFrom + (mTo - mFrom) * (1 - (1 - rate) * (1 - rate));
-        return mbFinish;
+        float rate;
+        bool bFinish = mRate.Update(secondTime, out rate);
+        pos = mFrom + (mTo - mFrom) * rate;
+        return bFinish;
     }
 }

@@ -16,12 +16,10 @@ public class BaseEffect : Logic.BaseEvent
     public int mConfigIndex;
     public DataRecord mConfig;
     public BaseObject mOwner;
-    public BaseObject mTarget;
     public tLocation mLocation;
 
     protected GameObject mMainNode;
     protected Vector3 mPosition;
-    protected Vector3 mDirection = Vector3.right;
     protected float mSpeed = 1f;
     protected bool mbFollow = false;
 
@@ -49,7 +47,6 @@ public class BaseEffect : Logic.BaseEvent
         effect.mConfigIndex = effectIndex;
         effect.mConfig = config;
         effect.mOwner = owner;
-        effect.mTarget = target;
         effect.DoEvent();
         return effect;
     }
@@ -60,10 +57,8 @@ public class BaseEffect : Logic.BaseEvent
         mConfigIndex = 0;
         mConfig = null;
         mOwner = null;
-        mTarget = null;
         mLocation = null;
         mMainNode = null;
-        mDirection = Vector3.right;
         mSpeed = 1f;
         mbFollow = false;
     }
@@ -162,7 +157,6 @@ public class BaseEffect : Logic.BaseEvent
     public void UpdatePosition(Vector3 pos, Vector3 dir)
     {
         mbFollow = false;
-        mDirection = dir;
         SetPosition(pos);
     }
 
@@ -171,7 +165,6 @@ public class BaseEffect : Logic.BaseEvent
     /// </summary>
     public virtual void SetDirection(Vector3 dir, bool bRotate)
     {
-        mDirection = dir;
         if (mMainNode == null)
         {
             return;

@@ -7,27 +7,20 @@ public class AddSpeedJumpOperate
 {
     private Vector2 mFrom;
     private Vector2 mTo;
-    private float mUseTime;
-    private float mNowTime;
+    protected ValueOperate mRate = new DropValue();
 
     public void Start(Vector2 from, Vector2 to, float useTime)
     {
         mFrom = from;
         mTo = to;
-        mUseTime = useTime;
-        mNowTime = 0f;
+        mRate.Start(0f, 1f, useTime);
     }
 
     public bool Update(float secondTime, out Vector2 pos)
     {
-        mNowTime += secondTime;
-        if (mNowTime >= mUseTime)
-        {
-            pos = mTo;
-            return true;
-        }
-        float rate = mNowTime / mUseTime;
-        pos = mFrom + (mTo - mFrom) * (rate * rate);
-        return false;
+        float rate;
+        bool bFinish = mRate.Update(secondTime, out rate);
+        pos = bFinish ? mTo : mFrom + (mTo - mFrom) * rate;
+        return bFinish;
     }
 }

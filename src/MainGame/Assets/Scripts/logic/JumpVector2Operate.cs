@@ -7,17 +7,15 @@ public class JumpVector2Operate
 {
     private Vector2 mFrom = Vector2.zero;
     private Vector2 mTo = Vector2.zero;
-    private float mUseTime = 0;
-    private float mNowTime = 0;
-    private bool mbFinish = true;
+    private ValueAnimation mXRate = new ValueAnimation();
+    private SubSpeedValue mYRate = new SubSpeedValue();
 
     public void Start(Vector2 from, Vector2 to, float useTime)
     {
         mFrom = from;
         mTo = to;
-        mUseTime = useTime;
-        mNowTime = 0;
-        mbFinish = false;
+        mXRate.Start(0, 1, useTime);
+        mYRate.Start(0, 1, useTime);
     }
 
     // speed 为起跳时的竖直速度, 减速到0时到达最高点
@@ -30,18 +28,11 @@ public class JumpVector2Operate
     // 返回是否已到最高点
     public bool Update(float secondTime, out Vector2 pos)
     {
-        if (!mbFinish)
-        {
-            mNowTime += secondTime;
-            if (mNowTime >= mUseTime)
-            {
-                mNowTime = mUseTime;
-                mbFinish = true;
-            }
-        }
-        float rate = mUseTime > 0 ? mNowTime / mUseTime : 1;
-        pos.x = mFrom.x + (mTo.x - mFrom.x) * rate;
-        pos.y = mFrom.y + (mTo.y - mFrom.y) * (1 - (1 - rate) * (1 - rate));
-        return mbFinish;
+        float xRate, yRate;
+        mXRate.Update(secondTime, out xRate);
+        bool bFinish = mYRate.Update(secondTime, out yRate);
+        pos.x = mFrom.x + (mTo.x - mFrom.x) * xRate;
+        pos.y = mFrom.y + (mTo.y - mFrom.y) * yRate;
+        return bFinish;
     }
 }

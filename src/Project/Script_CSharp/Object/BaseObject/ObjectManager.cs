@@ -221,6 +221,11 @@ public class ObjectManager
             obj.Destroy();
             obj.Dispose();
         }
+        // 主角也清掉了 (重新开始游戏): 下次进场景时新建
+        if (Character.Self != exceptObject)
+        {
+            Character.Self = null;
+        }
     }
 
     // 节点是否是某个对象的主节点

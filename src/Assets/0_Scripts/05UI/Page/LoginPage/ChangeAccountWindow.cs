@@ -15,7 +15,7 @@ public class ChangeAccountWindow : tWindow
 
     public override void Open(object param)
     {
-        if (((bool)param) == true)
+        if (param is bool && ((bool)param) == true)
         {
             UI.CloseAllWindow();
         }

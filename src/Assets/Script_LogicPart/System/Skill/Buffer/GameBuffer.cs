@@ -213,27 +213,23 @@ public class GameBuffer : Logic.CEvent
 
     public override bool _OnFinish()
     {
-        if (mBuffEfffectDefferEvent != null)
-        {
-            mBuffEfffectDefferEvent.Finish();
-        }
-        mBuffEfffectDefferEvent = null;
-        if (mApplyUdateEvent != null)
-        {
-            mApplyUdateEvent.Finish();
-        }
-        mApplyUdateEvent = null;
-        if (mEffect != null)
-        {
-            mEffect.Finish();
-        }
-        mEffect = null;
-        if (mApplyEffect != null)
-        {
-            mApplyEffect.Finish();
-        }
-        mApplyEffect = null;
+        FinishEvent(ref mBuffEfffectDefferEvent);
+        FinishEvent(ref mApplyUdateEvent);
+        FinishEvent(ref mEffect);
+        FinishEvent(ref mApplyEffect);
         return true;
+    }
+
+    /// <summary>
+    /// 结束还在的事件 (特效), 并清掉它
+    /// </summary>
+    static protected void FinishEvent<T>(ref T evt) where T : tEvent
+    {
+        if (evt != null)
+        {
+            evt.Finish();
+        }
+        evt = null;
     }
 
     public virtual BUFFER_TYPE GetBufferType()
@@ -284,11 +280,7 @@ public class GameBuffer : Logic.CEvent
 
     public virtual void OnSilentStart()
     {
-        if (mEffect != null)
-        {
-            mEffect.Finish();
-        }
-        mEffect = null;
+        FinishEvent(ref mEffect);
     }
 
     public virtual void OnSilentEnd()
@@ -300,19 +292,21 @@ public class GameBuffer : Logic.CEvent
 
     public float GetConfigFixedAttrValue()
     {
-        float value = (float)mConfig["FIXED_VALUE"];
-        string expr = (string)mConfig["FIXED_VALUE_EXPR"];
-        if (!string.IsNullOrEmpty(expr))
-        {
-            value += UICommon.CaculateValue(expr, mLevel);
-        }
-        return value;
+        return GetConfigLevelValue("FIXED_VALUE");
     }
 
     public float GetConfigPercentageAttrValue()
     {
-        float value = (float)mConfig["PEECENTAGE"];
-        string expr = (string)mConfig["PEECENTAGE_EXPR"];
+        return GetConfigLevelValue("PEECENTAGE");
+    }
+
+    /// <summary>
+    /// 配置的值, 加上字段 field_EXPR 的表达式按等级算出的值
+    /// </summary>
+    float GetConfigLevelValue(string field)
+    {
+        float value = (float)mConfig[field];
+        string expr = (string)mConfig[field + "_EXPR"];
         if (!string.IsNullOrEmpty(expr))
         {
             value += UICommon.CaculateValue(expr, mLevel);
@@ -340,11 +334,7 @@ public class GameBuffer : Logic.CEvent
 
     public void PlayBuffEffect()
     {
-        if (mEffect != null)
-        {
-            mEffect.Finish();
-        }
-        mEffect = null;
+        FinishEvent(ref mEffect);
         int effect = (int)mConfig["BUFF_EFFECT"];
         if (effect > 0 && mOwner != null && !GetFinished() && !mOwner.mIsInSilentMode)
         {
@@ -354,11 +344,7 @@ public class GameBuffer : Logic.CEvent
 
     public void PlayApplyEffect()
     {
-        if (mApplyEffect != null)
-        {
-            mApplyEffect.Finish();
-        }
-        mApplyEffect = null;
+        FinishEvent(ref mApplyEffect);
         int effect = (int)mConfig["APPLY_EFFECT"];
         if (effect > 0 && mOwner != null && !mOwner.mIsInSilentMode)
         {

@@ -44,8 +44,15 @@ public class DropValue : ValueOperate
             value = mTo;
             return true;
         }
-        float rate = mNowTime / mUseTime;
-        value = mFrom + (mTo - mFrom) * rate * rate;
+        value = mFrom + (mTo - mFrom) * GetRate(mNowTime / mUseTime);
         return false;
+    }
+
+    /// <summary>
+    /// 用去的时间比例对应的变化比例: 匀加速
+    /// </summary>
+    protected virtual float GetRate(float timeRate)
+    {
+        return timeRate * timeRate;
     }
 }

@@ -1,0 +1,210 @@
+// Stands in for the game server's roles: each account's roles kept in memory (name, gender, occupation, level, items),
+// their creation, their data, and the town they enter
+using System;
+using System.Collections.Generic;
+using DataTable;
+using Logic;
+
+public partial class GameServer
+{
+    public RoleServer mRoleServer = null;
+
+    partial void RegisterRoleServer()
+    {
+        mRoleServer = new RoleServer(this);
+    }
+}
+
+// a role as the game server keeps it
+public class ServerRole
+{
+    public int mDBID;
+    public string mName;
+    public int mGender;
+    // occupation * 100 + occupation level (CHAR_PROFESSION): the role's CharBase row
+    public int mProfession;
+    public int mLevel;
+    public int mMaxHp;
+    public long mRegisterTime;
+    // what it carries: ITEM_INDEX, ITEM_NUM, EXPIRE_TIME (RoleItemData.SetItemData)
+    public NiceTable mItemTable = new NiceTable();
+
+    public ServerRole()
+    {
+        mItemTable.SetField("ITEM_INDEX", FIELD_TYPE.FIELD_INT, 0);
+        mItemTable.SetField("ITEM_NUM", FIELD_TYPE.FIELD_INT, 1);
+        mItemTable.SetField("EXPIRE_TIME", FIELD_TYPE.FIELD_INT, 2);
+    }
+}
+
+public class RoleServer
+{
+    // the main town (SceneConfig row) that a role enters, and its line
+    public const int TOWN_SCENE_INDEX = 1;
+    public const int TOWN_THREAD_CODE = 1;
+    // the life of a new role
+    public const int NEW_ROLE_MAX_HP = 1000;
+    // the tables of PLAYER_DATA that a role has no rows of yet: equipment, titles, pets, stages, chapters,
+    // activities, lotteries, period quotas
+    static readonly CS_RequestRoleData.PLAYER_DATA[] EMPTY_TABLES = {
+        CS_RequestRoleData.PLAYER_DATA.EQUIP_DATA, CS_RequestRoleData.PLAYER_DATA.TITLE,
+        CS_RequestRoleData.PLAYER_DATA.PET_DATA, CS_RequestRoleData.PLAYER_DATA.STAGE_DATA,
+        CS_RequestRoleData.PLAYER_DATA.STAGE_MAP, CS_RequestRoleData.PLAYER_DATA.ACTIVE_DATA,
+        CS_RequestRoleData.PLAYER_DATA.LOTTERY_DATA, CS_RequestRoleData.PLAYER_DATA.PERIOD_INT_QUOTA };
+
+    GameServer mServer;
+    // account name -> its roles, in the order created (the slots 1..3 of the role list)
+    Dictionary<string, List<ServerRole>> mAccountRoleMap = new Dictionary<string, List<ServerRole>>();
+    // the role each connection plays, since it asked for its data
+    Dictionary<GameClientNet, ServerRole> mPlayingRoleMap = new Dictionary<GameClientNet, ServerRole>();
+    int mLastDBID = 0;
+    int mLastObjectID = 0;
+
+    public RoleServer(GameServer server)
+    {
+        mServer = server;
+        server.Register("CS_QuestEnterGame", RoleList);
+        server.Register("CS_RequestCreateMainRole", CreateMainRole);
+        server.Register("CS_RequestRoleData", RoleData);
+        // the client reads this one's data by name and by number (SC_CreateActive : tArrayDataNetEvent)
+        server.mEventCenter.RegisterEvent("SC_CreateActive", new DefineFactory<tArrayDataNetEvent>());
+    }
+
+    public List<ServerRole> GetRoleList(string account)
+    {
+        List<ServerRole> roleList;
+        if (!mAccountRoleMap.TryGetValue(account, out roleList))
+        {
+            roleList = new List<ServerRole>();
+            mAccountRoleMap.Add(account, roleList);
+        }
+        return roleList;
+    }
+
+    public ServerRole GetPlayingRole(GameClientNet client)
+    {
+        ServerRole role;
+        mPlayingRoleMap.TryGetValue(client, out role);
+        return role;
+    }
+
+    public ServerRole FindRole(string name)
+    {
+        foreach (List<ServerRole> roleList in mAccountRoleMap.Values)
+        {
+            foreach (ServerRole role in roleList)
+            {
+                if (role.mName == name)
+                {
+                    return role;
+                }
+            }
+        }
+        return null;
+    }
+
+    // the account's roles beside a successful enter: DBID_i, NAME_i, LEVEL_i, OCCUPATION_i, IS_GUIDED_i (i = slot);
+    // the stand-in has no first-guide stage, so every role counts as guided and asks for its data (CS_RequestRoleData)
+    void RoleList(GameClientNet client, tEvent request, tEvent resp)
+    {
+        if ((int)resp["INFOTYPE"] != (int)LOGIN_INFO.eLogin_Succeed)
+        {
+            return;
+        }
+        List<ServerRole> roleList = GetRoleList(client.mAccount.mName);
+        for (int i = 0; i < roleList.Count; ++i)
+        {
+            string slot = (i + 1).ToString();
+            resp.set("DBID_" + slot, roleList[i].mDBID);
+            resp.set("NAME_" + slot, roleList[i].mName);
+            resp.set("LEVEL_" + slot, roleList[i].mLevel);
+            resp.set("OCCUPATION_" + slot, roleList[i].mProfession);
+            resp.set("IS_GUIDED_" + slot, 1);
+        }
+    }
+
+    // INFOTYPE: INFO_NAME_EXIST when a role has the name, else INFO_SUCCESSED with DBID and REGISTER_TIME
+    void CreateMainRole(GameClientNet client, tEvent request, tEvent resp)
+    {
+        string name = (string)request["NAME"];
+        if (FindRole(name) != null)
+        {
+            resp.set("INFOTYPE", (int)INFO_TYPE.INFO_NAME_EXIST);
+            return;
+        }
+        ServerRole role = new ServerRole();
+        role.mDBID = ++mLastDBID;
+        role.mName = name;
+        role.mGender = (int)request["GENDER"];
+        role.mProfession = (int)request["OCCUPATION"] * 100 + 1;
+        role.mLevel = (int)request["LEVEL"];
+        role.mMaxHp = NEW_ROLE_MAX_HP;
+        role.mRegisterTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        GetRoleList(client.mAccount.mName).Add(role);
+        LOG.log("Role created > " + name + " of " + client.mAccount.mName);
+
+        resp.set("INFOTYPE", (int)INFO_TYPE.INFO_SUCCESSED);
+        resp.set("DBID", role.mDBID);
+        resp.set("REGISTER_TIME", role.mRegisterTime);
+    }
+
+    // RESULT, PUBLIC_DATA and PLAYER_DATA (CS_RequestRoleData.PLAYER_DATA) of the role in slot INDEX; then the role
+    // goes to the town: SC_SceneTeleport, SC_CreateMainCharacter, SC_CreateActive
+    void RoleData(GameClientNet client, tEvent request, tEvent resp)
+    {
+        List<ServerRole> roleList = GetRoleList(client.mAccount.mName);
+        int index = (int)request["INDEX"];
+        if (index < 1 || index > roleList.Count)
+        {
+            resp.set("RESULT", (int)ERROR_CODE.ERROR_ROLE_NOTEXIST);
+            return;
+        }
+        ServerRole role = roleList[index - 1];
+        mPlayingRoleMap[client] = role;
+        ArrayNiceData playerData = new ArrayNiceData();
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.ID, role.mDBID);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.NAME, role.mName);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GENDER, role.mGender);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.OCCUPATION, role.mProfession);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.LEVEL, role.mLevel);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.REGISTER_TIME, role.mRegisterTime);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.ITEM_DATA, role.mItemTable);
+        foreach (CS_RequestRoleData.PLAYER_DATA table in EMPTY_TABLES)
+        {
+            playerData.set((int)table, new NiceTable());
+        }
+        DataBuffer data = new DataBuffer(1024);
+        playerData.serialize(ref data);
+        resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
+        // no team, guild, mail or friend invitation yet: all of PUBLIC_DATA reads 0
+        resp.set("PUBLIC_DATA", new NiceData());
+        resp.set("PLAYER_DATA", data);
+
+        int objectID = ++mLastObjectID;
+        tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
+        teleport.set("SCENE_INDEX", TOWN_SCENE_INDEX);
+        teleport.set("THREAD_CODE", TOWN_THREAD_CODE);
+        client.mAfterAnswerList.Add(teleport);
+
+        tEvent character = mServer.mEventCenter.StartDefaultEvent("SC_CreateMainCharacter");
+        character.set("ID", objectID);
+        character.set("DBID", role.mDBID);
+        character.set("NAME", role.mName);
+        character.set("GENDER", role.mGender);
+        character.set("CONFIG", role.mProfession);
+        character.set("LEVEL", role.mLevel);
+        character.set("MAX_HP", role.mMaxHp);
+        character.set("HP", role.mMaxHp);
+        NiceData attribute = new NiceData();
+        attribute.set(CHAR_ATTR_INDEX.ATTR_MAX_HP.ToString(), role.mMaxHp);
+        attribute.set("HP", role.mMaxHp);
+        attribute.set("OCCUPATION", role.mProfession);
+        character.set("DATA", attribute);
+        client.mAfterAnswerList.Add(character);
+
+        tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
+        active.set("PLAYER_ID", objectID);
+        active.set("PLAYER_MAXHP", role.mMaxHp);
+        client.mAfterAnswerList.Add(active);
+    }
+}
