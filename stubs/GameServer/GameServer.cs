@@ -11,11 +11,14 @@ public partial class GameServer
     // fills the answer (its fields, RESULT) to a request of one client; may send the client other events first
     // (client.SendEvent) or after the answer (client.mAfterAnswerList)
     public delegate void AnswerFunction(GameClientNet client, tEvent request, tEvent resp);
+    // takes an event of one client that is no request (nothing goes back)
+    public delegate void EventFunction(GameClientNet client, tEvent evt);
 
     public EventCenter mEventCenter = new EventCenter();
     public LoginServer mLoginServer = null;
 
     Dictionary<string, AnswerFunction> mAnswerMap = new Dictionary<string, AnswerFunction>();
+    Dictionary<string, EventFunction> mEventMap = new Dictionary<string, EventFunction>();
 
     TcpListener mListener = null;
     List<GameClientNet> mClientList = new List<GameClientNet>();
@@ -40,6 +43,20 @@ public partial class GameServer
             answer = first + answer;
         }
         mAnswerMap[requestName] = answer;
+    }
+
+    public void RegisterEvent(string eventName, EventFunction function)
+    {
+        mEventMap[eventName] = function;
+    }
+
+    public void OnEvent(GameClientNet client, tEvent evt)
+    {
+        EventFunction function;
+        if (mEventMap.TryGetValue(evt.GetEventName(), out function))
+        {
+            function(client, evt);
+        }
     }
 
     // listens on port (0: a free one) and returns the port it listens on
@@ -172,6 +189,10 @@ public class GameClientNet : TcpClientNet
                 after.Free();
             }
             mAfterAnswerList.Clear();
+        }
+        else if (!evt.mbNetResp)
+        {
+            mServer.OnEvent(this, evt);
         }
         evt.Free();
         return bSucceed;

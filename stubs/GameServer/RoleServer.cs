@@ -26,6 +26,8 @@ public class ServerRole
     public int mLevel;
     public int mMaxHp;
     public long mRegisterTime;
+    // when its client last said it is there (CS_HeartBeat)
+    public DateTime mHeartBeatTime;
     // what it carries: ITEM_INDEX, ITEM_NUM, EXPIRE_TIME (RoleItemData.SetItemData)
     public NiceTable mItemTable = new NiceTable();
 
@@ -66,6 +68,7 @@ public class RoleServer
         server.Register("CS_QuestEnterGame", RoleList);
         server.Register("CS_RequestCreateMainRole", CreateMainRole);
         server.Register("CS_RequestRoleData", RoleData);
+        server.RegisterEvent("CS_HeartBeat", HeartBeat);
         // the client reads this one's data by name and by number (SC_CreateActive : tArrayDataNetEvent)
         server.mEventCenter.RegisterEvent("SC_CreateActive", new DefineFactory<tArrayDataNetEvent>());
     }
@@ -120,6 +123,16 @@ public class RoleServer
             resp.set("LEVEL_" + slot, roleList[i].mLevel);
             resp.set("OCCUPATION_" + slot, roleList[i].mProfession);
             resp.set("IS_GUIDED_" + slot, 1);
+        }
+    }
+
+    // the client in the game says every few seconds that it is there (TM_TickTestNet); it reads no answer
+    void HeartBeat(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = GetPlayingRole(client);
+        if (role != null)
+        {
+            role.mHeartBeatTime = DateTime.UtcNow;
         }
     }
 

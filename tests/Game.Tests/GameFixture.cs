@@ -68,6 +68,61 @@ public class GameFixture : IDisposable
         return null;
     }
 
+    // runs frames until the screen no longer shows the text (then returns the screen) or the seconds are over (null)
+    public string WaitForGone(string text, float seconds)
+    {
+        for (float t = 0f; t < seconds; t += Host.FrameTime)
+        {
+            Host.Wait(Host.FrameTime);
+            string screen = Host.Show();
+            if (!screen.Contains(text))
+            {
+                return screen;
+            }
+        }
+        return null;
+    }
+
+    // as a player clears the field first: a field that keeps its text from before reports no change
+    public static void TypeText(string name, string text)
+    {
+        Host.Type(name, string.Empty);
+        Host.Type(name, text);
+    }
+
+    // back at the login window as on a restart, with the account login so that no SDK session logs in by itself
+    // (the test class puts CommonParam.UseSDKType back when it is done)
+    public void RestartToLoginWindow()
+    {
+        CommonParam.UseSDKType = SDK_TYPE.NONE;
+        GlobalModule.RestartGame();
+        Assert.NotNull(WaitFor("login_window_close_button", 5f));
+        Host.Wait(1f);
+    }
+
+    // from the login window: the account window, its register window, filled in and sent
+    public void Register(string account, string password)
+    {
+        Host.Click("login_window_close_button");
+        Assert.NotNull(WaitFor("register_account_button", 1f));
+        Host.Click("register_account_button");
+        Assert.NotNull(WaitForGone("change_account_window", 2f));
+        TypeText("input_account", account);
+        TypeText("input_password", password);
+        TypeText("input_password_again", password);
+        Host.Click("register_account_ok_button");
+    }
+
+    // a new account registered and logged in: the game server's role creation (CreatRoleWindow)
+    public string LoginNewAccount(string account)
+    {
+        RestartToLoginWindow();
+        Register(account, "secret1");
+        Assert.NotNull(WaitForGone("register_account_window", 3f));
+        Host.Click("login_button");
+        return WaitFor("creat_role_ok_button", 10f);
+    }
+
     public void Dispose()
     {
         Net.Stop();

@@ -21,51 +21,10 @@ public class LoginTests : IDisposable
         CommonParam.UseSDKType = mSDKType;
     }
 
-    void RestartToLoginWindow()
-    {
-        CommonParam.UseSDKType = SDK_TYPE.NONE;
-        GlobalModule.RestartGame();
-        Assert.NotNull(mGame.WaitFor("login_window_close_button", 5f));
-        Host.Wait(1f);
-    }
-
-    string WaitForGone(string text, float seconds)
-    {
-        for (float t = 0f; t < seconds; t += Host.FrameTime)
-        {
-            Host.Wait(Host.FrameTime);
-            string screen = Host.Show();
-            if (!screen.Contains(text))
-            {
-                return screen;
-            }
-        }
-        return null;
-    }
-
-    // as a player clears the field first: a field that keeps its text from before reports no change
-    static void TypeText(string name, string text)
-    {
-        Host.Type(name, string.Empty);
-        Host.Type(name, text);
-    }
-
-    void Register(string account, string password)
-    {
-        Host.Click("login_window_close_button");
-        Assert.NotNull(mGame.WaitFor("register_account_button", 1f));
-        Host.Click("register_account_button");
-        Assert.NotNull(WaitForGone("change_account_window", 2f));
-        TypeText("input_account", account);
-        TypeText("input_password", password);
-        TypeText("input_password_again", password);
-        Host.Click("register_account_ok_button");
-    }
-
     [Fact]
     public void SdkLoginEntersTheGameServerAndGoesOnToRoleCreation()
     {
-        RestartToLoginWindow();
+        mGame.RestartToLoginWindow();
         CommonParam.UseSDKType = SDK_TYPE.TW_ANDROID;
         Host.Click("login_button");
 
@@ -76,9 +35,9 @@ public class LoginTests : IDisposable
     [Fact]
     public void RegisteredAccountLogsInAndEntersTheGameServer()
     {
-        RestartToLoginWindow();
-        Register("login-test", "secret1");
-        Assert.NotNull(WaitForGone("register_account_window", 3f));
+        mGame.RestartToLoginWindow();
+        mGame.Register("login-test", "secret1");
+        Assert.NotNull(mGame.WaitForGone("register_account_window", 3f));
         Host.Click("login_button");
 
         Assert.NotNull(mGame.WaitFor("creat_role_window", 10f));
@@ -87,8 +46,8 @@ public class LoginTests : IDisposable
     [Fact]
     public void RegisterRefusesAnEmptyName()
     {
-        RestartToLoginWindow();
-        Register(string.Empty, "secret1");
+        mGame.RestartToLoginWindow();
+        mGame.Register(string.Empty, "secret1");
 
         string screen = mGame.WaitFor("\"账号或者密码不能为空\"", 1f);
         Assert.NotNull(screen);
@@ -98,10 +57,10 @@ public class LoginTests : IDisposable
     [Fact]
     public void RegisterRefusesATakenName()
     {
-        RestartToLoginWindow();
-        Register("login-taken", "secret1");
-        Assert.NotNull(WaitForGone("register_account_window", 3f));
-        Register("login-taken", "other22");
+        mGame.RestartToLoginWindow();
+        mGame.Register("login-taken", "secret1");
+        Assert.NotNull(mGame.WaitForGone("register_account_window", 3f));
+        mGame.Register("login-taken", "other22");
 
         string screen = mGame.WaitFor("\"帐号已经存在\"", 2f);
         Assert.NotNull(screen);
@@ -111,7 +70,7 @@ public class LoginTests : IDisposable
     [Fact]
     public void ServerListFromTheLoginServerSelectsTheServer()
     {
-        RestartToLoginWindow();
+        mGame.RestartToLoginWindow();
         Host.Click("change_server");
 
         string screen = mGame.WaitFor("server_select_window", 2f);
@@ -119,7 +78,7 @@ public class LoginTests : IDisposable
         Assert.Contains("server_nmae label \"Local 1\"", screen);
         Assert.Contains("page_name label \"1~10区\"", screen);
         Host.Click("select_server_button");
-        screen = WaitForGone("server_select_window", 3f);
+        screen = mGame.WaitForGone("server_select_window", 3f);
         Assert.NotNull(screen);
         Assert.Contains("server_info label \"Local 1\"", screen);
     }
@@ -128,17 +87,17 @@ public class LoginTests : IDisposable
     [Fact]
     public void ConnectFailGoesBackToTheLoginWindow()
     {
-        RestartToLoginWindow();
+        mGame.RestartToLoginWindow();
         Host.Click("login_window_close_button");
         Assert.NotNull(mGame.WaitFor("register_login_button", 1f));
-        TypeText("input_account", "login-test");
-        TypeText("input_password", "secret1");
+        GameFixture.TypeText("input_account", "login-test");
+        GameFixture.TypeText("input_password", "secret1");
         int port = (int)(mGame.mServer.GetNetAddress() >> 32);
         mGame.mServer.Stop();
         try
         {
             Host.Click("register_login_button");
-            string screen = WaitForGone("change_account_window", 30f);
+            string screen = mGame.WaitForGone("change_account_window", 30f);
             Assert.NotNull(screen);
             Assert.Contains("login_button", screen);
         }

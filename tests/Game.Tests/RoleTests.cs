@@ -2,7 +2,8 @@ using System;
 using Xunit;
 
 // The roles, in the shared game: a new account of the login server comes to role creation (CreatRoleWindow), a
-// created role gets its data from the game server and enters the town, whose main window shows its name and level
+// created role gets its data from the game server and enters the town, whose main window shows its name and level;
+// there the client keeps telling the server that it is there (CS_HeartBeat)
 [Collection("Game")]
 public class RoleTests : IDisposable
 {
@@ -20,56 +21,16 @@ public class RoleTests : IDisposable
         CommonParam.UseSDKType = mSDKType;
     }
 
-    // a name no role of this run has: letters and digits, at most 8 (CreatRoleWindow.CheckNameRule)
+    // a name no account or role of this run has: letters and digits, at most 8 (CreatRoleWindow.CheckNameRule)
     static string NewName()
     {
         return "R" + msRandom.Next(1000000, 9999999).ToString();
     }
 
-    string WaitForGone(string text, float seconds)
-    {
-        for (float t = 0f; t < seconds; t += Host.FrameTime)
-        {
-            Host.Wait(Host.FrameTime);
-            string screen = Host.Show();
-            if (!screen.Contains(text))
-            {
-                return screen;
-            }
-        }
-        return null;
-    }
-
-    // as a player clears the field first: a field that keeps its text from before reports no change
-    static void TypeText(string name, string text)
-    {
-        Host.Type(name, string.Empty);
-        Host.Type(name, text);
-    }
-
-    // back at the login window, a new account registered and logged in: the role creation window
-    void ToRoleCreation()
-    {
-        CommonParam.UseSDKType = SDK_TYPE.NONE;
-        GlobalModule.RestartGame();
-        Assert.NotNull(mGame.WaitFor("login_window_close_button", 5f));
-        Host.Wait(1f);
-        Host.Click("login_window_close_button");
-        Assert.NotNull(mGame.WaitFor("register_account_button", 1f));
-        Host.Click("register_account_button");
-        Assert.NotNull(WaitForGone("change_account_window", 2f));
-        TypeText("input_account", NewName());
-        TypeText("input_password", "secret1");
-        TypeText("input_password_again", "secret1");
-        Host.Click("register_account_ok_button");
-        Assert.NotNull(WaitForGone("register_account_window", 3f));
-        Host.Click("login_button");
-        Assert.NotNull(mGame.WaitFor("creat_role_ok_button", 10f));
-    }
-
+    // the town's screen, or null
     string CreateRole(string name)
     {
-        TypeText("name_input", name);
+        GameFixture.TypeText("name_input", name);
         Host.Click("creat_role_ok_button");
         return mGame.WaitFor("main_window", 10f);
     }
@@ -77,7 +38,7 @@ public class RoleTests : IDisposable
     [Fact]
     public void CreatedRoleEntersTheTownWithItsNameAndLevel()
     {
-        ToRoleCreation();
+        Assert.NotNull(mGame.LoginNewAccount(NewName()));
         string name = NewName();
         Host.Click("select_fighter/creat_role_icon_button");
         string screen = CreateRole(name);
@@ -92,8 +53,8 @@ public class RoleTests : IDisposable
     [Fact]
     public void NameAgainstTheRuleIsRefused()
     {
-        ToRoleCreation();
-        TypeText("name_input", "a b!");
+        Assert.NotNull(mGame.LoginNewAccount(NewName()));
+        GameFixture.TypeText("name_input", "a b!");
         Host.Click("creat_role_ok_button");
 
         string screen = mGame.WaitFor("\"你输入的名字不符合规则\"", 1f);
@@ -105,10 +66,10 @@ public class RoleTests : IDisposable
     public void NameOfAnotherRoleIsRefused()
     {
         string name = NewName();
-        ToRoleCreation();
+        Assert.NotNull(mGame.LoginNewAccount(NewName()));
         Assert.NotNull(CreateRole(name));
-        ToRoleCreation();
-        TypeText("name_input", name);
+        Assert.NotNull(mGame.LoginNewAccount(NewName()));
+        GameFixture.TypeText("name_input", name);
         Host.Click("creat_role_ok_button");
 
         string screen = mGame.WaitFor("\"名字已存在,请重新命名\"", 3f);
@@ -116,5 +77,19 @@ public class RoleTests : IDisposable
         Assert.Contains("creat_role_window", screen);
         // the window stays for another name (and CreatRoleWindow.mcCreateRole, set by the refused try, is used up)
         Assert.NotNull(CreateRole(NewName()));
+    }
+
+    [Fact]
+    public void RoleInTheTownKeepsSendingHeartBeats()
+    {
+        string name = NewName();
+        Assert.NotNull(mGame.LoginNewAccount(NewName()));
+        Assert.NotNull(CreateRole(name));
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+        DateTime entered = role.mHeartBeatTime;
+        Host.Wait(4f);
+
+        Assert.True(role.mHeartBeatTime > entered);
+        Assert.Contains("role_name label \"" + name + "\"", Host.Show());
     }
 }

@@ -190,8 +190,16 @@ namespace Logic
                     mPacketData = new DataBuffer(packetSize);
                 }
                 System.Array.Copy(mRevBuffer.mData, pos + PACKET_HEAD_SIZE, mPacketData.mData, 0, packetSize);
-                OnReceive(ref mPacketData, 0);
                 pos += PACKET_HEAD_SIZE + packetSize;
+                try
+                {
+                    OnReceive(ref mPacketData, 0);
+                }
+                catch (System.Exception e)
+                {
+                    // a packet whose handling failed is passed over, not received again
+                    LOG.logError("Net receive event fail > " + e.ToString());
+                }
                 mRevBuffer.seek(pos);
             }
             System.Array.Copy(mRevBuffer.mData, pos, mRevBuffer.mData, 0, receiveSize - pos);
