@@ -28,11 +28,15 @@ public partial class GameServer
         mLoginServer = new LoginServer(this);
         RegisterRoleServer();
         RegisterMiscServer();
+        RegisterFriendServer();
+        RegisterCashServer();
     }
 
-    // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs)
+    // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
     partial void RegisterRoleServer();
     partial void RegisterMiscServer();
+    partial void RegisterFriendServer();
+    partial void RegisterCashServer();
 
     // a second answer registered under a name runs after the first, on the same answer event
     public void Register(string requestName, AnswerFunction answer)

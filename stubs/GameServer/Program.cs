@@ -1,4 +1,5 @@
-// The game server stand-in's start: listens on 127.0.0.1 at the port of its one setting (GameServer.txt, PORT=...)
+// The game server stand-in's start: listens on 127.0.0.1 at the port of its one setting (GameServer.txt, PORT=...);
+// its log (the game's LOG, which writes only when CommonParam.LogToFile says so) goes to standard error
 using System;
 using System.IO;
 using System.Threading;
@@ -16,6 +17,7 @@ public class Program
             Console.Error.WriteLine("GameServer.txt must hold PORT=<port>");
             return 1;
         }
+        CommonParam.LogToFile = true;
         GameServer server = new GameServer();
         server.Start(port);
         while (true)

@@ -30,12 +30,23 @@ public class ServerRole
     public DateTime mHeartBeatTime;
     // what it carries: ITEM_INDEX, ITEM_NUM, EXPIRE_TIME (RoleItemData.SetItemData)
     public NiceTable mItemTable = new NiceTable();
+    // its friends (FriendServer)
+    public List<ServerRole> mFriendList = new List<ServerRole>();
+    // the diamonds it bought (a payment answers unpaid: none) and its records of the welfare activities it takes
+    // part in (CashServer): ID (CashConfig's ACT_ID), START_TIME, END_TIME, SIGN, DATA
+    public int mBuyDiamond;
+    public NiceTable mCashTable = new NiceTable();
 
     public ServerRole()
     {
         mItemTable.SetField("ITEM_INDEX", FIELD_TYPE.FIELD_INT, 0);
         mItemTable.SetField("ITEM_NUM", FIELD_TYPE.FIELD_INT, 1);
         mItemTable.SetField("EXPIRE_TIME", FIELD_TYPE.FIELD_INT, 2);
+        mCashTable.SetField("ID", FIELD_TYPE.FIELD_INT, 0);
+        mCashTable.SetField("START_TIME", FIELD_TYPE.FIELD_INT, 1);
+        mCashTable.SetField("END_TIME", FIELD_TYPE.FIELD_INT, 2);
+        mCashTable.SetField("SIGN", FIELD_TYPE.FIELD_INT, 3);
+        mCashTable.SetField("DATA", FIELD_TYPE.FIELD_NICEDATA, 4);
     }
 }
 
@@ -89,6 +100,19 @@ public class RoleServer
         ServerRole role;
         mPlayingRoleMap.TryGetValue(client, out role);
         return role;
+    }
+
+    // whether a connected client plays the role
+    public bool IsPlaying(ServerRole role)
+    {
+        foreach (KeyValuePair<GameClientNet, ServerRole> playing in mPlayingRoleMap)
+        {
+            if (playing.Value == role && playing.Key.IsConnected())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public ServerRole FindRole(string name)
