@@ -2,6 +2,7 @@
 // client's own net classes (Logic.EventCenter.RestoreMsg/SerializeMsg) and answers its requests
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Logic;
@@ -22,9 +23,19 @@ public partial class GameServer
 
     TcpListener mListener = null;
     List<GameClientNet> mClientList = new List<GameClientNet>();
+    // its settings: GameServer.txt beside the program, NAME=VALUE a line (PORT, and what a new role has)
+    Dictionary<string, string> mSettingMap = new Dictionary<string, string>();
 
     public GameServer()
     {
+        foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "GameServer.txt")))
+        {
+            int equal = line.IndexOf('=');
+            if (equal > 0)
+            {
+                mSettingMap[line.Substring(0, equal).Trim()] = line.Substring(equal + 1).Trim();
+            }
+        }
         mLoginServer = new LoginServer(this);
         RegisterRoleServer();
         RegisterMiscServer();
@@ -37,6 +48,20 @@ public partial class GameServer
     partial void RegisterMiscServer();
     partial void RegisterFriendServer();
     partial void RegisterCashServer();
+
+    // a setting's value, empty when GameServer.txt has none
+    public string GetSetting(string name)
+    {
+        string value;
+        return mSettingMap.TryGetValue(name, out value) ? value : string.Empty;
+    }
+
+    public int GetIntSetting(string name)
+    {
+        int value;
+        int.TryParse(GetSetting(name), out value);
+        return value;
+    }
 
     // a second answer registered under a name runs after the first, on the same answer event
     public void Register(string requestName, AnswerFunction answer)

@@ -16,7 +16,7 @@ public partial class GameServer
 
 public class MiscServer
 {
-    // ItemConfig's rename card (ITEM_TYPE.ITEM_CHANGE_NAME_CARD): a new role carries one
+    // ItemConfig's rename card (ITEM_TYPE.ITEM_CHANGE_NAME_CARD): a new role carries one (GameServer.txt)
     public const int CHANGE_NAME_CARD_INDEX = 1001;
 
     GameServer mServer;
@@ -41,7 +41,6 @@ public class MiscServer
 
         server.Register("CL_RequestServerInfo", SendAnnouncements);
         server.Register("CS_UseCDKey", UseCdKey);
-        server.Register("CS_RequestCreateMainRole", GiveChangeNameCard);
         server.Register("CS_UseChangeNameItem", UseChangeNameItem);
     }
 
@@ -87,18 +86,6 @@ public class MiscServer
             LOG.log("Cd key used > " + key);
         }
         resp.set("RESULT", (int)result);
-    }
-
-    // a role just created (RoleServer's answer) gets its rename card
-    void GiveChangeNameCard(GameClientNet client, tEvent request, tEvent resp)
-    {
-        if ((int)resp["INFOTYPE"] != (int)INFO_TYPE.INFO_SUCCESSED)
-        {
-            return;
-        }
-        DataRecord record = mServer.mRoleServer.FindRole((string)request["NAME"]).mItemTable.CreateRecord(CHANGE_NAME_CARD_INDEX);
-        record.set("ITEM_NUM", 1);
-        record.set("EXPIRE_TIME", 0);
     }
 
     // NAME: the playing role, with a rename card, takes a name that no role has; the card is used up (SC_RemoveItem)

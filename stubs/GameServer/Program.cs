@@ -1,8 +1,8 @@
-// The game server stand-in's start: listens on 127.0.0.1 at the port of its one setting (GameServer.txt, PORT=...);
-// its log (the game's LOG, which writes only when CommonParam.LogToFile says so) goes to standard error
+// The game server stand-in's start: loads the config tables that the client reads too (Resources/t_configtable.bytes,
+// packed by the build) and listens on 127.0.0.1 at the port of its setting (GameServer.txt, PORT=...); its log (the game's LOG, which writes only when CommonParam.LogToFile says so) goes to standard error
 using System;
-using System.IO;
 using System.Threading;
+using DataTable;
 
 public class Program
 {
@@ -10,15 +10,22 @@ public class Program
 
     static public int Main(string[] args)
     {
-        int port = 0;
-        string setting = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer.txt")).Trim();
-        if (!setting.StartsWith("PORT=") || !int.TryParse(setting.Substring(5), out port))
+        CommonParam.LogToFile = true;
+        ResourcesPack tablePack = new ResourcesPack();
+        if (!tablePack.load("t_configtable.bytes", GameCommon.LoadData("t_configtable.bytes", LOAD_MODE.BYTES_RES))
+            || !TableManager.Self._LoadConfigFromPack(tablePack, "Config/ConfigTable.bytes", "ConfigTable.pak"))
+        {
+            Console.Error.WriteLine("Resources/t_configtable.bytes can't be loaded");
+            return 1;
+        }
+        DataCenter.Self.LoadConfigData();
+        GameServer server = new GameServer();
+        int port = server.GetIntSetting("PORT");
+        if (port <= 0)
         {
             Console.Error.WriteLine("GameServer.txt must hold PORT=<port>");
             return 1;
         }
-        CommonParam.LogToFile = true;
-        GameServer server = new GameServer();
         server.Start(port);
         while (true)
         {

@@ -15,8 +15,8 @@ public partial class GameServer
     }
 }
 
-// a role as the game server keeps it
-public class ServerRole
+// a role as the game server keeps it; each job family's file adds what it keeps of the role (partial ServerRole)
+public partial class ServerRole
 {
     public int mDBID;
     public string mName;
@@ -25,7 +25,16 @@ public class ServerRole
     public int mProfession;
     public int mLevel;
     public int mMaxHp;
+    public int mExp;
+    public int mGold;
+    public int mDiamond;
+    // vitality (PhysicalPower), counted as at mPowerTime (unix seconds)
+    public int mPower;
+    public long mPowerTime;
+    public int mSkillPoint;
     public long mRegisterTime;
+    // its character in the scene it plays in (SC_CreateMainCharacter ID)
+    public int mObjectID;
     // when its client last said it is there (CS_HeartBeat)
     public DateTime mHeartBeatTime;
     // what it carries: ITEM_INDEX, ITEM_NUM, EXPIRE_TIME (RoleItemData.SetItemData)
@@ -57,6 +66,9 @@ public class RoleServer
     public const int TOWN_THREAD_CODE = 1;
     // the life of a new role
     public const int NEW_ROLE_MAX_HP = 1000;
+    // vitality: at most, and the seconds that one more point takes (PhysicalPower)
+    public const int POWER_MAX = 100;
+    public const int POWER_INTERVAL = 300;
     // the tables of PLAYER_DATA that a role has no rows of yet: equipment, titles, pets, stages, chapters,
     // activities, lotteries, period quotas
     static readonly CS_RequestRoleData.PLAYER_DATA[] EMPTY_TABLES = {
@@ -72,6 +84,10 @@ public class RoleServer
     Dictionary<GameClientNet, ServerRole> mPlayingRoleMap = new Dictionary<GameClientNet, ServerRole>();
     int mLastDBID = 0;
     int mLastObjectID = 0;
+
+    // fills a job's part of the PLAYER_DATA that a role's client gets when it enters (its tables: equipment, pets, ...)
+    public delegate void PlayerDataFunction(ServerRole role, ArrayNiceData playerData);
+    public PlayerDataFunction mPlayerDataFunction = null;
 
     public RoleServer(GameServer server)
     {
@@ -105,14 +121,99 @@ public class RoleServer
     // whether a connected client plays the role
     public bool IsPlaying(ServerRole role)
     {
+        return GetClient(role) != null;
+    }
+
+    // the connection that plays the role, or null
+    public GameClientNet GetClient(ServerRole role)
+    {
         foreach (KeyValuePair<GameClientNet, ServerRole> playing in mPlayingRoleMap)
         {
             if (playing.Value == role && playing.Key.IsConnected())
             {
-                return true;
+                return playing.Key;
             }
         }
-        return false;
+        return null;
+    }
+
+    // sends the event to the client that plays the role (none: nothing is sent); frees it
+    public void Send(ServerRole role, tEvent evt)
+    {
+        GameClientNet client = GetClient(role);
+        if (client != null)
+        {
+            client.SendEvent(evt);
+        }
+        evt.Free();
+    }
+
+    // tells the role's client its gold, diamonds, level, experience, vitality and skill points (SC_CharSelf), after
+    // a rule changed them
+    public void SendRoleChanged(ServerRole role)
+    {
+        tEvent evt = mServer.mEventCenter.StartDefaultEvent("SC_CharSelf");
+        evt.set("ID", role.mObjectID);
+        evt.set("GOLD", role.mGold);
+        evt.set("DIAMOND", role.mDiamond);
+        evt.set("LEVEL", role.mLevel);
+        evt.set("EXP", role.mExp);
+        evt.set("SP", role.mSkillPoint);
+        evt.set("POWER", role.mPower);
+        evt.set("POWER_FRUSH_TIME", role.mPowerTime);
+        Send(role, evt);
+    }
+
+    // the role's experience grows; each level's LEVEL_EXP (LevelExp) reached raises its level, up to the table's last
+    public void AddExp(ServerRole role, int exp)
+    {
+        role.mExp += exp;
+        DataRecord levelExp;
+        while ((levelExp = DataCenter.mLevelExp.GetRecord(role.mLevel)) != null
+            && DataCenter.mLevelExp.GetRecord(role.mLevel + 1) != null && role.mExp >= (int)levelExp["LEVEL_EXP"])
+        {
+            role.mExp -= (int)levelExp["LEVEL_EXP"];
+            ++role.mLevel;
+        }
+    }
+
+    // the items (ItemConfig) that the role carries: ITEM_NUM of its record, 0 without one
+    public int GetItemCount(ServerRole role, int itemIndex)
+    {
+        DataRecord record = role.mItemTable.GetRecord(itemIndex);
+        return record == null ? 0 : (int)record["ITEM_NUM"];
+    }
+
+    // the role gets the items, and its client is told (SC_AddItem)
+    public void AddItem(ServerRole role, int itemIndex, int num)
+    {
+        DataRecord record = role.mItemTable.GetRecord(itemIndex);
+        if (record == null)
+        {
+            record = role.mItemTable.CreateRecord(itemIndex);
+            record.set("EXPIRE_TIME", 0);
+        }
+        record.set("ITEM_NUM", GetItemCount(role, itemIndex) + num);
+        tEvent evt = mServer.mEventCenter.StartDefaultEvent("SC_AddItem");
+        evt.set("ITEM_INDEX", itemIndex);
+        evt.set("NUM", num);
+        Send(role, evt);
+    }
+
+    // the role gives up the items if it carries that many (else false, nothing changes), and its client is told
+    // (SC_RemoveItem)
+    public bool RemoveItem(ServerRole role, int itemIndex, int num)
+    {
+        if (GetItemCount(role, itemIndex) < num)
+        {
+            return false;
+        }
+        role.mItemTable.GetRecord(itemIndex).set("ITEM_NUM", GetItemCount(role, itemIndex) - num);
+        tEvent evt = mServer.mEventCenter.StartDefaultEvent("SC_RemoveItem");
+        evt.set("ITEM_INDEX", itemIndex);
+        evt.set("NUM", num);
+        Send(role, evt);
+        return true;
     }
 
     public ServerRole FindRole(string name)
@@ -176,7 +277,19 @@ public class RoleServer
         role.mProfession = (int)request["OCCUPATION"] * 100 + 1;
         role.mLevel = (int)request["LEVEL"];
         role.mMaxHp = NEW_ROLE_MAX_HP;
+        role.mGold = mServer.GetIntSetting("NEW_ROLE_GOLD");
+        role.mDiamond = mServer.GetIntSetting("NEW_ROLE_DIAMOND");
+        role.mPower = POWER_MAX;
         role.mRegisterTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        role.mPowerTime = role.mRegisterTime;
+        // NEW_ROLE_ITEMS: ITEM_INDEX:ITEM_NUM, ...
+        foreach (string item in mServer.GetSetting("NEW_ROLE_ITEMS").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] indexNum = item.Split(':');
+            DataRecord record = role.mItemTable.CreateRecord(int.Parse(indexNum[0]));
+            record.set("ITEM_NUM", int.Parse(indexNum[1]));
+            record.set("EXPIRE_TIME", 0);
+        }
         GetRoleList(client.mAccount.mName).Add(role);
         LOG.log("Role created > " + name + " of " + client.mAccount.mName);
 
@@ -204,11 +317,21 @@ public class RoleServer
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GENDER, role.mGender);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.OCCUPATION, role.mProfession);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.LEVEL, role.mLevel);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.EXP, role.mExp);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GOLD, role.mGold);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.DIAMOND, role.mDiamond);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.POWER, role.mPower);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.POWER_FRUSH_TIME, role.mPowerTime);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.SP, role.mSkillPoint);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.REGISTER_TIME, role.mRegisterTime);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.ITEM_DATA, role.mItemTable);
         foreach (CS_RequestRoleData.PLAYER_DATA table in EMPTY_TABLES)
         {
             playerData.set((int)table, new NiceTable());
+        }
+        if (mPlayerDataFunction != null)
+        {
+            mPlayerDataFunction(role, playerData);
         }
         DataBuffer data = new DataBuffer(1024);
         playerData.serialize(ref data);
@@ -216,8 +339,11 @@ public class RoleServer
         // no team, guild, mail or friend invitation yet: all of PUBLIC_DATA reads 0
         resp.set("PUBLIC_DATA", new NiceData());
         resp.set("PLAYER_DATA", data);
+        resp.set("POWER_MAX", POWER_MAX);
+        resp.set("POWER_INTERVAL", POWER_INTERVAL);
 
         int objectID = ++mLastObjectID;
+        role.mObjectID = objectID;
         tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
         teleport.set("SCENE_INDEX", TOWN_SCENE_INDEX);
         teleport.set("THREAD_CODE", TOWN_THREAD_CODE);
