@@ -41,6 +41,7 @@ public partial class GameServer
         RegisterMiscServer();
         RegisterFriendServer();
         RegisterCashServer();
+        RegisterMailServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -48,6 +49,7 @@ public partial class GameServer
     partial void RegisterMiscServer();
     partial void RegisterFriendServer();
     partial void RegisterCashServer();
+    partial void RegisterMailServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
