@@ -1,0 +1,72 @@
+using System;
+using Xunit;
+
+// The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
+// text, the awards)
+[Collection("Game")]
+public class TownTests : IDisposable
+{
+    readonly GameFixture mGame;
+    readonly SDK_TYPE mSDKType = CommonParam.UseSDKType;
+
+    public TownTests(GameFixture game)
+    {
+        mGame = game;
+    }
+
+    public void Dispose()
+    {
+        CommonParam.UseSDKType = mSDKType;
+    }
+
+    static string NewName()
+    {
+        return "T" + Guid.NewGuid().ToString("N").Substring(0, 7);
+    }
+
+    // a new account with a new role of that name, in the town: the main window's screen
+    string ToTown(string name)
+    {
+        Assert.NotNull(mGame.LoginNewAccount(name));
+        GameFixture.TypeText("name_input", name);
+        Host.Click("creat_role_ok_button");
+        string screen = mGame.WaitFor("no_task label", 10f);
+        Assert.NotNull(screen);
+        return screen;
+    }
+
+    [Fact]
+    public void CommonWindowsShowTheirCallersTextAndRunTheirActions()
+    {
+        ToTown(NewName());
+        bool? answer = null;
+        UI.OpenMessageWindow("确定要退出队伍吗?", ok => answer = ok);
+        string screen = mGame.WaitFor(" message_window\n", 1f);
+        Assert.Contains("text label \"确定要退出队伍吗?\"", screen);
+        Assert.Contains("message_cancel_button_label label \"取消\"", screen);
+        Host.Click("message_ok_button");
+        Assert.NotNull(mGame.WaitForGone(" message_window\n", 2f));
+        Assert.True(answer);
+
+        UI.OpenMessageWithSpriteWindow("购买60体力需要消耗", (int)RESOURCE_TYPE.RESOURCE_DIAMOND, 0, 50, ok => answer = ok);
+        Assert.Contains("cost_num label \"X50\"", mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_cancel_button");
+        Assert.NotNull(mGame.WaitForGone("message_with_sprite_window", 2f));
+        Assert.False(answer);
+
+        UI.OpenAutoTweenMessageWindow(CHAR_PROFESSION.FIGHTER_ONE, ok => answer = ok, eAutoTweenType.eInviteTeam, 0, "Tom", "邀请你加入队伍");
+        screen = mGame.WaitFor("auto_tween_message_window", 1f);
+        Assert.Contains("text label \"邀请你加入队伍\"", screen);
+        Assert.Contains("button_name label \"同意\"", screen);
+        Host.Click("tween_meesage_ok_button");
+        Assert.True(answer);
+        Assert.NotNull(mGame.WaitForGone("auto_tween_message_window", 2f));
+
+        Logic.EventCenter.Start("Button_help_button").DoEvent();
+        screen = mGame.WaitFor("help_tip_window", 1f);
+        Assert.Contains("header_text label \"行走与任务\"", screen);
+        Assert.Contains("text label \"体力用于进入关卡, 随时间恢复, 也可以用钻石购买。\"", screen);
+        Host.Click("help_tip_window_close_button");
+        Assert.NotNull(mGame.WaitForGone("help_tip_window", 1f));
+    }
+}
