@@ -41,6 +41,7 @@ public partial class GameServer
         RegisterMiscServer();
         RegisterFriendServer();
         RegisterCashServer();
+        RegisterTownServer();
         RegisterMailServer();
     }
 
@@ -49,6 +50,7 @@ public partial class GameServer
     partial void RegisterMiscServer();
     partial void RegisterFriendServer();
     partial void RegisterCashServer();
+    partial void RegisterTownServer();
     partial void RegisterMailServer();
 
     // a setting's value, empty when GameServer.txt has none

@@ -1,6 +1,8 @@
 // The game server stand-in's start: loads the config tables that the client reads too (Resources/t_configtable.bytes,
-// packed by the build) and listens on 127.0.0.1 at the port of its setting (GameServer.txt, PORT=...); its log (the game's LOG, which writes only when CommonParam.LogToFile says so) goes to standard error
+// packed by the build) and listens on 127.0.0.1 at the port of its setting (GameServer.txt, PORT=...); its log (the game's LOG, which writes only when CommonParam.LogToFile says so) goes to standard error.
+// Its console takes the operator's commands, one a line from standard input: `notice TEXT` tells every player (NotifyGMWindow)
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using DataTable;
 
@@ -27,8 +29,27 @@ public class Program
             return 1;
         }
         server.Start(port);
+        ConcurrentQueue<string> commandQueue = new ConcurrentQueue<string>();
+        Thread console = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                commandQueue.Enqueue(line.Trim());
+            }
+        });
+        console.IsBackground = true;
+        console.Start();
         while (true)
         {
+            string command;
+            while (commandQueue.TryDequeue(out command))
+            {
+                if (command.StartsWith("notice "))
+                {
+                    server.mTownServer.SendGMNotice(command.Substring(7).Trim());
+                }
+            }
             server.Process(FRAME_TIME);
             Thread.Sleep((int)(FRAME_TIME * 1000));
         }

@@ -137,6 +137,20 @@ public class RoleServer
         return null;
     }
 
+    // the roles that connected clients play, each once
+    public List<ServerRole> GetPlayingRoleList()
+    {
+        List<ServerRole> roleList = new List<ServerRole>();
+        foreach (KeyValuePair<GameClientNet, ServerRole> playing in mPlayingRoleMap)
+        {
+            if (playing.Key.IsConnected() && !roleList.Contains(playing.Value))
+            {
+                roleList.Add(playing.Value);
+            }
+        }
+        return roleList;
+    }
+
     // sends the event to the client that plays the role (none: nothing is sent); frees it
     public void Send(ServerRole role, tEvent evt)
     {

@@ -2,7 +2,7 @@ using System;
 using Xunit;
 
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
-// text, the awards)
+// text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -68,5 +68,41 @@ public class TownTests : IDisposable
         Assert.Contains("text label \"体力用于进入关卡, 随时间恢复, 也可以用钻石购买。\"", screen);
         Host.Click("help_tip_window_close_button");
         Assert.NotNull(mGame.WaitForGone("help_tip_window", 1f));
+
+        mGame.mServer.mTownServer.SendGMNotice("服务器将于今晚维护");
+        Assert.Contains("text label \"服务器将于今晚维护\"", mGame.WaitFor("notify_gm_window", 2f));
+        Assert.NotNull(mGame.WaitForGone("notify_gm_window", 5f));
+    }
+
+    // the GM command's three inputs, sent
+    static void SendGMCommand(string level, string skillPoint, string exp)
+    {
+        GameFixture.TypeText("level_input", level);
+        GameFixture.TypeText("sp_input", skillPoint);
+        GameFixture.TypeText("exp_input", exp);
+        Host.Click("gm_commod_btn_bg");
+    }
+
+    [Fact]
+    public void GMCommandSetsLevelSkillPointsAndExperienceAndTheLevelOpensItsFunctions()
+    {
+        string name = NewName();
+        Assert.DoesNotContain("talent_button", ToTown(name));
+        SendGMCommand("5", "", "");
+
+        string screen = mGame.WaitFor("open_function_window", 3f);
+        Assert.NotNull(screen);
+        Assert.Contains("level_label label \"5\"", screen);
+        Assert.Contains("text label \"恭喜玩家" + name + "等级提升到5级!\"", screen);
+        screen = mGame.WaitFor("title_button", 8f);
+        Assert.Contains("talent_button", screen);
+        Assert.DoesNotContain("open_function_window", screen);
+
+        SendGMCommand("", "7", "150");
+        Assert.NotNull(mGame.WaitFor("role_exp_bar slider 0.06", 2f));
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+        Assert.Equal(5, role.mLevel);
+        Assert.Equal(7, role.mSkillPoint);
+        Assert.Equal(7, CharacterGameData.Self.mRoleBaseData.mSkillPoint);
     }
 }

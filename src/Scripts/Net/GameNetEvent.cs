@@ -88,6 +88,13 @@ public class GameNetEvent
                         
         Net.Register("SC_CharSelf", new Logic.DefineFactory<SC_CharSelf>(0, true));
 
+        //GM 命令
+        Net.Register("CS_GM_SetRoleLevel", new Logic.DefineFactory<CS_GM_SetRoleLevel>(0, true));
+        Net.Register("CS_GM_SetSkillPoint", new Logic.DefineFactory<CS_GM_SetSkillPoint>(0, true));
+        Net.Register("CS_GM_AddExp", new Logic.DefineFactory<CS_GM_AddExp>(0, true));
+        Net.Register("CS_GM_AddEquip", new Logic.DefineFactory<CS_GM_AddEquip>(0, true));
+        Net.Register("CS_GM_AddItem", new Logic.DefineFactory<NetRequest>(0, true));
+
         Net.Register("SC_SkillHitObjectJump", new Logic.DefineFactory<SC_SkillHitObjectJump>(0, true));
 
         Net.Register("SC_ApplySkillStiff", new Logic.DefineEventPoolFactory<SC_ApplySkillStiff>(0, true));

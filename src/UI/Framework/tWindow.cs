@@ -124,6 +124,7 @@ public class tWindow : CEvent
         UI.OnWindowOpen(this);
         PlayOpenSound();
         OnOpen();
+        Guide.OnOpenWindow(mWinName);
     }
 
     public void Open()
@@ -149,6 +150,7 @@ public class tWindow : CEvent
             Sound.PlayAudioInMainCamera(mCfgCloseSound, "_CloseWindow");
         }
         OnClose();
+        Guide.OnCloseWindow(mWinName);
     }
 
     // 打开时调用一次
