@@ -1,8 +1,8 @@
 // Stands in for the game server's answers to the main window: the GM command (a role's level, skill points,
 // experience and items), the functions that a role's level opens (Function; the client tells each change with
-// CS_NotifyOpenFunction), and the notices to every player (SC_NotifyNotice: a level reached that NoticeConfig names,
-// the operator's GM notice)
-using System.Collections.Generic;
+// CS_NotifyOpenFunction), the notices to every player (SC_NotifyNotice: a level reached that NoticeConfig names,
+// the operator's GM notice), and vitality: its recovery, and the vitality bought with diamonds (PhyPowerBuy)
+using System;
 using DataTable;
 using Logic;
 
@@ -20,6 +20,9 @@ public partial class ServerRole
 {
     // the functions open to it, a bit each by Function's INDEX (OpenFunction), as its client last told; -1: not yet
     public long mOpenFunctionMask = -1;
+    // the times it bought vitality on the day mPowerBuyDay (days since 1970)
+    public int mPowerBuyCount;
+    public long mPowerBuyDay;
 }
 
 public class TownServer
@@ -34,6 +37,8 @@ public class TownServer
         server.Register("CS_GM_AddExp", AddExp);
         server.Register("CS_GM_AddItem", AddItem);
         server.RegisterEvent("CS_NotifyOpenFunction", NotifyOpenFunction);
+        server.Register("CS_RequestBuyPhyPower", BuyPhyPower);
+        server.RegisterEvent("CS_RequestPhyPower", RequestPhyPower);
         server.mRoleServer.mPlayerDataFunction += FillPlayerData;
     }
 
@@ -52,6 +57,76 @@ public class TownServer
             }
         }
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUIDE_ID2, role.mOpenFunctionMask);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.POWER_BUY_COUNT, GetPowerBuyCount(role));
+    }
+
+    // the times the role bought vitality today
+    int GetPowerBuyCount(ServerRole role)
+    {
+        long today = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400;
+        if (role.mPowerBuyDay != today)
+        {
+            role.mPowerBuyDay = today;
+            role.mPowerBuyCount = 0;
+        }
+        return role.mPowerBuyCount;
+    }
+
+    // the vitality recovered since mPowerTime, a point each POWER_INTERVAL up to POWER_MAX, as PhysicalPower counts;
+    // at POWER_MAX or above it counts from now
+    public void UpdatePower(ServerRole role)
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        if (role.mPower < RoleServer.POWER_MAX)
+        {
+            long points = (now - role.mPowerTime) / RoleServer.POWER_INTERVAL;
+            role.mPower = (int)Math.Min(RoleServer.POWER_MAX, role.mPower + points);
+            role.mPowerTime += points * RoleServer.POWER_INTERVAL;
+        }
+        if (role.mPower >= RoleServer.POWER_MAX)
+        {
+            role.mPowerTime = now;
+        }
+    }
+
+    // the client asks for its vitality now (POWER: what it counts): it is told the server's
+    void RequestPhyPower(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role != null)
+        {
+            UpdatePower(role);
+            mServer.mRoleServer.SendRoleChanged(role);
+        }
+    }
+
+    // the role's next purchase of today: its PhyPowerBuy price in diamonds for its vitality, as many a day as its VIP
+    // level's ENERGY_BUY (VIPConfig, by VIP level + 1; the stand-in's roles are VIP 0)
+    void BuyPhyPower(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = GetRole(client, resp);
+        if (role == null)
+        {
+            return;
+        }
+        int buyCount = GetPowerBuyCount(role) + 1;
+        int cost = GameCommon.GetPhyPowerBuyCostInBuyCount(buyCount);
+        DataRecord vip = DataCenter.mVIPConfig.GetRecord(1);
+        if (vip == null || buyCount > (int)vip["ENERGY_BUY"])
+        {
+            resp.set("RESULT", (int)ERROR_CODE.ERROR_MAX_POWER_BUY_COUNT);
+            return;
+        }
+        if (role.mDiamond < cost)
+        {
+            resp.set("RESULT", (int)ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND);
+            return;
+        }
+        UpdatePower(role);
+        role.mDiamond -= cost;
+        role.mPower += GameCommon.GetPhyPowerBuyInBuyCount(buyCount);
+        role.mPowerBuyCount = buyCount;
+        mServer.mRoleServer.SendRoleChanged(role);
     }
 
     // FUN_INDEX opened or closed (IS_OPEN)

@@ -2,7 +2,8 @@ using System;
 using Xunit;
 
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
-// text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level
+// text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
+// the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -104,5 +105,51 @@ public class TownTests : IDisposable
         Assert.Equal(5, role.mLevel);
         Assert.Equal(7, role.mSkillPoint);
         Assert.Equal(7, CharacterGameData.Self.mRoleBaseData.mSkillPoint);
+    }
+
+    [Fact]
+    public void VitalityIsBoughtWithDiamondsUntilTheyAreTooFew()
+    {
+        ToTown(NewName());
+        StageInfoWindow stageInfo = UI.GetWindow("StageInfoWindow") as StageInfoWindow;
+        stageInfo.AddVitalityButton(null);
+        Assert.Contains("cost_num label \"X100\"", mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_ok_button");
+        string screen = mGame.WaitFor("\"购买成功\"", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("diamond_num label \"400\"", screen);
+        Assert.Contains("vitality_num label \"160/100\"", screen);
+
+        stageInfo.AddVitalityButton(null);
+        Host.Click("message_with_sprite_ok_button");
+        Assert.NotNull(mGame.WaitFor("vitality_num label \"220/100\"", 2f));
+        stageInfo.AddVitalityButton(null);
+        Assert.Contains("cost_num label \"X400\"", mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_ok_button");
+        screen = mGame.WaitFor("钻石不足", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("diamond_num label \"200\"", screen);
+        Assert.Contains("vitality_num label \"220/100\"", screen);
+    }
+
+    [Fact]
+    public void MainWindowShowsTheMailTipAndLaunchesAndShrinksItsButtons()
+    {
+        string name = NewName();
+        ToTown(name);
+        Assert.Contains("    mail_tip_btn sprite \"\"\n    gm_commod", Host.Show());
+        mGame.mServer.mMailServer.SendMail(mGame.mServer.mRoleServer.FindRole(name), 13001, (int)RESOURCE_TYPE.RESOURCE_ITEM, MiscServer.CHANGE_NAME_CARD_INDEX, 1);
+        Assert.NotNull(mGame.WaitFor("\"你有新邮件未读取\"", 2f));
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("role_equip_window", 1f));
+        Host.Click("close_role_equip_window_button");
+        Assert.Contains("    mail_tip_btn sprite \"\"\n      new_icon", mGame.WaitFor(" main_window\n", 2f));
+
+        Assert.Contains("open_icon", Host.Show());
+        Host.Click("launch_shrink_button");
+        string screen = mGame.WaitFor("close_icon", 1f);
+        Assert.DoesNotContain("open_icon", screen);
+        Host.Click("launch_shrink_button");
+        Assert.DoesNotContain("close_icon", mGame.WaitFor("open_icon", 1f));
     }
 }
