@@ -152,4 +152,18 @@ public class TownTests : IDisposable
         Host.Click("launch_shrink_button");
         Assert.DoesNotContain("close_icon", mGame.WaitFor("open_icon", 1f));
     }
+
+    [Fact]
+    public void TownLoadsTheWalkMapThatTheBuildPackedFromItsTextGrid()
+    {
+        ToTown(NewName());
+        BlockData map = (GameScene.Self as TownScene).GetBlockData();
+
+        Assert.Equal(new int[] { 120, 20 }, map.GetMapSize());
+        Assert.False(map.IsBlock(60, 10));
+        Assert.True(map.IsBlock(0, 10));
+        Assert.True(map.IsBlock(69, 9));
+        Assert.True(map.IsBlock(21, 18));
+        Assert.False(map.IsBlock(21, 1));
+    }
 }
