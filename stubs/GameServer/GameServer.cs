@@ -43,6 +43,7 @@ public partial class GameServer
         RegisterCashServer();
         RegisterTownServer();
         RegisterMailServer();
+        RegisterShopServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -52,6 +53,7 @@ public partial class GameServer
     partial void RegisterCashServer();
     partial void RegisterTownServer();
     partial void RegisterMailServer();
+    partial void RegisterShopServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
