@@ -14,6 +14,9 @@ public partial class GameServer
     public delegate void AnswerFunction(GameClientNet client, tEvent request, tEvent resp);
     // takes an event of one client that is no request (nothing goes back)
     public delegate void EventFunction(GameClientNet client, tEvent evt);
+    // told of a client whose connection closed (`+=` a job's function)
+    public delegate void ClientFunction(GameClientNet client);
+    public ClientFunction mClientClosedFunction = null;
 
     public EventCenter mEventCenter = new EventCenter();
     public LoginServer mLoginServer = null;
@@ -42,6 +45,7 @@ public partial class GameServer
         RegisterFriendServer();
         RegisterCashServer();
         RegisterTownServer();
+        RegisterTownSceneServer();
         RegisterMailServer();
         RegisterShopServer();
     }
@@ -52,6 +56,7 @@ public partial class GameServer
     partial void RegisterFriendServer();
     partial void RegisterCashServer();
     partial void RegisterTownServer();
+    partial void RegisterTownSceneServer();
     partial void RegisterMailServer();
     partial void RegisterShopServer();
 
@@ -150,6 +155,10 @@ public partial class GameServer
             {
                 LOG.log("Client closed > " + client.GetIP() + ":" + client.GetPort().ToString());
                 mClientList.Remove(client);
+                if (mClientClosedFunction != null)
+                {
+                    mClientClosedFunction(client);
+                }
             }
         }
     }

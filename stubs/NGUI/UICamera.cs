@@ -90,6 +90,25 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnClick", null);
     }
 
+    // a drag that holds: pressed on the object and moved by delta (screen units), until Release; what a joystick gets
+    public static void DragBy(GameObject go, Vector2 delta)
+    {
+        TouchAt(go);
+        currentTouch.dragged = go;
+        Notify(go, "OnPress", true);
+        Notify(go, "OnDragStart", null);
+        currentTouch.delta = delta;
+        currentTouch.pos += delta;
+        Notify(go, "OnDrag", delta);
+    }
+
+    public static void Release(GameObject go)
+    {
+        Notify(go, "OnDragEnd", null);
+        Notify(go, "OnPress", false);
+        currentTouch.dragged = null;
+    }
+
     public static void Drag(GameObject go, GameObject target)
     {
         TouchAt(go);

@@ -214,6 +214,19 @@ public static class Host
         return true;
     }
 
+    // drags the object by a screen offset and holds it there for that much game time before letting go (a joystick)
+    public static bool Drag(string name, Vector2 offset, float seconds)
+    {
+        GameObject go = Find(name);
+        if (go != null)
+        {
+            UICamera.DragBy(go, offset);
+            Wait(seconds);
+            UICamera.Release(go);
+        }
+        return go != null;
+    }
+
     public static bool Drag(string name, string targetName)
     {
         GameObject go = Find(name);

@@ -6,6 +6,7 @@
 //   click NAME           clicks that object as a touch would (NAME: a name or a path window/child/...)
 //   type NAME TEXT       sets that input's text (or that slider's value, 0..1)
 //   drag NAME NAME       drags the first object onto the second
+//   drag NAME X,Y SECONDS drags the object by that screen offset and holds it there that long (the town's joystick)
 //   key KEY              presses that device key (a KeyCode name: Escape is Android's back key) for the next frame
 //   wait SECONDS         runs the frames of that much game time
 //   quit
@@ -53,7 +54,18 @@ public static class Program
                     break;
                 case "drag":
                     words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    done = words.Length == 3 && Host.Drag(words[1], words[2]);
+                    string[] offset = words.Length == 4 ? words[2].Split(',') : new string[0];
+                    float x, y, hold;
+                    if (offset.Length == 2 && float.TryParse(offset[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                        && float.TryParse(offset[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+                        && float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out hold))
+                    {
+                        done = Host.Drag(words[1], new UnityEngine.Vector2(x, y), hold);
+                    }
+                    else
+                    {
+                        done = words.Length == 3 && Host.Drag(words[1], words[2]);
+                    }
                     break;
                 case "wait":
                     float seconds = 0f;

@@ -1,9 +1,11 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
 // text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
-// the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons
+// the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons; walking in
+// the town with the joystick over its walk map, and the other players there
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -165,5 +167,59 @@ public class TownTests : IDisposable
         Assert.True(map.IsBlock(69, 9));
         Assert.True(map.IsBlock(21, 18));
         Assert.False(map.IsBlock(21, 1));
+    }
+
+    [Fact]
+    public void JoystickWalksTheRoleUntilABlockedCellStopsItAndTheServerKnowsWhere()
+    {
+        string name = NewName();
+        ToTown(name);
+        Assert.Equal(Vector3.zero, Character.Self.GetPosition());
+
+        Host.Drag("yao_button", new Vector2(0f, 100f), 4f);
+        Host.Wait(1f);
+        Vector3 pos = Character.Self.GetPosition();
+        Assert.Equal(0f, pos.x);
+        Assert.InRange(pos.y, 400f, 450f);
+
+        Host.Drag("yao_button", new Vector2(-100f, 0f), 1f);
+        Host.Wait(1f);
+        pos = Character.Self.GetPosition();
+        Assert.InRange(pos.x, -700f, -100f);
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+        Assert.Equal(new Vector2(pos.x, pos.y), new Vector2(role.mTownX, role.mTownY));
+    }
+
+    // the character of another player in the town, by its name
+    static ActiveObject FindRoleObject(string name)
+    {
+        foreach (BaseObject obj in ObjectManager.Self.mObjectMap.Values)
+        {
+            if (obj is RoleObject && !(obj is Character) && obj.mName == name)
+            {
+                return obj as ActiveObject;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void AnotherPlayerAppearsWithItsNameWalksAndLeaves()
+    {
+        ToTown(NewName());
+        string other = NewName();
+        using (SecondPlayer second = new SecondPlayer("a" + other))
+        {
+            Assert.NotNull(second.EnterTown(other));
+            Assert.NotNull(mGame.WaitFor("label \"Lv.1 " + other + "\"", 3f));
+            ActiveObject otherRole = FindRoleObject(other);
+            Assert.Equal(0f, otherRole.GetPosition().x);
+
+            second.Run("drag yao_button 100,0 1", "wait 1");
+            Host.Wait(1f);
+            Assert.InRange(otherRole.GetPosition().x, 100f, 700f);
+        }
+        Assert.NotNull(mGame.WaitForGone("Lv.1 " + other, 5f));
+        Assert.Null(FindRoleObject(other));
     }
 }

@@ -37,7 +37,8 @@ public class UIYaoGanButton : MonoBehaviour
     {
         if (msbPressed && msMoveDir != Vector3.zero && Character.Self != null)
         {
-            Character.Self.UpdateTownMove(ref msMoveDir, false);
+            Vector3 dir = msMoveDir;
+            Character.Self.UpdateTownMove(ref dir, false);
         }
     }
 
