@@ -48,6 +48,7 @@ public partial class GameServer
         RegisterTownSceneServer();
         RegisterMailServer();
         RegisterShopServer();
+        RegisterGuildServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -59,6 +60,7 @@ public partial class GameServer
     partial void RegisterTownSceneServer();
     partial void RegisterMailServer();
     partial void RegisterShopServer();
+    partial void RegisterGuildServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

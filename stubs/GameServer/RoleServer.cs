@@ -245,6 +245,19 @@ public class RoleServer
         return null;
     }
 
+    public ServerRole FindRole(int dbid)
+    {
+        foreach (List<ServerRole> roleList in mAccountRoleMap.Values)
+        {
+            ServerRole role = roleList.Find(r => r.mDBID == dbid);
+            if (role != null)
+            {
+                return role;
+            }
+        }
+        return null;
+    }
+
     // the account's roles beside a successful enter: DBID_i, NAME_i, LEVEL_i, OCCUPATION_i, IS_GUIDED_i (i = slot);
     // the stand-in has no first-guide stage, so every role counts as guided and asks for its data (CS_RequestRoleData)
     void RoleList(GameClientNet client, tEvent request, tEvent resp)

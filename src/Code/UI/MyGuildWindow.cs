@@ -39,7 +39,7 @@ public class MyGuildWindow : tWindow
         InitParams();
         InitPageButtonInfo();
 
-        if( param.GetType() == typeof( int ) )
+        if( param != null && param.GetType() == typeof( int ) )
         {
             int targetPage = (int)param;
             if( targetPage > 0 )

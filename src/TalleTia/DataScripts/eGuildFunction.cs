@@ -1,6 +1,6 @@
 public enum eGuildFunction
 {
-	eShop,
+	eShop = 6200,
 	eSkill,
 	ePrivateDonate,
 	eFrangmentDonate,

@@ -536,10 +536,11 @@ public class tWindow : CEvent
     }
 
     // 播放物体上的 TweenScale, 正向播放完调 openCallBack, 反向播放完调 closeCallBack
+    // 反向播放时只给了一个回调 (CreatGuildWindow), 它就是反向播放完的回调
     public void PlayTweenScaleAnim(string name, bool bForward = true, EventDelegate.Callback openCallBack = null, EventDelegate.Callback closeCallBack = null)
     {
         GameObject obj = GetSub(name);
-        PlayTween(obj == null ? null : obj.GetComponent<TweenScale>(), bForward, bForward ? openCallBack : closeCallBack);
+        PlayTween(obj == null ? null : obj.GetComponent<TweenScale>(), bForward, bForward || closeCallBack == null ? openCallBack : closeCallBack);
     }
 
     public void PlayTweenAlphaAnim(string name, bool bForward = true, EventDelegate.Callback openCallBack = null, EventDelegate.Callback closeCallBack = null)
