@@ -27,6 +27,11 @@ namespace Logic
             return evt;
         }
 
+        public override bool IsPool()
+        {
+            return true;
+        }
+
         public override void FreeEvent(tEvent evt)
         {
             base.FreeEvent(evt);

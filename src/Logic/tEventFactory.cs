@@ -27,6 +27,12 @@ namespace Logic
             return evt;
         }
 
+        // 用完的事件是否还回池中再用 (DefineEventPoolFactory); 不是的每次新建
+        public virtual bool IsPool()
+        {
+            return false;
+        }
+
         public virtual void FreeEvent(tEvent evt)
         {
             evt.InitData();

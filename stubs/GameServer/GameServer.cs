@@ -17,9 +17,12 @@ public partial class GameServer
     // told of a client whose connection closed (`+=` a job's function)
     public delegate void ClientFunction(GameClientNet client);
     public ClientFunction mClientClosedFunction = null;
+    // what goes on with the server's time (the fights), each Process
+    public delegate void ProcessFunction(float secondTime);
 
     public EventCenter mEventCenter = new EventCenter();
     public LoginServer mLoginServer = null;
+    public ProcessFunction mProcessFunction = null;
 
     Dictionary<string, AnswerFunction> mAnswerMap = new Dictionary<string, AnswerFunction>();
     Dictionary<string, EventFunction> mEventMap = new Dictionary<string, EventFunction>();
@@ -49,6 +52,8 @@ public partial class GameServer
         RegisterMailServer();
         RegisterShopServer();
         RegisterGuildServer();
+        RegisterBattleServer();
+        RegisterStageServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -61,6 +66,8 @@ public partial class GameServer
     partial void RegisterMailServer();
     partial void RegisterShopServer();
     partial void RegisterGuildServer();
+    partial void RegisterBattleServer();
+    partial void RegisterStageServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
@@ -87,8 +94,14 @@ public partial class GameServer
         mAnswerMap[requestName] = answer;
     }
 
+    // as with the answers, a second function registered for an event runs after the first (the town's walking, a fight's)
     public void RegisterEvent(string eventName, EventFunction function)
     {
+        EventFunction first;
+        if (mEventMap.TryGetValue(eventName, out first))
+        {
+            function = first + function;
+        }
         mEventMap[eventName] = function;
     }
 
@@ -162,6 +175,10 @@ public partial class GameServer
                     mClientClosedFunction(client);
                 }
             }
+        }
+        if (mProcessFunction != null)
+        {
+            mProcessFunction(secondTime);
         }
     }
 

@@ -190,7 +190,7 @@ public class LoginServer
     // the layouts of the scene's object table (SC_CreateActive) and drop table (SC_DropItems): names, then types
     public const string OBJECT_TABLE_FIELD = "ID\tTEAM_ID\tIS_LEADER\tTEAM_TYPE\tDBID\tNAME\tGENDER\tTYPE\tCONFIG\tMOVE_SPEED\tMAX_HP\tHP\tLEVEL\tX\tY\tDIR\tW\tZ\tDATA\tENEMY\tCAMP\tFOLLOW_ID\tCARRIER_ID\tAREA_ID\n"
         + "INT\tINT\tBOOL\tINT\tINT\tSTRING\tINT\tINT\tINT\tFLOAT\tINT\tINT\tINT\tFLOAT\tFLOAT\tFLOAT\tINT\tINT\tNICEDATA\tINT\tINT\tINT\tINT\tINT\n";
-    const string DROP_TABLE_FIELD = "ID\tRES_TYPE\tITEM_ID\tITEM_NUM\nINT\tINT\tINT\tINT\n";
+    public const string DROP_TABLE_FIELD = "ID\tRES_TYPE\tITEM_ID\tITEM_NUM\nINT\tINT\tINT\tINT\n";
 
     DataBuffer _FieldData(string fieldText)
     {

@@ -371,10 +371,7 @@ public class RoleServer
 
         int objectID = ++mLastObjectID;
         role.mObjectID = objectID;
-        tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
-        teleport.set("SCENE_INDEX", TOWN_SCENE_INDEX);
-        teleport.set("THREAD_CODE", TOWN_THREAD_CODE);
-        client.mAfterAnswerList.Add(teleport);
+        client.mAfterAnswerList.Add(TownTeleport());
 
         tEvent character = mServer.mEventCenter.StartDefaultEvent("SC_CreateMainCharacter");
         character.set("ID", objectID);
@@ -385,16 +382,35 @@ public class RoleServer
         character.set("LEVEL", role.mLevel);
         character.set("MAX_HP", role.mMaxHp);
         character.set("HP", role.mMaxHp);
-        NiceData attribute = new NiceData();
-        attribute.set(CHAR_ATTR_INDEX.ATTR_MAX_HP.ToString(), role.mMaxHp);
-        attribute.set("HP", role.mMaxHp);
+        character.set("CAMP", BattleServer.ROLE_CAMP);
+        NiceData attribute = mServer.mBattleServer.RoleFightData(role);
         attribute.set("OCCUPATION", role.mProfession);
         character.set("DATA", attribute);
         client.mAfterAnswerList.Add(character);
 
+        client.mAfterAnswerList.Add(TownActive(role));
+    }
+
+    // the role's client goes back to the town (from a fight): the scene, then the role in it
+    public void EnterTown(GameClientNet client, ServerRole role)
+    {
+        client.mAfterAnswerList.Add(TownTeleport());
+        client.mAfterAnswerList.Add(TownActive(role));
+    }
+
+    tEvent TownTeleport()
+    {
+        tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
+        teleport.set("SCENE_INDEX", TOWN_SCENE_INDEX);
+        teleport.set("THREAD_CODE", TOWN_THREAD_CODE);
+        return teleport;
+    }
+
+    tEvent TownActive(ServerRole role)
+    {
         tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
-        active.set("PLAYER_ID", objectID);
+        active.set("PLAYER_ID", role.mObjectID);
         active.set("PLAYER_MAXHP", role.mMaxHp);
-        client.mAfterAnswerList.Add(active);
+        return active;
     }
 }

@@ -54,7 +54,7 @@ public class TownSceneServer
 
     // the role's character stands where the role stood and walks at its speed; it sees the others in the town, and
     // they see it
-    void EnterTown(GameClientNet client, tEvent request, tEvent resp)
+    public void EnterTown(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         if ((int)resp["RESULT"] != (int)ERROR_CODE.ERROR_NONE || role == null)

@@ -90,12 +90,12 @@ public class SkeletonAnimation : SkeletonRenderer
         }
     }
 
+    // a skeleton that the code names no animation plays the one its art gives it, which the views lack: a blank of no time
     public override void Reset()
     {
         base.Reset();
         mState = new Spine.AnimationState();
-        if (!string.IsNullOrEmpty(mAnimationName))
-            mState.SetAnimation(0, FindAnimation(mAnimationName), loop);
+        mState.SetAnimation(0, FindAnimation(mAnimationName ?? string.Empty), loop);
     }
 
     // an animation the (empty) skeleton data lacks plays for no time

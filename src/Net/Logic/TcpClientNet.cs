@@ -219,7 +219,11 @@ namespace Logic
                 return true;
             }
             bool result = evt.DoEvent();
-            evt.Free();
+            // 池里的事件还回去再用; 每次新建的留给还拿着它的代码 (结算事件等慢放完才打开结算窗口)
+            if (evt.GetEventFactory() == null || evt.GetEventFactory().IsPool())
+            {
+                evt.Free();
+            }
             return result;
         }
 

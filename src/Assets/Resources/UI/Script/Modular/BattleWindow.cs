@@ -25,6 +25,8 @@ public class BattleWindow : tWindow
         mCountDownTitle = string.Empty;
         SetVisible(false, "monster_info", "alert_text", "pnpc_hp_info");
         mScenarioUI.OnOpen();
+        // 战斗操作: 摇杆, 攻击, 技能, 角色血量
+        UI.OpenWindow("CommonBattleWindow");
     }
 
     public override void OnClose()
@@ -32,6 +34,7 @@ public class BattleWindow : tWindow
         StopCountDownTimer();
         mScenarioUI.Release();
         mBufferDesList.Clear();
+        UI.CloseWindow("CommonBattleWindow");
     }
 
     // 目标怪物进入屏幕外时, 在屏幕边缘显示指向它的箭头

@@ -19,28 +19,18 @@ public class FightDamage
         }
 
         // 命中
-        if (!skillPart.mNoMiss)
+        if (!skillPart.mNoMiss && IsMiss(attacker.mRandom, AttrOf(attacker), AttrOf(suffer)))
         {
-            int hitRate = Mathf.Clamp(100 + attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_HIT) - suffer.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_MISS), 10, 100);
-            if (Rand100(attacker) >= hitRate)
-            {
-                damage.mIsMiss = true;
-                return damage;
-            }
+            damage.mIsMiss = true;
+            return damage;
         }
 
         // 爆头: 修改器累计触发几率
         AffectAlters(attacker, suffer, skill, skillPart, damage, eAlterAffectType.eBeforeHit, attackHint);
-        damage.mIsHeadKill = damage.mTotalDamage > 0 && Rand100(attacker) < damage.mTotalDamage;
+        damage.mIsHeadKill = damage.mTotalDamage > 0 && Rand100(attacker.mRandom) < damage.mTotalDamage;
         damage.mTotalDamage = 0;
 
-        // 部件每次打击的伤害: 百分比和固定值都是技能等级的二次式
-        int level = Mathf.Max(1, skill.mSkillLevel);
-        float damagePercent = (float)skillPart.mConfig["DAMAGE_PERCENT_1"] * level * level
-            + (float)skillPart.mConfig["DAMAGE_PERCENT_2"] * level + (float)skillPart.mConfig["DAMAGE_PERCENT_3"];
-        float damageFixed = (float)skillPart.mConfig["DAMAGE_FIXED_1"] * level * level
-            + (float)skillPart.mConfig["DAMAGE_FIXED_2"] * level + (float)skillPart.mConfig["DAMAGE_FIXED_3"];
-        float value = attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT) * damagePercent * 0.01f + damageFixed;
+        float value = PartValue(skillPart.mConfig, skill.mSkillLevel, attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT));
         foreach (AffectBuffer buffer in attacker.mAffectList)
         {
             SkillDamageAlter alter = buffer as SkillDamageAlter;
@@ -49,19 +39,13 @@ public class FightDamage
                 value = alter.GetAffectedDamageValue(value);
             }
         }
-        value += attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_IGNORE_DEF_ATT);
-        value -= Mathf.Max(0, suffer.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_DEF) - attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_PENETRATE));
-        value = Mathf.Max(1f, value);
+        value = DefendedValue(value, AttrOf(attacker), AttrOf(suffer));
 
         // 暴击
-        if (!skillPart.mNoCritical)
+        if (!skillPart.mNoCritical && IsCritical(attacker.mRandom, AttrOf(attacker), AttrOf(suffer)))
         {
-            int critRate = attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_CRIT) - suffer.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_CRIT_IMMUNITY);
-            if (critRate > 0 && Rand100(attacker) < critRate)
-            {
-                damage.mIsCritical = true;
-                value *= 1.5f + attacker.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_CRIT_PERCENT) * 0.01f;
-            }
+            damage.mIsCritical = true;
+            value *= CriticalScale(AttrOf(attacker));
         }
 
         damage.mOriginTotalDamage = (int)value;
@@ -110,8 +94,72 @@ public class FightDamage
         }
     }
 
-    static private int Rand100(ActiveObject attacker)
+    /// <summary>
+    /// 没有增益和护盾时一次打击的伤害, 0 为未命中: 服务器按同一规则结算客户端发来的打击 (攻击者当时的随机数种子随伤害发来),
+    /// 属性按 CHAR_ATTR_INDEX 取
+    /// </summary>
+    static public int PlainDamage(DataTable.DataRecord attackerAttr, DataTable.DataRecord sufferAttr, DataTable.DataRecord partConfig,
+        int skillLevel, SimpleRNG.SimpleRNGCore random)
     {
-        return (int)(attacker.mRandom.GetUint() % 100);
+        if (!(bool)partConfig["NO_MISS"] && IsMiss(random, attackerAttr, sufferAttr))
+        {
+            return 0;
+        }
+        float value = DefendedValue(PartValue(partConfig, skillLevel, Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_ATT)), attackerAttr, sufferAttr);
+        if (!(bool)partConfig["NO_CRITICAL"] && IsCritical(random, attackerAttr, sufferAttr))
+        {
+            value *= CriticalScale(attackerAttr);
+        }
+        return (int)value;
+    }
+
+    // 部件每次打击的伤害: 百分比和固定值都是技能等级的二次式
+    static private float PartValue(DataTable.DataRecord partConfig, int skillLevel, int attack)
+    {
+        int level = Mathf.Max(1, skillLevel);
+        float damagePercent = (float)partConfig["DAMAGE_PERCENT_1"] * level * level
+            + (float)partConfig["DAMAGE_PERCENT_2"] * level + (float)partConfig["DAMAGE_PERCENT_3"];
+        float damageFixed = (float)partConfig["DAMAGE_FIXED_1"] * level * level
+            + (float)partConfig["DAMAGE_FIXED_2"] * level + (float)partConfig["DAMAGE_FIXED_3"];
+        return attack * damagePercent * 0.01f + damageFixed;
+    }
+
+    static private bool IsMiss(SimpleRNG.SimpleRNGCore random, DataTable.DataRecord attackerAttr, DataTable.DataRecord sufferAttr)
+    {
+        int hitRate = Mathf.Clamp(100 + Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_HIT) - Attr(sufferAttr, CHAR_ATTR_INDEX.ATTR_MISS), 10, 100);
+        return Rand100(random) >= hitRate;
+    }
+
+    static private float DefendedValue(float value, DataTable.DataRecord attackerAttr, DataTable.DataRecord sufferAttr)
+    {
+        value += Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_IGNORE_DEF_ATT);
+        value -= Mathf.Max(0, Attr(sufferAttr, CHAR_ATTR_INDEX.ATTR_DEF) - Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_PENETRATE));
+        return Mathf.Max(1f, value);
+    }
+
+    static private bool IsCritical(SimpleRNG.SimpleRNGCore random, DataTable.DataRecord attackerAttr, DataTable.DataRecord sufferAttr)
+    {
+        int critRate = Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_CRIT) - Attr(sufferAttr, CHAR_ATTR_INDEX.ATTR_CRIT_IMMUNITY);
+        return critRate > 0 && Rand100(random) < critRate;
+    }
+
+    static private float CriticalScale(DataTable.DataRecord attackerAttr)
+    {
+        return 1.5f + Attr(attackerAttr, CHAR_ATTR_INDEX.ATTR_CRIT_PERCENT) * 0.01f;
+    }
+
+    static private DataTable.DataRecord AttrOf(ActiveObject obj)
+    {
+        return obj.mAttributeData == null ? null : obj.mAttributeData.mBaseAttr;
+    }
+
+    static private int Attr(DataTable.DataRecord attr, CHAR_ATTR_INDEX index)
+    {
+        return attr == null ? 0 : (int)attr[(int)index];
+    }
+
+    static private int Rand100(SimpleRNG.SimpleRNGCore random)
+    {
+        return (int)(random.GetUint() % 100);
     }
 }

@@ -1,0 +1,610 @@
+// Stands in for the game server's fights: the scene a role fights in (ServerScene), its monsters made from their MonsterConfig
+// rows wave by wave (SC_CreateActive, SC_WavesStart), their AI (each walks up to the role, SC_ActiveMove, and uses its
+// ATTACK_SKILL on it, SC_UseSkill), the hits that the client reports (CS_SkillDamage, CS_ApplySkillDamage) weighed by the
+// game's own damage rule (FightDamage.PlainDamage) and told back (SC_DamageHp, SC_NotifyDead), the drops of the dead
+// (SC_DropItems), the role's death and relive (SC_NotifyOpenReliveWindow, CS_RequestBattleRelive) and the time limit; the
+// scene's owner (a stage, ...) settles it
+using System;
+using System.Collections.Generic;
+using DataTable;
+using Logic;
+
+public partial class GameServer
+{
+    public BattleServer mBattleServer = null;
+
+    partial void RegisterBattleServer()
+    {
+        mBattleServer = new BattleServer(this);
+    }
+}
+
+public partial class ServerRole
+{
+    // the fight it is in, null in the town
+    public ServerScene mScene;
+}
+
+// an object of a fight: the role or a monster, with its attributes (the CHAR_ATTR_INDEX columns) and where it stands
+public class ServerObject
+{
+    public int mID;
+    public OBJECT_TYPE mType;
+    public int mConfigIndex;
+    public DataRecord mConfig;
+    public DataRecord mAttr;
+    public int mHp;
+    public int mMaxHp;
+    public float mX;
+    public float mY;
+    public float mMoveSpeed;
+    // the monster AI: where it walks to, the seconds until it may attack again, the seconds its attack still takes
+    public float mTargetX;
+    public float mAttackWait;
+    public float mBusyTime;
+    public SimpleRNG.SimpleRNGCore mRandom = new SimpleRNG.SimpleRNGCore();
+
+    public bool IsDead()
+    {
+        return mHp <= 0;
+    }
+}
+
+// a fight of one role; its owner gives the monsters of each wave and settles it (mSettle: won, time over)
+public class ServerScene
+{
+    public delegate void SettleFunction(ServerScene scene, bool bWin, bool bTimeOver);
+
+    public GameServer mServer;
+    public ServerRole mRole;
+    public int mSceneIndex;
+    public DataRecord mConfig;
+    public ServerObject mPlayer;
+    public Dictionary<int, ServerObject> mObjectMap = new Dictionary<int, ServerObject>();
+    // the MonsterConfig rows of each wave, and the wave now fought (1 ..)
+    public List<int[]> mWaveList = new List<int[]>();
+    public int mWave;
+    public float mTime;
+    public int mKilled;
+    // what the dead dropped, for the settlement: RES_TYPE, ITEM_ID, ITEM_NUM
+    public List<int[]> mDropList = new List<int[]>();
+    // the kills that win the fight (SceneConfig's TOTAL_MONSTER, 0: all of all waves), of its TARGET_MONID (0: any monster)
+    public int mTotalMonster;
+    public int mTargetMonster;
+    public bool mbOver;
+    // the seconds the role's relive is still offered, 0: none offered
+    public float mReliveWait;
+    public SettleFunction mSettle;
+    public int mLastObjectID;
+    public ulong mLastSkillID;
+}
+
+public class BattleServer
+{
+    // the camps: the role's (as the client's Character sets it) and the monsters'
+    public const int ROLE_CAMP = 1000;
+    public const int MONSTER_CAMP = 2000;
+    // the seconds a fight waits after the scene is loaded before its monsters act, between a monster's attacks, that an
+    // attack holds the monster, and that the role's relive is offered
+    public const float START_WAIT = 2f;
+    public const float ATTACK_INTERVAL = 2.5f;
+    public const float ATTACK_TIME = 1f;
+    public const int RELIVE_WAIT = 10;
+    // where the role and the monsters stand at the start, and the monsters' spacing
+    public const float ROLE_START_X = 0f;
+    public const float MONSTER_START_X = 600f;
+    public const float MONSTER_SPACE = 150f;
+    // the ids the objects of a fight take, above the roles' own
+    const int FIRST_OBJECT_ID = 100000;
+
+    GameServer mServer;
+    List<ServerScene> mSceneList = new List<ServerScene>();
+    NiceTable mAttrTable = new NiceTable();
+
+    public BattleServer(GameServer server)
+    {
+        mServer = server;
+        for (int col = 0; col < (int)CHAR_ATTR_INDEX.ATTR_MAX_NUMBER; ++col)
+        {
+            string name = Enum.IsDefined(typeof(CHAR_ATTR_INDEX), col) ? ((CHAR_ATTR_INDEX)col).ToString() : "ATTR_" + col.ToString();
+            mAttrTable.SetField(name, col == (int)CHAR_ATTR_INDEX.ATTR_JUMP ? FIELD_TYPE.FIELD_FLOAT : FIELD_TYPE.FIELD_INT, col);
+        }
+        // the events of the fight that the client reads (and sends) by number
+        foreach (string name in new string[] { "CS_SkillDamage", "CS_ApplySkillDamage", "CS_RequestUseKill", "CS_ActiveMove",
+            "CS_SyncPosition", "SC_DamageHp", "SC_ActiveMove", "SC_UseSkill", "SC_DropItems" })
+        {
+            server.mEventCenter.RegisterEvent(name, new DefineFactory<tArrayDataNetEvent>());
+        }
+        server.RegisterEvent("CS_SkillDamage", SkillDamage);
+        server.RegisterEvent("CS_ApplySkillDamage", ApplySkillDamage);
+        server.RegisterEvent("CS_ActiveMove", ActiveMove);
+        server.RegisterEvent("CS_SyncPosition", SyncPosition);
+        server.RegisterEvent("CS_RequestUseKill", UseSkill);
+        server.RegisterEvent("CS_RequestBattleRelive", BattleRelive);
+        server.mProcessFunction += Process;
+    }
+
+    // a role's attributes: its CharBase row's CHAR_ATTR_INDEX fields, its life the server's
+    public DataRecord RoleAttr(ServerRole role)
+    {
+        DataRecord attr = ConfigAttr(DataCenter.mCharBase.GetRecord(role.mProfession));
+        attr.set((int)CHAR_ATTR_INDEX.ATTR_MAX_HP, role.mMaxHp);
+        return attr;
+    }
+
+    // what the role's character takes when it is made (SC_CreateMainCharacter's DATA): its attributes and life, its attack and
+    // jump attack skills (CharBase's ATTACK_SKILL, JUMP_SKILL)
+    public NiceData RoleFightData(ServerRole role)
+    {
+        NiceData data = AttrData(RoleAttr(role), role.mMaxHp);
+        DataRecord config = DataCenter.mCharBase.GetRecord(role.mProfession);
+        data.set("ATTACK_SKILL", config == null ? 0 : (int)config["ATTACK_SKILL"]);
+        data.set("ATTACK_JUM_SKILL", config == null ? 0 : (int)config["JUMP_SKILL"]);
+        return data;
+    }
+
+    // the CHAR_ATTR_INDEX fields of a config row (MonsterConfig, CharBase) as the attribute record
+    public DataRecord ConfigAttr(DataRecord config)
+    {
+        DataRecord attr = new DataRecord(mAttrTable);
+        for (int col = 0; col < mAttrTable.GetField().Count(); ++col)
+        {
+            object value = config == null ? null : config.getObject(mAttrTable.GetField().GetField(col).mName);
+            attr.set(col, value ?? 0);
+        }
+        return attr;
+    }
+
+    // the attributes as the client's objects take them (BaseAttributeData.UpdateAttributeData), by name
+    public NiceData AttrData(DataRecord attr, int hp)
+    {
+        NiceData data = new NiceData();
+        for (int col = 0; col < mAttrTable.GetField().Count(); ++col)
+        {
+            data.set(mAttrTable.GetField().GetField(col).mName, attr.getObject(col));
+        }
+        data.set("HP", hp);
+        return data;
+    }
+
+    // the role starts a fight in that scene (SceneConfig row), its monsters in waves, once its client has been told to load the
+    // scene (SC_SceneTeleport, after the answer that starts the fight)
+    public ServerScene StartScene(ServerRole role, int sceneIndex, List<int[]> waveList, ServerScene.SettleFunction settle)
+    {
+        EndScene(role);
+        ServerScene scene = new ServerScene();
+        scene.mServer = mServer;
+        scene.mRole = role;
+        scene.mSceneIndex = sceneIndex;
+        scene.mConfig = DataCenter.mSceneConfig.GetRecord(sceneIndex);
+        scene.mWaveList = waveList;
+        scene.mTotalMonster = (int)scene.mConfig["TOTAL_MONSTER"];
+        scene.mTargetMonster = (int)scene.mConfig["TARGET_MONID"];
+        scene.mSettle = settle;
+        scene.mTime = -START_WAIT;
+
+        ServerObject player = new ServerObject();
+        player.mID = role.mObjectID;
+        player.mType = OBJECT_TYPE.eCHARACTER;
+        player.mConfigIndex = role.mProfession;
+        player.mConfig = DataCenter.mCharBase.GetRecord(role.mProfession);
+        player.mAttr = RoleAttr(role);
+        player.mMaxHp = role.mMaxHp;
+        player.mHp = role.mMaxHp;
+        player.mX = ROLE_START_X;
+        scene.mPlayer = player;
+        scene.mObjectMap[player.mID] = player;
+        role.mScene = scene;
+        mSceneList.Add(scene);
+        return scene;
+    }
+
+    // once the client loads the scene: the waves (SC_TotaWaves), the first, the fight's state (SC_StageState: the waves begun,
+    // the seconds left of TIME_LIMIT)
+    void BeginScene(ServerScene scene)
+    {
+        tEvent waves = mServer.mEventCenter.StartDefaultEvent("SC_TotaWaves");
+        waves.set("WAVES", scene.mWaveList.Count);
+        mServer.mRoleServer.Send(scene.mRole, waves);
+        NextWave(scene);
+        tEvent state = mServer.mEventCenter.StartDefaultEvent("SC_StageState");
+        state.set("STARTED_WAVES", scene.mWave);
+        state.set("REMAIN_TIME", (int)scene.mConfig["TIME_LIMIT"]);
+        mServer.mRoleServer.Send(scene.mRole, state);
+    }
+
+    // the role leaves its fight (back to the town, or into another)
+    public void EndScene(ServerRole role)
+    {
+        if (role.mScene != null)
+        {
+            mSceneList.Remove(role.mScene);
+            role.mScene = null;
+        }
+    }
+
+    // the next wave's monsters, in a row before the role; the client gets them, the player with the first (SC_CreateActive)
+    void NextWave(ServerScene scene)
+    {
+        int[] monsters = scene.mWaveList[scene.mWave];
+        ++scene.mWave;
+        NiceTable objectTable = new NiceTable();
+        objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
+        for (int i = 0; i < monsters.Length; ++i)
+        {
+            ServerObject monster = NewMonster(scene, monsters[i], scene.mPlayer.mX + MONSTER_START_X + MONSTER_SPACE * i);
+            DataRecord record = objectTable.CreateRecord(monster.mID);
+            record.set("NAME", (string)monster.mConfig["NAME"]);
+            record.set("TYPE", (int)monster.mType);
+            record.set("CONFIG", monster.mConfigIndex);
+            record.set("MOVE_SPEED", monster.mMoveSpeed);
+            record.set("MAX_HP", monster.mMaxHp);
+            record.set("HP", monster.mHp);
+            record.set("LEVEL", 1);
+            record.set("X", monster.mX);
+            record.set("Y", monster.mY);
+            record.set("DIR", monster.mX > scene.mPlayer.mX ? -1f : 1f);
+            record.set("W", (int)monster.mRandom.W);
+            record.set("Z", (int)monster.mRandom.Z);
+            record.set("DATA", AttrData(monster.mAttr, monster.mHp));
+            record.set("CAMP", MONSTER_CAMP);
+        }
+        DataBuffer objects = new DataBuffer(1024);
+        objectTable.serialize(ref objects);
+
+        tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
+        active.set("OBJECT_LIST", objects);
+        active.set("OBJECT_COUNT", monsters.Length);
+        active.set("IS_TREASURE", false);
+        if (scene.mWave == 1)
+        {
+            active.set("PLAYER_ID", scene.mPlayer.mID);
+            active.set("PLAYER_MAXHP", scene.mPlayer.mMaxHp);
+            active.set("QUALIFIED", true);
+            active.set("X", scene.mPlayer.mX);
+            active.set("Y", scene.mPlayer.mY);
+            active.set("W", (int)scene.mPlayer.mRandom.W);
+            active.set("Z", (int)scene.mPlayer.mRandom.Z);
+        }
+        active.set("RAND_SEED", ((ulong)scene.mPlayer.mRandom.W << 32) | scene.mPlayer.mRandom.Z);
+        mServer.mRoleServer.Send(scene.mRole, active);
+
+        tEvent wave = mServer.mEventCenter.StartDefaultEvent("SC_WavesStart");
+        wave.set("WAVE", scene.mWave);
+        mServer.mRoleServer.Send(scene.mRole, wave);
+    }
+
+    ServerObject NewMonster(ServerScene scene, int configIndex, float x)
+    {
+        ServerObject monster = new ServerObject();
+        monster.mID = FIRST_OBJECT_ID + ++scene.mLastObjectID;
+        monster.mConfigIndex = configIndex;
+        monster.mConfig = DataCenter.mMonsterConfigTable.GetRecord(configIndex);
+        monster.mType = configIndex == (int)scene.mConfig["BOSS_CONFIG"] ? OBJECT_TYPE.eMONSTER_BOSS : OBJECT_TYPE.eMONSTER;
+        monster.mAttr = ConfigAttr(monster.mConfig);
+        monster.mMaxHp = (int)monster.mConfig["ATTR_MAX_HP"];
+        monster.mHp = monster.mMaxHp;
+        monster.mMoveSpeed = (int)monster.mConfig["ATTR_MOVE_SPEED"];
+        monster.mX = x;
+        monster.mTargetX = x;
+        monster.mRandom.SetSeed((uint)monster.mID, (uint)configIndex);
+        scene.mObjectMap[monster.mID] = monster;
+        return monster;
+    }
+
+    // the fights go on: the time limit, the offered relive, the monsters' AI
+    void Process(float secondTime)
+    {
+        foreach (ServerScene scene in mSceneList.ToArray())
+        {
+            if (scene.mbOver)
+            {
+                continue;
+            }
+            if (scene.mWave == 0)
+            {
+                BeginScene(scene);
+                continue;
+            }
+            if (scene.mReliveWait > 0f)
+            {
+                scene.mReliveWait -= secondTime;
+                if (scene.mReliveWait <= 0f)
+                {
+                    Settle(scene, false, false);
+                }
+                continue;
+            }
+            scene.mTime += secondTime;
+            int timeLimit = (int)scene.mConfig["TIME_LIMIT"];
+            if (timeLimit > 0 && scene.mTime >= timeLimit)
+            {
+                Settle(scene, false, true);
+                continue;
+            }
+            if (scene.mTime < 0f || scene.mPlayer.IsDead())
+            {
+                continue;
+            }
+            foreach (ServerObject monster in scene.mObjectMap.Values)
+            {
+                if (monster != scene.mPlayer && !monster.IsDead())
+                {
+                    Think(scene, monster, secondTime);
+                }
+            }
+        }
+    }
+
+    // a monster within its ATTACK_RANGE of the role attacks it when it may, else walks up to it
+    void Think(ServerScene scene, ServerObject monster, float secondTime)
+    {
+        monster.mAttackWait -= secondTime;
+        if (monster.mBusyTime > 0f)
+        {
+            monster.mBusyTime -= secondTime;
+            return;
+        }
+        float range = (int)monster.mConfig["ATTACK_RANGE"];
+        float distance = scene.mPlayer.mX - monster.mX;
+        if (Math.Abs(distance) <= range)
+        {
+            if (monster.mAttackWait <= 0f)
+            {
+                Attack(scene, monster);
+            }
+            return;
+        }
+        float targetX = scene.mPlayer.mX - Math.Sign(distance) * range * 0.8f;
+        if (Math.Abs(targetX - monster.mTargetX) > range * 0.5f)
+        {
+            monster.mTargetX = targetX;
+            tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
+            move.set("ID", monster.mID);
+            move.set("X", monster.mX);
+            move.set("Y", monster.mY);
+            move.set("PATH", 0);
+            move.set("DEST_X", targetX);
+            move.set("DEST_Y", monster.mY);
+            move.set("DEST_SPEED", monster.mMoveSpeed);
+            move.set("DEST_DIR", targetX > monster.mX ? 1 : -1);
+            move.set("ANIM", string.Empty);
+            move.set("STOP", false);
+            mServer.mRoleServer.Send(scene.mRole, move);
+        }
+        float step = monster.mMoveSpeed * secondTime;
+        monster.mX = Math.Abs(monster.mTargetX - monster.mX) <= step ? monster.mTargetX : monster.mX + Math.Sign(monster.mTargetX - monster.mX) * step;
+    }
+
+    // the monster uses its ATTACK_SKILL on the role; the client reports the hits (SC_UseSkill: 0 ID, 1 SKILL, 2 facing right,
+    // 4 TARGET, 6 7 where, 9 the skill's id, 10 the damage reported, 13 its level)
+    void Attack(ServerScene scene, ServerObject monster)
+    {
+        monster.mAttackWait = ATTACK_INTERVAL;
+        monster.mBusyTime = ATTACK_TIME;
+        tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
+        use.set(0, monster.mID);
+        use.set(1, (int)monster.mConfig["ATTACK_SKILL"]);
+        use.set(2, scene.mPlayer.mX > monster.mX);
+        use.set(4, scene.mPlayer.mID);
+        use.set(6, monster.mX);
+        use.set(7, monster.mY);
+        use.set(9, ++scene.mLastSkillID);
+        use.set(10, true);
+        use.set(13, 1);
+        mServer.mRoleServer.Send(scene.mRole, use);
+    }
+
+    // the role moves (CS_ActiveMove: 0 ID, 1 2 where it stands), stops or turns (CS_SyncPosition: 0 ID, 1 2), uses a skill
+    // (CS_RequestUseKill: 0 ID, 6 7)
+    void ActiveMove(GameClientNet client, tEvent evt)
+    {
+        MoveTo(client, evt, 1, 2);
+    }
+
+    void SyncPosition(GameClientNet client, tEvent evt)
+    {
+        MoveTo(client, evt, 1, 2);
+    }
+
+    void UseSkill(GameClientNet client, tEvent evt)
+    {
+        MoveTo(client, evt, 6, 7);
+    }
+
+    void MoveTo(GameClientNet client, tEvent evt, int xIndex, int yIndex)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role != null && role.mScene != null && (int)evt.get(0) == role.mScene.mPlayer.mID)
+        {
+            role.mScene.mPlayer.mX = (float)evt.get(xIndex);
+            role.mScene.mPlayer.mY = (float)evt.get(yIndex);
+        }
+    }
+
+    // one hit (CS_SkillDamage), or the hits of one stroke (CS_ApplySkillDamage: a hit each)
+    void SkillDamage(GameClientNet client, tEvent evt)
+    {
+        Hit(client, evt.getData());
+    }
+
+    void ApplySkillDamage(GameClientNet client, tEvent evt)
+    {
+        for (int i = 0; i < evt.getData().Count(); ++i)
+        {
+            tNiceData hit = evt.getData().getObject(i) as tNiceData;
+            if (hit != null)
+            {
+                Hit(client, hit);
+            }
+        }
+    }
+
+    // the hit of an object's skill part (SKILL_ID's SKILL_PARTS, SKILL_MODE the part's place) on another, weighed by the damage
+    // rule from the attacker's random seeds of the hit (RAND_1, RAND_2); the hit one's life is told to the client (SC_DamageHp)
+    void Hit(GameClientNet client, tNiceData hit)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        ServerScene scene = role == null ? null : role.mScene;
+        if (scene == null || scene.mbOver)
+        {
+            return;
+        }
+        ServerObject attacker;
+        ServerObject target;
+        scene.mObjectMap.TryGetValue((int)hit.get((int)EQUIP_DAMAGE_FIELD.SKILL_OBJECT_ID), out attacker);
+        scene.mObjectMap.TryGetValue((int)hit.get((int)EQUIP_DAMAGE_FIELD.HIT_OBJECT_ID), out target);
+        DataRecord part = SkillPartConfig((int)hit.get((int)EQUIP_DAMAGE_FIELD.SKILL_ID), (int)hit.get((int)EQUIP_DAMAGE_FIELD.SKILL_MODE));
+        if (attacker == null || target == null || part == null || attacker.IsDead() || target.IsDead())
+        {
+            return;
+        }
+        SimpleRNG.SimpleRNGCore random = new SimpleRNG.SimpleRNGCore();
+        random.SetSeed((uint)(int)hit.get((int)EQUIP_DAMAGE_FIELD.RAND_1), (uint)(int)hit.get((int)EQUIP_DAMAGE_FIELD.RAND_2));
+        int damage = FightDamage.PlainDamage(attacker.mAttr, target.mAttr, part, 1, random);
+        target.mHp = Math.Max(0, target.mHp - damage);
+
+        tEvent damageHp = mServer.mEventCenter.StartDefaultEvent("SC_DamageHp");
+        damageHp.set("ID", target.mID);
+        damageHp.set("DAMAGE_HP", 0);
+        damageHp.set("NOW_HP", target.mHp);
+        damageHp.set("MAX_HP", target.mMaxHp);
+        damageHp.set("ATTACKER_ID", attacker.mID);
+        damageHp.set("HIT_NUM", (int)hit.get((int)EQUIP_DAMAGE_FIELD.HIT_COUNT));
+        damageHp.set("SELF_ALTER", 0);
+        damageHp.set("SELF_DAMAGE", 0);
+        damageHp.set("IS_STAGE_END", false);
+        mServer.mRoleServer.Send(role, damageHp);
+        if (target.IsDead())
+        {
+            Dead(scene, target);
+        }
+    }
+
+    // the part of a skill (Skill's SKILL_PARTS) at that place
+    DataRecord SkillPartConfig(int skillIndex, int partPlace)
+    {
+        DataRecord skill = DataCenter.mSkillConfigTable.GetRecord(skillIndex);
+        if (skill == null)
+        {
+            return null;
+        }
+        int[] parts;
+        GameCommon.SplitToInt((string)skill["SKILL_PARTS"], ' ', out parts);
+        return partPlace >= 0 && partPlace < parts.Length ? DataCenter.mSkillPartTable.GetRecord(parts[partPlace]) : null;
+    }
+
+    // the dead: the role is offered its relive; a monster drops its DROP_ID, and the fight is won with as many kills as the
+    // scene's TOTAL_MONSTER of its TARGET_MONID (0: any monster), or with the last of the last wave; the next wave comes with
+    // the last of a wave
+    void Dead(ServerScene scene, ServerObject dead)
+    {
+        tEvent notify = mServer.mEventCenter.StartDefaultEvent("SC_NotifyDead");
+        notify.set("ID", dead.mID);
+        mServer.mRoleServer.Send(scene.mRole, notify);
+        if (dead == scene.mPlayer)
+        {
+            scene.mReliveWait = RELIVE_WAIT;
+            tEvent relive = mServer.mEventCenter.StartDefaultEvent("SC_NotifyOpenReliveWindow");
+            relive.set("OPEN", true);
+            relive.set("WAIT", RELIVE_WAIT);
+            mServer.mRoleServer.Send(scene.mRole, relive);
+            return;
+        }
+        Drop(scene, dead);
+        if (scene.mTargetMonster == 0 || dead.mConfigIndex == scene.mTargetMonster)
+        {
+            ++scene.mKilled;
+        }
+        if (scene.mTotalMonster > 0 && scene.mKilled >= scene.mTotalMonster)
+        {
+            Settle(scene, true, false);
+            return;
+        }
+        foreach (ServerObject obj in scene.mObjectMap.Values)
+        {
+            if (obj != scene.mPlayer && !obj.IsDead())
+            {
+                return;
+            }
+        }
+        if (scene.mWave < scene.mWaveList.Count)
+        {
+            NextWave(scene);
+        }
+        else
+        {
+            Settle(scene, true, false);
+        }
+    }
+
+    // the monster's DROP_TYPE, DROP_ID, DROP_NUM fall where it died (SC_DropItems: X, Y, OBJID, ITEMS) and are kept for the
+    // settlement
+    void Drop(ServerScene scene, ServerObject dead)
+    {
+        int dropType = (int)dead.mConfig["DROP_TYPE"];
+        if (dropType <= 0)
+        {
+            return;
+        }
+        int[] drop = { dropType, (int)dead.mConfig["DROP_ID"], (int)dead.mConfig["DROP_NUM"] };
+        scene.mDropList.Add(drop);
+        NiceTable dropTable = new NiceTable();
+        dropTable.LoadTableFromText(LoginServer.DROP_TABLE_FIELD);
+        DataRecord record = dropTable.CreateRecord(1);
+        record.set("RES_TYPE", drop[0]);
+        record.set("ITEM_ID", drop[1]);
+        record.set("ITEM_NUM", drop[2]);
+        DataBuffer items = new DataBuffer(256);
+        dropTable.serialize(ref items);
+        tEvent dropEvent = mServer.mEventCenter.StartDefaultEvent("SC_DropItems");
+        dropEvent.set("X", dead.mX);
+        dropEvent.set("Y", dead.mY);
+        dropEvent.set("OBJID", dead.mID);
+        dropEvent.set("ITEMS", items);
+        mServer.mRoleServer.Send(scene.mRole, dropEvent);
+    }
+
+    // the dead role takes the offered relive (RELIVE) for GlobalConfig's RELIVE_DIAMOND diamonds and fights on with full life
+    // (SC_NotifyBattlePlayerRelive), or gives up or can't pay (the battle's alert says why) and has lost
+    void BattleRelive(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        ServerScene scene = role == null ? null : role.mScene;
+        if (scene == null || scene.mbOver || scene.mReliveWait <= 0f)
+        {
+            return;
+        }
+        int cost = (int)DataCenter.mGlobalConfig.GetData("RELIVE_DIAMOND", "VALUE");
+        if (!(bool)evt.get("RELIVE") || role.mDiamond < cost)
+        {
+            if ((bool)evt.get("RELIVE"))
+            {
+                tEvent alert = mServer.mEventCenter.StartDefaultEvent("SC_ScriptAlert");
+                alert.set("TEXT", (int)ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND);
+                mServer.mRoleServer.Send(role, alert);
+            }
+            Settle(scene, false, false);
+            return;
+        }
+        role.mDiamond -= cost;
+        mServer.mRoleServer.SendRoleChanged(role);
+        scene.mReliveWait = 0f;
+        scene.mPlayer.mHp = scene.mPlayer.mMaxHp;
+        tEvent relive = mServer.mEventCenter.StartDefaultEvent("SC_NotifyBattlePlayerRelive");
+        relive.set("ID", scene.mPlayer.mID);
+        relive.set("DBID", role.mDBID);
+        relive.set("HP", scene.mPlayer.mHp);
+        relive.set("X", scene.mPlayer.mX);
+        relive.set("Y", scene.mPlayer.mY);
+        mServer.mRoleServer.Send(role, relive);
+    }
+
+    // the fight is over: its owner settles it
+    public void Settle(ServerScene scene, bool bWin, bool bTimeOver)
+    {
+        scene.mbOver = true;
+        scene.mReliveWait = 0f;
+        scene.mSettle(scene, bWin, bTimeOver);
+    }
+}

@@ -1,0 +1,473 @@
+// Stands in for the game server's stages: each role's progress (stars won, counts, chapters' star awards) sent with its data
+// (PLAYER_DATA's STAGE_DATA, STAGE_MAP), entering a stage (CS_RequestEnterStage: refused while it is locked, the level too low,
+// its counts used up or the vitality too little), its fight (BattleServer) with the monsters of its SceneConfig row and its
+// settlement (SC_SceneSettlement: stars, gold, experience and items given to the role), the way back to the town
+// (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets CS_RequestBuySaoDangJuan, extra counts
+// CS_RequestBuyExtraClearCount) and the chapters' star awards (CS_RequestStageChapterStars, CS_RequestMapReward)
+using System;
+using System.Collections.Generic;
+using DataTable;
+using Logic;
+
+public partial class GameServer
+{
+    public StageServer mStageServer = null;
+
+    partial void RegisterStageServer()
+    {
+        mStageServer = new StageServer(this);
+    }
+}
+
+public partial class ServerRole
+{
+    // its stages (RoleStageData.SetStageData): STAGE_INDEX, LAST_ACCESS_COUNT, CLEAR_COUNT, EXTRA_CLEAR_COUNT, BEST_STAR,
+    // FIST_PASS_TIME, ACCEPTED_REWARD, STAR1 .. STAR3; and the chapters whose star awards it took (SetChapterData): ID, AWARD_COUNT
+    // (a bit each award)
+    public NiceTable mStageTable = StageServer.NewTable("STAGE_INDEX:INT LAST_ACCESS_COUNT:INT CLEAR_COUNT:INT EXTRA_CLEAR_COUNT:INT "
+        + "BEST_STAR:INT FIST_PASS_TIME:INT64 ACCEPTED_REWARD:INT STAR1:BOOL STAR2:BOOL STAR3:BOOL");
+    public NiceTable mChapterTable = StageServer.NewTable("ID:INT AWARD_COUNT:INT");
+}
+
+public class StageServer
+{
+    // the counts bought for a stage a day (EnterStageWindow: "5次通关次数")
+    public const int EXTRA_CLEAR_COUNT = 5;
+    // the sweeps of a five-sweep at most
+    public const int SWEEPS = 5;
+
+    GameServer mServer;
+
+    public StageServer(GameServer server)
+    {
+        mServer = server;
+        server.mRoleServer.mPlayerDataFunction += FillPlayerData;
+        server.Register("CS_RequestEnterStage", EnterStage);
+        server.Register("CS_SceneSettlementDone", SettlementDone);
+        server.Register("CS_SceneSettlementDone", server.mTownSceneServer.EnterTown);
+        server.Register("CS_RequestSaoDang", Sweep);
+        server.Register("CS_RequestBuySaoDangJuan", BuySweepTicket);
+        server.Register("CS_RequestBuyExtraClearCount", BuyExtraClearCount);
+        server.Register("CS_RequestStageChapterStars", ChapterStars);
+        server.Register("CS_RequestMapReward", MapReward);
+    }
+
+    // a table of those fields ("NAME:TYPE ..."), the first its key
+    public static NiceTable NewTable(string fields)
+    {
+        NiceTable table = new NiceTable();
+        string[] fieldList = fields.Split(' ');
+        for (int i = 0; i < fieldList.Length; ++i)
+        {
+            string[] nameType = fieldList[i].Split(':');
+            table.SetField(nameType[0], (FIELD_TYPE)Enum.Parse(typeof(FIELD_TYPE), "FIELD_" + nameType[1]), i);
+        }
+        return table;
+    }
+
+    void FillPlayerData(ServerRole role, ArrayNiceData playerData)
+    {
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.STAGE_DATA, role.mStageTable);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.STAGE_MAP, role.mChapterTable);
+    }
+
+    // the role's record of the stage, made when it first needs one
+    DataRecord StageRecord(ServerRole role, int stageIndex)
+    {
+        DataRecord record = role.mStageTable.GetRecord(stageIndex);
+        return record ?? role.mStageTable.CreateRecord(stageIndex);
+    }
+
+    int BestStar(ServerRole role, int stageIndex)
+    {
+        DataRecord record = role.mStageTable.GetRecord(stageIndex);
+        return record == null ? 0 : (int)record["BEST_STAR"];
+    }
+
+    // the times the stage may still be fought today (StageData.GetSurplusCount)
+    int SurplusCount(ServerRole role, DataRecord stage)
+    {
+        DataRecord record = role.mStageTable.GetRecord(stage.getIndex());
+        int extra = record == null ? 0 : (int)record["EXTRA_CLEAR_COUNT"];
+        if ((int)stage["NUM_ACCESS"] > 0)
+        {
+            return Math.Max(0, (int)stage["NUM_ACCESS"] + extra - (record == null ? 0 : (int)record["LAST_ACCESS_COUNT"]));
+        }
+        return Math.Max(0, (int)stage["NUM_CLEAR"] + extra - (record == null ? 0 : (int)record["CLEAR_COUNT"]));
+    }
+
+    // the vitality now (TownServer.UpdatePower)
+    int NowPower(ServerRole role)
+    {
+        mServer.mTownServer.UpdatePower(role);
+        return role.mPower;
+    }
+
+    // why the role may not fight the stage: not a stage, locked (PRE_SCENE won with fewer than STAR_PRE_SCENE stars), the level
+    // below OPEN_LEVEL, today's counts used up, less vitality than COST_POWER (times the fights); ERROR_NONE: it may
+    ERROR_CODE CanFight(ServerRole role, DataRecord stage, int times)
+    {
+        if (stage == null || (int)stage["ACT"] <= 0)
+        {
+            return ERROR_CODE.ERROR_INVALID_REQUEST;
+        }
+        int preStage = (int)stage["PRE_SCENE"];
+        if (preStage != 0 && BestStar(role, preStage) < Math.Max(1, (int)stage["STAR_PRE_SCENE"]))
+        {
+            return ERROR_CODE.ERROR_SCENE_NOT_UNLOCK;
+        }
+        if (role.mLevel < (int)stage["OPEN_LEVEL"])
+        {
+            return ERROR_CODE.ERROR_LOW_LEVEL;
+        }
+        if (SurplusCount(role, stage) < times)
+        {
+            return ERROR_CODE.ERROR_CLEAR_COUNT_EXCESS;
+        }
+        if (NowPower(role) < (int)stage["COST_POWER"] * times)
+        {
+            return ERROR_CODE.ERROR_POWER_EXHAUSTED;
+        }
+        return ERROR_CODE.ERROR_NONE;
+    }
+
+    // the vitality that fights take, told to the client (SC_CharSelf)
+    void SpendPower(ServerRole role, int power)
+    {
+        NowPower(role);
+        role.mPower -= power;
+        mServer.mRoleServer.SendRoleChanged(role);
+    }
+
+    // SCENE_INDEX: the stage the role fights, if it may (else the code of why not, CanFight); its client loads the scene
+    // (SC_SceneTeleport) and the fight starts: its monsters come in two waves, its MONSTER MONSTER_NUM times, then its boss
+    // (BOSS_CONFIG)
+    void EnterStage(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int stageIndex = (int)request["SCENE_INDEX"];
+        DataRecord stage = DataCenter.mSceneConfig.GetRecord(stageIndex);
+        ERROR_CODE result = role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : CanFight(role, stage, 1);
+        resp.set("RESULT", (int)result);
+        if (result != ERROR_CODE.ERROR_NONE)
+        {
+            return;
+        }
+        SpendPower(role, (int)stage["COST_POWER"]);
+        mServer.mTownSceneServer.LeaveTown(role);
+        DataRecord record = StageRecord(role, stageIndex);
+        record.set("LAST_ACCESS_COUNT", (int)record["LAST_ACCESS_COUNT"] + 1);
+
+        tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
+        teleport.set("SCENE_INDEX", stageIndex);
+        teleport.set("SCENE_ID", stageIndex);
+        client.mAfterAnswerList.Add(teleport);
+
+        List<int[]> waveList = new List<int[]>();
+        int[] monsters = new int[(int)stage["MONSTER_NUM"]];
+        for (int i = 0; i < monsters.Length; ++i)
+        {
+            monsters[i] = (int)stage["MONSTER"];
+        }
+        waveList.Add(monsters);
+        if ((int)stage["BOSS_CONFIG"] > 0)
+        {
+            waveList.Add(new int[] { (int)stage["BOSS_CONFIG"] });
+        }
+        mServer.mBattleServer.StartScene(role, stageIndex, waveList, Settle);
+    }
+
+    // the fight's stars (StageStar): the first for the win, the second for as much life left as HP_PERCENT_2, the third for a
+    // win within TIME_3 seconds
+    bool[] Stars(ServerScene scene, bool bWin)
+    {
+        DataRecord starConfig = DataCenter.mStageStar.GetRecord(scene.mSceneIndex);
+        bool[] stars = new bool[3];
+        if (bWin && starConfig != null)
+        {
+            stars[0] = true;
+            stars[1] = scene.mPlayer.mHp * 100 >= (int)starConfig["HP_PERCENT_2"] * scene.mPlayer.mMaxHp;
+            stars[2] = scene.mTime <= (int)starConfig["TIME_3"];
+        }
+        return stars;
+    }
+
+    // a stage won gives its GOLD and EXP, what its monsters dropped and, the first time, its first-win award (FIRSTAW_*_F_1 for
+    // a warrior, _W_1 for a wizard); the role's record keeps the count and the best stars; the client is told all
+    // (SC_SceneSettlement: AW_TYPE_i, AW_INDEX_i, AW_NUM_i the awards, FW_TYPE1 .. the first-win award)
+    void Settle(ServerScene scene, bool bWin, bool bTimeOver)
+    {
+        ServerRole role = scene.mRole;
+        DataRecord stage = scene.mConfig;
+        tEvent settlement = mServer.mEventCenter.StartDefaultEvent("SC_SceneSettlement");
+        settlement.set("IS_WIN", bWin);
+        settlement.set("IS_TIMEOVER", bTimeOver);
+        settlement.set("HAVE_AWARD", bWin);
+        settlement.set("SCENE_ID", scene.mSceneIndex);
+        if (bWin)
+        {
+            DataRecord record = StageRecord(role, scene.mSceneIndex);
+            bool[] stars = Stars(scene, bWin);
+            int starCount = 0;
+            for (int i = 0; i < stars.Length; ++i)
+            {
+                settlement.set("STAR_" + (i + 1), stars[i]);
+                starCount += stars[i] ? 1 : 0;
+            }
+            bool bFirstWin = (int)record["BEST_STAR"] == 0;
+            settlement.set("STAR", starCount);
+            settlement.set("IS_FIRSTWIN", bFirstWin);
+            settlement.set("IS_FIRSTPERFECT", starCount == stars.Length && (int)record["BEST_STAR"] < stars.Length);
+            record.set("CLEAR_COUNT", (int)record["CLEAR_COUNT"] + 1);
+            if (starCount > (int)record["BEST_STAR"])
+            {
+                record.set("BEST_STAR", starCount);
+                for (int i = 0; i < stars.Length; ++i)
+                {
+                    record.set("STAR" + (i + 1), stars[i]);
+                }
+            }
+
+            List<int[]> awardList = new List<int[]>();
+            awardList.Add(new int[] { (int)RESOURCE_TYPE.RESOURCE_GOLD, 0, (int)stage["GOLD"] });
+            awardList.AddRange(scene.mDropList);
+            for (int i = 0; i < awardList.Count; ++i)
+            {
+                settlement.set("AW_TYPE_" + (i + 1), awardList[i][0]);
+                settlement.set("AW_INDEX_" + (i + 1), awardList[i][1]);
+                settlement.set("AW_NUM_" + (i + 1), awardList[i][2]);
+            }
+            if (bFirstWin)
+            {
+                record.set("FIST_PASS_TIME", DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+                string occupation = role.mProfession / 100 == 2 ? "W" : "F";
+                int[] firstAward = { (int)stage["FIRSTAW_TYPE_" + occupation + "_1"], (int)stage["FIRSTAW_INDEX_" + occupation + "_1"],
+                    (int)stage["FIRSTAW_NUM_" + occupation + "_1"] };
+                if (firstAward[0] > 0)
+                {
+                    settlement.set("FW_TYPE1", firstAward[0]);
+                    settlement.set("FW_INDEX1", firstAward[1]);
+                    settlement.set("FW_NUM1", firstAward[2]);
+                    awardList.Add(firstAward);
+                }
+            }
+            awardList.Add(new int[] { (int)RESOURCE_TYPE.RESOURCE_EXP, 0, (int)stage["EXP"] });
+            settlement.set("EXP", (int)stage["EXP"]);
+            foreach (int[] award in awardList)
+            {
+                mServer.mMailServer.AddResource(role, new ResourceReward(award[1], award[0], award[2]));
+            }
+        }
+        settlement.set("POWER", NowPower(role));
+        settlement.set("POWER_FRSUH_TIME", role.mPowerTime);
+        mServer.mRoleServer.Send(role, settlement);
+        LOG.log("Stage settled > " + role.mName + " " + scene.mSceneIndex + (bWin ? " won" : " lost"));
+    }
+
+    // the role leaves the settled fight for the town (IS_RETURN), where it stands where it stood (TownSceneServer.EnterTown)
+    void SettlementDone(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        bool bInScene = role != null && role.mScene != null;
+        resp.set("RESULT", (int)(bInScene ? ERROR_CODE.ERROR_NONE : ERROR_CODE.ERROR_INVALID_REQUEST));
+        if (bInScene)
+        {
+            mServer.mBattleServer.EndScene(role);
+            mServer.mRoleServer.EnterTown(client, role);
+        }
+    }
+
+    // the stars a sweep needs (VIPConfig's SWEEP_STAR at the role's VIP level, none: 1)
+    int SweepStar()
+    {
+        foreach (DataRecord vip in DataCenter.mVIPConfig.GetAllRecord().Values)
+        {
+            if ((int)vip["VIP_LEVEL"] == 0)
+            {
+                return (int)vip["SWEEP_STAR"];
+            }
+        }
+        return 1;
+    }
+
+    // SCENE_ID swept once, or as often as the counts and vitality allow up to five (IS_FIVE): a stage that may be swept
+    // (SWEEP_ABLE), won with the stars a sweep needs, a sweep ticket (GlobalConfig's SAODANG_JUAN_INDEX) a time (NEED: the
+    // tickets missing); each round (AWARD_i: RESOURCE_TYPE, RESOURCE_ID, RESOURCE_COUNT) gives the stage's GOLD, EXP and its
+    // drop (ITEM_TYPE_2, ITEM_2); COUNT the rounds, POWER the vitality left
+    void Sweep(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int stageIndex = (int)request["SCENE_ID"];
+        DataRecord stage = DataCenter.mSceneConfig.GetRecord(stageIndex);
+        int times = 1;
+        if (role != null && stage != null && (int)request["IS_FIVE"] == 1 && (int)stage["COST_POWER"] > 0)
+        {
+            times = Math.Max(1, Math.Min(SWEEPS, Math.Min(SurplusCount(role, stage), NowPower(role) / (int)stage["COST_POWER"])));
+        }
+        int ticket = (int)DataCenter.mGlobalConfig.GetData("SAODANG_JUAN_INDEX", "VALUE");
+        ERROR_CODE result = role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : CanFight(role, stage, times);
+        if (result == ERROR_CODE.ERROR_NONE && !(bool)stage["SWEEP_ABLE"])
+        {
+            result = ERROR_CODE.ERROR_SAODANG_NOT_PRESENT;
+        }
+        else if (result == ERROR_CODE.ERROR_NONE && BestStar(role, stageIndex) < SweepStar())
+        {
+            result = ERROR_CODE.ERROR_SAODANG_STAR_NOT_REACH;
+        }
+        else if (result == ERROR_CODE.ERROR_NONE && mServer.mRoleServer.GetItemCount(role, ticket) < times)
+        {
+            result = ERROR_CODE.ERROR_SAODANG_RESOURCE_INSUFFICIEN;
+            resp.set("NEED", times - mServer.mRoleServer.GetItemCount(role, ticket));
+        }
+        resp.set("RESULT", (int)result);
+        if (result != ERROR_CODE.ERROR_NONE)
+        {
+            return;
+        }
+        mServer.mRoleServer.RemoveItem(role, ticket, times);
+        SpendPower(role, (int)stage["COST_POWER"] * times);
+        DataRecord record = StageRecord(role, stageIndex);
+        record.set("CLEAR_COUNT", (int)record["CLEAR_COUNT"] + times);
+        record.set("LAST_ACCESS_COUNT", (int)record["LAST_ACCESS_COUNT"] + times);
+        int[][] awards = { new int[] { (int)RESOURCE_TYPE.RESOURCE_GOLD, 0, (int)stage["GOLD"] },
+            new int[] { (int)RESOURCE_TYPE.RESOURCE_EXP, 0, (int)stage["EXP"] },
+            new int[] { (int)stage["ITEM_TYPE_2"], (int)stage["ITEM_2"], 1 } };
+        for (int i = 0; i < times; ++i)
+        {
+            NiceTable awardTable = NewTable("INDEX:INT RESOURCE_TYPE:INT RESOURCE_ID:INT RESOURCE_COUNT:INT");
+            foreach (int[] award in awards)
+            {
+                if (award[0] > 0)
+                {
+                    DataRecord awardRecord = awardTable.CreateRecord(awardTable.GetRecordCount() + 1);
+                    awardRecord.set("RESOURCE_TYPE", award[0]);
+                    awardRecord.set("RESOURCE_ID", award[1]);
+                    awardRecord.set("RESOURCE_COUNT", award[2]);
+                    mServer.mMailServer.AddResource(role, new ResourceReward(award[1], award[0], award[2]));
+                }
+            }
+            resp.set("AWARD_" + i, awardTable);
+        }
+        resp.set("COUNT", times);
+        resp.set("POWER", role.mPower);
+        resp.set("POWER_FRSUH_TIME", role.mPowerTime);
+    }
+
+    // NUM sweep tickets, for GlobalConfig's SAODANG_JUAN_BUY diamonds each
+    void BuySweepTicket(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int num = (int)request["NUM"];
+        int cost = num * (int)DataCenter.mGlobalConfig.GetData("SAODANG_JUAN_BUY", "VALUE");
+        if (role == null || num <= 0 || role.mDiamond < cost)
+        {
+            resp.set("RESULT", (int)(role == null || num <= 0 ? ERROR_CODE.ERROR_INVALID_REQUEST : ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND));
+            return;
+        }
+        role.mDiamond -= cost;
+        mServer.mRoleServer.SendRoleChanged(role);
+        mServer.mRoleServer.AddItem(role, (int)DataCenter.mGlobalConfig.GetData("SAODANG_JUAN_INDEX", "VALUE"), num);
+        resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
+    }
+
+    // SCENE_INDEX's counts of today raised by EXTRA_CLEAR_COUNT, once a day, for GlobalConfig's STAGE_PURPLUS_COUNT_PRICE
+    // diamonds, where the stage allows (CAN_BUY_ACCESS_QUOTA)
+    void BuyExtraClearCount(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int stageIndex = (int)request["SCENE_INDEX"];
+        DataRecord stage = DataCenter.mSceneConfig.GetRecord(stageIndex);
+        int cost = (int)DataCenter.mGlobalConfig.GetData("STAGE_PURPLUS_COUNT_PRICE", "VALUE");
+        ERROR_CODE result = ERROR_CODE.ERROR_NONE;
+        if (role == null || stage == null || !(bool)stage["CAN_BUY_ACCESS_QUOTA"])
+        {
+            result = ERROR_CODE.ERROR_INVALID_REQUEST;
+        }
+        else if (role.mStageTable.GetRecord(stageIndex) != null && (int)role.mStageTable.GetRecord(stageIndex)["EXTRA_CLEAR_COUNT"] > 0)
+        {
+            result = ERROR_CODE.ERROR_EXTRA_COUNT_NOMORE;
+        }
+        else if (role.mDiamond < cost)
+        {
+            result = ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND;
+        }
+        resp.set("RESULT", (int)result);
+        if (result != ERROR_CODE.ERROR_NONE)
+        {
+            return;
+        }
+        role.mDiamond -= cost;
+        mServer.mRoleServer.SendRoleChanged(role);
+        StageRecord(role, stageIndex).set("EXTRA_CLEAR_COUNT", EXTRA_CLEAR_COUNT);
+        resp.set("EXTRA_CLEAR_COUNT", EXTRA_CLEAR_COUNT);
+    }
+
+    // the stars won in the stages of a chapter (ACT)
+    int ChapterStarCount(ServerRole role, int chapter)
+    {
+        int stars = 0;
+        foreach (DataRecord record in role.mStageTable.GetAllRecord().Values)
+        {
+            if ((int)DataCenter.mSceneConfig.GetData(record.getIndex(), "ACT") == chapter)
+            {
+                stars += (int)record["BEST_STAR"];
+            }
+        }
+        return stars;
+    }
+
+    // CHAPTER_ID: STARS won in it
+    void ChapterStars(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        resp.set("RESULT", (int)(role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : ERROR_CODE.ERROR_NONE));
+        if (role != null)
+        {
+            resp.set("STARS", ChapterStarCount(role, (int)request["CHAPTER_ID"]));
+        }
+    }
+
+    // the award of chapter MAP_ID's stage AWARD_COUNT (StageMaps' ORDER_ID): its AwardConfig row, once, when the chapter's stars
+    // reach its STAR (else STAR_COUNT tells the stars won)
+    void MapReward(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int chapter = (int)request["MAP_ID"];
+        int order = (int)request["AWARD_COUNT"];
+        DataRecord map = null;
+        foreach (DataRecord record in DataCenter.mStageMaps.GetAllRecord().Values)
+        {
+            if ((int)record["MAP_ID"] == chapter && (int)record["ORDER_ID"] == order)
+            {
+                map = record;
+            }
+        }
+        DataRecord taken = role == null ? null : role.mChapterTable.GetRecord(chapter);
+        ERROR_CODE result = ERROR_CODE.ERROR_NONE;
+        if (role == null || map == null || order < 1)
+        {
+            result = ERROR_CODE.ERROR_INVALID_REQUEST;
+        }
+        else if (taken != null && ((int)taken["AWARD_COUNT"] & (1 << (order - 1))) != 0)
+        {
+            result = ERROR_CODE.ERROR_ACTION_REWARD_ALREADY_GET;
+        }
+        else if (ChapterStarCount(role, chapter) < (int)map["STAR"])
+        {
+            result = ERROR_CODE.ERROR_CONDITION_NOTMATCH;
+            resp.set("STAR_COUNT", ChapterStarCount(role, chapter));
+        }
+        resp.set("RESULT", (int)result);
+        if (result != ERROR_CODE.ERROR_NONE)
+        {
+            return;
+        }
+        taken = taken ?? role.mChapterTable.CreateRecord(chapter);
+        taken.set("AWARD_COUNT", (int)taken["AWARD_COUNT"] | (1 << (order - 1)));
+        DataRecord award = DataCenter.mAwardConfig.GetRecord((int)map["AWARD_INDEX"]);
+        for (int i = 1; award != null && (int)award["AWARD_TYPE_" + i] > 0; ++i)
+        {
+            mServer.mMailServer.AddResource(role, new ResourceReward((int)award["AWARD_ID_" + i], (int)award["AWARD_TYPE_" + i], (int)award["AWARD_NUM_" + i]));
+        }
+    }
+}
