@@ -4,7 +4,9 @@ using System.Text;
 /// <summary>
 /// 按名字存放数据的 NiceData
 /// 序列格式: 个数, 每项 名字 类型 值
+/// 按钮上的数据随界面一起复制 (Instantiate)
 /// </summary>
+[System.Serializable]
 public class NiceData : tNiceData
 {
     public Dictionary<string, object> mDataMap = new Dictionary<string, object>();

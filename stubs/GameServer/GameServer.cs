@@ -54,6 +54,7 @@ public partial class GameServer
         RegisterGuildServer();
         RegisterBattleServer();
         RegisterStageServer();
+        RegisterSkillServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -68,6 +69,7 @@ public partial class GameServer
     partial void RegisterGuildServer();
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
+    partial void RegisterSkillServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

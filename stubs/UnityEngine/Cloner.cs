@@ -106,6 +106,14 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                IDictionary dictionary = (IDictionary)Activator.CreateInstance(value.GetType());
+                foreach (DictionaryEntry entry in (IDictionary)value)
+                    dictionary[entry.Key] = CopyElement(entry.Value, map, depth);
+                copy = dictionary;
+                return true;
+            }
             if (depth < 10 && IsSerializableClass(value.GetType()))
             {
                 copy = RuntimeHelpers.GetUninitializedObject(value.GetType());

@@ -68,12 +68,12 @@ public class CS_RequestRoleData : tNetEvent
 
                 Chatter.Instance.AfterLogin(nodeData.get((int)PLAYER_DATA.UDPATE_TIME));
 
+                CharacterGameData.Self.mRoleBaseData = roleBaseData;
+
                 DataTable.NiceTable skillData = nodeData.getObject((int)PLAYER_DATA.SKILL_DATA) as DataTable.NiceTable;
 
                 CharacterGameData.Self.mRoleSkill.Init(skillData);
                 CharacterGameData.Self.InitSkillList();
-
-                CharacterGameData.Self.mRoleBaseData = roleBaseData;
 
                 DataTable.NiceTable equipData = nodeData.getObject((int)PLAYER_DATA.EQUIP_DATA) as DataTable.NiceTable;
                 RoleEquipData roleEquipData = new RoleEquipData();

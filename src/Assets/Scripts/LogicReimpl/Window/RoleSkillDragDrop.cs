@@ -129,7 +129,7 @@ public class RoleSkillDragDrop : UIDragDropItem
         string name = surface.name.Substring(12);
 
         NiceData skillData = GameCommon.GetButtonData(skill);
-        int iSkillID = (int)skillData.get("SKILLDATA");
+        int iSkillID = (int)skillData.get("SKILLID");
         //找到技能槽，将dragdrop成功的槽上的技能id存放起来
         int setupSlot = int.Parse(name) - 1;
 

@@ -187,9 +187,27 @@ public class CharacterGameData
             SmartSkillData skill = new SmartSkillData();
             skill.mId = lData.mId;
             skill.mLevel = 1;
-            skill.mSlot = lData.mSlot;
+            skill.mSlot = lData.mSkillType == SKILL_TYPE.eBISHA_SKILL ? FreeSkillSlot() : lData.mSlot;
             mRoleSkill.mSkillList.Add(skill);
             AddList(skill);
         }
+    }
+
+    /// <summary>
+    /// 新学会的主动技能放到第一个空的技能槽 (1 至 4), 没有时为 -1 (服务器也这样放)
+    /// </summary>
+    int FreeSkillSlot()
+    {
+        for (int slot = 1; slot <= 4; slot++)
+        {
+            bool taken = false;
+            foreach (SingleSkillDatas lData in mPerOpenWinData.Values)
+            {
+                taken = taken || (lData.mLearned && lData.mSlot == slot);
+            }
+            if (!taken)
+                return slot;
+        }
+        return -1;
     }
 }
