@@ -94,6 +94,8 @@ public class BattleServer
     public const float ROLE_START_X = 0f;
     public const float MONSTER_START_X = 600f;
     public const float MONSTER_SPACE = 150f;
+    // the height of a fight's areas, above and below the walk path
+    public const int AREA_HEIGHT = 1000;
     // the ids the objects of a fight take, above the roles' own
     const int FIRST_OBJECT_ID = 100000;
 
@@ -223,16 +225,35 @@ public class BattleServer
         }
     }
 
-    // the next wave's monsters, in a row before the role; the client gets them, the player with the first (SC_CreateActive)
+    // the next wave's monsters, in a row before the role; the client gets them, the player with the first (SC_CreateActive).
+    // A wave after the first stands in the next area, which the client points the way to (SC_StartEnterArea); a boss's entry
+    // is shown (SC_FindBoss) and the stage's BOSS_TALK begins (SC_StartStageTalk)
     void NextWave(ServerScene scene)
     {
         int[] monsters = scene.mWaveList[scene.mWave];
         ++scene.mWave;
+        float startX = scene.mPlayer.mX + MONSTER_START_X;
+        if (scene.mWave > 1)
+        {
+            tEvent area = mServer.mEventCenter.StartDefaultEvent("SC_StartEnterArea");
+            area.set("AREA_ID", scene.mWave - 1);
+            area.set("MIN_X", (int)scene.mPlayer.mX);
+            area.set("MIN_Y", -AREA_HEIGHT);
+            area.set("MAX_X", (int)(startX + MONSTER_START_X + MONSTER_SPACE * monsters.Length));
+            area.set("MAX_Y", AREA_HEIGHT);
+            area.set("GO_DIR", (int)eGoDirection.eGoRight);
+            mServer.mRoleServer.Send(scene.mRole, area);
+        }
+        List<ServerObject> bossList = new List<ServerObject>();
         NiceTable objectTable = new NiceTable();
         objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
         for (int i = 0; i < monsters.Length; ++i)
         {
-            ServerObject monster = NewMonster(scene, monsters[i], scene.mPlayer.mX + MONSTER_START_X + MONSTER_SPACE * i);
+            ServerObject monster = NewMonster(scene, monsters[i], startX + MONSTER_SPACE * i);
+            if (monster.mType == OBJECT_TYPE.eMONSTER_BOSS)
+            {
+                bossList.Add(monster);
+            }
             DataRecord record = objectTable.CreateRecord(monster.mID);
             record.set("NAME", (string)monster.mConfig["NAME"]);
             record.set("TYPE", (int)monster.mType);
@@ -248,6 +269,7 @@ public class BattleServer
             record.set("Z", (int)monster.mRandom.Z);
             record.set("DATA", AttrData(monster.mAttr, monster.mHp));
             record.set("CAMP", MONSTER_CAMP);
+            record.set("AREA_ID", scene.mWave - 1);
         }
         DataBuffer objects = new DataBuffer(1024);
         objectTable.serialize(ref objects);
@@ -272,6 +294,22 @@ public class BattleServer
         tEvent wave = mServer.mEventCenter.StartDefaultEvent("SC_WavesStart");
         wave.set("WAVE", scene.mWave);
         mServer.mRoleServer.Send(scene.mRole, wave);
+        foreach (ServerObject boss in bossList)
+        {
+            tEvent findBoss = mServer.mEventCenter.StartDefaultEvent("SC_FindBoss");
+            findBoss.set("BOSS_ID", boss.mID);
+            findBoss.set("MIN_X", (int)scene.mPlayer.mX);
+            findBoss.set("MIN_Y", -AREA_HEIGHT);
+            findBoss.set("MAX_X", (int)(boss.mX + MONSTER_START_X));
+            findBoss.set("MAX_Y", AREA_HEIGHT);
+            mServer.mRoleServer.Send(scene.mRole, findBoss);
+            if ((int)scene.mConfig["BOSS_TALK"] > 0)
+            {
+                tEvent talk = mServer.mEventCenter.StartDefaultEvent("SC_StartStageTalk");
+                talk.set("TALK_INDEX", (int)scene.mConfig["BOSS_TALK"]);
+                mServer.mRoleServer.Send(scene.mRole, talk);
+            }
+        }
     }
 
     ServerObject NewMonster(ServerScene scene, int configIndex, float x)

@@ -2,8 +2,9 @@ using System;
 using Xunit;
 
 // The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow), a stage entered from it
-// (EnterStageWindow), its fight (the monsters the server makes from their rows, the role's attack weighed by the server's
-// damage rule, the monsters' attacks on the role) and settlement (BattleWinWindow, BattleFailWindow), back to the town
+// (EnterStageWindow) or refused, its fight (the monsters the server makes from their rows, in waves, the role's attack weighed
+// by the server's damage rule, the monsters' attacks on the role, a boss's entry) and settlement (BattleWinWindow,
+// BattleFailWindow, BattleReliveWindow), back to the town or the stage again
 [Collection("Game")]
 public class StageTests : IDisposable
 {
@@ -44,6 +45,42 @@ public class StageTests : IDisposable
         return mGame.WaitFor("enter_stage_window", 1f);
     }
 
+    // the stage of that point entered: the battle's screen
+    string EnterStage(string point)
+    {
+        ToEnterStage(point);
+        Host.Click("enter_stage_button");
+        string screen = mGame.WaitFor("common_battle_window", 5f);
+        Assert.NotNull(screen);
+        return screen;
+    }
+
+    // the role attacks the monsters that come up until the screen shows the text: that screen
+    string AttackUntil(string text)
+    {
+        Host.Wait(4f);
+        for (int i = 0; i < 100; ++i)
+        {
+            string screen = Host.Show();
+            if (screen.Contains(text))
+            {
+                return screen;
+            }
+            Host.Click("attack_button");
+            Host.Wait(0.3f);
+        }
+        return null;
+    }
+
+    // stage 1-1 won, back in the town
+    void WinFirstStage()
+    {
+        EnterStage("point_10");
+        Assert.NotNull(AttackUntil("battle_win_window"));
+        Host.Click("fight_again_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+    }
+
     [Fact]
     public void StageFromTheMapIsWonWithTheRolesAttackAndItsAwardsGiven()
     {
@@ -60,17 +97,12 @@ public class StageTests : IDisposable
         // the monsters come up to the role and attack it
         Host.Wait(6f);
         Assert.True(role.mScene.mPlayer.mHp < role.mMaxHp);
-        Assert.Contains("role_cur_hp_label label \"" + role.mScene.mPlayer.mHp + "\"", mGame.WaitFor("role_cur_hp_label label \"" + role.mScene.mPlayer.mHp + "\"", 2f));
+        Assert.NotNull(mGame.WaitFor("role_cur_hp_label label \"" + role.mScene.mPlayer.mHp + "\"", 2f));
 
         // the role's attack kills them: the stage is won
-        for (int i = 0; i < 60 && !Host.Show().Contains("battle_win_window"); ++i)
-        {
-            Host.Click("attack_button");
-            Host.Wait(0.3f);
-        }
+        Assert.NotNull(AttackUntil("battle_win_window"));
         screen = mGame.WaitFor("slider_label label \"60/100\"", 5f);
         Assert.Contains("des label \"[fad70f]通关\"", screen);
-        Assert.Contains("slider_label label \"60/100\"", screen);
         Assert.Contains("item_icon sprite \"jinbi\"", screen);
         Assert.Equal(100000 + 100, role.mGold);
         Assert.Equal(60, role.mExp);
@@ -78,8 +110,7 @@ public class StageTests : IDisposable
 
         // back to the town, where the stage map shows the stars won
         Host.Click("fight_again_goto_town_button");
-        screen = mGame.WaitFor("main_window", 10f);
-        Assert.NotNull(screen);
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
         Assert.Null(role.mScene);
         screen = ToEnterStage("point_10");
         Assert.Contains("surplus_count label \"9/10\"", screen);
@@ -87,5 +118,92 @@ public class StageTests : IDisposable
         Assert.Contains("point_11", screen);
         Host.Click("close_enter_stage_window");
         Host.Click("close_stage_info_window");
+    }
+
+    [Fact]
+    public void BossStageShowsTheWayOnAndTheBossEntryAfterItsFirstWave()
+    {
+        ServerRole role = ToTown(NewName());
+        WinFirstStage();
+        role.mLevel = 2;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        EnterStage("point_11");
+        string screen = AttackUntil("go_dir_window");
+        Assert.NotNull(screen);
+        Assert.Contains("wave_count_text label \"#2$\"", screen);
+        Assert.Contains("boss_appear_window", screen);
+        Assert.Contains("name_100003_-1 label \"[eb3cfa]领主-山贼头目\"", screen);
+        Assert.NotNull(AttackUntil("battle_win_window"));
+        Assert.Equal(1, (int)role.mStageTable.GetRecord(10002)["CLEAR_COUNT"]);
+    }
+
+    [Fact]
+    public void LockedStageLowLevelAndTooLittleVitalityAreRefused()
+    {
+        ServerRole role = ToTown(NewName());
+        Host.Click("stage_button");
+        Assert.DoesNotContain("point_11", mGame.WaitFor("point_10", 2f));
+        Logic.tEvent request = Net.StartEvent("CS_RequestEnterStage");
+        request.set("SCENE_INDEX", 10002);
+        request.Start();
+        Assert.NotNull(mGame.WaitFor("\"关卡尚未解锁\"", 3f));
+        Host.Click("close_stage_info_window");
+
+        WinFirstStage();
+        ToEnterStage("point_11");
+        Assert.NotNull(mGame.WaitFor("\"2级开放\"", 1f));
+        Assert.DoesNotContain("enter_stage_window", Host.Show());
+
+        // the client still counts its vitality, the server has none left
+        role.mPower = 0;
+        Host.Click("point_10/stage_info/stage_head_background_button");
+        Assert.NotNull(mGame.WaitFor("enter_stage_window", 1f));
+        Host.Click("enter_stage_button");
+        Assert.NotNull(mGame.WaitFor("\"体力不足\"", 3f));
+        Assert.Null(role.mScene);
+        Assert.Equal(1, (int)role.mStageTable.GetRecord(10001)["LAST_ACCESS_COUNT"]);
+    }
+
+    [Fact]
+    public void DeadRoleIsRelivedForDiamondsAndLosesWithoutThem()
+    {
+        ServerRole role = ToTown(NewName());
+        EnterStage("point_10");
+        role.mScene.mPlayer.mHp = 1;
+        Assert.Contains("battle_relive_button", mGame.WaitFor("battle_relive_window", 10f));
+        Host.Click("battle_relive_button");
+        Assert.NotNull(mGame.WaitFor("\"你成功复活一次\"", 2f));
+        Assert.Equal(500 - 20, role.mDiamond);
+        Assert.Equal(role.mMaxHp, role.mScene.mPlayer.mHp);
+
+        role.mDiamond = 0;
+        role.mScene.mPlayer.mHp = 1;
+        Assert.NotNull(mGame.WaitFor("battle_relive_window", 10f));
+        Host.Click("battle_relive_button");
+        string screen = mGame.WaitFor("battle_fail_window", 5f);
+        Assert.Contains("alert_text label \"钻石不足\"", screen);
+        Assert.Contains("text label \"胜败乃兵家常事，快去提升实力吧!\"", screen);
+        Host.Click("fight_again_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+        Assert.Null(role.mScene);
+    }
+
+    [Fact]
+    public void StageOverTimeIsLostAndWonStageIsFoughtAgain()
+    {
+        ServerRole role = ToTown(NewName());
+        EnterStage("point_10");
+        role.mScene.mTime = 179f;
+        Assert.NotNull(mGame.WaitFor("text label \"关卡时间已到, 挑战失败\"", 5f));
+        Assert.NotNull(mGame.WaitFor("battle_fail_window", 10f));
+        Host.Click("fight_again");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(100 - 12, role.mPower);
+
+        Assert.NotNull(AttackUntil("battle_win_window"));
+        Host.Click("win_fight_again");
+        Assert.NotNull(mGame.WaitForGone("battle_win_window", 5f));
+        Assert.Contains("activety_monster_count label \"0/3\"", mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(100 - 18, role.mPower);
     }
 }

@@ -50,9 +50,14 @@ public class BattleWindow : tWindow
         jianTou.DoEvent();
     }
 
+    // BOSS登场: 登场特效, 在屏幕外时边缘的箭头
     public void ShowBossAlert(int bossID)
     {
         ActiveObject boss = ObjectManager.Self.GetObject(bossID) as ActiveObject;
+        if (boss != null && !boss.IsDead())
+        {
+            UI.OpenWindow("BossAppearWindow");
+        }
         if (boss != null && !boss.IsDead() && (boss.mJianTouEvent == null || boss.mJianTouEvent.GetFinished()))
         {
             StartMonsterJianTou(boss);
