@@ -834,8 +834,8 @@ public class GuildServer
         resp.set("RESULT", (int)result);
     }
 
-    // an impeachment that more than half the members agree to makes the impeacher the leader, and the leader a member;
-    // one that half of them refuse, or that is out of time, ends (SC_ImpeachResult)
+    // an impeachment that more than half the members agree to, or, once out of time, more of the voters than refuse it,
+    // makes the impeacher the leader, and the leader a member; one that half of them refuse fails (SC_ImpeachResult)
     void EndImpeach(GameClientNet client, ServerGuild guild, bool bTimeOver = false)
     {
         int agree = 0;
@@ -844,8 +844,9 @@ public class GuildServer
             agree += vote ? 1 : 0;
         }
         int count = guild.mMemberList.Count;
-        bool succeed = agree * 2 > count;
-        if (!succeed && !bTimeOver && (guild.mImpeachVoteMap.Count - agree) * 2 < count)
+        int against = guild.mImpeachVoteMap.Count - agree;
+        bool succeed = bTimeOver ? agree > against : agree * 2 > count;
+        if (!succeed && !bTimeOver && against * 2 < count)
         {
             return;
         }
