@@ -268,7 +268,6 @@ public class MainWindow : tWindow
                 });
                 this.SetCountdownTime ("on_line_time", nextTime, new CallBack (this, "SyncOnlineInfoAndShow", null));
             }
-            go.SetActiveBetter (false);
         }
     }
 

@@ -55,6 +55,8 @@ public partial class GameServer
         RegisterBattleServer();
         RegisterStageServer();
         RegisterSkillServer();
+        RegisterSignServer();
+        RegisterDailyMissionServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -70,6 +72,8 @@ public partial class GameServer
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
     partial void RegisterSkillServer();
+    partial void RegisterSignServer();
+    partial void RegisterDailyMissionServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

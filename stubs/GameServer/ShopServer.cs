@@ -296,6 +296,7 @@ public class ShopServer
             role.mShopBoughtMap[index] = maxCount - left + num;
         }
         mServer.mMailServer.AddResource(role, new ResourceReward((int)goods["ID_ITEM"], (int)goods["RESOURCE_TYPE"], (int)goods["NUM_ITEM"] * num));
+        mServer.mDailyMissionServer.AddProgress(role, "ShopBuy", 1);
         LOG.log("Shop > " + role.mName + " bought " + num + " of " + index);
     }
 

@@ -135,9 +135,17 @@ public static class Host
         return shown.ToString();
     }
 
-    // the first active object of that name, or of that path's end (window/child/...), in the order show prints
+    // the first active object of that name, or of that path's end (window/child/...), in the order show prints; NAME#N:
+    // the N-th of them (the rows of a grid share their names)
     public static GameObject Find(string name)
     {
+        int skip = 0;
+        int mark = name.LastIndexOf('#');
+        if (mark > 0 && int.TryParse(name.Substring(mark + 1), out skip))
+        {
+            name = name.Substring(0, mark);
+            --skip;
+        }
         string[] path = name.Split('/');
         List<Transform> open = new List<Transform>();
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
@@ -156,7 +164,7 @@ public static class Host
             {
                 i--;
             }
-            if (i < 0)
+            if (i < 0 && skip-- <= 0)
             {
                 return t.gameObject;
             }

@@ -3,7 +3,7 @@
 // unset: the build's own, TW_ANDROID, through the SDK stand-in; NONE: the game's account login).
 // Commands, one a line, from standard input or from the file named as the argument:
 //   show                 prints the screen: each active object that shows something (label, input, sprite, toggle, slider)
-//   click NAME           clicks that object as a touch would (NAME: a name or a path window/child/...)
+//   click NAME           clicks that object as a touch would (NAME: a name or a path window/child/...; NAME#N: the N-th)
 //   type NAME TEXT       sets that input's text (or that slider's value, 0..1)
 //   drag NAME NAME       drags the first object onto the second
 //   drag NAME X,Y SECONDS drags the object by that screen offset and holds it there that long (the town's joystick)
