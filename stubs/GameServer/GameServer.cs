@@ -49,6 +49,7 @@ public partial class GameServer
         RegisterCashServer();
         RegisterTownServer();
         RegisterTownSceneServer();
+        RegisterTaskServer();
         RegisterMailServer();
         RegisterShopServer();
         RegisterGuildServer();
@@ -66,6 +67,7 @@ public partial class GameServer
     partial void RegisterCashServer();
     partial void RegisterTownServer();
     partial void RegisterTownSceneServer();
+    partial void RegisterTaskServer();
     partial void RegisterMailServer();
     partial void RegisterShopServer();
     partial void RegisterGuildServer();

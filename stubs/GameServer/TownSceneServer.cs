@@ -30,6 +30,9 @@ public class TownSceneServer
     public const float TOWN_ENTRY_Y = 0f;
 
     GameServer mServer;
+    // told of a role in the town that stands somewhere else now (`+=` a job's function)
+    public delegate void RoleFunction(ServerRole role);
+    public RoleFunction mRoleMovedFunction = null;
     // the roles in the town, and the connection of each
     Dictionary<ServerRole, GameClientNet> mTownRoleMap = new Dictionary<ServerRole, GameClientNet>();
 
@@ -166,6 +169,10 @@ public class TownSceneServer
         }
         role.mTownX = (float)evt.get(4);
         role.mTownY = (float)evt.get(5);
+        if (mRoleMovedFunction != null)
+        {
+            mRoleMovedFunction(role);
+        }
         foreach (ServerRole other in mTownRoleMap.Keys)
         {
             if (other != role)
@@ -195,6 +202,10 @@ public class TownSceneServer
         }
         role.mTownX = (float)evt.get(1);
         role.mTownY = (float)evt.get(2);
+        if (mRoleMovedFunction != null)
+        {
+            mRoleMovedFunction(role);
+        }
         foreach (ServerRole other in mTownRoleMap.Keys)
         {
             if (other != role)

@@ -175,6 +175,7 @@ public class TownServer
         role.mExp = 0;
         mServer.mRoleServer.SendRoleChanged(role);
         NotifyLevelReached(role, oldLevel);
+        mServer.mTaskServer.GiveNextTask(role, true);
     }
 
     void SetSkillPoint(GameClientNet client, tEvent request, tEvent resp)
@@ -212,6 +213,7 @@ public class TownServer
         mServer.mRoleServer.AddExp(role, exp);
         mServer.mRoleServer.SendRoleChanged(role);
         NotifyLevelReached(role, oldLevel);
+        mServer.mTaskServer.GiveNextTask(role, true);
     }
 
     // COUNT of the item ID (ItemConfig)
@@ -233,7 +235,7 @@ public class TownServer
     }
 
     // every player hears of the levels above oldLevel up to the role's that NoticeConfig has a level notice of
-    void NotifyLevelReached(ServerRole role, int oldLevel)
+    public void NotifyLevelReached(ServerRole role, int oldLevel)
     {
         foreach (DataRecord record in DataCenter.mNotifyConfig.GetAllRecord().Values)
         {

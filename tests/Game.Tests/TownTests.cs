@@ -5,7 +5,7 @@ using Xunit;
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
 // text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
 // the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons; walking in
-// the town with the joystick over its walk map, and the other players there
+// the town with the joystick over its walk map, and the other players there; the town's NPCs and its tasks
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -210,7 +210,9 @@ public class TownTests : IDisposable
         string other = NewName();
         using (SecondPlayer second = new SecondPlayer("a" + other))
         {
-            Assert.NotNull(second.EnterTown(other));
+            // the second player's game time runs ahead of the shared game's: it waits long for the server's answers
+            second.Run("wait 10", "click login_button", "wait 10");
+            Assert.Contains("main_window", second.Run("type name_input " + other, "click creat_role_ok_button", "wait 20", "show"));
             Assert.NotNull(mGame.WaitFor("label \"Lv.1 " + other + "\"", 3f));
             ActiveObject otherRole = FindRoleObject(other);
             Assert.Equal(0f, otherRole.GetPosition().x);
@@ -221,5 +223,35 @@ public class TownTests : IDisposable
         }
         Assert.NotNull(mGame.WaitForGone("Lv.1 " + other, 5f));
         Assert.Null(FindRoleObject(other));
+    }
+
+    [Fact]
+    public void TaskIsFollowedWalkedToByAClickAndFinishedWithItsAward()
+    {
+        string name = NewName();
+        ToTown(name);
+        string screen = mGame.WaitFor("name_label label \"拜见村长\"", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("info_label label \"去(800,0)拜见主城的村长\"", screen);
+        Assert.Contains("npc_name label \"村长\"", screen);
+
+        Host.Click("btn");
+        Assert.NotNull(mGame.WaitFor("auto_move_window", 1f));
+        screen = mGame.WaitFor("reward_item_count label \"150\"", 6f);
+        Assert.NotNull(screen);
+        Assert.Contains("task_name_label label \"拜见村长\"", screen);
+        Assert.Contains("reward_item_count label \"1000\"", screen);
+        Assert.DoesNotContain("auto_move_window", screen);
+        Assert.Contains("name_label label \"寻找铁匠\"", screen);
+        Assert.Contains("level_label label \"2\"", screen);
+        Assert.InRange(Character.Self.GetPosition().x, 600f, 800f);
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+        Assert.Equal(101000, role.mGold);
+        Assert.Equal(new int[] { 9001 }, role.mFinishedTaskList);
+
+        // the task window is the Lua script's, which the talent's task reaches (TalentWindow)
+        LuaWindow taskWindow = UI.GetWindow("TaskWindow") as LuaWindow;
+        Assert.NotNull(taskWindow.RunLuaFun("GetTaskBtn", taskWindow));
+        Assert.False(taskWindow.IsOpen());
     }
 }

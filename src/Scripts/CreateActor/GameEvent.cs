@@ -19,6 +19,7 @@ class GameEvent
 
         Logic.EventCenter.Self.RegisterEvent("Node_NpcDefault", new Logic.DefineFactory<Node_NpcDefault>());
         Logic.EventCenter.Self.RegisterEvent("Node_CharDefault", new Logic.DefineFactory<Node_CharDefault>());
+        Logic.EventCenter.Self.RegisterEvent("Node_CharacterAuto", new Logic.DefineFactory<Node_CharacterAuto>());
 		
 		// Node_FakeRoleDefault
 		Logic.EventCenter.Self.RegisterEvent("Node_FakeRoleDefault", new Logic.DefineFactory<Node_FakeRoleDefault>());

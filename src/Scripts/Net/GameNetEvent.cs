@@ -236,8 +236,8 @@ public class GameNetEvent
         Net.Register("SC_NotifyAcceptedTask", new Logic.DefineFactory<SC_NotifyAcceptedTask>(0, true));
         Net.Register("SC_NodifyTaskFinish", new Logic.DefineFactory<SC_NodifyTaskFinish>(0, true));
         Net.Register("SC_NotifyConditionChange", new Logic.DefineFactory<SC_NotifyConditionChange>(0, true));
-        Net.Register("CS_RequestTaskTable", new Logic.DefineFactory<Logic.CEvent>(0, true));
-        Net.Register("CS_RequestCanAcceptTaskTable", new Logic.DefineFactory<Logic.CEvent>(0, true));
+        Net.Register("CS_RequestTaskTable", new Logic.DefineFactory<CS_RequestTaskTable>(0, true));
+        Net.Register("CS_RequestCanAcceptTaskTable", new Logic.DefineFactory<CS_RequestCanAcceptTaskTable>(0, true));
 
         //强制设置同步AI
         Net.Register("SC_SyncStopAI", new Logic.DefineFactory<SC_SyncStopAI>(0, true));

@@ -1,6 +1,7 @@
 using LuaInterface;
+using UnityEngine;
 
-// 由 Lua 脚本实现的窗口: 脚本中与窗口同名的表, 表中的函数以 (表, 窗口, 参数) 调用
+// 由 Lua 脚本实现的窗口: 脚本中与窗口同名的表, 表中的函数以 (表, 窗口, 参数) 调用; 脚本是 Resources/Lua/<窗口名>, 第一次用时载入
 public class LuaWindow : tWindow
 {
     private LuaTable mLuaWindow = null;
@@ -21,6 +22,12 @@ public class LuaWindow : tWindow
         if (mLuaWindow == null && LuaScriptMgr.Instance != null)
         {
             object[] ret = LuaScriptMgr.Instance.DoString("return " + mWinName);
+            TextAsset script = (ret == null || ret.Length == 0 || ret[0] == null) ? Resources.Load<TextAsset>("Lua/" + mWinName) : null;
+            if (script != null)
+            {
+                LuaScriptMgr.Instance.DoString(System.Text.Encoding.UTF8.GetString(script.bytes));
+                ret = LuaScriptMgr.Instance.DoString("return " + mWinName);
+            }
             if (ret != null && ret.Length > 0)
             {
                 mLuaWindow = ret[0] as LuaTable;
