@@ -48,8 +48,9 @@ public class RoleTests : IDisposable
         Assert.Contains("level_label label \"1\"", screen);
         Assert.Contains("head_icon sprite \"zs_tx\"", screen);
         Assert.DoesNotContain("creat_role_window", screen);
-        // the town's other windows open, and the server answers what the entry asks (friends, cash data) without error
-        screen = mGame.WaitFor("no_task label \"当前没有已接取的任务\"", 2f);
+        // the town's other windows open, and the server answers what the entry asks (friends, cash data, the tasks:
+        // a new role holds the first) without error
+        screen = mGame.WaitFor("task_troop_window", 2f);
         Assert.NotNull(screen);
         Assert.Contains("town_yaogan_window", screen);
         Assert.DoesNotContain("错误", screen);

@@ -33,7 +33,7 @@ public class TownTests : IDisposable
         Assert.NotNull(mGame.LoginNewAccount(name));
         GameFixture.TypeText("name_input", name);
         Host.Click("creat_role_ok_button");
-        string screen = mGame.WaitFor("no_task label", 10f);
+        string screen = mGame.WaitFor("task_troop_window", 10f);
         Assert.NotNull(screen);
         return screen;
     }
