@@ -58,6 +58,8 @@ public partial class GameServer
         RegisterSkillServer();
         RegisterSignServer();
         RegisterDailyMissionServer();
+        RegisterTroopServer();
+        RegisterChatServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -76,6 +78,8 @@ public partial class GameServer
     partial void RegisterSkillServer();
     partial void RegisterSignServer();
     partial void RegisterDailyMissionServer();
+    partial void RegisterTroopServer();
+    partial void RegisterChatServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -32,11 +32,16 @@ public class ServerMail
 public partial class ServerRole
 {
     public List<ServerMail> mMailList = new List<ServerMail>();
+    // the flowers its friends sent it (FriendServer)
+    public int mFlowerPoint;
 }
 
 public class MailServer
 {
     public const int MAX_MAIL_ITEM = 4;
+    // MailConfig's mails: an award, a friend's flower ({0}: the friend's name)
+    public const int AWARD_MAIL = 13001;
+    public const int FLOWER_MAIL = 13002;
     static readonly string[] MAIL_FIELDS = { "ID", "TITLE", "INFO", "SENDER", "TYPE", "TIME", "READ" };
 
     GameServer mServer;
@@ -82,7 +87,7 @@ public class MailServer
         return mail;
     }
 
-    // the role gets the resource: gold, diamonds and experience (SC_CharSelf), or items to its bag (SC_AddItem)
+    // the role gets the resource: gold, diamonds and experience (SC_CharSelf), flowers, or items to its bag (SC_AddItem)
     public void AddResource(ServerRole role, ResourceReward reward)
     {
         switch ((RESOURCE_TYPE)reward.mRewardType)
@@ -96,6 +101,9 @@ public class MailServer
             case RESOURCE_TYPE.RESOURCE_EXP:
                 mServer.mRoleServer.AddExp(role, reward.mRewardCount);
                 break;
+            case RESOURCE_TYPE.RESOURCE_FLOWER:
+                role.mFlowerPoint += reward.mRewardCount;
+                return;
             default:
                 mServer.mRoleServer.AddItem(role, reward.mRewardID, reward.mRewardCount);
                 return;

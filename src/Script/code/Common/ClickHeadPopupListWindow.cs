@@ -2,7 +2,8 @@ using Logic;
 using UnityEngine;
 
 /// <summary>
-/// 点击玩家头像后弹出的操作列表: 查看信息 私聊 加为好友 邀请组队
+/// 点击玩家头像后弹出的操作列表: 查看信息 私聊 加为好友 邀请组队, 好友的 送花 删除好友, 队长对队员的 转让队长 请离队伍
+/// (后两个按钮的事件在 MyTroopWindow)
 /// 窗口数据 FORCE_CHECK_INFO: 不在线也可以查看信息
 /// </summary>
 public class ClickHeadPopupListWindow : tWindow
@@ -15,6 +16,8 @@ public class ClickHeadPopupListWindow : tWindow
         EventCenter.StaticRegister("Button_popup_whisper_button", new WindowEventFactory(this, "WhisperButton"));
         EventCenter.StaticRegister("Button_popup_add_friend_button", new WindowEventFactory(this, "AddFriendButton"));
         EventCenter.StaticRegister("Button_popup_invite_troop_button", new WindowEventFactory(this, "InviteTroopButton"));
+        EventCenter.StaticRegister("Button_popup_send_flower_button", new WindowEventFactory(this, "SendFlowerButton"));
+        EventCenter.StaticRegister("Button_popup_delete_friend_button", new WindowEventFactory(this, "DeleteFriendButton"));
     }
 
     public override void Open(object param)
@@ -49,7 +52,16 @@ public class ClickHeadPopupListWindow : tWindow
         SetText("popup_name", mPlayer.mName);
         SetText("popup_level", "Lv." + mPlayer.mLevel.ToString());
         SetVisible(mPlayer.mOnLine, "popup_whisper_button", "popup_invite_troop_button");
-        SetVisible("popup_add_friend_button", !CharacterGameData.Self.mFriendData.IsFriend(mPlayer.mID));
+        bool isFriend = CharacterGameData.Self.mFriendData.IsFriend(mPlayer.mID);
+        SetVisible("popup_add_friend_button", !isFriend);
+        SetVisible(isFriend, "popup_send_flower_button", "popup_delete_friend_button");
+        bool isMember = CharacterGameData.Self.mRoleTroopData.mbIsLeader && CharacterGameData.Self.mRoleTroopData.IsTroopMember((int)mPlayer.mID);
+        SetVisible(isMember, "troop_transfer_captain_button", "troop_remove_button");
+        foreach (string buttonName in new string[] { "troop_transfer_captain_button", "troop_remove_button" })
+        {
+            SetButtonData(buttonName, "ID", (int)mPlayer.mID);
+            SetButtonData(buttonName, "PLAYER_NAME", mPlayer.mName);
+        }
         return true;
     }
 
@@ -86,6 +98,24 @@ public class ClickHeadPopupListWindow : tWindow
         addFriendEvent.set("FRIEND_ID", (int)mPlayer.mID);
         addFriendEvent.set("CLICK_NAME", mPlayer.mName);
         addFriendEvent.Start();
+        Close();
+    }
+
+    public void SendFlowerButton(NiceData data)
+    {
+        tEvent flowerEvent = Net.StartEvent("CS_SendFlower");
+        flowerEvent.set("FRIEND_ID", (int)mPlayer.mID);
+        flowerEvent.set("FRIEND_NAME", mPlayer.mName);
+        flowerEvent.set("DIAMOND", false);
+        flowerEvent.Start();
+        Close();
+    }
+
+    public void DeleteFriendButton(NiceData data)
+    {
+        tEvent deleteEvent = Net.StartEvent("CS_RequestDeleteFriend");
+        deleteEvent.set("FRIEND_ID", (int)mPlayer.mID);
+        deleteEvent.Start();
         Close();
     }
 

@@ -558,13 +558,16 @@ public class Chatter
         return result;
     }
 
-    public string MessageSend(ChatMessage message)
+    // 要发送的消息数据: SerializeTo 写的消息片段
+    public DataBuffer MessageSend(ChatMessage message)
     {
         if (message == null)
         {
             return null;
         }
-        return message.ToString();
+        DataBuffer buffer = new DataBuffer();
+        message.SerializeTo(buffer);
+        return buffer;
     }
 
     public string ChannelToName(CHAT_CHANNEL channel)

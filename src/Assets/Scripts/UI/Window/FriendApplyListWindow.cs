@@ -204,6 +204,13 @@ public class FriendApplyListWindow : tWindow
     private void RequestApplyList()
     {
         tNetEvent cs = Net.StartEvent("CS_RequestFriendRequestData") as tNetEvent;
+        cs.mOnResponseCallBack = delegate(tEvent x, tEvent y)
+        {
+            if (IsOpen())
+            {
+                SetContent();
+            }
+        };
         cs.Start();
     }
     

@@ -549,7 +549,7 @@ public class FriendChatWindow : tWindow
         CS_Chat sendEvent = Net.StartEvent("CS_Chat") as CS_Chat;
         sendEvent.mMessageToSend = msg;
         sendEvent.set("MSG", Chatter.Instance.MessageSend(msg));
-        sendEvent.set("CHANNEL", 6);
+        sendEvent.set("CHANNEL", (int)CHAT_CHANNEL.CHAT_WHISPER);
         sendEvent.set("TARGET", (int)targetID);
         sendEvent.Start();
     }

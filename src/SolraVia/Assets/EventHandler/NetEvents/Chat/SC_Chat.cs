@@ -2,7 +2,7 @@ using Logic;
 
 /// <summary>
 /// 服务器转来的别人的聊天消息
-/// ID NAME LEVEL VIP_LEVEL OCCUPATION HEAD 发送者, CHANNEL 频道, MSG 内容, TIME 发送时间, TARGET_ID 私聊对象
+/// ID NAME LEVEL VIP_LEVEL OCCUPATION HEAD 发送者, CHANNEL 频道, MSG 内容 (ChatMessage.SerializeTo 写的消息片段), TIME 发送时间, TARGET_ID 私聊对象
 /// </summary>
 public class SC_Chat : CEvent
 {
@@ -11,10 +11,7 @@ public class SC_Chat : CEvent
         int senderID = (int)get("ID");
         int channel = (int)get("CHANNEL");
 
-        ChatMessage content = new ChatMessage((CHAT_CHANNEL)channel, (ulong)senderID);
-        content.AddText((string)get("MSG"));
-        DataBuffer buffer = new DataBuffer();
-        content.SerializeTo(buffer);
+        DataBuffer buffer = getData("MSG");
         buffer.seek(0);
 
         ChatMessage msg = Chatter.Instance.MessageReceive(senderID, (string)get("NAME"), (int)get("LEVEL"), (int)get("VIP_LEVEL"),
