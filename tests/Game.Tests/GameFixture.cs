@@ -123,6 +123,16 @@ public class GameFixture : IDisposable
         return WaitFor("creat_role_ok_button", 10f);
     }
 
+    // a new account with a new role of that name (an account's name too) in the town: the server's role
+    public ServerRole EnterTown(string name)
+    {
+        Assert.NotNull(LoginNewAccount(name));
+        TypeText("name_input", name);
+        Host.Click("creat_role_ok_button");
+        Assert.NotNull(WaitFor("main_window", 10f));
+        return mServer.mRoleServer.FindRole(name);
+    }
+
     public void Dispose()
     {
         Net.Stop();

@@ -76,8 +76,13 @@ public class SecondPlayer : IDisposable
         return screen != null && screen.Contains("main_window") ? screen : null;
     }
 
+    // quits the Player (a test may do so before its end, as a player who leaves the game)
     public void Dispose()
     {
+        if (mProcess == null)
+        {
+            return;
+        }
         if (!mProcess.HasExited)
         {
             mProcess.StandardInput.WriteLine("quit");
@@ -87,6 +92,7 @@ public class SecondPlayer : IDisposable
             }
         }
         mProcess.Dispose();
+        mProcess = null;
         Directory.Delete(mDataDir, true);
     }
 }
