@@ -4,7 +4,8 @@ using Xunit;
 
 // The skills, in the shared game: a warrior's skills window (RoleSkillWindow) from the main window's role_skill_button,
 // a skill's level bought with skill points and gold, and refused for too low a level or too few points; a skill
-// dragged into a battle slot; a skill's evolution (SkillEvolveSuccessWindow); the reset that gives the points back
+// dragged into a battle slot, which the battle's button then shows, and a new skill shown in the stage that opens its
+// slot (GetNewSkillWindow, SceneConfig's SKILL_SLOT); a skill's evolution (SkillEvolveSuccessWindow); the reset
 [Collection("Game")]
 public class SkillTests : IDisposable
 {
@@ -113,6 +114,38 @@ public class SkillTests : IDisposable
         Assert.Equal(3, (int)role.mSkillTable.GetRecord(12011)["SLOT"]);
         Assert.Equal(1, (int)role.mSkillTable.GetRecord(12001)["SLOT"]);
         Assert.Equal(3, CharacterGameData.mPerOpenWinData[12011].mSlot);
+
+        // the battle's skill buttons are the mounted skills
+        Host.Click("close_skill_window_button");
+        string screen = ToStageBattle();
+        Assert.Contains("skill_button1 sprite \"\"\n      skill_icon sprite \"12001\"", screen);
+        Assert.Contains("skill_button3 sprite \"\"\n      skill_icon sprite \"12011\"", screen);
+        Assert.DoesNotContain("get_new_skill_window", screen);
+    }
+
+    // the first stage of the map entered: the battle's screen
+    string ToStageBattle()
+    {
+        Assert.NotNull(mGame.WaitFor("stage_button", 2f));
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+        Host.Click("point_10/stage_info/stage_head_background_button");
+        Assert.NotNull(mGame.WaitFor("enter_stage_window", 1f));
+        Host.Click("enter_stage_button");
+        return mGame.WaitFor("common_battle_window", 5f);
+    }
+
+    [Fact]
+    public void NewSkillComesUpInTheStageThatOpensItsBattleSlot()
+    {
+        ToSkillWindow("10", "");
+        Host.Click("close_skill_window_button");
+        string screen = ToStageBattle();
+        Assert.Contains("name label \"冲锋\"", screen);
+        Assert.Contains("skill_button2 sprite \"\"\n    skill_button3", screen);
+
+        screen = mGame.WaitForGone("get_new_skill_window", 8f);
+        Assert.Contains("skill_button2 sprite \"\"\n      skill_icon sprite \"12011\"", screen);
     }
 
     [Fact]
