@@ -124,6 +124,17 @@ public class BattleServer
         server.RegisterEvent("CS_RequestUseKill", UseSkill);
         server.RegisterEvent("CS_RequestBattleRelive", BattleRelive);
         server.mProcessFunction += Process;
+        server.mClientClosedFunction += ClientClosed;
+    }
+
+    // a role whose client closed leaves its fight
+    void ClientClosed(GameClientNet client)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role != null)
+        {
+            EndScene(role);
+        }
     }
 
     // a role's attributes: its CharBase row's CHAR_ATTR_INDEX fields, its life the server's

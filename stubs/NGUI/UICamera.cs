@@ -82,8 +82,14 @@ public class UICamera : MonoBehaviour
         hoveredObject = go;
     }
 
+    // a touch on an object whose collider is off reaches nothing (NGUI's raycast finds only colliders that are on)
     public static void Click(GameObject go)
     {
+        Collider2D collider = go.GetComponent<Collider2D>();
+        if (collider != null && !collider.enabled)
+        {
+            return;
+        }
         TouchAt(go);
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);

@@ -79,6 +79,7 @@ public class StageTests : IDisposable
         Assert.NotNull(AttackUntil("battle_win_window"));
         Host.Click("fight_again_goto_town_button");
         Assert.NotNull(mGame.WaitFor("main_window", 10f));
+        Assert.NotNull(mGame.WaitForGone("loading_window", 5f));
     }
 
     [Fact]
@@ -205,5 +206,89 @@ public class StageTests : IDisposable
         Assert.NotNull(mGame.WaitForGone("battle_win_window", 5f));
         Assert.Contains("activety_monster_count label \"0/3\"", mGame.WaitFor("common_battle_window", 5f));
         Assert.Equal(100 - 18, role.mPower);
+    }
+
+    [Fact]
+    public void ThreeStarStageIsSweptWithTicketsBoughtAndItsCountsBought()
+    {
+        ServerRole role = ToTown(NewName());
+        ToEnterStage("point_10");
+        Host.Click("sweep_stage_button");
+        Assert.NotNull(mGame.WaitFor("\"关卡3星后才可以扫荡\"", 1f));
+        Host.Click("close_enter_stage_window");
+        Host.Click("close_stage_info_window");
+
+        WinFirstStage();
+        Assert.Equal(3, (int)role.mStageTable.GetRecord(10001)["BEST_STAR"]);
+        ToEnterStage("point_10");
+        Host.Click("sweep_stage_button");
+        Assert.Contains("cost_num label \"X2\"", mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_ok_button");
+        string screen = mGame.WaitFor("sweep_times_text label \"第1轮\"", 3f);
+        Assert.NotNull(screen);
+        Assert.Equal(500 + 20 - 2, role.mDiamond);
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 10001));
+        Assert.Equal(100 - 12, role.mPower);
+        Assert.Equal(100000 + 200, role.mGold);
+        Host.Click("sweep_result_window_close_button");
+
+        // five counts more for 50 diamonds, once a day
+        Host.Click("add_surplus_count_button");
+        Assert.NotNull(mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_ok_button");
+        Assert.Contains("surplus_count label \"13/10\"", mGame.WaitFor("\"购买成功\"", 3f));
+        Assert.Equal(500 + 20 - 2 - 50, role.mDiamond);
+        Host.Click("add_surplus_count_button");
+        Assert.NotNull(mGame.WaitFor("\"每个角色每日每个关卡仅可购买一次,你已购买过了\"", 1f));
+    }
+
+    [Fact]
+    public void ChapterStarAwardIsTakenOnceItsStarsAreWon()
+    {
+        ServerRole role = ToTown(NewName());
+        WinFirstStage();
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("treasure_percent label \"3/6\"", 2f));
+        Host.Click("chapter_treasure_button");
+        string screen = mGame.WaitFor("stage_star_award_window", 2f);
+        Assert.Contains("num_text label \"3/2\"", screen);
+        Assert.Contains("num_text label \"3/4\"", screen);
+        Assert.Contains("label label \"未达成\"", screen);
+        Host.Click("award/stage_get_award_button");
+        Assert.Contains("had_get_sprite", mGame.WaitFor("\"领取成功\"", 3f));
+        Assert.Equal(100000 + 100 + 1000, role.mGold);
+        Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 10001));
+
+        // the second needs 4 stars: its button is off, and the server refuses it
+        Host.Click("award(Clone)/stage_get_award_button");
+        Logic.tEvent click = Logic.EventCenter.Start("Button_stage_get_award_button");
+        NiceData button = new NiceData();
+        button.set("POS", 2);
+        click.setData(button);
+        click.DoEvent();
+        Assert.NotNull(mGame.WaitFor("\"条件不满足\"", 3f));
+        Assert.Equal(100000 + 100 + 1000, role.mGold);
+        Host.Click("close_stage_star_award_window");
+        Host.Click("close_stage_info_window");
+    }
+
+    [Fact]
+    public void EliteStagesHaveTheirOwnMapAndAreEntered()
+    {
+        ServerRole role = ToTown(NewName());
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+        Host.Click("elite_stage_button");
+        string screen = mGame.WaitFor("elite_stage_info_window", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("chapter_name_icon_1 sprite \"jy_1\"", screen);
+        Host.Click("point_10/stage_info/stage_head_background_button");
+        screen = mGame.WaitFor("enter_stage_window", 1f);
+        Assert.Contains("stage_name label \"1-1  山贼营寨\"", screen);
+        Assert.Contains("surplus_count label \"3/3\"", screen);
+        Host.Click("enter_stage_button");
+        Assert.Contains("name_100001_-1 label \"[23ff23]山贼\"", mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(100 - 12, role.mPower);
+        Assert.Equal(10101, role.mScene.mSceneIndex);
     }
 }
