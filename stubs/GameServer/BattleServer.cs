@@ -137,11 +137,12 @@ public class BattleServer
         }
     }
 
-    // a role's attributes: its CharBase row's CHAR_ATTR_INDEX fields, its life the server's
+    // a role's attributes: its CharBase row's CHAR_ATTR_INDEX fields, its life the server's, and what it wears (EquipServer)
     public DataRecord RoleAttr(ServerRole role)
     {
         DataRecord attr = ConfigAttr(DataCenter.mCharBase.GetRecord(role.mProfession));
         attr.set((int)CHAR_ATTR_INDEX.ATTR_MAX_HP, role.mMaxHp);
+        mServer.mEquipServer.AddEquipAttr(role, attr);
         return attr;
     }
 
@@ -149,7 +150,8 @@ public class BattleServer
     // jump attack skills (CharBase's ATTACK_SKILL, JUMP_SKILL)
     public NiceData RoleFightData(ServerRole role)
     {
-        NiceData data = AttrData(RoleAttr(role), role.mMaxHp);
+        DataRecord attr = RoleAttr(role);
+        NiceData data = AttrData(attr, (int)attr[(int)CHAR_ATTR_INDEX.ATTR_MAX_HP]);
         DataRecord config = DataCenter.mCharBase.GetRecord(role.mProfession);
         data.set("ATTACK_SKILL", config == null ? 0 : (int)config["ATTACK_SKILL"]);
         data.set("ATTACK_JUM_SKILL", config == null ? 0 : (int)config["JUMP_SKILL"]);
@@ -202,8 +204,8 @@ public class BattleServer
         player.mConfigIndex = role.mProfession;
         player.mConfig = DataCenter.mCharBase.GetRecord(role.mProfession);
         player.mAttr = RoleAttr(role);
-        player.mMaxHp = role.mMaxHp;
-        player.mHp = role.mMaxHp;
+        player.mMaxHp = (int)player.mAttr[(int)CHAR_ATTR_INDEX.ATTR_MAX_HP];
+        player.mHp = player.mMaxHp;
         player.mX = ROLE_START_X;
         scene.mPlayer = player;
         scene.mObjectMap[player.mID] = player;

@@ -60,6 +60,7 @@ public partial class GameServer
         RegisterDailyMissionServer();
         RegisterTroopServer();
         RegisterChatServer();
+        RegisterEquipServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -80,6 +81,7 @@ public partial class GameServer
     partial void RegisterDailyMissionServer();
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
+    partial void RegisterEquipServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

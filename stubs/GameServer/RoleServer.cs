@@ -373,6 +373,9 @@ public class RoleServer
         role.mObjectID = objectID;
         client.mAfterAnswerList.Add(TownTeleport());
 
+        // its attributes (what it wears adds to them: EquipServer) and fight power
+        NiceData attribute = mServer.mBattleServer.RoleFightData(role);
+        int maxHp = (int)attribute[CHAR_ATTR_INDEX.ATTR_MAX_HP.ToString()];
         tEvent character = mServer.mEventCenter.StartDefaultEvent("SC_CreateMainCharacter");
         character.set("ID", objectID);
         character.set("DBID", role.mDBID);
@@ -380,10 +383,10 @@ public class RoleServer
         character.set("GENDER", role.mGender);
         character.set("CONFIG", role.mProfession);
         character.set("LEVEL", role.mLevel);
-        character.set("MAX_HP", role.mMaxHp);
-        character.set("HP", role.mMaxHp);
+        character.set("MAX_HP", maxHp);
+        character.set("HP", maxHp);
         character.set("CAMP", BattleServer.ROLE_CAMP);
-        NiceData attribute = mServer.mBattleServer.RoleFightData(role);
+        attribute.set("FIGHT_POWER", mServer.mEquipServer.GetFightPower(role));
         attribute.set("OCCUPATION", role.mProfession);
         character.set("DATA", attribute);
         client.mAfterAnswerList.Add(character);
@@ -410,7 +413,7 @@ public class RoleServer
     {
         tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
         active.set("PLAYER_ID", role.mObjectID);
-        active.set("PLAYER_MAXHP", role.mMaxHp);
+        active.set("PLAYER_MAXHP", (int)mServer.mBattleServer.RoleAttr(role)[(int)CHAR_ATTR_INDEX.ATTR_MAX_HP]);
         return active;
     }
 }

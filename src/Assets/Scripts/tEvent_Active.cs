@@ -1095,6 +1095,11 @@ public class SC_CharSelf : CEvent
         ActiveObject obj = ObjectManager.Self.GetObject(id) as ActiveObject;
         if (obj != null)
         {
+            int fightPower;
+            if (obj == Character.Self && get("FIGHT_POWER", out fightPower) && fightPower != obj.mAttributeData.mFightPower)
+            {
+                UI.OpenWindow("FightingNumChangeWindow", fightPower);
+            }
             obj.UpdateAttributeData(getData() as NiceData);
           
             int oldLevel = CharacterGameData.Self.mRoleBaseData.mLevel;
