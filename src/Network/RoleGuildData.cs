@@ -106,7 +106,7 @@ public class RoleGuildData : GuildData
 			}
 
 			UInt64 _time = (UInt64)rec[ "TIME" ];
-			ChatMessage rcvdMsg = Chatter.Instance.MessageReceive( senderDBID, senderData.mName, senderData.mLevel, senderData.mVipLevel, 3, senderData.mProfession, txtBuffer, _time, senderData.mHeadIconIndex );
+			ChatMessage rcvdMsg = Chatter.Instance.MessageReceive( senderDBID, senderData.mName, senderData.mLevel, senderData.mVipLevel, (int)CHAT_CHANNEL.CHAT_GUILD, senderData.mProfession, txtBuffer, _time, senderData.mHeadIconIndex );
 		}
 	}
 

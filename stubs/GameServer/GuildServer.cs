@@ -139,6 +139,7 @@ public class GuildServer
         server.Register("CS_RequestFragmentDonate", DonateFragment);
         server.Register("CS_GuildChat", Chat);
         server.Register("CD_RequestGuildDefenceArrangementInfo", BattleState);
+        server.Register("CS_RequestDailyMissionInfo", MemberLevel);
     }
 
     // a table of those fields (name, type, ...), the first its index
@@ -1276,6 +1277,19 @@ public class GuildServer
             });
         }
         resp.set("RESULT", (int)result);
+    }
+
+    // beside the guild's daily missions (MISSION_TAG eGuild, DailyMissionServer): the member's title level and points,
+    // GMEMBER_LEVEL and GMEMBER_EXP
+    void MemberLevel(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role;
+        ServerGuildMember self;
+        if ((int)request["MISSION_TAG"] == (int)eDailyMissionsTag.eGuild && GetSelf(client, out role, out self) == ERROR_CODE.ERROR_NONE)
+        {
+            resp.set("GMEMBER_LEVEL", self.mTitleLevel);
+            resp.set("GMEMBER_EXP", self.mTitleExp);
+        }
     }
 
     // the guild battle's state that MyGuildWindow asks for, of a guild in no battle (ERROR_GUILD_ONT_IN_BATTLE): none

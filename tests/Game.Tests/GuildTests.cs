@@ -260,4 +260,156 @@ public class GuildTests : IDisposable
             Assert.NotNull(mGame.WaitFor("\"对方不是本公会成员\"", 3f));
         }
     }
+
+    // the guild of the playing role (the test's own)
+    ServerGuild OwnGuild(string guildName)
+    {
+        return mGame.mServer.mGuildServer.mGuildList.Find(guild => guild.mName == guildName);
+    }
+
+    // the function page's function of that grid item opened
+    void OpenFunction(string item, string window)
+    {
+        Host.Click("guild_function_button");
+        Assert.NotNull(mGame.WaitFor("my_guild_function_info_window", 2f));
+        Host.Click(item + "/guild_function_detail_button");
+        Assert.NotNull(mGame.WaitFor(window, 2f));
+    }
+
+    [Fact]
+    public void LeaderChangesTheNoticeAndTheIcon()
+    {
+        string guildName = ToOwnGuild();
+        Host.Click("guild_edit_notice_button");
+        Assert.NotNull(mGame.WaitFor("guild_edit_notice_ok_button", 2f));
+        Host.Type("notice_input", "欢迎各位英雄");
+        Host.Click("guild_edit_notice_ok_button");
+        Assert.NotNull(mGame.WaitFor("notice_des label \"欢迎各位英雄\"", 3f));
+
+        Host.Click("guild_change_icon_button");
+        Assert.Contains("guild_icon sprite \"3\"", mGame.WaitFor("guild_select_icon_ok_button", 2f));
+        Host.Click("icon_node(Clone)/guild_select_icon_button");
+        Host.Click("guild_select_icon_ok_button");
+        Assert.Contains("guild_icon sprite \"2\"", mGame.WaitFor("\"修改成功\"", 3f));
+        Assert.Equal("欢迎各位英雄", OwnGuild(guildName).mNotice);
+        Assert.Equal(2, OwnGuild(guildName).mIcon);
+    }
+
+    [Fact]
+    public void DailySignGivesItsAwardOnce()
+    {
+        ServerRole role = ToTown(NewName());
+        CreateGuild(NewName(), "guild_sign_button");
+        int gold = role.mGold;
+        Host.Click("guild_sign_button");
+
+        Assert.NotNull(mGame.WaitFor("reward_item_count label \"1000\"", 3f));
+        Assert.Equal(gold + 1000, role.mGold);
+        Host.Click("guild_sign_button");
+        Assert.NotNull(mGame.WaitFor("\"今天已经签过到,请明天再来\"", 2f));
+        Assert.Equal(gold + 1000, role.mGold);
+    }
+
+    [Fact]
+    public void WarReadinessIsPaidFromTheFunds()
+    {
+        string guildName = ToOwnGuild();
+        Host.Click("guild_fight_state_button");
+        Assert.Contains("des_text label \"公会成员攻击+5%\"", mGame.WaitFor("guild_fight_ok_button", 2f));
+        Host.Click("guild_fight_ok_button");
+        Assert.NotNull(mGame.WaitFor("\"公会资金不足\"", 2f));
+        Host.Click("guild_fight_cancel_button");
+
+        OwnGuild(guildName).mFunds = 120;
+        ReopenGuild();
+        Host.Click("guild_fight_state_button");
+        Assert.NotNull(mGame.WaitFor("guild_fight_ok_button", 2f));
+        Host.Click("guild_fight_ok_button");
+        string screen = mGame.WaitFor("\"战备状态已开启\"", 3f);
+        Assert.Contains("fight_state label \"已激活\"", screen);
+        Assert.Contains("capital_count label \"70\"", screen);
+        Assert.True(OwnGuild(guildName).mWar);
+    }
+
+    [Fact]
+    public void DonationsOnceADayRaiseTheGuildALevel()
+    {
+        string guildName = ToOwnGuild();
+        OpenFunction("common_function_1", "guild_donate_window");
+        foreach (string donate in new string[] { "donate_1", "donate_2", "donate_3" })
+        {
+            Host.Click(donate + "/guild_donate_button");
+            Assert.NotNull(mGame.WaitFor("\"捐赠成功\"", 5f));
+        }
+        Host.Click("donate_1/guild_donate_button");
+        Assert.NotNull(mGame.WaitFor("\"今天已经捐赠过了\"", 10f));
+        Assert.Equal(1400, OwnGuild(guildName).mFunds);
+
+        Host.Click("guild_donate_window_close_button");
+        ReopenGuild();
+        Assert.Contains("exp_text label \"140/100\"", mGame.WaitFor("guild_upgrate_button", 2f));
+        Host.Click("guild_upgrate_button");
+        Assert.Contains("need_capital_count label \"[ffd237]200\"", mGame.WaitFor("guild_upgrate_ok_button", 2f));
+        Host.Click("guild_upgrate_ok_button");
+        string screen = mGame.WaitFor("\"升级成功\"", 3f);
+        Assert.Contains("guild_level_small label \"2\"", screen);
+        Assert.Equal(2, OwnGuild(guildName).mLevel);
+        Assert.Equal(1200, OwnGuild(guildName).mFunds);
+    }
+
+    [Fact]
+    public void SkillIsRaisedWithTheFundsUpToTheGuildLevel()
+    {
+        string guildName = ToOwnGuild();
+        OwnGuild(guildName).mFunds = 500;
+        ReopenGuild();
+        OpenFunction("common_function_0", "skill_name_des label \"公会攻击 (0/2)\"");
+        Host.Click("guild_skill_upgrate_button");
+
+        string screen = mGame.WaitFor("level label \"1/2\"", 3f);
+        Assert.Contains("total_count label \"400\"", screen);
+        Assert.Contains("warning_des label \"需要公会2级\"", screen);
+        Assert.Equal(101, OwnGuild(guildName).mSkillMap[1]);
+        Host.Click("guild_skill_back_button");
+        Assert.NotNull(mGame.WaitFor("my_guild_function_info_window", 2f));
+    }
+
+    [Fact]
+    public void FestivalCakeAwardsTheMembersUnlessDiamondsLack()
+    {
+        ServerRole role = ToTown(NewName());
+        CreateGuild(NewName(), "guild_sign_button");
+        OpenFunction("activity_function_0", "guild_cake_buy_button");
+        Host.Click("guild_cake_buy_button");
+        Assert.NotNull(mGame.WaitFor("message_with_sprite_ok_button", 2f));
+        Host.Click("message_with_sprite_ok_button");
+        Assert.NotNull(mGame.WaitFor("reward_item_count label \"5000\"", 3f));
+        Assert.Equal(500 - 100 - 50, role.mDiamond);
+
+        role.mDiamond = 10;
+        Host.Click("guild_cake_buy_button");
+        Host.Click("message_with_sprite_ok_button");
+        Assert.NotNull(mGame.WaitFor("\"钻石不足\"", 3f));
+    }
+
+    [Fact]
+    public void GuildChatReachesEveryMemberButNotOthers()
+    {
+        string guildName = ToOwnGuild();
+        Host.Click("guild_chat_button");
+        Assert.NotNull(mGame.WaitFor("guild_chat_send_button", 2f));
+        using (SecondPlayer second = new SecondPlayer(NewName()))
+        {
+            JoinGuild(second, guildName);
+            Host.Type("my_guild_chat_info_window/input", "大家好");
+            Host.Click("guild_chat_send_button");
+            Assert.NotNull(mGame.WaitFor("text label \"大家好\"", 3f));
+
+            string screen = second.Run("click guild_chat_button", "wait 2", "type my_guild_chat_info_window/input 你好会长",
+                "click guild_chat_send_button", "wait 2", "show");
+            Assert.Contains("text label \"大家好\"", screen);
+            Assert.Contains("text label \"你好会长\"", screen);
+            Assert.NotNull(mGame.WaitFor("text label \"你好会长\"", 3f));
+        }
+    }
 }

@@ -43,7 +43,7 @@ internal class SC_GuildChat : CEvent
 			return false;
 		}
 		ulong num1 = (ulong)CommonParam.NowServerTime();
-		ChatMessage chatMessage1 = Chatter.Instance.MessageReceive(num, memberData.mName, memberData.mLevel, memberData.mVipLevel, 3, memberData.mProfession, dataBuffer, num1, memberData.mHeadIconIndex);
+		ChatMessage chatMessage1 = Chatter.Instance.MessageReceive(num, memberData.mName, memberData.mLevel, memberData.mVipLevel, (int)CHAT_CHANNEL.CHAT_GUILD, memberData.mProfession, dataBuffer, num1, memberData.mHeadIconIndex);
 		bool flag = CharacterGameData.Self.mRoleGuildData.AddUnreadMessageCount();
 		if (flag)
 		{
@@ -61,7 +61,7 @@ internal class SC_GuildChat : CEvent
 		MyGuildChatInfoWindow myGuildChatInfoWindow = UI.GetWindow("MyGuildChatInfoWindow") as MyGuildChatInfoWindow;
 		if (myGuildChatInfoWindow == null || !myGuildChatInfoWindow.IsOpen())
 		{
-			base.set("CHANNEL", 3);
+			base.set("CHANNEL", (int)CHAT_CHANNEL.CHAT_GUILD);
 			UI.RunActive("ChatWindow", "GetMessageFromServer", this);
 		}
 		else

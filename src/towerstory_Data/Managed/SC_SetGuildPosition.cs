@@ -9,10 +9,10 @@ internal class SC_SetGuildPosition : CEvent
 	public override bool _DoEvent()
 	{
 		int oldLeaderId = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mID;
-		int num = (int)base.get("ID");
-		int num1 = (int)base.get("POSITION");
-		string str = (string)base.get("NAME");
 		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent lhs1, tEvent lhs2) => {
+			int num = (int)base.get("ID");
+			int num1 = (int)base.get("POSITION");
+			string str = (string)base.get("NAME");
 			string str1 = CharacterGameData.Self.mRoleGuildData.mName;
 			bool mDBID = CharacterGameData.Self.mRoleBaseData.mDBID == num;
 			bool flag = num1 == 2;
