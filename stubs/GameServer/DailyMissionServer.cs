@@ -76,9 +76,10 @@ public class DailyMissionServer
     }
 
     // the role did count times what the missions of that MISSION_TYPE (and its level, MIN_LEVEL) count; a mission that
-    // reaches its REPEAT_COUNT is told to its client (SC_DailyMissionCompleted)
+    // reaches its REPEAT_COUNT is told to its client (SC_DailyMissionCompleted); the welfare's limited tasks count it too
     public void AddProgress(ServerRole role, string missionType, int count)
     {
+        mServer.mCashServer.AddLimitTaskProgress(role, missionType, count);
         foreach (DataRecord config in DataCenter.mDailyMissions.GetAllRecord().Values)
         {
             if ((string)config["MISSION_TYPE"] != missionType || (int)config["MIN_LEVEL"] > role.mLevel)

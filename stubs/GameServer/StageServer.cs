@@ -257,6 +257,7 @@ public class StageServer
             {
                 mServer.mMailServer.AddResource(role, new ResourceReward(award[1], award[0], award[2]));
             }
+            mServer.mDailyMissionServer.AddProgress(role, "Stage", 1);
         }
         settlement.set("POWER", NowPower(role));
         settlement.set("POWER_FRSUH_TIME", role.mPowerTime);

@@ -56,6 +56,17 @@ public class WelfareTests : IDisposable
         return answer;
     }
 
+    // a cash reward asked for; its refusal shows as "领取奖励失败: " and the code's text (CS_GetCashReward)
+    void GetCashReward(params object[] fields)
+    {
+        tEvent request = Net.StartEvent("CS_GetCashReward");
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            request.set((string)fields[i], fields[i + 1]);
+        }
+        request.Start();
+    }
+
     [Fact]
     public void TodaysSignInGivesItsAwardOnceAndAMissedDayCostsDiamonds()
     {
@@ -141,5 +152,97 @@ public class WelfareTests : IDisposable
         Assert.NotNull(mGame.WaitFor("task_name_label label \"获得奖励\"", 2f));
         Assert.Equal(gold + 5000, role.mGold);
         Assert.Equal((int)ERROR_CODE.ERRIO_ACTION_ALREADY_RECEIVE, (int)Request("CS_RequestAcceptMissionAward", "MISSION_INDEX", 14001)["RESULT"]);
+    }
+
+    [Fact]
+    public void GrowthFundIsBoughtThenEachLevelAwardTakenOnceWhenDue()
+    {
+        ServerRole role = ToTown();
+        GetCashReward("ACT_ID", 14002, "TYPE", 7, "INDEX", 1);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 条件不满足\"", 2f));
+        Host.Click("welfare_button");
+        Assert.Contains("cost_count label \"100\"", mGame.WaitFor("label_level label \"1#\"", 2f));
+        Host.Click("welfare_level_up_buy_button");
+        Assert.NotNull(mGame.WaitFor("\"成功购买成长基金\"", 2f));
+        Host.Click("welfare_right_slot_btn");
+
+        Assert.Contains("label_count label \"50\"", mGame.WaitFor("task_name_label label \"成长基金\"", 2f));
+        Assert.Equal(500 - 100 + 50, role.mDiamond);
+        GetCashReward("ACT_ID", 14002, "TYPE", 7, "INDEX", 1);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 奖励已经领取过了\"", 2f));
+        GetCashReward("ACT_ID", 14002, "TYPE", 7, "INDEX", 5);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 等级不足\"", 2f));
+    }
+
+    [Fact]
+    public void LimitedTasksScoreIsExchangedForAwards()
+    {
+        ServerRole role = ToTown();
+        Request("CS_RequestCheckSign", "SIGN", 0, "DAY", Today());
+        Host.Click("welfare_button");
+        Assert.NotNull(mGame.WaitFor("label label \"限时任务\"", 2f));
+        Host.Click("welfare_left_slot_btn#2");
+        Assert.NotNull(mGame.WaitFor("total_num label \"10\"", 2f));
+        Host.Click("time_limit_gain_score_button");
+        Assert.NotNull(mGame.WaitFor("des label \"每日签到获得10积分, 上限[ff5050]1[-]次([ff5050]1/1[-])\"", 2f));
+        UI.CloseWindow("LimitTaskGainScoreGuideWindow", true);
+
+        Host.Click("welfare_limit_exchange_button");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"限时任务\"", 2f));
+        Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 14002));
+        GetCashReward("ACT_ID", 14003, "TYPE", 14, "INDEX", 1);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 活动积分不足\"", 2f));
+    }
+
+    [Fact]
+    public void RechargeStaysUnpaidAndWhatNeedsItIsRefused()
+    {
+        ServerRole role = ToTown();
+        Host.Click("recharge_button");
+        Assert.NotNull(mGame.WaitFor("price label \"6\"", 2f));
+        CommonParam.UseSDKType = SDK_TYPE.TW_ANDROID;
+        Host.Click("start_recharge_button#3");
+        Assert.NotNull(mGame.WaitFor("\"充值金额 6.00 元\"", 2f));
+        Host.Wait(1f);
+        Assert.Equal(500, role.mDiamond);
+        Assert.Equal(0, role.mBuyDiamond);
+        Assert.Contains("vip_level label \"V0\"", Host.Show());
+
+        GetCashReward("ACT_ID", 14005, "TYPE", 4, "INDEX", 1);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 还没有首次充值\"", 2f));
+        GetCashReward("TYPE", 0, "INDEX", 2);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: VIP等级不足\"", 2f));
+        UI.CloseWindow("VIPRechargeWindow", true);
+        Host.Click("vip_button");
+        Assert.Contains("gift_need_num label \"60\"", mGame.WaitFor("des label \"可购买VIP1专属礼包\"", 2f));
+        Assert.NotNull(mGame.WaitFor("first_cash_button", 2f));
+        Host.Click("first_cash_button");
+        Assert.NotNull(mGame.WaitFor("first_cash_btn sprite \"\"\n      label label \"充值\"", 2f));
+    }
+
+    [Fact]
+    public void FestivalChecksInOnceADayAndExchangesForGold()
+    {
+        ServerRole role = ToTown();
+        Assert.NotNull(mGame.WaitFor("festival_button", 2f));
+        Host.Click("festival_button");
+        Assert.NotNull(mGame.WaitFor("order_num label \"#1$\"", 2f));
+        Host.Click("festival_sign_receive_btutton");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"节日签到\"", 2f));
+        Assert.Equal(100000 + 8888, role.mGold);
+        GetCashReward("ACT_ID", 14011, "TYPE", 18, "INDEX", 2);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 今天已经签到过了\"", 2f));
+        Host.Click("gain_reward_window_mask");
+
+        Host.Click("festival_activity_slot_btn#2");
+        Assert.NotNull(mGame.WaitFor("festival_exchange_button", 2f));
+        Host.Click("festival_exchange_button");
+        Host.Click("festival_exchange_add_btn");
+        Host.Click("festival_exchange_buy_btn");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"兑换商店\"", 2f));
+        Assert.Equal(100000 + 8888 - 2 * 1000, role.mGold);
+        Assert.Equal(2, mGame.mServer.mRoleServer.GetItemCount(role, 14002));
+        GetCashReward("ACT_ID", 14014, "TYPE", 6, "INDEX", 6);
+        Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 条件不满足\"", 2f));
     }
 }

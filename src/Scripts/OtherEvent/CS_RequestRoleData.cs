@@ -175,6 +175,7 @@ public class CS_RequestRoleData : tNetEvent
                     if (w != null && w.IsOpen())
                     {
                         w.VisibleFirstCashBtn();
+                        w.VisibleFestivalButton();
                     }
                 };
 

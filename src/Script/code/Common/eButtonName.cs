@@ -1,6 +1,6 @@
 // index of StringList
 public enum eButtonName
 {
-	eReceive = 10101,
+	eReceive = 14101,
 	eGo
 }

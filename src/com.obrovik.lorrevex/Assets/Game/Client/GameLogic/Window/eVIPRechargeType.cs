@@ -1,5 +1,5 @@
 public enum eVIPRechargeType
 {
-	eRecharge,
+	eRecharge = 1,
 	eVIP
 }
