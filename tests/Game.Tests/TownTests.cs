@@ -113,23 +113,24 @@ public class TownTests : IDisposable
     public void VitalityIsBoughtWithDiamondsUntilTheyAreTooFew()
     {
         ToTown(NewName());
-        StageInfoWindow stageInfo = UI.GetWindow("StageInfoWindow") as StageInfoWindow;
-        stageInfo.AddVitalityButton(null);
+        Host.Click("stage_button");
+        Assert.Contains("vitality_num label \"100\"", mGame.WaitFor("stage_info_window", 2f));
+        Host.Click("add_vitality_button");
         Assert.Contains("cost_num label \"X100\"", mGame.WaitFor("message_with_sprite_window", 1f));
         Host.Click("message_with_sprite_ok_button");
-        string screen = mGame.WaitFor("\"购买成功\"", 2f);
-        Assert.NotNull(screen);
-        Assert.Contains("diamond_num label \"400\"", screen);
-        Assert.Contains("vitality_num label \"160/100\"", screen);
+        Assert.Contains("vitality_num label \"160\"", mGame.WaitFor("\"购买成功\"", 2f));
 
-        stageInfo.AddVitalityButton(null);
+        Host.Click("add_vitality_button");
         Host.Click("message_with_sprite_ok_button");
-        Assert.NotNull(mGame.WaitFor("vitality_num label \"220/100\"", 2f));
-        stageInfo.AddVitalityButton(null);
+        Assert.NotNull(mGame.WaitFor("vitality_num label \"220\"", 2f));
+        Host.Click("add_vitality_button");
         Assert.Contains("cost_num label \"X400\"", mGame.WaitFor("message_with_sprite_window", 1f));
         Host.Click("message_with_sprite_ok_button");
-        screen = mGame.WaitFor("钻石不足", 2f);
-        Assert.NotNull(screen);
+        Assert.Contains("vitality_num label \"220\"", mGame.WaitFor("钻石不足", 2f));
+
+        // back in the town, the main window shows what the server changed
+        Host.Click("close_stage_info_window");
+        string screen = mGame.WaitFor(" main_window\n", 2f);
         Assert.Contains("diamond_num label \"200\"", screen);
         Assert.Contains("vitality_num label \"220/100\"", screen);
     }
