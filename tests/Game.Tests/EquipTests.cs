@@ -1,0 +1,160 @@
+using System;
+using DataTable;
+using Xunit;
+
+// The bag and equipment, in the shared game: the main window's role_equip_button opens the bag (RoleEquipWindow),
+// an equipment's tips (TipsWindow) wear it (CS_UseEquip): the role's attributes and fight power grow
+// (FightingNumChangeWindow), or sell it (CS_SellEquip); an item's tips (ItemTipsWindow) open a chest (CS_UseItem),
+// compose equipment from fragments (CS_EquipComposition, ComposeSuccessWindow) or sell items (SoldItemWindow,
+// CS_SellItem)
+[Collection("Game")]
+public class EquipTests : IDisposable
+{
+    readonly GameFixture mGame;
+    readonly SDK_TYPE mSDKType = CommonParam.UseSDKType;
+
+    public EquipTests(GameFixture game)
+    {
+        mGame = game;
+    }
+
+    public void Dispose()
+    {
+        CommonParam.UseSDKType = mSDKType;
+        foreach (string window in new string[] { "ComposeSuccessWindow", "SoldItemWindow", "ItemTipsWindow", "TipsWindow", "RoleEquipWindow" })
+        {
+            UI.CloseWindow(window, true);
+        }
+    }
+
+    // a new role in the town with the equipment (EquipConfig indexes) given by the server, its bag open at that page
+    ServerRole OpenBag(string page, params int[] equipIndexes)
+    {
+        ServerRole role = mGame.EnterTown("E" + Guid.NewGuid().ToString("N").Substring(0, 7));
+        foreach (int index in equipIndexes)
+        {
+            mGame.mServer.mEquipServer.AddEquip(role, index);
+        }
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("role_equip_window", 2f));
+        Host.Click(page);
+        Host.Wait(0.5f);
+        return role;
+    }
+
+    static DataRecord ServerEquip(ServerRole role, int equipIndex)
+    {
+        foreach (DataRecord equip in role.mEquipTable.GetAllRecord().Values)
+        {
+            if ((int)equip["EQUIP_INDEX"] == equipIndex)
+            {
+                return equip;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void WornEquipmentRaisesTheRoleAttackAndFightPower()
+    {
+        ServerRole role = OpenBag("equip_button", 11001);
+        int attack = Character.Self.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT);
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("equip_name label \"[73ff0a]新手长剑\"", 1f));
+        Host.Click("wear_equip_button");
+
+        Assert.NotNull(mGame.WaitFor("fighting_num_change_window", 2f));
+        Assert.NotNull(mGame.WaitFor("using_icon_button sprite \"wq_1\"", 1f));
+        Assert.Equal(1, (int)ServerEquip(role, 11001)["USE_SLOT"]);
+        // 50 attack (ItemAttribute 1, POWER 2)
+        Assert.Equal(attack + 50, Character.Self.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT));
+        Assert.Equal(100, Character.Self.mAttributeData.mFightPower);
+    }
+
+    [Fact]
+    public void EquipmentAboveTheRoleLevelIsNotWorn()
+    {
+        ServerRole role = OpenBag("equip_button", 11004);
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("tips_window", 1f));
+        Host.Click("wear_equip_button");
+
+        Assert.NotNull(mGame.WaitFor("\"等级不足\"", 2f));
+        Assert.Equal(0, (int)ServerEquip(role, 11004)["USE_SLOT"]);
+        Assert.Equal(0, Character.Self.mAttributeData.mFightPower);
+    }
+
+    [Fact]
+    public void SoldEquipmentLeavesTheBagForItsPrice()
+    {
+        ServerRole role = OpenBag("equip_button", 11003);
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("tips_window", 1f));
+        Host.Click("sold_equip_button");
+
+        Assert.NotNull(mGame.WaitFor("text_num label \"100\"", 2f));
+        Assert.Null(ServerEquip(role, 11003));
+        Assert.Equal(100000 + 100, role.mGold);
+        Assert.Empty(CharacterGameData.Self.mRoleEquipData.mEquipDataList);
+    }
+
+    [Fact]
+    public void OpenedChestGivesItsEquipment()
+    {
+        ServerRole role = OpenBag("item_button");
+        Host.Click("bag_item(Clone)/bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("item_name label \"[23aaff]新手装备箱\"", 1f));
+        Host.Click("item_common_button");
+
+        Assert.NotNull(mGame.WaitForGone("item_tips_window", 2f));
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11101));
+        Assert.Equal(4, role.mEquipTable.GetRecordCount());
+        Assert.Equal(4, CharacterGameData.Self.mRoleEquipData.mEquipDataList.Count);
+    }
+
+    [Fact]
+    public void FragmentsComposeTheirEquipment()
+    {
+        ServerRole role = OpenBag("equip_frangment_button");
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("frangment_equip_tips_window", 1f));
+        Host.Click("item_common_button");
+
+        string screen = mGame.WaitFor("compose_success_window", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("equip_name label \"[23aaff]精钢长剑\"", screen);
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
+        Assert.NotNull(ServerEquip(role, 11002));
+    }
+
+    [Fact]
+    public void TooFewFragmentsComposeNothing()
+    {
+        ServerRole role = OpenBag("equip_frangment_button");
+        mGame.mServer.mRoleServer.RemoveItem(role, 11201, 1);
+        Host.Wait(0.5f);
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("\"[c8afdc]碎片数量:[-] [6ed264]9/10\"", 1f));
+        Host.Click("item_common_button");
+
+        Assert.NotNull(mGame.WaitFor("\"数量不足\"", 1f));
+        Assert.Null(ServerEquip(role, 11002));
+        Assert.Equal(9, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
+    }
+
+    [Fact]
+    public void SoldItemsPayTheirPriceInGold()
+    {
+        ServerRole role = OpenBag("equip_frangment_button");
+        Host.Click("bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("sold_item_button", 1f));
+        Host.Click("sold_item_button");
+        Assert.NotNull(mGame.WaitFor("sold_item_window", 1f));
+        Host.Click("sold_item_max");
+        Host.Click("sold_item_ok_button");
+
+        Assert.NotNull(mGame.WaitFor("text_num label \"100\"", 2f));
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
+        Assert.Equal(100000 + 10 * 10, role.mGold);
+    }
+}
