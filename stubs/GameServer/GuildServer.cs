@@ -98,6 +98,8 @@ public class GuildServer
     // a leader away this long (seconds) may be impeached; an impeachment lasts a day
     public const int IMPEACH_ABSENT_TIME = 3 * 24 * 3600;
     public const int IMPEACH_TIME = 24 * 3600;
+    // the guild shop: MyGuildFunctionInfoWindow opens it as ShopWindow's child shop of this ID
+    public const int GUILD_SHOP_ID = 50030;
 
     GameServer mServer;
     public List<ServerGuild> mGuildList = new List<ServerGuild>();
@@ -211,31 +213,10 @@ public class GuildServer
         return role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : self == null ? ERROR_CODE.ERROR_REQUIRE_GUILD_MEMBERSHIP : ERROR_CODE.ERROR_NONE;
     }
 
-    // the role pays that many of a resource (RESOURCE_TYPE: gold, diamonds, items), else the error and nothing changes
+    // the role pays that many of a resource (ShopServer.Pay: gold, diamonds, items, guild contribution), else the error
     ERROR_CODE Pay(ServerRole role, int type, int index, int num)
     {
-        if (type == (int)RESOURCE_TYPE.RESOURCE_GOLD)
-        {
-            if (role.mGold < num)
-            {
-                return ERROR_CODE.ERROR_NO_ENOUGH_GOLD;
-            }
-            role.mGold -= num;
-        }
-        else if (type == (int)RESOURCE_TYPE.RESOURCE_DIAMOND)
-        {
-            if (role.mDiamond < num)
-            {
-                return ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND;
-            }
-            role.mDiamond -= num;
-        }
-        else if (type == (int)RESOURCE_TYPE.RESOURCE_ITEM)
-        {
-            return mServer.mRoleServer.RemoveItem(role, index, num) ? ERROR_CODE.ERROR_NONE : ERROR_CODE.ERROR_NO_ENOUGH_ITEM;
-        }
-        mServer.mRoleServer.SendRoleChanged(role);
-        return ERROR_CODE.ERROR_NONE;
+        return mServer.mShopServer.Pay(role, (RESOURCE_TYPE)type, index, num);
     }
 
     // the role gets that many of a resource: gold, diamonds, items, guild contribution, its guild's funds or experience
@@ -259,6 +240,7 @@ public class GuildServer
                 {
                     member.mContribution += num;
                 }
+                SendContribution(role);
                 return;
             case RESOURCE_TYPE.RESOURCE_GUILD_FUNDS:
                 role.mGuild.mFunds += num;
@@ -270,6 +252,22 @@ public class GuildServer
                 return;
         }
         mServer.mRoleServer.SendRoleChanged(role);
+    }
+
+    // tells the role's client the guild contribution it has to spend (SC_CharSelf: GUILD_CONTRIBUTION_LEFT)
+    public void SendContribution(ServerRole role)
+    {
+        tEvent evt = mServer.mEventCenter.StartDefaultEvent("SC_CharSelf");
+        evt.set("ID", role.mObjectID);
+        evt.set("GUILD_CONTRIBUTION_LEFT", role.mGuildContribution);
+        mServer.mRoleServer.Send(role, evt);
+    }
+
+    // the level of the guild shop (ShopWindow's child shop GUILD_SHOP_ID) that the role's guild opens (GuildBase's
+    // SHOP_LEVEL); none outside a guild
+    public int GetShopLevel(ServerRole role)
+    {
+        return role.mGuild == null ? 0 : (int)role.mGuild.GetRecord()["SHOP_LEVEL"];
     }
 
     // the role's quotas of today: PeriodQuotas' QUOTA_VALUE each, again every day

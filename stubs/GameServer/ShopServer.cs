@@ -42,14 +42,15 @@ public class ShopServer
     }
 
     // the Shop rows of a child shop at the role's shop level: the highest SHOP_LEVEL of its rows that the role's level
-    // reaches
+    // reaches (the guild shop's: its guild's shop level)
     List<DataRecord> GetChildShopRows(ServerRole role, int shopID, int childShopID)
     {
         int level = 0;
+        int roleLevel = childShopID == GuildServer.GUILD_SHOP_ID ? mServer.mGuildServer.GetShopLevel(role) : role.mLevel;
         foreach (DataRecord record in DataCenter.mShop.GetAllRecord().Values)
         {
             int shopLevel = (int)record["SHOP_LEVEL"];
-            if ((int)record["SHOP_ID"] == shopID && (int)record["CHILD_SHOP_ID"] == childShopID && shopLevel <= role.mLevel)
+            if ((int)record["SHOP_ID"] == shopID && (int)record["CHILD_SHOP_ID"] == childShopID && shopLevel <= roleLevel)
             {
                 level = Math.Max(level, shopLevel);
             }
@@ -300,7 +301,8 @@ public class ShopServer
         LOG.log("Shop > " + role.mName + " bought " + num + " of " + index);
     }
 
-    // the role pays the cost in gold, diamonds (SC_CharSelf) or items (SC_RemoveItem); ERROR_NONE, or what it lacks
+    // the role pays the cost in gold, diamonds, guild contribution (SC_CharSelf) or items (SC_RemoveItem); ERROR_NONE, or
+    // what it lacks
     public ERROR_CODE Pay(ServerRole role, RESOURCE_TYPE type, int itemIndex, int cost)
     {
         switch (type)
@@ -321,6 +323,14 @@ public class ShopServer
                 break;
             case RESOURCE_TYPE.RESOURCE_ITEM:
                 return mServer.mRoleServer.RemoveItem(role, itemIndex, cost) ? ERROR_CODE.ERROR_NONE : ERROR_CODE.ERROR_NO_ENOUGH_ITEM;
+            case RESOURCE_TYPE.RESOURCE_GUILD_DONATE_PONT:
+                if (role.mGuildContribution < cost)
+                {
+                    return ERROR_CODE.ERROR_NO_ENOUGH_CONTRIBUTION;
+                }
+                role.mGuildContribution -= cost;
+                mServer.mGuildServer.SendContribution(role);
+                return ERROR_CODE.ERROR_NONE;
             default:
                 return ERROR_CODE.ERROR_NO_ENOUGH_RESOURCE;
         }

@@ -156,6 +156,9 @@ public class GuildTests : IDisposable
         string screen = mGame.WaitFor("\"成员称号修改成功\"", 3f);
         Assert.Contains("name label \"精英\"", screen);
         Assert.Contains("title_name label \"精英(Lv.1)\"", mGame.WaitFor("\"精英(Lv.1)\"", 2f));
+        Host.Click("guild_member_title_window_close_button");
+        OpenFunction("common_function_3", "guild_member_title_guide_window");
+        Assert.Contains("exp_count label \"0/100\"", mGame.WaitFor("position label \"职位: 会长\"", 2f));
     }
 
     [Fact]
@@ -411,5 +414,58 @@ public class GuildTests : IDisposable
             Assert.Contains("text label \"你好会长\"", screen);
             Assert.NotNull(mGame.WaitFor("text label \"你好会长\"", 3f));
         }
+    }
+
+    // the invitation that no window of the game sends, sent as it would (CS_GuildInviteMember): the invited player's
+    // client asks it (SC_GuildInviteMember, AutoTweenMessageWindow) and its yes joins it to the guild
+    [Fact]
+    public void InvitedPlayerJoinsOnceAndNoMore()
+    {
+        string guildName = ToOwnGuild();
+        using (SecondPlayer second = new SecondPlayer(NewName()))
+        {
+            string name = NewName();
+            Assert.NotNull(second.EnterTown(name));
+            ServerRole invited = mGame.mServer.mRoleServer.FindRole(name);
+            Logic.tEvent invite = Net.StartEvent("CS_GuildInviteMember");
+            invite.set("PLAYER_ID", invited.mDBID);
+            invite.Start();
+            Assert.Contains("邀请你加入公会", second.Run("wait 2", "show"));
+            Assert.Contains("申请加入公会成功", second.Run("click tween_meesage_ok_button", "wait 2", "show"));
+            Assert.Equal(guildName, invited.mGuild.mName);
+
+            invite = Net.StartEvent("CS_GuildInviteMember");
+            invite.set("PLAYER_ID", invited.mDBID);
+            invite.Start();
+            Assert.NotNull(mGame.WaitFor("\"已经是公会成员\"", 3f));
+        }
+    }
+
+    [Fact]
+    public void GuildShopSellsForContribution()
+    {
+        ServerRole role = ToTown(NewName());
+        CreateGuild(NewName(), "guild_sign_button");
+        OpenFunction("common_function_1", "guild_donate_window");
+        Host.Click("donate_1/guild_donate_button");
+        Assert.NotNull(mGame.WaitFor("\"捐赠成功\"", 5f));
+        Host.Click("guild_donate_window_close_button");
+        OpenFunction("common_function_4", "label_price label \"20\"");
+        Host.Click("goods/right_slot_btn");
+        Assert.NotNull(mGame.WaitFor("shop_buy_window", 1f));
+        Host.Click("buy_btn");
+        Assert.NotNull(mGame.WaitFor("\"公会贡献不足\"", 8f));
+
+        role.mGuildContribution = 25;
+        mGame.mServer.mGuildServer.SendContribution(role);
+        if (!Host.Show().Contains("buy_btn"))
+        {
+            Host.Click("goods/right_slot_btn");
+            Assert.NotNull(mGame.WaitFor("buy_btn", 1f));
+        }
+        Host.Click("buy_btn");
+        Assert.NotNull(mGame.WaitFor("\"购买成功\"", 3f));
+        Assert.Equal(5, role.mGuildContribution);
+        Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 14001));
     }
 }
