@@ -71,8 +71,9 @@ public class SecondPlayer : IDisposable
     // logs in, creates a role of that name and enters the town: the town's screen, or null
     public string EnterTown(string roleName)
     {
-        Run("wait 3", "click login_button", "wait 3");
-        string screen = Run("type name_input " + roleName, "click creat_role_ok_button", "wait 8", "show");
+        // its game time runs ahead of the shared game's: it waits long for the server's answers
+        Run("wait 10", "click login_button", "wait 10");
+        string screen = Run("type name_input " + roleName, "click creat_role_ok_button", "wait 20", "show");
         return screen != null && screen.Contains("main_window") ? screen : null;
     }
 

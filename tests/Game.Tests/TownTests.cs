@@ -211,9 +211,7 @@ public class TownTests : IDisposable
         string other = NewName();
         using (SecondPlayer second = new SecondPlayer("a" + other))
         {
-            // the second player's game time runs ahead of the shared game's: it waits long for the server's answers
-            second.Run("wait 10", "click login_button", "wait 10");
-            Assert.Contains("main_window", second.Run("type name_input " + other, "click creat_role_ok_button", "wait 20", "show"));
+            Assert.NotNull(second.EnterTown(other));
             Assert.NotNull(mGame.WaitFor("label \"Lv.1 " + other + "\"", 3f));
             ActiveObject otherRole = FindRoleObject(other);
             Assert.Equal(0f, otherRole.GetPosition().x);
