@@ -43,6 +43,8 @@ public class ServerObject
     public float mAttackWait;
     public float mBusyTime;
     public SimpleRNG.SimpleRNGCore mRandom = new SimpleRNG.SimpleRNGCore();
+    // what the client's object takes besides its attributes (SC_CreateActive's DATA: a guide flag's guide)
+    public NiceData mData;
 
     public bool IsDead()
     {
@@ -61,6 +63,8 @@ public class ServerScene
     public DataRecord mConfig;
     public ServerObject mPlayer;
     public Dictionary<int, ServerObject> mObjectMap = new Dictionary<int, ServerObject>();
+    // the objects that come with the first wave and take no part in the fight (the guide's flags)
+    public List<ServerObject> mFlagList = new List<ServerObject>();
     // the MonsterConfig rows of each wave, and the wave now fought (1 ..)
     public List<int[]> mWaveList = new List<int[]>();
     public int mWave;
@@ -284,12 +288,24 @@ public class BattleServer
             record.set("CAMP", MONSTER_CAMP);
             record.set("AREA_ID", scene.mWave - 1);
         }
+        foreach (ServerObject flag in scene.mWave == 1 ? scene.mFlagList : new List<ServerObject>())
+        {
+            flag.mID = FIRST_OBJECT_ID + ++scene.mLastObjectID;
+            DataRecord record = objectTable.CreateRecord(flag.mID);
+            record.set("TYPE", (int)flag.mType);
+            record.set("CONFIG", flag.mConfigIndex);
+            record.set("MAX_HP", 1);
+            record.set("HP", 1);
+            record.set("X", scene.mPlayer.mX);
+            record.set("DIR", 1f);
+            record.set("DATA", flag.mData);
+        }
         DataBuffer objects = new DataBuffer(1024);
         objectTable.serialize(ref objects);
 
         tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
         active.set("OBJECT_LIST", objects);
-        active.set("OBJECT_COUNT", monsters.Length);
+        active.set("OBJECT_COUNT", objectTable.GetRecordCount());
         active.set("IS_TREASURE", false);
         if (scene.mWave == 1)
         {

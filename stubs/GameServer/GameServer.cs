@@ -30,7 +30,7 @@ public partial class GameServer
     TcpListener mListener = null;
     List<GameClientNet> mClientList = new List<GameClientNet>();
     // its settings: GameServer.txt beside the program, NAME=VALUE a line (PORT, and what a new role has)
-    Dictionary<string, string> mSettingMap = new Dictionary<string, string>();
+    public Dictionary<string, string> mSettingMap = new Dictionary<string, string>();
 
     public GameServer()
     {

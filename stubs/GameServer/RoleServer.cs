@@ -327,7 +327,7 @@ public class RoleServer
 
     // RESULT, PUBLIC_DATA and PLAYER_DATA (CS_RequestRoleData.PLAYER_DATA) of the role in slot INDEX; then the role
     // goes to the town: SC_SceneTeleport, SC_CreateMainCharacter, SC_CreateActive
-    void RoleData(GameClientNet client, tEvent request, tEvent resp)
+    public void RoleData(GameClientNet client, tEvent request, tEvent resp)
     {
         List<ServerRole> roleList = GetRoleList(client.mAccount.mName);
         int index = (int)request["INDEX"];

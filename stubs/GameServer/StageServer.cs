@@ -3,7 +3,9 @@
 // its counts used up or the vitality too little), its fight (BattleServer) with the monsters of its SceneConfig row and its
 // settlement (SC_SceneSettlement: stars, gold, experience and items given to the role), the way back to the town
 // (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets CS_RequestBuySaoDangJuan, extra counts
-// CS_RequestBuyExtraClearCount) and the chapters' star awards (CS_RequestStageChapterStars, CS_RequestMapReward)
+// CS_RequestBuyExtraClearCount), the chapters' star awards (CS_RequestStageChapterStars, CS_RequestMapReward) and a new
+// role's first battle, the guide (CS_RequestFirstGuideRoleData, CS_NotifyGuideFinish), when GameServer.txt names its scene
+// (NEW_ROLE_GUIDE_SCENE)
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -27,6 +29,9 @@ public partial class ServerRole
     public NiceTable mStageTable = StageServer.NewTable("STAGE_INDEX:INT LAST_ACCESS_COUNT:INT CLEAR_COUNT:INT EXTRA_CLEAR_COUNT:INT "
         + "BEST_STAR:INT FIST_PASS_TIME:INT64 ACCEPTED_REWARD:INT STAR1:BOOL STAR2:BOOL STAR3:BOOL");
     public NiceTable mChapterTable = StageServer.NewTable("ID:INT AWARD_COUNT:INT");
+    // its first battle (the guide, GameServer.txt's NEW_ROLE_GUIDE_SCENE): won, and whether its last try was won
+    public bool mFirstGuideDone;
+    public bool mFirstGuideWon;
 }
 
 public class StageServer
@@ -35,6 +40,8 @@ public class StageServer
     public const int EXTRA_CLEAR_COUNT = 5;
     // the sweeps of a five-sweep at most
     public const int SWEEPS = 5;
+    // the PropConfig row of the guide's flags (GuideFlagObject)
+    public const int GUIDE_FLAG_CONFIG = 10001;
 
     GameServer mServer;
 
@@ -50,6 +57,9 @@ public class StageServer
         server.Register("CS_RequestBuyExtraClearCount", BuyExtraClearCount);
         server.Register("CS_RequestStageChapterStars", ChapterStars);
         server.Register("CS_RequestMapReward", MapReward);
+        server.Register("CS_QuestEnterGame", GuideState);
+        server.Register("CS_RequestFirstGuideRoleData", FirstGuide);
+        server.Register("CS_NotifyGuideFinish", GuideFinish);
     }
 
     // a table of those fields ("NAME:TYPE ..."), the first its key
@@ -470,5 +480,101 @@ public class StageServer
         {
             mServer.mMailServer.AddResource(role, new ResourceReward((int)award["AWARD_ID_" + i], (int)award["AWARD_TYPE_" + i], (int)award["AWARD_NUM_" + i]));
         }
+    }
+
+    // whether the role is past its first battle: won, or none is set (NEW_ROLE_GUIDE_SCENE)
+    bool IsGuided(ServerRole role)
+    {
+        return role.mFirstGuideDone || mServer.GetIntSetting("NEW_ROLE_GUIDE_SCENE") <= 0;
+    }
+
+    // the account's roles beside a successful enter (RoleServer): IS_GUIDED_i 0 for one that still has its first battle
+    void GuideState(GameClientNet client, tEvent request, tEvent resp)
+    {
+        if ((int)resp["INFOTYPE"] != (int)LOGIN_INFO.eLogin_Succeed)
+        {
+            return;
+        }
+        List<ServerRole> roleList = mServer.mRoleServer.GetRoleList(client.mAccount.mName);
+        for (int i = 0; i < roleList.Count; ++i)
+        {
+            resp.set("IS_GUIDED_" + (i + 1), IsGuided(roleList[i]) ? 1 : 0);
+        }
+    }
+
+    // the role's data (RoleServer.RoleData), its client taken to the guide's scene instead of the town: its monsters (MONSTER
+    // MONSTER_NUM times) and a flag for each ActionGuide row of the scene (the guide's steps: PropConfig's first guide flag)
+    void FirstGuide(GameClientNet client, tEvent request, tEvent resp)
+    {
+        mServer.mRoleServer.RoleData(client, request, resp);
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int guideScene = mServer.GetIntSetting("NEW_ROLE_GUIDE_SCENE");
+        DataRecord stage = DataCenter.mSceneConfig.GetRecord(guideScene);
+        if ((int)resp["RESULT"] != (int)ERROR_CODE.ERROR_NONE || stage == null)
+        {
+            return;
+        }
+        foreach (tEvent evt in client.mAfterAnswerList.ToArray())
+        {
+            if (evt.GetEventName() == "SC_SceneTeleport")
+            {
+                evt.set("SCENE_INDEX", guideScene);
+            }
+            else if (evt.GetEventName() == "SC_CreateActive")
+            {
+                client.mAfterAnswerList.Remove(evt);
+                evt.Free();
+            }
+        }
+        int[] monsters = new int[(int)stage["MONSTER_NUM"]];
+        for (int i = 0; i < monsters.Length; ++i)
+        {
+            monsters[i] = (int)stage["MONSTER"];
+        }
+        ServerScene scene = mServer.mBattleServer.StartScene(role, guideScene, new List<int[]> { monsters }, SettleGuide);
+        foreach (DataRecord guide in DataCenter.mActionGuideConfig.GetAllRecord().Values)
+        {
+            if ((int)guide["SCENE"] == guideScene)
+            {
+                ServerObject flag = new ServerObject();
+                flag.mType = OBJECT_TYPE.eGuideFlag;
+                flag.mConfigIndex = GUIDE_FLAG_CONFIG;
+                flag.mData = new NiceData();
+                flag.mData.set("CHECK_GUIDE", guide.getIndex());
+                flag.mData.set("AWAKE_ONSTART", (bool)guide["AWAKE_ONSTART"]);
+                flag.mData.set("AWAKE_NEXT", (int)guide["AWAKE_NEXT"]);
+                scene.mFlagList.Add(flag);
+            }
+        }
+    }
+
+    // the guide's fight is over: a lost one is fought again (GUIDE_AGAIN)
+    void SettleGuide(ServerScene scene, bool bWin, bool bTimeOver)
+    {
+        scene.mRole.mFirstGuideWon = bWin;
+        tEvent settlement = mServer.mEventCenter.StartDefaultEvent("SC_SceneSettlement");
+        settlement.set("IS_WIN", bWin);
+        settlement.set("IS_TIMEOVER", bTimeOver);
+        settlement.set("SCENE_ID", scene.mSceneIndex);
+        settlement.set("GUIDE_AGAIN", bWin ? 0 : 1);
+        settlement.set("POWER", NowPower(scene.mRole));
+        settlement.set("POWER_FRSUH_TIME", scene.mRole.mPowerTime);
+        mServer.mRoleServer.Send(scene.mRole, settlement);
+    }
+
+    // the role leaves the guide's fight: RESULT 1 when it was won (the client asks for its data, CS_RequestRoleData, and
+    // goes to the town), else 2 (the first battle again); INDEX its slot
+    void GuideFinish(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role == null)
+        {
+            resp.set("RESULT", 0);
+            return;
+        }
+        role.mFirstGuideDone = role.mFirstGuideDone || role.mFirstGuideWon;
+        mServer.mBattleServer.EndScene(role);
+        resp.set("RESULT", role.mFirstGuideDone ? 1 : 2);
+        resp.set("INDEX", mServer.mRoleServer.GetRoleList(client.mAccount.mName).IndexOf(role) + 1);
     }
 }

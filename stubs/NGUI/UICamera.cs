@@ -78,6 +78,7 @@ public class UICamera : MonoBehaviour
         Vector2 pos = cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
         currentTouch.delta = pos - currentTouch.pos;
         currentTouch.pos = pos;
+        Input.mousePosition = pos;
         lastWorldPosition = go.transform.position;
         hoveredObject = go;
     }

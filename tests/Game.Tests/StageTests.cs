@@ -291,4 +291,37 @@ public class StageTests : IDisposable
         Assert.Equal(100 - 12, role.mPower);
         Assert.Equal(10101, role.mScene.mSceneIndex);
     }
+
+    [Fact]
+    public void NewRoleFightsItsFirstBattleWithTheGuideBeforeTheTown()
+    {
+        mGame.mServer.mSettingMap["NEW_ROLE_GUIDE_SCENE"] = "10000";
+        try
+        {
+            string name = NewName();
+            Assert.NotNull(mGame.LoginNewAccount(name));
+            GameFixture.TypeText("name_input", name);
+            Host.Click("creat_role_ok_button");
+            string screen = mGame.WaitFor("des label \"点击攻击按钮, 攻击山贼\"", 10f);
+            Assert.NotNull(screen);
+            Assert.Contains("click_button", screen);
+            Assert.DoesNotContain("main_window", screen);
+            ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+            Assert.Equal(10000, role.mScene.mSceneIndex);
+
+            // the guide's button presses the attack button under it; the next step of the guide follows
+            Host.Click("click_button");
+            Assert.IsType<AttackCombinationSkill>(Character.Self.mCurrentAI);
+            Assert.NotNull(mGame.WaitFor("des label \"打倒山贼\"", 5f));
+            Assert.NotNull(AttackUntil("battle_win_window"));
+            Host.Click("win_goto_town_button");
+            Assert.NotNull(mGame.WaitFor("main_window", 10f));
+            Assert.True(role.mFirstGuideDone);
+            Assert.Null(role.mScene);
+        }
+        finally
+        {
+            mGame.mServer.mSettingMap.Remove("NEW_ROLE_GUIDE_SCENE");
+        }
+    }
 }

@@ -205,6 +205,7 @@ public class CS_QuestEnterGame : Logic.tNetEvent
                             request.set("ACCOUNT", account);
                             request.set("PSWORDMD5", mPasswordMD5);
                             request.Start();
+                            CreatRoleWindow.mcCreateRole = false;
                         }
                         else
                         {
