@@ -58,6 +58,7 @@ public partial class GameServer
         RegisterSkillServer();
         RegisterSignServer();
         RegisterDailyMissionServer();
+        RegisterLotteryServer();
         RegisterTroopServer();
         RegisterChatServer();
         RegisterEquipServer();
@@ -79,6 +80,7 @@ public partial class GameServer
     partial void RegisterSkillServer();
     partial void RegisterSignServer();
     partial void RegisterDailyMissionServer();
+    partial void RegisterLotteryServer();
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
     partial void RegisterEquipServer();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Logic;
 using Xunit;
 
@@ -244,5 +245,50 @@ public class WelfareTests : IDisposable
         Assert.Equal(2, mGame.mServer.mRoleServer.GetItemCount(role, 14002));
         GetCashReward("ACT_ID", 14014, "TYPE", 6, "INDEX", 6);
         Assert.NotNull(mGame.WaitFor("\"领取奖励失败: 条件不满足\"", 2f));
+    }
+
+    [Fact]
+    public void LuckDrawIsFreeOnceThenPaidAndWhatIsDrawnComesToTheBag()
+    {
+        ServerRole role = ToTown();
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("free_info label \"今日免费[73fa1e]5/5[-]次\"", 2f));
+        Host.Click("single_luck_draw_button#1");
+        Assert.NotNull(mGame.WaitFor("luck_draw_single_result_window", 2f));
+        Assert.Equal(1, role.mEquipTable.GetRecordCount());
+        Assert.Equal(100000, role.mGold);
+        Host.Click("luck_draw_single_result_window/close_button");
+
+        Host.Click("ten_luck_draw_button#1");
+        Assert.NotNull(mGame.WaitFor("luck_draw_result_window", 2f));
+        Assert.NotNull(mGame.WaitFor("\n    close_button sprite", 4f));
+        Assert.Equal(11, role.mEquipTable.GetRecordCount());
+        Assert.Equal(100000 - 90000, role.mGold);
+        Assert.Equal(11, (int)role.mLotteryTable.GetRecord(1)["TOTAL_COUNT"]);
+        Assert.Equal(1, (int)role.mDailyMissionTable.GetRecord(14003)["PROGRESS"]);
+    }
+
+    [Fact]
+    public void LuckDrawIsRefusedWithoutDiamondsAndItsTenthDrawIsBetter()
+    {
+        ServerRole role = ToTown();
+        role.mLotteryTable.GetRecord(2).set("TIME", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        role.mLotteryTable.GetRecord(1).set("TIME", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        role.mLotteryTable.GetRecord(1).set("TOTAL_COUNT", 9);
+        role.mDiamond = 50;
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("single_cost_num label \"100\"", 2f));
+        Host.Click("single_luck_draw_button#2");
+        Assert.NotNull(mGame.WaitFor("\"钻石不足\"", 2f));
+        Assert.Equal(0, role.mEquipTable.GetRecordCount());
+
+        Host.Click("single_luck_draw_button#1");
+        Assert.NotNull(mGame.WaitFor("luck_draw_single_result_window", 2f));
+        int drawn = (int)role.mEquipTable.GetRecord(role.mEquipTable.GetAllRecord().Keys.Max())["EQUIP_INDEX"];
+        Assert.Contains(drawn, new int[] { 14003, 14004 });
+        Host.Click("luck_draw_single_result_window/close_button");
+
+        Host.Click("luck_draw_handbook_button#1");
+        Assert.Contains("label label \"17品武器\"", mGame.WaitFor("label label \"15品武器\"", 2f));
     }
 }

@@ -7,13 +7,13 @@ using DataTable;
 /// </summary>
 public enum eLuckDraw
 {
-    eGold                       = 0,            // 金钱抽卡
+    eGold                       = 1,            // 金钱抽卡
     eDiamond                    = 1,            // 钻石抽卡
     eTickets                    = 2,            // 点卷抽卡
     ePet                        = 3,            // 宠物抽卡
     eGoldEquip                  = 4,            // 装备金币抽卡
-    eDiamondEquip               = 5,            // 装备钻石抽卡
-    eDiamondPet                 = 6             // 宠物钻石抽卡
+    eDiamondEquip               = 2,            // 装备钻石抽卡
+    eDiamondPet                 = 3             // 宠物钻石抽卡
 }
 
 /// <summary>
