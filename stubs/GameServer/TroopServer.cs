@@ -1,6 +1,7 @@
 // Stands in for the game server's troops: the troops that roles create (a type of TeamConfig, a level range, whether
 // applications are accepted at once), the applications, invitations and matching that fill them, the leader's rights
-// (accept, kick, appoint, modify) and leaving; every member is told of each change (SC_*TeamMember, SC_*Team)
+// (accept, kick, appoint, modify) and leaving; every member is told of each change (SC_*TeamMember, SC_*Team), and
+// of the troop windows that its leader opens
 using System.Collections.Generic;
 using DataTable;
 using Logic;
@@ -65,6 +66,7 @@ public class TroopServer
         server.Register("CS_ModifyTeam", ModifyTeam);
         server.Register("CS_StartTeamMatch", StartTeamMatch);
         server.Register("CS_StopTeamMatch", StopTeamMatch);
+        server.RegisterEvent("CS_NotifyTeamWinOperate", NotifyTeamWinOperate);
         server.Register("CS_RequestRoleData", MemberLogin);
         server.mClientClosedFunction += MemberLogout;
     }
@@ -211,13 +213,25 @@ public class TroopServer
         }
     }
 
+    // the members are told of a member who left the game (SC_TeamMemberLogout); a troop that nobody plays any more ends
     void MemberLogout(GameClientNet client)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
-        if (role != null && role.mTroop != null && !mServer.mRoleServer.IsPlaying(role))
+        if (role == null || mServer.mRoleServer.IsPlaying(role))
         {
-            role.mMatchType = 0;
-            TellMembers(role.mTroop, "SC_TeamMemberLogout", role);
+            return;
+        }
+        role.mMatchType = 0;
+        ServerTroop troop = role.mTroop;
+        if (troop == null)
+        {
+            return;
+        }
+        TellMembers(troop, "SC_TeamMemberLogout", role);
+        if (!troop.mMemberList.Exists(x => mServer.mRoleServer.IsPlaying(x)))
+        {
+            troop.mMemberList.ForEach(x => x.mTroop = null);
+            mTroopList.Remove(troop);
         }
     }
 
@@ -532,6 +546,28 @@ public class TroopServer
         if (troop != null)
         {
             AddMember(troop, role);
+        }
+    }
+
+    // WIN_NAME, IS_OPEN, INBATTLE: the leader opened or closed a troop's window (TeamWindow); the other members'
+    // clients do the same (SC_NotifyWinOperate)
+    void NotifyTeamWinOperate(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role == null || role.mTroop == null || role.mTroop.mLeader != role)
+        {
+            return;
+        }
+        foreach (ServerRole member in role.mTroop.mMemberList)
+        {
+            if (member != role)
+            {
+                tEvent notify = mServer.mEventCenter.StartDefaultEvent("SC_NotifyWinOperate");
+                notify.set("WIN_NAME", (string)evt["WIN_NAME"]);
+                notify.set("IS_OPEN", (bool)evt["IS_OPEN"]);
+                notify.set("INBATTLE", (bool)evt["INBATTLE"]);
+                mServer.mRoleServer.Send(member, notify);
+            }
         }
     }
 
