@@ -205,6 +205,7 @@ public class TroopServer
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         NiceData publicData = resp.getNice("PUBLIC_DATA");
+        EndUnplayedTroops();
         if (role != null && publicData != null && role.mTroop != null)
         {
             publicData.set("TEAM_ID", role.mTroop.mID);
@@ -228,7 +229,13 @@ public class TroopServer
             return;
         }
         TellMembers(troop, "SC_TeamMemberLogout", role);
-        if (!troop.mMemberList.Exists(x => mServer.mRoleServer.IsPlaying(x)))
+        EndUnplayedTroops();
+    }
+
+    // the troops that nobody plays any more end (a client that plays another role no longer plays the one before)
+    void EndUnplayedTroops()
+    {
+        foreach (ServerTroop troop in mTroopList.FindAll(t => !t.mMemberList.Exists(x => mServer.mRoleServer.IsPlaying(x))))
         {
             troop.mMemberList.ForEach(x => x.mTroop = null);
             mTroopList.Remove(troop);

@@ -6,7 +6,7 @@ using Xunit;
 // create page makes a troop (MyTroopWindow); an application by the other player (SeeTroopWindow) waits for the
 // leader's approval (TroopApplyListWindow); the troop's chat channel; the leader's place handed on
 // (ClickHeadPopupListWindow) and the troop left; an invitation (InviteFriendListWindow) and matching; refused: a
-// level out of the troop's range, a member who is not the leader sending one away
+// level out of the troop's range (its apply button disabled), a member who is not the leader sending one away
 [Collection("Game")]
 public class TroopTests : IDisposable
 {
@@ -144,8 +144,7 @@ public class TroopTests : IDisposable
             Assert.NotNull(mGame.WaitFor("unenough_troop_level label \"5-100\"", 2f));
             Host.Click("see_troop_button");
             Assert.NotNull(mGame.WaitFor("see_apply_jion_troop_button", 1f));
-            Host.Click("see_apply_jion_troop_button");
-            Assert.NotNull(mGame.WaitFor("\"等级不符\"", 1f));
+            Assert.False(Host.Find("see_apply_jion_troop_button").GetComponent<UnityEngine.Collider2D>().enabled);
 
             tEvent apply = Net.StartEvent("CS_ApplyTeam");
             apply.set("TEAM_ID", troop.mID);
