@@ -56,6 +56,7 @@ public partial class GameServer
         RegisterBattleServer();
         RegisterStageServer();
         RegisterSkillServer();
+        RegisterPetServer();
         RegisterSignServer();
         RegisterDailyMissionServer();
         RegisterLotteryServer();
@@ -78,6 +79,7 @@ public partial class GameServer
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
     partial void RegisterSkillServer();
+    partial void RegisterPetServer();
     partial void RegisterSignServer();
     partial void RegisterDailyMissionServer();
     partial void RegisterLotteryServer();

@@ -189,7 +189,7 @@ public class PetWindow : tWindow
         InitLabel();
         SetTopBackgroundWidth();
         int petIndex = 0;
-        if (param.GetType() == typeof(int))
+        if (param != null && param.GetType() == typeof(int))
         {
             petIndex = (int)param;
         }

@@ -23,6 +23,12 @@ public class PetObject : ActiveObject
         return mOwner;
     }
 
+    // 宠物跟着主人走, 和主人一样快
+    public override float GetMoveSpeed()
+    {
+        return mOwner != null ? mOwner.GetMoveSpeed() : base.GetMoveSpeed();
+    }
+
     public void SetPetLevel(int level)
     {
         mLevel = level;
