@@ -38,7 +38,10 @@ public class ServerObject
     public float mX;
     public float mY;
     public float mMoveSpeed;
-    // the monster AI: where it walks to, the seconds until it may attack again, the seconds its attack still takes
+    // the monster AI: the skill it attacks with and from how far, where it walks to, the seconds until it may attack again,
+    // the seconds its attack still takes
+    public int mAttackSkill;
+    public float mAttackRange;
     public float mTargetX;
     public float mAttackWait;
     public float mBusyTime;
@@ -50,12 +53,22 @@ public class ServerObject
     {
         return mHp <= 0;
     }
+
+    // a role that its client plays (the client's own character, or another player's role), not the server's AI
+    public bool IsPlayed()
+    {
+        return mType == OBJECT_TYPE.eCHARACTER || mType == OBJECT_TYPE.eROLE;
+    }
 }
 
-// a fight of one role; its owner gives the monsters of each wave and settles it (mSettle: won, time over)
+// a fight of one role; its owner gives the monsters of each wave and settles it (mSettle: won, time over). An owner may begin
+// it itself (mBegin: it makes the objects, no waves) and have its own rule for the dead (mDead: no drops, relive or waves); in a
+// fight between players the other's client sees it too (mRoleList)
 public class ServerScene
 {
     public delegate void SettleFunction(ServerScene scene, bool bWin, bool bTimeOver);
+    public delegate void BeginFunction(ServerScene scene);
+    public delegate void DeadFunction(ServerScene scene, ServerObject dead);
 
     public GameServer mServer;
     public ServerRole mRole;
@@ -79,6 +92,9 @@ public class ServerScene
     // the seconds the role's relive is still offered, 0: none offered
     public float mReliveWait;
     public SettleFunction mSettle;
+    public BeginFunction mBegin;
+    public DeadFunction mDead;
+    public List<ServerRole> mRoleList = new List<ServerRole>();
     public int mLastObjectID;
     public ulong mLastSkillID;
 }
@@ -101,7 +117,7 @@ public class BattleServer
     // the height of a fight's areas, above and below the walk path
     public const int AREA_HEIGHT = 1000;
     // the ids the objects of a fight take, above the roles' own
-    const int FIRST_OBJECT_ID = 100000;
+    public const int FIRST_OBJECT_ID = 100000;
 
     GameServer mServer;
     List<ServerScene> mSceneList = new List<ServerScene>();
@@ -213,6 +229,7 @@ public class BattleServer
         player.mX = ROLE_START_X;
         scene.mPlayer = player;
         scene.mObjectMap[player.mID] = player;
+        scene.mRoleList.Add(role);
         role.mScene = scene;
         mSceneList.Add(scene);
         return scene;
@@ -222,6 +239,12 @@ public class BattleServer
     // the seconds left of TIME_LIMIT)
     void BeginScene(ServerScene scene)
     {
+        if (scene.mBegin != null)
+        {
+            ++scene.mWave;
+            scene.mBegin(scene);
+            return;
+        }
         tEvent waves = mServer.mEventCenter.StartDefaultEvent("SC_TotaWaves");
         waves.set("WAVES", scene.mWaveList.Count);
         mServer.mRoleServer.Send(scene.mRole, waves);
@@ -300,25 +323,7 @@ public class BattleServer
             record.set("DIR", 1f);
             record.set("DATA", flag.mData);
         }
-        DataBuffer objects = new DataBuffer(1024);
-        objectTable.serialize(ref objects);
-
-        tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
-        active.set("OBJECT_LIST", objects);
-        active.set("OBJECT_COUNT", objectTable.GetRecordCount());
-        active.set("IS_TREASURE", false);
-        if (scene.mWave == 1)
-        {
-            active.set("PLAYER_ID", scene.mPlayer.mID);
-            active.set("PLAYER_MAXHP", scene.mPlayer.mMaxHp);
-            active.set("QUALIFIED", true);
-            active.set("X", scene.mPlayer.mX);
-            active.set("Y", scene.mPlayer.mY);
-            active.set("W", (int)scene.mPlayer.mRandom.W);
-            active.set("Z", (int)scene.mPlayer.mRandom.Z);
-        }
-        active.set("RAND_SEED", ((ulong)scene.mPlayer.mRandom.W << 32) | scene.mPlayer.mRandom.Z);
-        mServer.mRoleServer.Send(scene.mRole, active);
+        CreateActive(scene, objectTable, scene.mWave == 1);
 
         tEvent wave = mServer.mEventCenter.StartDefaultEvent("SC_WavesStart");
         wave.set("WAVE", scene.mWave);
@@ -341,6 +346,31 @@ public class BattleServer
         }
     }
 
+    // the objects of the table (records of LoginServer's OBJECT_TABLE_FIELD) come into the fight, with the role's own character
+    // the first time (SC_CreateActive)
+    public void CreateActive(ServerScene scene, NiceTable objectTable, bool bWithPlayer)
+    {
+        DataBuffer objects = new DataBuffer(1024);
+        objectTable.serialize(ref objects);
+
+        tEvent active = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
+        active.set("OBJECT_LIST", objects);
+        active.set("OBJECT_COUNT", objectTable.GetRecordCount());
+        active.set("IS_TREASURE", false);
+        if (bWithPlayer)
+        {
+            active.set("PLAYER_ID", scene.mPlayer.mID);
+            active.set("PLAYER_MAXHP", scene.mPlayer.mMaxHp);
+            active.set("QUALIFIED", true);
+            active.set("X", scene.mPlayer.mX);
+            active.set("Y", scene.mPlayer.mY);
+            active.set("W", (int)scene.mPlayer.mRandom.W);
+            active.set("Z", (int)scene.mPlayer.mRandom.Z);
+        }
+        active.set("RAND_SEED", ((ulong)scene.mPlayer.mRandom.W << 32) | scene.mPlayer.mRandom.Z);
+        mServer.mRoleServer.Send(scene.mRole, active);
+    }
+
     ServerObject NewMonster(ServerScene scene, int configIndex, float x)
     {
         ServerObject monster = new ServerObject();
@@ -352,6 +382,8 @@ public class BattleServer
         monster.mMaxHp = (int)monster.mConfig["ATTR_MAX_HP"];
         monster.mHp = monster.mMaxHp;
         monster.mMoveSpeed = (int)monster.mConfig["ATTR_MOVE_SPEED"];
+        monster.mAttackSkill = (int)monster.mConfig["ATTACK_SKILL"];
+        monster.mAttackRange = (int)monster.mConfig["ATTACK_RANGE"];
         monster.mX = x;
         monster.mTargetX = x;
         monster.mRandom.SetSeed((uint)monster.mID, (uint)configIndex);
@@ -395,7 +427,7 @@ public class BattleServer
             }
             foreach (ServerObject monster in scene.mObjectMap.Values)
             {
-                if (monster != scene.mPlayer && !monster.IsDead())
+                if (!monster.IsPlayed() && !monster.IsDead())
                 {
                     Think(scene, monster, secondTime);
                 }
@@ -412,7 +444,7 @@ public class BattleServer
             monster.mBusyTime -= secondTime;
             return;
         }
-        float range = (int)monster.mConfig["ATTACK_RANGE"];
+        float range = monster.mAttackRange;
         float distance = scene.mPlayer.mX - monster.mX;
         if (Math.Abs(distance) <= range)
         {
@@ -451,7 +483,7 @@ public class BattleServer
         monster.mBusyTime = ATTACK_TIME;
         tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
         use.set(0, monster.mID);
-        use.set(1, (int)monster.mConfig["ATTACK_SKILL"]);
+        use.set(1, monster.mAttackSkill);
         use.set(2, scene.mPlayer.mX > monster.mX);
         use.set(4, scene.mPlayer.mID);
         use.set(6, monster.mX);
@@ -462,31 +494,114 @@ public class BattleServer
         mServer.mRoleServer.Send(scene.mRole, use);
     }
 
-    // the role moves (CS_ActiveMove: 0 ID, 1 2 where it stands), stops or turns (CS_SyncPosition: 0 ID, 1 2), uses a skill
-    // (CS_RequestUseKill: 0 ID, 6 7)
+    // the role moves (CS_ActiveMove: 0 ID, 1 2 where it stands, 3 its path, 4 5 where it goes), stops or turns (CS_SyncPosition:
+    // 0 ID, 1 2, 3 its path, 4 the action, 5 facing right), uses a skill (CS_RequestUseKill: 0 ID, 1 the skill, 2 facing right,
+    // 3 the skill's id, 6 7, 14 its random seed); the other players in the fight see it (SC_ActiveMove, SC_SyncPosition,
+    // SC_UseSkill: their clients don't report its hits)
     void ActiveMove(GameClientNet client, tEvent evt)
     {
-        MoveTo(client, evt, 1, 2);
+        ServerRole role = MoveTo(client, evt, 1, 2);
+        if (role == null)
+        {
+            return;
+        }
+        foreach (ServerRole other in role.mScene.mRoleList)
+        {
+            if (other != role)
+            {
+                tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
+                move.set("ID", role.mObjectID);
+                move.set("X", (float)evt.get(1));
+                move.set("Y", (float)evt.get(2));
+                move.set("PATH", 0);
+                move.set("DEST_X", (float)evt.get(4));
+                move.set("DEST_Y", (float)evt.get(5));
+                move.set("DEST_SPEED", 0f);
+                move.set("ANIM", string.Empty);
+                move.set("STOP", false);
+                mServer.mRoleServer.Send(other, move);
+            }
+        }
     }
 
     void SyncPosition(GameClientNet client, tEvent evt)
     {
-        MoveTo(client, evt, 1, 2);
+        ServerRole role = MoveTo(client, evt, 1, 2);
+        if (role == null)
+        {
+            return;
+        }
+        foreach (ServerRole other in role.mScene.mRoleList)
+        {
+            if (other != role)
+            {
+                tEvent sync = mServer.mEventCenter.StartDefaultEvent("SC_SyncPosition");
+                sync.set(0, role.mObjectID);
+                sync.set(1, (float)evt.get(1));
+                sync.set(2, (float)evt.get(2));
+                sync.set(3, 0);
+                sync.set(4, (int)evt.get(4));
+                sync.set(5, (bool)evt.get(5));
+                sync.set(7, true);
+                mServer.mRoleServer.Send(other, sync);
+            }
+        }
     }
 
     void UseSkill(GameClientNet client, tEvent evt)
     {
-        MoveTo(client, evt, 6, 7);
+        ServerRole role = MoveTo(client, evt, 6, 7);
+        if (role == null)
+        {
+            return;
+        }
+        foreach (ServerRole other in role.mScene.mRoleList)
+        {
+            if (other != role)
+            {
+                tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
+                use.set(0, role.mObjectID);
+                use.set(1, (int)evt.get(1));
+                use.set(2, (bool)evt.get(2));
+                use.set(4, -1);
+                use.set(6, (float)evt.get(6));
+                use.set(7, (float)evt.get(7));
+                use.set(9, (ulong)evt.get(3));
+                use.set(10, false);
+                use.set(13, 1);
+                use.set(14, (int)evt.get(14));
+                mServer.mRoleServer.Send(other, use);
+            }
+        }
     }
 
-    void MoveTo(GameClientNet client, tEvent evt, int xIndex, int yIndex)
+    // the role of the client stands there in its fight; null: it is in none, or the object is not its character
+    ServerRole MoveTo(GameClientNet client, tEvent evt, int xIndex, int yIndex)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
-        if (role != null && role.mScene != null && (int)evt.get(0) == role.mScene.mPlayer.mID)
+        ServerObject player;
+        if (role == null || role.mScene == null || (int)evt.get(0) != role.mObjectID
+            || !role.mScene.mObjectMap.TryGetValue(role.mObjectID, out player))
         {
-            role.mScene.mPlayer.mX = (float)evt.get(xIndex);
-            role.mScene.mPlayer.mY = (float)evt.get(yIndex);
+            return null;
         }
+        player.mX = (float)evt.get(xIndex);
+        player.mY = (float)evt.get(yIndex);
+        return role;
+    }
+
+    // sends the event to the clients of the fight's roles; frees it
+    public void Send(ServerScene scene, tEvent evt)
+    {
+        foreach (ServerRole role in scene.mRoleList)
+        {
+            GameClientNet client = mServer.mRoleServer.GetClient(role);
+            if (client != null)
+            {
+                client.SendEvent(evt);
+            }
+        }
+        evt.Free();
     }
 
     // one hit (CS_SkillDamage), or the hits of one stroke (CS_ApplySkillDamage: a hit each)
@@ -541,7 +656,7 @@ public class BattleServer
         damageHp.set("SELF_ALTER", 0);
         damageHp.set("SELF_DAMAGE", 0);
         damageHp.set("IS_STAGE_END", false);
-        mServer.mRoleServer.Send(role, damageHp);
+        Send(scene, damageHp);
         if (target.IsDead())
         {
             Dead(scene, target);
@@ -568,7 +683,12 @@ public class BattleServer
     {
         tEvent notify = mServer.mEventCenter.StartDefaultEvent("SC_NotifyDead");
         notify.set("ID", dead.mID);
-        mServer.mRoleServer.Send(scene.mRole, notify);
+        Send(scene, notify);
+        if (scene.mDead != null)
+        {
+            scene.mDead(scene, dead);
+            return;
+        }
         if (dead == scene.mPlayer)
         {
             scene.mReliveWait = RELIVE_WAIT;

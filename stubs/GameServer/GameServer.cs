@@ -63,6 +63,7 @@ public partial class GameServer
         RegisterTroopServer();
         RegisterChatServer();
         RegisterEquipServer();
+        RegisterPVPServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -86,6 +87,7 @@ public partial class GameServer
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
     partial void RegisterEquipServer();
+    partial void RegisterPVPServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
