@@ -45,7 +45,7 @@ public class PVPServer
     public const int PVP_DAY_TICKETS = 5;
     public const int TICKET_PRICE = 20;
     public const int OPPONENTS = 4;
-    public const float ROLE_ATTACK_RANGE = 150f;
+    public const float ROLE_ATTACK_RANGE = 100f;
     public const float READY_TIME = 4.5f;
 
     GameServer mServer;

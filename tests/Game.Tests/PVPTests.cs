@@ -67,8 +67,12 @@ public class PVPTests : IDisposable
         Assert.NotNull(mGame.WaitFor("other_cur_hp_label label \"1000\"", 5f));
 
         // the opponent's role comes up and attacks; the role's attack kills it
-        Host.Wait(8f);
+        for (int i = 0; i < 40 && role.mScene.mPlayer.mHp == role.mMaxHp; ++i)
+        {
+            Host.Wait(0.5f);
+        }
         Assert.True(role.mScene.mPlayer.mHp < role.mMaxHp);
+        Assert.NotNull(mGame.WaitFor("role_cur_hp_label label \"" + role.mScene.mPlayer.mHp + "\"", 2f));
         for (int i = 0; i < 80 && !Host.Show().Contains("pvp_win_window"); ++i)
         {
             Host.Click("attack_button");
