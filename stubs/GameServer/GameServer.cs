@@ -62,6 +62,7 @@ public partial class GameServer
         RegisterLotteryServer();
         RegisterTroopServer();
         RegisterChatServer();
+        RegisterRankingServer();
         RegisterEquipServer();
         RegisterPVPServer();
     }
@@ -86,6 +87,7 @@ public partial class GameServer
     partial void RegisterLotteryServer();
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
+    partial void RegisterRankingServer();
     partial void RegisterEquipServer();
     partial void RegisterPVPServer();
 

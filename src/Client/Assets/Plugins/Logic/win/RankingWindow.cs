@@ -102,7 +102,7 @@ public class RankingWindow : tWindow
             SetWindowButton();
             InitRankTypeList();
             mCurType = (int)eRankType.eLevel;
-            if (param.GetType() == typeof(int))
+            if (param != null && param.GetType() == typeof(int))
                 mCurType = (int)param;
             IntitRankTypeText();
             RequestRankingInfo();
