@@ -346,6 +346,51 @@ public class EquipServer
         }
     }
 
+    // whether the role holds COUNT of the resource (gold, diamonds, an item), and if so it gives them up (its client is
+    // told); else the error that the client shows
+    public ERROR_CODE TakeResource(ServerRole role, RESOURCE_TYPE type, int id, int count)
+    {
+        switch (type)
+        {
+            case RESOURCE_TYPE.RESOURCE_GOLD:
+                if (role.mGold < count)
+                {
+                    return ERROR_CODE.ERROR_NO_ENOUGH_GOLD;
+                }
+                role.mGold -= count;
+                mServer.mRoleServer.SendRoleChanged(role);
+                break;
+            case RESOURCE_TYPE.RESOURCE_DIAMOND:
+                if (role.mDiamond < count)
+                {
+                    return ERROR_CODE.ERROR_NO_ENOUGH_DIAMOND;
+                }
+                role.mDiamond -= count;
+                mServer.mRoleServer.SendRoleChanged(role);
+                break;
+            default:
+                if (!mServer.mRoleServer.RemoveItem(role, id, count))
+                {
+                    return ERROR_CODE.ERROR_NO_ENOUGH_ITEM;
+                }
+                break;
+        }
+        return ERROR_CODE.ERROR_NONE;
+    }
+
+    public bool HasResource(ServerRole role, RESOURCE_TYPE type, int id, int count)
+    {
+        switch (type)
+        {
+            case RESOURCE_TYPE.RESOURCE_GOLD:
+                return role.mGold >= count;
+            case RESOURCE_TYPE.RESOURCE_DIAMOND:
+                return role.mDiamond >= count;
+            default:
+                return mServer.mRoleServer.GetItemCount(role, id) >= count;
+        }
+    }
+
     // opens NUM chests ITEM_INDEX (ITEM_CHEST_FIXED) that the role carries, from its LEVEL on: each gives what its
     // PackageItem row holds (RES_TYPE_i, RES_ID_i, RES_NUM_i); RESULT_TABLE (RESOURCE_TYPE, RESOURCE_ID,
     // RESOURCE_COUNT) says what came out

@@ -65,6 +65,7 @@ public partial class GameServer
         RegisterRankingServer();
         RegisterEquipServer();
         RegisterPVPServer();
+        RegisterCultivateServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -90,6 +91,7 @@ public partial class GameServer
     partial void RegisterRankingServer();
     partial void RegisterEquipServer();
     partial void RegisterPVPServer();
+    partial void RegisterCultivateServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -1,6 +1,6 @@
 public enum eCultivatePage
 {
-	eStrengthen,
+	eStrengthen = 1,
 	eRefine,
 	eGem,
 	eJewelryStengthen,
