@@ -27,7 +27,8 @@ public class EquipTests : IDisposable
         }
     }
 
-    // a new role in the town with the equipment (EquipConfig indexes) given by the server, its bag open at that page
+    // a new role in the town with the equipment (EquipConfig indexes) given by the server, its bag open at that page (its
+    // fragments: the orange ones first, then the 10 of 11201)
     ServerRole OpenBag(string page, params int[] equipIndexes)
     {
         ServerRole role = mGame.EnterTown("E" + Guid.NewGuid().ToString("N").Substring(0, 7));
@@ -116,7 +117,7 @@ public class EquipTests : IDisposable
     public void FragmentsComposeTheirEquipment()
     {
         ServerRole role = OpenBag("equip_frangment_button");
-        Host.Click("bag_icon_button");
+        Host.Click("bag_item(Clone)/bag_icon_button");
         Assert.NotNull(mGame.WaitFor("frangment_equip_tips_window", 1f));
         Host.Click("item_common_button");
 
@@ -133,7 +134,7 @@ public class EquipTests : IDisposable
         ServerRole role = OpenBag("equip_frangment_button");
         mGame.mServer.mRoleServer.RemoveItem(role, 11201, 1);
         Host.Wait(0.5f);
-        Host.Click("bag_icon_button");
+        Host.Click("bag_item(Clone)/bag_icon_button");
         Assert.NotNull(mGame.WaitFor("\"[c8afdc]碎片数量:[-] [6ed264]9/10\"", 1f));
         Host.Click("item_common_button");
 
@@ -146,7 +147,7 @@ public class EquipTests : IDisposable
     public void SoldItemsPayTheirPriceInGold()
     {
         ServerRole role = OpenBag("equip_frangment_button");
-        Host.Click("bag_icon_button");
+        Host.Click("bag_item(Clone)/bag_icon_button");
         Assert.NotNull(mGame.WaitFor("sold_item_button", 1f));
         Host.Click("sold_item_button");
         Assert.NotNull(mGame.WaitFor("sold_item_window", 1f));
