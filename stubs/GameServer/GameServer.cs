@@ -57,6 +57,7 @@ public partial class GameServer
         RegisterStageServer();
         RegisterSkillServer();
         RegisterPetServer();
+        RegisterGeniusServer();
         RegisterSignServer();
         RegisterDailyMissionServer();
         RegisterLotteryServer();
@@ -83,6 +84,7 @@ public partial class GameServer
     partial void RegisterStageServer();
     partial void RegisterSkillServer();
     partial void RegisterPetServer();
+    partial void RegisterGeniusServer();
     partial void RegisterSignServer();
     partial void RegisterDailyMissionServer();
     partial void RegisterLotteryServer();

@@ -2,7 +2,8 @@
 // TreasureMapRealm row and place; SC_NPCList), and the main task line of TaskConfig: a role holds one task at a time,
 // given as soon as its level allows (SC_NotifyAcceptedTask), the next one that its level allows waits on its giver
 // (CS_RequestCanAcceptTaskTable); a task is done when the role comes to the task's NPC (CS_ActiveMove,
-// CS_SyncPosition), and its award is given (SC_NodifyTaskFinish, then the award's changes)
+// CS_SyncPosition), and its award is given (SC_NodifyTaskFinish, then the award's changes); a task apart from the line
+// (TaskConfig's SIDE_TASK) is held when a job gives it (AcceptTask), and the job hears when it is done
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -36,6 +37,10 @@ public class TaskServer
     public const float TALK_DISTANCE = 200f;
 
     GameServer mServer;
+
+    // hears of each task that a role finishes (a talent's or a class step's: GeniusServer)
+    public delegate void TaskFinishedFunction(ServerRole role, int taskIndex);
+    public TaskFinishedFunction mTaskFinishedFunction = null;
 
     public TaskServer(GameServer server)
     {
@@ -122,7 +127,8 @@ public class TaskServer
     {
         foreach (DataRecord task in DataCenter.mTaskConfig.GetAllRecord().Values)
         {
-            if (!role.mFinishedTaskList.Contains(task.getIndex()) && !role.mAcceptedTaskList.Contains(task.getIndex()))
+            if (!role.mFinishedTaskList.Contains(task.getIndex()) && !role.mAcceptedTaskList.Contains(task.getIndex())
+                && !(bool)task["SIDE_TASK"])
             {
                 return role.mLevel >= (int)task["LEVEL"] ? task : null;
             }
@@ -139,12 +145,19 @@ public class TaskServer
         {
             return;
         }
-        role.mAcceptedTaskList.Add(task.getIndex());
-        LOG.log("Task accepted > " + role.mName + " " + task.getIndex().ToString());
+        AcceptTask(role, task.getIndex(), bNotify);
+    }
+
+    // the role holds the task (one of the line, or a SIDE_TASK that its job gives); its client is told
+    // (SC_NotifyAcceptedTask) when bNotify
+    public void AcceptTask(ServerRole role, int taskIndex, bool bNotify)
+    {
+        role.mAcceptedTaskList.Add(taskIndex);
+        LOG.log("Task accepted > " + role.mName + " " + taskIndex.ToString());
         if (bNotify)
         {
             tEvent accepted = mServer.mEventCenter.StartDefaultEvent("SC_NotifyAcceptedTask");
-            accepted.set("TASK_TABLE", MakeTaskTable(new List<int> { task.getIndex() }, 1));
+            accepted.set("TASK_TABLE", MakeTaskTable(new List<int> { taskIndex }, 1));
             mServer.mRoleServer.Send(role, accepted);
         }
     }
@@ -226,6 +239,10 @@ public class TaskServer
         }
         mServer.mRoleServer.SendRoleChanged(role);
         mServer.mTownServer.NotifyLevelReached(role, oldLevel);
+        if (mTaskFinishedFunction != null)
+        {
+            mTaskFinishedFunction(role, taskIndex);
+        }
         GiveNextTask(role, true);
     }
 }

@@ -6,9 +6,9 @@ using Xunit;
 
 // The pets, in the shared game: the pet window (PetWindow) from the main window's pet_button with the pets of
 // PetConfig, a pet combined from the fragments that a new role carries, raised a star, named, greeted and taken into
-// battle, where it follows its master in the town; fed, its equipment worn, evolved, its skill raised with skill
-// books; and the server's refusals: too few fragments, equipment not all worn, a pet too low for its skill or too
-// high above its master
+// battle, where it follows its master in the town; its tips (PetTipsWindow); fed, its equipment worn, evolved, its skill
+// raised with skill books; and the server's refusals: too few fragments, equipment not all worn, a pet too low for its
+// skill or too high above its master
 [Collection("Game")]
 public class PetTests : IDisposable
 {
@@ -88,6 +88,17 @@ public class PetTests : IDisposable
         Host.Wait(3f);
         Assert.InRange(Character.Self.mPet.GetPosition().x, Character.Self.GetPosition().x - 400f, Character.Self.GetPosition().x);
         Assert.True(Character.Self.GetPosition().x > 300f);
+
+        // a pet's tips (a small tips button of a pet)
+        tEvent tips = EventCenter.Start("Button_small_tips_button");
+        tips.set("TYPE", (int)RESOURCE_TYPE.RESOURCE_PET);
+        tips.set("INDEX", 12202);
+        tips.DoEvent();
+        string screen = mGame.WaitFor("pet_tips_window", 1f);
+        Assert.Contains("pet_name label \"[e6d7eb]小白兔\"", screen);
+        Assert.Contains("icon sprite \"cwjn_12233\"", screen);
+        Host.Click("pet_tips_window/black_background");
+        Assert.NotNull(mGame.WaitForGone("pet_tips_window", 1f));
     }
 
     [Fact]
