@@ -91,6 +91,8 @@ public class ServerScene
     public bool mbOver;
     // the seconds the role's relive is still offered, 0: none offered
     public float mReliveWait;
+    // the role fights by itself (the auto battle)
+    public bool mbAutoBattle;
     public SettleFunction mSettle;
     public BeginFunction mBegin;
     public DeadFunction mDead;
@@ -109,6 +111,8 @@ public class BattleServer
     public const float START_WAIT = 2f;
     public const float ATTACK_INTERVAL = 2.5f;
     public const float ATTACK_TIME = 1f;
+    // how near the role comes to a monster to attack it in an auto battle
+    public const float ROLE_ATTACK_RANGE = 150f;
     public const int RELIVE_WAIT = 10;
     // where the role and the monsters stand at the start, and the monsters' spacing
     public const float ROLE_START_X = 0f;
@@ -143,6 +147,7 @@ public class BattleServer
         server.RegisterEvent("CS_SyncPosition", SyncPosition);
         server.RegisterEvent("CS_RequestUseKill", UseSkill);
         server.RegisterEvent("CS_RequestBattleRelive", BattleRelive);
+        server.RegisterEvent("CS_NotifyAutoButtle", AutoBattle);
         server.mProcessFunction += Process;
         server.mClientClosedFunction += ClientClosed;
     }
@@ -227,6 +232,9 @@ public class BattleServer
         player.mMaxHp = (int)player.mAttr[(int)CHAR_ATTR_INDEX.ATTR_MAX_HP];
         player.mHp = player.mMaxHp;
         player.mX = ROLE_START_X;
+        player.mMoveSpeed = mServer.mTownSceneServer.GetMoveSpeed(role);
+        player.mAttackSkill = (int)player.mConfig["ATTACK_SKILL"];
+        player.mAttackRange = ROLE_ATTACK_RANGE;
         scene.mPlayer = player;
         scene.mObjectMap[player.mID] = player;
         scene.mRoleList.Add(role);
@@ -425,69 +433,89 @@ public class BattleServer
             {
                 continue;
             }
+            ServerObject nearest = null;
             foreach (ServerObject monster in scene.mObjectMap.Values)
             {
                 if (!monster.IsPlayed() && !monster.IsDead())
                 {
-                    Think(scene, monster, secondTime);
+                    Think(scene, monster, scene.mPlayer, secondTime);
+                    if (nearest == null || Math.Abs(monster.mX - scene.mPlayer.mX) < Math.Abs(nearest.mX - scene.mPlayer.mX))
+                    {
+                        nearest = monster;
+                    }
                 }
+            }
+            if (scene.mbAutoBattle && nearest != null)
+            {
+                Think(scene, scene.mPlayer, nearest, secondTime);
             }
         }
     }
 
-    // a monster within its ATTACK_RANGE of the role attacks it when it may, else walks up to it
-    void Think(ServerScene scene, ServerObject monster, float secondTime)
+    // the role fights by itself (AUTO) or not: the client's auto battle button (CommonBattleWindow)
+    void AutoBattle(GameClientNet client, tEvent evt)
     {
-        monster.mAttackWait -= secondTime;
-        if (monster.mBusyTime > 0f)
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role != null && role.mScene != null)
         {
-            monster.mBusyTime -= secondTime;
+            role.mScene.mbAutoBattle = (bool)evt.get("AUTO");
+        }
+    }
+
+    // an object within its attack range of its target attacks it when it may, else walks up to it: a monster the role, the
+    // role in an auto battle the nearest monster
+    void Think(ServerScene scene, ServerObject actor, ServerObject target, float secondTime)
+    {
+        actor.mAttackWait -= secondTime;
+        if (actor.mBusyTime > 0f)
+        {
+            actor.mBusyTime -= secondTime;
             return;
         }
-        float range = monster.mAttackRange;
-        float distance = scene.mPlayer.mX - monster.mX;
+        float range = actor.mAttackRange;
+        float distance = target.mX - actor.mX;
         if (Math.Abs(distance) <= range)
         {
-            if (monster.mAttackWait <= 0f)
+            if (actor.mAttackWait <= 0f)
             {
-                Attack(scene, monster);
+                Attack(scene, actor, target);
             }
             return;
         }
-        float targetX = scene.mPlayer.mX - Math.Sign(distance) * range * 0.8f;
-        if (Math.Abs(targetX - monster.mTargetX) > range * 0.5f)
+        float targetX = target.mX - Math.Sign(distance) * range * 0.8f;
+        if (Math.Abs(targetX - actor.mTargetX) > range * 0.5f)
         {
-            monster.mTargetX = targetX;
+            actor.mTargetX = targetX;
             tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
-            move.set("ID", monster.mID);
-            move.set("X", monster.mX);
-            move.set("Y", monster.mY);
+            move.set("ID", actor.mID);
+            move.set("X", actor.mX);
+            move.set("Y", actor.mY);
             move.set("PATH", 0);
             move.set("DEST_X", targetX);
-            move.set("DEST_Y", monster.mY);
-            move.set("DEST_SPEED", monster.mMoveSpeed);
-            move.set("DEST_DIR", targetX > monster.mX ? 1 : -1);
+            move.set("DEST_Y", actor.mY);
+            move.set("DEST_SPEED", actor.mMoveSpeed);
+            move.set("DEST_DIR", targetX > actor.mX ? 1 : -1);
             move.set("ANIM", string.Empty);
             move.set("STOP", false);
             mServer.mRoleServer.Send(scene.mRole, move);
         }
-        float step = monster.mMoveSpeed * secondTime;
-        monster.mX = Math.Abs(monster.mTargetX - monster.mX) <= step ? monster.mTargetX : monster.mX + Math.Sign(monster.mTargetX - monster.mX) * step;
+        float step = actor.mMoveSpeed * secondTime;
+        actor.mX = Math.Abs(actor.mTargetX - actor.mX) <= step ? actor.mTargetX : actor.mX + Math.Sign(actor.mTargetX - actor.mX) * step;
     }
 
-    // the monster uses its ATTACK_SKILL on the role; the client reports the hits (SC_UseSkill: 0 ID, 1 SKILL, 2 facing right,
+    // the object uses its attack skill on the target; the client reports the hits (SC_UseSkill: 0 ID, 1 SKILL, 2 facing right,
     // 4 TARGET, 6 7 where, 9 the skill's id, 10 the damage reported, 13 its level)
-    void Attack(ServerScene scene, ServerObject monster)
+    void Attack(ServerScene scene, ServerObject actor, ServerObject target)
     {
-        monster.mAttackWait = ATTACK_INTERVAL;
-        monster.mBusyTime = ATTACK_TIME;
+        actor.mAttackWait = ATTACK_INTERVAL;
+        actor.mBusyTime = ATTACK_TIME;
         tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
-        use.set(0, monster.mID);
-        use.set(1, monster.mAttackSkill);
-        use.set(2, scene.mPlayer.mX > monster.mX);
-        use.set(4, scene.mPlayer.mID);
-        use.set(6, monster.mX);
-        use.set(7, monster.mY);
+        use.set(0, actor.mID);
+        use.set(1, actor.mAttackSkill);
+        use.set(2, target.mX > actor.mX);
+        use.set(4, target.mID);
+        use.set(6, actor.mX);
+        use.set(7, actor.mY);
         use.set(9, ++scene.mLastSkillID);
         use.set(10, true);
         use.set(13, 1);

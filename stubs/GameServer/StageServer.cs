@@ -3,7 +3,8 @@
 // its counts used up or the vitality too little), its fight (BattleServer) with the monsters of its SceneConfig row and its
 // settlement (SC_SceneSettlement: stars, gold, experience and items given to the role), the way back to the town
 // (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets CS_RequestBuySaoDangJuan, extra counts
-// CS_RequestBuyExtraClearCount), the chapters' star awards (CS_RequestStageChapterStars, CS_RequestMapReward) and a new
+// CS_RequestBuyExtraClearCount), the stages' and chapters' awards (CS_RequestStateOpenReward, CS_RequestStageChapterStars,
+// CS_RequestMapReward) and a new
 // role's first battle, the guide (CS_RequestFirstGuideRoleData, CS_NotifyGuideFinish), when GameServer.txt names its scene
 // (NEW_ROLE_GUIDE_SCENE)
 using System;
@@ -57,6 +58,7 @@ public class StageServer
         server.Register("CS_RequestBuyExtraClearCount", BuyExtraClearCount);
         server.Register("CS_RequestStageChapterStars", ChapterStars);
         server.Register("CS_RequestMapReward", MapReward);
+        server.Register("CS_RequestStateOpenReward", StageReward);
         server.Register("CS_QuestEnterGame", GuideState);
         server.Register("CS_RequestFirstGuideRoleData", FirstGuide);
         server.Register("CS_NotifyGuideFinish", GuideFinish);
@@ -475,7 +477,41 @@ public class StageServer
         }
         taken = taken ?? role.mChapterTable.CreateRecord(chapter);
         taken.set("AWARD_COUNT", (int)taken["AWARD_COUNT"] | (1 << (order - 1)));
-        DataRecord award = DataCenter.mAwardConfig.GetRecord((int)map["AWARD_INDEX"]);
+        GiveAward(role, DataCenter.mAwardConfig.GetRecord((int)map["AWARD_INDEX"]));
+    }
+
+    // the award of a won stage STAGE_ID (its SceneConfig's STAGE_AWARD_INDEX), once
+    void StageReward(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        int stageIndex = (int)request["STAGE_ID"];
+        DataRecord record = role == null ? null : role.mStageTable.GetRecord(stageIndex);
+        DataRecord award = DataCenter.mAwardConfig.GetRecord((int)DataCenter.mSceneConfig.GetData(stageIndex, "STAGE_AWARD_INDEX"));
+        ERROR_CODE result = ERROR_CODE.ERROR_NONE;
+        if (award == null)
+        {
+            result = ERROR_CODE.ERROR_INVALID_REQUEST;
+        }
+        else if (record == null || (int)record["BEST_STAR"] == 0)
+        {
+            result = ERROR_CODE.ERROR_CONDITION_NOTMATCH;
+        }
+        else if ((int)record["ACCEPTED_REWARD"] != 0)
+        {
+            result = ERROR_CODE.ERROR_ACTION_REWARD_ALREADY_GET;
+        }
+        resp.set("RESULT", (int)result);
+        if (result != ERROR_CODE.ERROR_NONE)
+        {
+            return;
+        }
+        record.set("ACCEPTED_REWARD", 1);
+        GiveAward(role, award);
+    }
+
+    // what an AwardConfig row gives: AWARD_TYPE_i, AWARD_ID_i, AWARD_NUM_i
+    void GiveAward(ServerRole role, DataRecord award)
+    {
         for (int i = 1; award != null && (int)award["AWARD_TYPE_" + i] > 0; ++i)
         {
             mServer.mMailServer.AddResource(role, new ResourceReward((int)award["AWARD_ID_" + i], (int)award["AWARD_TYPE_" + i], (int)award["AWARD_NUM_" + i]));

@@ -243,12 +243,22 @@ public class StageTests : IDisposable
     }
 
     [Fact]
-    public void ChapterStarAwardIsTakenOnceItsStarsAreWon()
+    public void StageAndChapterAwardsAreTakenOnceTheirStarsAreWon()
     {
         ServerRole role = ToTown(NewName());
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("stage_treasure_button", 2f));
+        Host.Click("stage_treasure_button");
+        Assert.NotNull(mGame.WaitFor("\"条件不满足\"", 3f));
+        Host.Click("close_stage_info_window");
+
         WinFirstStage();
         Host.Click("stage_button");
-        Assert.NotNull(mGame.WaitFor("treasure_percent label \"3/6\"", 2f));
+        Assert.Contains("treasure_percent label \"3/6\"", mGame.WaitFor("stage_treasure_button", 2f));
+        Host.Click("stage_treasure_button");
+        Assert.DoesNotContain("stage_treasure_button", mGame.WaitFor("have_pic_lbl_post label \"x500\"", 3f));
+        Assert.Equal(100000 + 100 + 500, role.mGold);
+
         Host.Click("chapter_treasure_button");
         string screen = mGame.WaitFor("stage_star_award_window", 2f);
         Assert.Contains("num_text label \"3/2\"", screen);
@@ -256,7 +266,7 @@ public class StageTests : IDisposable
         Assert.Contains("label label \"未达成\"", screen);
         Host.Click("award/stage_get_award_button");
         Assert.Contains("had_get_sprite", mGame.WaitFor("\"领取成功\"", 3f));
-        Assert.Equal(100000 + 100 + 1000, role.mGold);
+        Assert.Equal(100000 + 100 + 500 + 1000, role.mGold);
         Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 10001));
 
         // the second needs 4 stars: its button is off, and the server refuses it
@@ -267,9 +277,21 @@ public class StageTests : IDisposable
         click.setData(button);
         click.DoEvent();
         Assert.NotNull(mGame.WaitFor("\"条件不满足\"", 3f));
-        Assert.Equal(100000 + 100 + 1000, role.mGold);
+        Assert.Equal(100000 + 100 + 500 + 1000, role.mGold);
         Host.Click("close_stage_star_award_window");
         Host.Click("close_stage_info_window");
+    }
+
+    [Fact]
+    public void AutoBattleFightsTheStageForTheRole()
+    {
+        ServerRole role = ToTown(NewName());
+        EnterStage("point_10");
+        Host.Click("auto_battle");
+        Assert.Contains("stop sprite", Host.Show());
+        Assert.NotNull(mGame.WaitFor("battle_win_window", 30f));
+        Assert.True(role.mScene.mbAutoBattle);
+        Assert.Equal(1, (int)role.mStageTable.GetRecord(10001)["CLEAR_COUNT"]);
     }
 
     [Fact]
