@@ -61,6 +61,7 @@ public partial class GameServer
         RegisterSignServer();
         RegisterDailyMissionServer();
         RegisterLotteryServer();
+        RegisterActivityServer();
         RegisterTroopServer();
         RegisterChatServer();
         RegisterRankingServer();
@@ -88,6 +89,7 @@ public partial class GameServer
     partial void RegisterSignServer();
     partial void RegisterDailyMissionServer();
     partial void RegisterLotteryServer();
+    partial void RegisterActivityServer();
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
     partial void RegisterRankingServer();

@@ -291,4 +291,50 @@ public class WelfareTests : IDisposable
         Host.Click("luck_draw_handbook_button#1");
         Assert.Contains("label label \"17品武器\"", mGame.WaitFor("label label \"15品武器\"", 2f));
     }
+
+    [Fact]
+    public void ActivityPointAwardIsGivenOnceThePointsAreReached()
+    {
+        ServerRole role = ToTown();
+        Host.Click("activety_button");
+        string screen = mGame.WaitFor("degree_des label \"参加3次 活跃度 +20\"", 2f);
+        Assert.Contains("name label \"体力领取\"", screen);
+        Host.Click("activity_point_button#1");
+        Assert.NotNull(mGame.WaitFor("\"活跃度达到20可领取\"", 1f));
+        tEvent award = Net.StartEvent("CS_RequestActivityPointAward");
+        award.set("AWARD_STEP", 1);
+        award.Start();
+        Assert.NotNull(mGame.WaitFor("\"活动积分不足\"", 2f));
+
+        mGame.mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.GEM_UPGRADE, 3);
+        UI.CloseWindow("ActivetyWindow", true);
+        Host.Click("activety_button");
+        Assert.NotNull(mGame.WaitFor("complete_text label \"已完成\"", 2f));
+        Host.Click("activity_point_button#1");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"获得奖励\"", 2f));
+        Assert.Equal(100000 + 5000, role.mGold);
+        Host.Click("gain_reward_window_mask");
+        Host.Click("activity_point_button#1");
+        Assert.NotNull(mGame.WaitFor("\"已经领取过了\"", 2f));
+    }
+
+    [Fact]
+    public void ActivityShowsItsDetailsAndItsPromptWhenItStarts()
+    {
+        ToTown();
+        Host.Click("activety_button");
+        Assert.NotNull(mGame.WaitFor("name label \"宝石升级\"", 2f));
+        Host.Click("active_icon_btn#2");
+        string screen = mGame.WaitFor("activity_common_window", 2f);
+        Assert.NotNull(mGame.WaitFor("describe label \"每天升级宝石3次可获得20点活跃度\"", 2f));
+        UI.CloseWindow("ActivityCommonWindow", true);
+
+        // the city war runs from 20:00 to 20:30: its count-down and the role's kills, or after it its end
+        UI.OpenWindow("ActivityPromptWindow", (int)ACTIVITY_TYPE.CITY_WAR);
+        bool bRunning = DateTime.UtcNow.Hour == 20 && DateTime.UtcNow.Minute < 30;
+        screen = mGame.WaitFor(bRunning ? "private_count label \"0击杀\"" : "本次攻城活动无任何服务器奖励", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("activity_prompt_window", screen);
+        UI.CloseWindow("ActivityPromptWindow", true);
+    }
 }
