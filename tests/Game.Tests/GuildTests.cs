@@ -468,4 +468,35 @@ public class GuildTests : IDisposable
         Assert.Equal(5, role.mGuildContribution);
         Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 14001));
     }
+
+    [Fact]
+    public void FragmentAskedForIsGivenByAnotherMember()
+    {
+        string name = NewName();
+        ServerRole role = ToTown(name);
+        string guildName = NewName();
+        CreateGuild(guildName, "guild_sign_button");
+        using (SecondPlayer second = new SecondPlayer(NewName()))
+        {
+            ServerRole member = JoinGuild(second, guildName);
+            OpenFunction("common_function_2", "guild_request_donate_frangment_button");
+            Host.Click("guild_request_donate_frangment_button");
+            Assert.Contains("count label \"40/10\"", mGame.WaitFor("guild_donate_select_button", 2f));
+            Host.Click("guild_donate_select_button");
+            Assert.Contains("name label \"[e6d7eb]小火龙\"", mGame.WaitFor("donate_tip_ok_button", 2f));
+            Host.Click("donate_tip_ok_button");
+            Assert.Contains("progress_des label \"0/5\"", mGame.WaitFor(name + "(自己)", 3f));
+            Host.Click("guild_request_donate_frangment_button");
+            Assert.NotNull(mGame.WaitFor("\"您有碎片正在请求捐赠中,本次请求结束后再来请求\"", 2f));
+
+            string screen = second.Run("click guild_function_button", "wait 2", "click common_function_2/guild_function_detail_button", "wait 2",
+                "click guild_donate_frangment_button", "wait 3", "show");
+            Assert.Contains("progress_des label \"1/5\"", screen);
+            Assert.Contains("公会贡献 +10", screen);
+            Assert.Equal(39, mGame.mServer.mRoleServer.GetItemCount(member, 12211));
+            Assert.Equal(41, mGame.mServer.mRoleServer.GetItemCount(role, 12211));
+            Host.Wait(1f);
+            Assert.Equal(41, CharacterGameData.Self.mRoleItemData.GetItemCountByID(12211));
+        }
+    }
 }
