@@ -134,6 +134,9 @@ public class StageTests : IDisposable
         Assert.Contains("wave_count_text label \"#2$\"", screen);
         Assert.Contains("boss_appear_window", screen);
         Assert.Contains("name_100003_-1 label \"[eb3cfa]领主-山贼头目\"", screen);
+        // the stage's state: the boss comes in with its START_BUFFER, invincible a while
+        Assert.Contains("battle_buffer_des label \"山贼头目登场时短暂无敌\"", screen);
+        Assert.True(ObjectManager.Self.GetObject(100003).NowWuDi());
         Assert.NotNull(AttackUntil("battle_win_window"));
         Assert.Equal(1, (int)role.mStageTable.GetRecord(10002)["CLEAR_COUNT"]);
     }
