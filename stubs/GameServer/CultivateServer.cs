@@ -318,6 +318,7 @@ public class CultivateServer
             mServer.mRoleServer.RemoveItem(role, gemID, 1);
             mServer.mRoleServer.AddItem(role, next.getIndex(), 1);
         }
+        mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.GEM_UPGRADE, 1);
     }
 
     // the gems of GEM_LIST (a count, then a gem index and a number each) leave the bag for their DECOMPOSE forge points
