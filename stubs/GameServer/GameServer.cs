@@ -65,6 +65,7 @@ public partial class GameServer
         RegisterTroopServer();
         RegisterChatServer();
         RegisterRankingServer();
+        RegisterOtherPlayerServer();
         RegisterEquipServer();
         RegisterPVPServer();
         RegisterCultivateServer();
@@ -93,6 +94,7 @@ public partial class GameServer
     partial void RegisterTroopServer();
     partial void RegisterChatServer();
     partial void RegisterRankingServer();
+    partial void RegisterOtherPlayerServer();
     partial void RegisterEquipServer();
     partial void RegisterPVPServer();
     partial void RegisterCultivateServer();

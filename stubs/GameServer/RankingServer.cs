@@ -1,6 +1,6 @@
-// Stands in for the game server's rankings: the roles by level or fight power, the guilds by level or stage progress,
-// each computed when asked from the roles and guilds the server keeps; the server keeps no arena, tower or world
-// battle records, so those rankings hold nobody
+// Stands in for the game server's rankings: the roles by level, fight power or arena place, the guilds by level or stage
+// progress, each computed when asked from the roles, guilds and arena places the server keeps; the server keeps no
+// tower or world battle records, so those rankings hold nobody
 using System;
 using System.Collections.Generic;
 using Logic;
@@ -43,7 +43,7 @@ public class RankingServer
     }
 
     // RANKING_FIELD (LEVEL, FIGHT_POWER, PVP_RANK): RESULT, SELF (the playing role's place, 0 off the ranking) and
-    // RANKING_LIST: the count, then ID, NAME, LEVEL, OCCUPATION, FIGHT_POWER and PVP_RANK (none kept: 0) of each place
+    // RANKING_LIST: the count, then ID, NAME, LEVEL, OCCUPATION, FIGHT_POWER and PVP_RANK of each place
     void Ranking(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole self = mServer.mRoleServer.GetPlayingRole(client);
@@ -60,6 +60,11 @@ public class RankingServer
             Dictionary<ServerRole, int> powerMap = new Dictionary<ServerRole, int>();
             roleList.ForEach(x => powerMap[x] = mServer.mEquipServer.GetFightPower(x));
             roleList.Sort((a, b) => powerMap[a] != powerMap[b] ? powerMap[b].CompareTo(powerMap[a]) : a.mDBID.CompareTo(b.mDBID));
+        }
+        else if (field == "PVP_RANK")
+        {
+            roleList = GetAllRoles();
+            roleList.Sort((a, b) => mServer.mPVPServer.Rank(a).CompareTo(mServer.mPVPServer.Rank(b)));
         }
         SendRoleRanking(roleList, self, resp);
     }
@@ -84,7 +89,7 @@ public class RankingServer
             data.write(role.mLevel);
             data.write(role.mProfession);
             data.write(mServer.mEquipServer.GetFightPower(role));
-            data.write(0);
+            data.write(mServer.mPVPServer.Rank(role));
         }
         int place = roleList.IndexOf(self) + 1;
         resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);

@@ -64,7 +64,7 @@ public class SeePlayerWindow : tWindow
                 if (result == ERROR_CODE.ERROR_NONE)
                 {
                     //兼容BUG,缺属性
-                    respEvent.set("PLAYER_ID", (int)get("PLAYER_ID"));
+                    respEvent.set("PLAYER_ID", playerDBID);
                     //检查窗口是是否在打开状态
                     if (IsOpen())
                     {
