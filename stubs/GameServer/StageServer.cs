@@ -151,9 +151,7 @@ public class StageServer
         mServer.mRoleServer.SendRoleChanged(role);
     }
 
-    // SCENE_INDEX: the stage the role fights, if it may (else the code of why not, CanFight); its client loads the scene
-    // (SC_SceneTeleport) and the fight starts: its monsters come in two waves, its MONSTER MONSTER_NUM times, then its boss
-    // (BOSS_CONFIG)
+    // SCENE_INDEX: the stage the role fights, if it may (else the code of why not, CanFight), for its vitality (StartStage)
     void EnterStage(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
@@ -166,6 +164,14 @@ public class StageServer
             return;
         }
         SpendPower(role, (int)stage["COST_POWER"]);
+        StartStage(client, role, stage, Settle);
+    }
+
+    // the role leaves the town for the stage (SC_SceneTeleport after the answer) and fights it: its MONSTER MONSTER_NUM times,
+    // then its boss (BOSS_CONFIG); its owner settles it (a stage, the guild's stages, ...)
+    public ServerScene StartStage(GameClientNet client, ServerRole role, DataRecord stage, ServerScene.SettleFunction settle)
+    {
+        int stageIndex = stage.getIndex();
         mServer.mTownSceneServer.LeaveTown(role);
         DataRecord record = StageRecord(role, stageIndex);
         record.set("LAST_ACCESS_COUNT", (int)record["LAST_ACCESS_COUNT"] + 1);
@@ -186,7 +192,7 @@ public class StageServer
         {
             waveList.Add(new int[] { (int)stage["BOSS_CONFIG"] });
         }
-        mServer.mBattleServer.StartScene(role, stageIndex, waveList, Settle);
+        return mServer.mBattleServer.StartScene(role, stageIndex, waveList, settle);
     }
 
     // the fight's stars (StageStar): the first for the win, the second for as much life left as HP_PERCENT_2, the third for a
@@ -207,7 +213,7 @@ public class StageServer
     // a stage won gives its GOLD and EXP, what its monsters dropped and, the first time, its first-win award (FIRSTAW_*_F_1 for
     // a warrior, _W_1 for a wizard); the role's record keeps the count and the best stars; the client is told all
     // (SC_SceneSettlement: AW_TYPE_i, AW_INDEX_i, AW_NUM_i the awards, FW_TYPE1 .. the first-win award)
-    void Settle(ServerScene scene, bool bWin, bool bTimeOver)
+    public void Settle(ServerScene scene, bool bWin, bool bTimeOver)
     {
         ServerRole role = scene.mRole;
         DataRecord stage = scene.mConfig;
