@@ -6,9 +6,9 @@ using Xunit;
 
 // The pets, in the shared game: the pet window (PetWindow) from the main window's pet_button with the pets of
 // PetConfig, a pet combined from the fragments that a new role carries, raised a star, named, greeted and taken into
-// battle, where it follows its master in the town; its tips (PetTipsWindow); fed, its equipment worn, evolved, its skill
-// raised with skill books; and the server's refusals: too few fragments, equipment not all worn, a pet too low for its
-// skill or too high above its master
+// battle, where it follows its master in the town and in a stage; its tips (PetTipsWindow); fed, its equipment worn,
+// evolved, its skill raised with skill books; and the server's refusals: too few fragments, equipment not all worn, a
+// pet too low for its skill or too high above its master
 [Collection("Game")]
 public class PetTests : IDisposable
 {
@@ -86,7 +86,8 @@ public class PetTests : IDisposable
         Assert.Contains("label \"Lv.1 火火\"", mGame.WaitFor("main_window", 2f));
         Host.Drag("yao_button", new Vector2(100f, 0f), 3f);
         Host.Wait(3f);
-        Assert.InRange(Character.Self.mPet.GetPosition().x, Character.Self.GetPosition().x - 400f, Character.Self.GetPosition().x);
+        float x = Character.Self.GetPosition().x;
+        Assert.InRange(Character.Self.mPet.GetPosition().x, x - 400f, x);
         Assert.True(Character.Self.GetPosition().x > 300f);
 
         // a pet's tips (a small tips button of a pet)
@@ -99,6 +100,26 @@ public class PetTests : IDisposable
         Assert.Contains("icon sprite \"cwjn_12233\"", screen);
         Host.Click("pet_tips_window/black_background");
         Assert.NotNull(mGame.WaitForGone("pet_tips_window", 1f));
+    }
+
+    [Fact]
+    public void PetInBattleFollowsItsMasterIntoTheStage()
+    {
+        ToCombinedPet();
+        Host.Click("pet_fight_button");
+        Assert.NotNull(mGame.WaitFor("fighting_icon", 2f));
+        Host.Click("close_pet_window_button");
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+        Host.Click("point_10/stage_info/stage_head_background_button");
+        Host.Click("enter_stage_button");
+        Assert.Contains("label \"Lv.1 小火龙\"", mGame.WaitFor("common_battle_window", 5f));
+
+        Host.Drag("yao_button", new Vector2(100f, 0f), 2f);
+        Host.Wait(2f);
+        Assert.True(Character.Self.GetPosition().x > 300f);
+        float x = Character.Self.GetPosition().x;
+        Assert.InRange(Character.Self.mPet.GetPosition().x, x - 300f, x);
     }
 
     [Fact]
@@ -130,7 +151,8 @@ public class PetTests : IDisposable
         DataRecord pet = role.mPetTable.GetRecord(CharacterGameData.Self.mRolePetData.mRolePetList[0].mID);
         Assert.Equal(5, (int)pet["LEVEL"]);
         Assert.Equal(2, (int)pet["EVOLVE"]);
-        Assert.Equal(new int[] { 2, 1, 0, 0 }, new int[] { (int)pet["SKILL_1"], (int)pet["SKILL_2"], (int)pet["SKILL_3"], (int)pet["SKILL_4"] });
+        Assert.Equal(new int[] { 2, 1, 0, 0 },
+            new int[] { (int)pet["SKILL_1"], (int)pet["SKILL_2"], (int)pet["SKILL_3"], (int)pet["SKILL_4"] });
         Assert.Equal(0, (int)pet["EQUIP_1"]);
         Assert.Equal(9, mGame.mServer.mRoleServer.GetItemCount(role, PetServer.SKILL_BOOK_INDEX));
     }
