@@ -31,6 +31,7 @@ public partial class GameServer
     List<GameClientNet> mClientList = new List<GameClientNet>();
     // its settings: GameServer.txt beside the program, NAME=VALUE a line (PORT, and what a new role has)
     public Dictionary<string, string> mSettingMap = new Dictionary<string, string>();
+    DateTime mStartTime = DateTime.UtcNow;
 
     public GameServer()
     {
@@ -69,6 +70,7 @@ public partial class GameServer
         RegisterEquipServer();
         RegisterPVPServer();
         RegisterCultivateServer();
+        RegisterGoldMineServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -98,6 +100,7 @@ public partial class GameServer
     partial void RegisterEquipServer();
     partial void RegisterPVPServer();
     partial void RegisterCultivateServer();
+    partial void RegisterGoldMineServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
@@ -111,6 +114,18 @@ public partial class GameServer
         int value;
         int.TryParse(GetSetting(name), out value);
         return value;
+    }
+
+    // the server's clock (UTC): the real time, or with CLOCK=HH:MM in its settings that time of the day the server
+    // started, going on from there, so that a try reaches the timed activities (the client takes it as the server's time)
+    public DateTime Now()
+    {
+        TimeSpan clock;
+        if (!TimeSpan.TryParse(GetSetting("CLOCK"), out clock))
+        {
+            return DateTime.UtcNow;
+        }
+        return mStartTime.Date + clock + (DateTime.UtcNow - mStartTime);
     }
 
     // a second answer registered under a name runs after the first, on the same answer event

@@ -180,7 +180,7 @@ public class LoginServer
         }
         client.mAccount = account;
         resp.set("INFOTYPE", (int)LOGIN_INFO.eLogin_Succeed);
-        resp.set("SERVER_TIME", (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        resp.set("SERVER_TIME", (ulong)new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds());
         resp.set("ATTR_TABLE_FIELD", _AttrTableField());
         resp.set("OBJECT_TABLE_FIELD", _FieldData(OBJECT_TABLE_FIELD));
         resp.set("DROP_TABLE_FIELD", _FieldData(DROP_TABLE_FIELD));
