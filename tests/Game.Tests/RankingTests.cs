@@ -2,7 +2,8 @@ using System;
 using Xunit;
 
 // The rankings, in the shared game: the main window's ranking_button opens RankingWindow on the level ranking that
-// the server computes from the roles it keeps, the role's own place marked; its pages ask for the others
+// the server computes from the roles it keeps, the role's own place marked; its pages ask for the others; a guild's
+// window (MyGuildBaseInfoWindow) opens the guild ranking (CS_GuildRank)
 [Collection("Game")]
 public class RankingTests : IDisposable
 {
@@ -38,5 +39,24 @@ public class RankingTests : IDisposable
         screen = mGame.WaitFor("title_num label \"战斗力\"", 2f);
         Assert.NotNull(screen);
         Assert.Contains("name label \"" + name + "\"", screen);
+    }
+
+    [Fact]
+    public void GuildWindowOpensTheGuildRanking()
+    {
+        mGame.EnterTown("K" + Guid.NewGuid().ToString("N").Substring(0, 7));
+        string guildName = "K" + Guid.NewGuid().ToString("N").Substring(0, 5);
+        Host.Click("guild_button");
+        Assert.NotNull(mGame.WaitFor("creat_guild_button", 2f));
+        Host.Click("creat_guild_button");
+        Assert.NotNull(mGame.WaitFor("creat_guild_ok_button", 1f));
+        GameFixture.TypeText("creat_guild_window/name_input", guildName);
+        Host.Click("creat_guild_ok_button");
+        Assert.NotNull(mGame.WaitFor("guild_ranking_button", 3f));
+        Host.Click("guild_ranking_button");
+        string screen = mGame.WaitFor("name label \"" + guildName + "\"", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("title_name label \"公会名\"", screen);
+        Assert.Contains("self_name label \"" + guildName + "\"", screen);
     }
 }
