@@ -148,6 +148,7 @@ public class BattleServer
         server.RegisterEvent("CS_RequestUseKill", UseSkill);
         server.RegisterEvent("CS_RequestBattleRelive", BattleRelive);
         server.RegisterEvent("CS_NotifyAutoButtle", AutoBattle);
+        server.RegisterEvent("CS_UseStageProp", UseProp);
         server.mProcessFunction += Process;
         server.mClientClosedFunction += ClientClosed;
     }
@@ -449,6 +450,20 @@ public class BattleServer
             {
                 Think(scene, scene.mPlayer, nearest, secondTime);
             }
+        }
+    }
+
+    // the role uses one of the fight's props (PROP_ID: a guide's flag, done): it is used up (SC_SucceedUseProp)
+    void UseProp(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        ServerObject prop = role == null || role.mScene == null ? null : role.mScene.mFlagList.Find(x => x.mID == (int)evt.get("PROP_ID"));
+        if (prop != null)
+        {
+            role.mScene.mFlagList.Remove(prop);
+            tEvent used = mServer.mEventCenter.StartDefaultEvent("SC_SucceedUseProp");
+            used.set("ID", prop.mID);
+            mServer.mRoleServer.Send(role, used);
         }
     }
 
