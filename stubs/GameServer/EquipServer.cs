@@ -232,7 +232,7 @@ public class EquipServer
                 if ((int)worn["USE_SLOT"] != 0 && wornConfig != null && (int)wornConfig["TYPE"] == (int)config["TYPE"])
                 {
                     worn.set("USE_SLOT", 0);
-                    Inherit(worn, equip);
+                    Inherit(worn, equip, (int)config["TYPE"] >= (int)EQUIP_LOCATION.FASHION_WEAPON);
                 }
             }
         }
@@ -240,13 +240,18 @@ public class EquipServer
         client.mAfterAnswerList.Add(AttributesEvent(role));
     }
 
-    // as the client does when a worn piece is replaced: what it grew goes to the new one, if it grew at all
-    static void Inherit(DataRecord from, DataRecord to)
+    // as the client does when a worn piece is replaced: what it grew goes to the new one, if it grew at all (a fashion:
+    // its runes, if the new one has none)
+    static void Inherit(DataRecord from, DataRecord to, bool fashion)
     {
         bool grown = false;
         foreach (string field in INHERIT_FIELDS)
         {
-            grown = grown || (int)from[field] != 0;
+            grown = grown || (int)from[field] != 0 && (!fashion || field.StartsWith("GEM_"));
+        }
+        for (int i = 1; fashion && i <= 4; i++)
+        {
+            grown = grown && (int)to["GEM_" + i] == 0;
         }
         if (!grown)
         {

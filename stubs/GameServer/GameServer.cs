@@ -71,6 +71,7 @@ public partial class GameServer
         RegisterPVPServer();
         RegisterCultivateServer();
         RegisterGoldMineServer();
+        RegisterFashionServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -101,6 +102,7 @@ public partial class GameServer
     partial void RegisterPVPServer();
     partial void RegisterCultivateServer();
     partial void RegisterGoldMineServer();
+    partial void RegisterFashionServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

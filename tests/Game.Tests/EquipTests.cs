@@ -109,8 +109,9 @@ public class EquipTests : IDisposable
 
         Assert.NotNull(mGame.WaitForGone("item_tips_window", 2f));
         Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11101));
-        Assert.Equal(4, role.mEquipTable.GetRecordCount());
-        Assert.Equal(4, CharacterGameData.Self.mRoleEquipData.mEquipDataList.Count);
+        // 4 pieces of equipment and 3 fashions (PackageItem)
+        Assert.Equal(7, role.mEquipTable.GetRecordCount());
+        Assert.Equal(7, CharacterGameData.Self.mRoleEquipData.mEquipDataList.Count);
     }
 
     [Fact]
