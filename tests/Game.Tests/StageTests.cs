@@ -1,10 +1,11 @@
 using System;
 using Xunit;
 
-// The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow), a stage entered from it
-// (EnterStageWindow) or refused, its fight (the monsters the server makes from their rows, in waves, the role's attack weighed
-// by the server's damage rule, the monsters' attacks on the role, a boss's entry) and settlement (BattleWinWindow,
-// BattleFailWindow, BattleReliveWindow), back to the town or the stage again
+// The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow, its elite stages and
+// vitality bought), a stage entered from it (EnterStageWindow) or refused, its fight (the monsters the server makes from their
+// rows, in waves, the role's attack weighed by the server's damage rule, the monsters' attacks on the role, a boss's entry, the
+// auto battle) and settlement (BattleWinWindow, BattleFailWindow, BattleReliveWindow), back to the town or the stage again;
+// the sweep of a won stage, the stages' and chapters' awards, and a new role's first battle with the guide
 [Collection("Game")]
 public class StageTests : IDisposable
 {
@@ -298,11 +299,17 @@ public class StageTests : IDisposable
     }
 
     [Fact]
-    public void EliteStagesHaveTheirOwnMapAndAreEntered()
+    public void EliteStagesHaveTheirOwnMapAndVitalityIsBoughtThere()
     {
         ServerRole role = ToTown(NewName());
         Host.Click("stage_button");
         Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+        Host.Click("add_vitality_button");
+        Assert.Contains("cost_num label \"X100\"", mGame.WaitFor("message_with_sprite_window", 1f));
+        Host.Click("message_with_sprite_ok_button");
+        Assert.Contains("vitality_num label \"160\"", mGame.WaitFor("\"购买成功\"", 3f));
+        Assert.Equal(400, role.mDiamond);
+
         Host.Click("elite_stage_button");
         string screen = mGame.WaitFor("elite_stage_info_window", 2f);
         Assert.NotNull(screen);
@@ -313,7 +320,7 @@ public class StageTests : IDisposable
         Assert.Contains("surplus_count label \"3/3\"", screen);
         Host.Click("enter_stage_button");
         Assert.Contains("name_100001_-1 label \"[23ff23]山贼\"", mGame.WaitFor("common_battle_window", 5f));
-        Assert.Equal(100 - 12, role.mPower);
+        Assert.Equal(160 - 12, role.mPower);
         Assert.Equal(10101, role.mScene.mSceneIndex);
     }
 
