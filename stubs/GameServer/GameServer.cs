@@ -72,6 +72,7 @@ public partial class GameServer
         RegisterCultivateServer();
         RegisterGoldMineServer();
         RegisterFashionServer();
+        RegisterTitleServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -103,6 +104,7 @@ public partial class GameServer
     partial void RegisterCultivateServer();
     partial void RegisterGoldMineServer();
     partial void RegisterFashionServer();
+    partial void RegisterTitleServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)
