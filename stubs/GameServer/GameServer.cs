@@ -73,6 +73,7 @@ public partial class GameServer
         RegisterGoldMineServer();
         RegisterFashionServer();
         RegisterTitleServer();
+        RegisterClimbTowerServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -105,6 +106,7 @@ public partial class GameServer
     partial void RegisterGoldMineServer();
     partial void RegisterFashionServer();
     partial void RegisterTitleServer();
+    partial void RegisterClimbTowerServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

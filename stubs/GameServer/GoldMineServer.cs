@@ -111,6 +111,7 @@ public class GoldMineServer
             ++role.mGoldMineLevel;
         }
         mServer.mRoleServer.SendRoleChanged(role);
+        mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.GOLD_MINE, 1);
         resp.set("GOLD", gold);
         resp.set("CRIT", bCrit);
         resp.set("GOLD_LEVEL", role.mGoldMineLevel);

@@ -69,14 +69,19 @@ public class RankingServer
         SendRoleRanking(roleList, self, resp);
     }
 
-    // RANKING_FIELD PROVED_LEVEL: the roles by the tower's floors passed (PVP_RANK of each place), SELF_VALUE: none
+    // RANKING_FIELD PROVED_LEVEL: the roles that passed a floor of the tower by the highest (ClimbTowerServer), as PVP_RANK of
+    // each place; SELF_VALUE the role's own
     void ProvingTowerRank(GameClientNet client, tEvent request, tEvent resp)
     {
-        SendRoleRanking(new List<ServerRole>(), mServer.mRoleServer.GetPlayingRole(client), resp);
-        resp.set("SELF_VALUE", "0");
+        ServerRole self = mServer.mRoleServer.GetPlayingRole(client);
+        List<ServerRole> roleList = GetAllRoles().FindAll(x => x.mProvedLevel > 0);
+        roleList.Sort((a, b) => a.mProvedLevel != b.mProvedLevel ? b.mProvedLevel.CompareTo(a.mProvedLevel) : a.mDBID.CompareTo(b.mDBID));
+        SendRoleRanking(roleList, self, resp, x => x.mProvedLevel);
+        resp.set("SELF_VALUE", self == null ? "0" : self.mProvedLevel.ToString());
     }
 
-    void SendRoleRanking(List<ServerRole> roleList, ServerRole self, tEvent resp)
+    // the places' last value is the role's PVP rank, or what rankValue gives
+    void SendRoleRanking(List<ServerRole> roleList, ServerRole self, tEvent resp, Func<ServerRole, int> rankValue = null)
     {
         int count = Math.Min(roleList.Count, MAX_RANKING);
         DataBuffer data = new DataBuffer();
@@ -89,7 +94,7 @@ public class RankingServer
             data.write(role.mLevel);
             data.write(role.mProfession);
             data.write(mServer.mEquipServer.GetFightPower(role));
-            data.write(mServer.mPVPServer.Rank(role));
+            data.write(rankValue == null ? mServer.mPVPServer.Rank(role) : rankValue(role));
         }
         int place = roleList.IndexOf(self) + 1;
         resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);

@@ -2,7 +2,8 @@ using System;
 using Xunit;
 
 // World play, in the shared game: the gold mine of the main window's add-gold button (GoldMineWindow: gold dug for the
-// diamonds of the day's dig, refused without them or past the day's digs)
+// diamonds of the day's dig, refused without them or past the day's digs); the climb tower of the activities
+// (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -18,11 +19,50 @@ public class WorldPlayTests : IDisposable
     {
         CommonParam.UseSDKType = mSDKType;
         UI.CloseWindow("GoldMineWindow", true);
+        UI.CloseWindow("ClimbTowerSweepResultWindow", true);
+        UI.CloseWindow("ClimbTowerWindow", true);
+        UI.CloseWindow("RankingWindow", true);
+        UI.CloseWindow("ActivetyWindow", true);
     }
 
     static string NewName()
     {
         return "W" + Guid.NewGuid().ToString("N").Substring(0, 7);
+    }
+
+    // a new role in the town at that level (the GM command): the server's role
+    ServerRole ToTown(string level)
+    {
+        ServerRole role = mGame.EnterTown(NewName());
+        GameFixture.TypeText("level_input", level);
+        Host.Click("gm_commod_btn_bg");
+        Host.Wait(1f);
+        return role;
+    }
+
+    // the role attacks the monsters that come up until the screen shows the text: that screen
+    string AttackUntil(string text)
+    {
+        Host.Wait(4f);
+        for (int i = 0; i < 100; ++i)
+        {
+            string screen = Host.Show();
+            if (screen.Contains(text))
+            {
+                return screen;
+            }
+            Host.Click("attack_button");
+            Host.Wait(0.3f);
+        }
+        return null;
+    }
+
+    // the activity's go button in the activities window (its ActivityConfig row)
+    void ToActivity(int activityID)
+    {
+        Host.Click("activety_button");
+        Assert.NotNull(mGame.WaitFor("item_" + activityID, 2f));
+        Host.Click("item_" + activityID + "/active_ok_button");
     }
 
     [Fact]
@@ -63,5 +103,74 @@ public class WorldPlayTests : IDisposable
         Host.Click("gold_mine_button");
         Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
         Assert.Equal(500, role.mDiamond);
+    }
+
+    [Fact]
+    public void ClimbTowerFloorIsFoughtAndTheNextOneComesBack()
+    {
+        ServerRole role = ToTown("10");
+        ToActivity(18002);
+        string screen = mGame.WaitFor("climb_tower_window", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("highest_history_num label \"0\"", screen);
+        Host.Click("climb_tower_fight_button");
+        Assert.NotNull(mGame.WaitFor("stage_wellcome label \"试炼之塔·一层\"", 5f));
+
+        Assert.NotNull(AttackUntil("battle_win_window"));
+        Assert.Equal(1, role.mTodayProvedLevel);
+        Assert.Equal(1, role.mProvedLevel);
+        Assert.Equal(500 + 10, role.mDiamond);
+        Assert.Equal(100 - 5, role.mPower);
+        Host.Click("win_goto_town_button");
+        screen = mGame.WaitFor("detail_info", 10f);
+        Assert.NotNull(screen);
+        Assert.Contains("num label \"2层\"", screen);
+        Assert.Contains("highest_history_num label \"1\"", screen);
+    }
+
+    [Fact]
+    public void ClimbTowerSweepsTheFloorsPassedBeforeAndRanksTheRoles()
+    {
+        ServerRole role = ToTown("10");
+        role.mProvedLevel = 3;
+        ToActivity(18002);
+        Assert.NotNull(mGame.WaitFor("gold_cost_num label \"30\"", 2f));
+
+        // the server refuses a sweep that the role can't pay for
+        role.mDiamond = 0;
+        Host.Click("climb_tower_sweep_button");
+        Assert.NotNull(mGame.WaitFor("\"钻石不足\"", 2f));
+        role.mDiamond = 500;
+        Host.Click("climb_tower_sweep_button");
+        string screen = mGame.WaitFor("sweep_times_text label \"第3层\"", 3f);
+        Assert.NotNull(screen);
+        Assert.Contains("sweep_times_text label \"第1层\"", screen);
+        Assert.Equal(3, role.mTodayProvedLevel);
+        Assert.Equal(500 - 30, role.mDiamond);
+        Assert.Equal(100000 + 200 + 300 + 500, role.mGold);
+        UI.CloseWindow("ClimbTowerSweepResultWindow", true);
+
+        UI.CloseWindow("ActivetyWindow", true);
+        ToActivity(18002);
+        Assert.NotNull(mGame.WaitFor("highest_history_num label \"3\"", 2f));
+        Host.Click("climb_tower_ranking_button");
+        screen = mGame.WaitFor("title_num label \"通关层数\"", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("self_num label \"3\"", screen);
+        Assert.Contains("num label \"3\"", screen);
+    }
+
+    [Fact]
+    public void ClimbTowerRefusesAFloorWithoutVitality()
+    {
+        ServerRole role = ToTown("10");
+        ToActivity(18002);
+        Assert.NotNull(mGame.WaitFor("climb_tower_window", 2f));
+        role.mPower = 0;
+        role.mPowerTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Host.Click("climb_tower_fight_button");
+        Assert.NotNull(mGame.WaitFor("\"" + DataCenter.mStringList.GetData((int)ERROR_CODE.ERROR_POWER_EXHAUSTED, "DESCRIBE") + "\"", 2f));
+        Assert.Equal(0, role.mTodayProvedLevel);
+        Assert.NotNull(mGame.WaitFor("climb_tower_window", 1f));
     }
 }
