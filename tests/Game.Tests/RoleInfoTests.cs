@@ -4,7 +4,8 @@ using Xunit;
 // The role's details, titles and strength, in the shared game: the bag's details button shows the role's attributes
 // (RoleDetailsWindow), a resource's small tips (SmallTipsWindow); title_button, opened at level 3 (GM command), shows
 // the titles the role's level reached and their slots (PlayerTitleWindow); strong_button shows where the role can grow
-// against its level's norm (StrongWindow, StrongConfig, NormalFightPowerConfig), each entry opening its window
+// against its level's norm (StrongWindow, StrongConfig, NormalFightPowerConfig), each entry opening its window; an
+// item's tips show where it comes from (GainWayWindow, AccessConfig), each way opening its stage or window
 [Collection("Game")]
 public class RoleInfoTests : IDisposable
 {
@@ -19,7 +20,7 @@ public class RoleInfoTests : IDisposable
     public void Dispose()
     {
         CommonParam.UseSDKType = mSDKType;
-        foreach (string window in new string[] { "SmallTipsWindow", "RoleDetailsWindow", "PlayerTitleWindow", "StrongWindow", "RoleEquipWindow" })
+        foreach (string window in new string[] { "SmallTipsWindow", "RoleDetailsWindow", "PlayerTitleWindow", "StrongWindow", "GainWayWindow", "ItemTipsWindow", "ShopWindow", "StageInfoWindow", "EnterStageWindow", "RoleEquipWindow" })
         {
             UI.CloseWindow(window, true);
         }
@@ -79,5 +80,26 @@ public class RoleInfoTests : IDisposable
 
         Assert.NotNull(mGame.WaitForGone("strong_window", 2f));
         Assert.Contains("equip_button sprite \"\" toggle on", mGame.WaitFor("role_equip_window", 1f));
+    }
+
+    [Fact]
+    public void GainWayShowsWhereAnItemComesFromAndOpensItsWindow()
+    {
+        mGame.EnterTown(NewName());
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("role_equip_window", 2f));
+        Host.Click("equip_frangment_button");
+        Host.Wait(0.5f);
+        Host.Click("bag_item(Clone)/bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("item_name label \"[23aaff]精钢长剑碎片\"", 1f));
+        Host.Click("gain_way_button");
+
+        string screen = mGame.WaitFor("gain_way_window", 1f);
+        Assert.NotNull(screen);
+        Assert.Contains("stage_name label \"1-1  林间小道\"", screen);
+        Assert.Contains("des label \"在商店购买\"", screen);
+        Host.Click("gain_way_stage_button");
+        Assert.NotNull(mGame.WaitFor("enter_stage_window", 2f));
+        Assert.DoesNotContain("gain_way_window", Host.Show());
     }
 }
