@@ -5,7 +5,7 @@ using Xunit;
 // The skills, in the shared game: a warrior's skills window (RoleSkillWindow) from the main window's role_skill_button,
 // a skill's level bought with skill points and gold, and refused for too low a level or too few points; a skill
 // dragged into a battle slot, which the battle's button then shows, and a new skill shown in the stage that opens its
-// slot (GetNewSkillWindow, SceneConfig's SKILL_SLOT); a skill's evolution (SkillEvolveSuccessWindow); the reset
+// slot (GetNewSkillWindow, SceneConfig's SKILL_SLOT), a mounted skill cast from that button; a skill's evolution (SkillEvolveSuccessWindow); the reset
 [Collection("Game")]
 public class SkillTests : IDisposable
 {
@@ -121,6 +121,20 @@ public class SkillTests : IDisposable
         Assert.Contains("skill_button1 sprite \"\"\n      skill_icon sprite \"12001\"", screen);
         Assert.Contains("skill_button3 sprite \"\"\n      skill_icon sprite \"12011\"", screen);
         Assert.DoesNotContain("get_new_skill_window", screen);
+    }
+
+    [Fact]
+    public void MountedSkillIsCastFromItsBattleButtonOnTheMonsters()
+    {
+        ServerRole role = ToSkillWindow("10", "");
+        Host.Click("close_skill_window_button");
+        Assert.NotNull(ToStageBattle());
+        Host.Wait(4f);
+        Host.Click("skill_button1");
+
+        Assert.NotNull(mGame.WaitFor("skill_cd_icon sprite \"\"\n        cd_Label label \"5\"", 1f));
+        Host.Wait(1f);
+        Assert.Contains(role.mScene.mObjectMap.Values, monster => monster.mType == OBJECT_TYPE.eMONSTER && monster.mHp < monster.mMaxHp);
     }
 
     // the first stage of the map entered: the battle's screen

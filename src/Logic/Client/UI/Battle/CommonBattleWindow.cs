@@ -28,6 +28,15 @@ public class CommonBattleWindow : tWindow
         InitSkillSlot();
 
         EventCenter.StaticRegister("Button_auto_battle", new WindowEventFactory(this, "OnClickAutoBattle"));
+        for (int slot = 1; slot <= mSkillSlots.Length; ++slot)
+        {
+            EventCenter.StaticRegister("Button_skill_button" + slot.ToString(), new WindowEventFactory(this, "OnClickSkillButton"));
+        }
+    }
+
+    public void OnClickSkillButton(NiceData data)
+    {
+        StartSkill(Array.FindIndex(mSkillSlots, slot => slot.mGOUIObject == data.getObject("BUTTON")));
     }
 
     public override void OnOpen()
