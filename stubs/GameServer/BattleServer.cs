@@ -332,7 +332,7 @@ public class BattleServer
             record.set("DIR", 1f);
             record.set("DATA", flag.mData);
         }
-        CreateActive(scene, objectTable, scene.mWave == 1);
+        CreateActive(scene, scene.mRole, objectTable, scene.mWave == 1);
 
         tEvent wave = mServer.mEventCenter.StartDefaultEvent("SC_WavesStart");
         wave.set("WAVE", scene.mWave);
@@ -355,9 +355,9 @@ public class BattleServer
         }
     }
 
-    // the objects of the table (records of LoginServer's OBJECT_TABLE_FIELD) come into the fight, with the role's own character
-    // the first time (SC_CreateActive)
-    public void CreateActive(ServerScene scene, NiceTable objectTable, bool bWithPlayer)
+    // the objects of the table (records of LoginServer's OBJECT_TABLE_FIELD) come into the fight of the role's client, with the
+    // scene's own role's character the first time (SC_CreateActive)
+    public void CreateActive(ServerScene scene, ServerRole role, NiceTable objectTable, bool bWithPlayer)
     {
         DataBuffer objects = new DataBuffer(1024);
         objectTable.serialize(ref objects);
@@ -377,10 +377,11 @@ public class BattleServer
             active.set("Z", (int)scene.mPlayer.mRandom.Z);
         }
         active.set("RAND_SEED", ((ulong)scene.mPlayer.mRandom.W << 32) | scene.mPlayer.mRandom.Z);
-        mServer.mRoleServer.Send(scene.mRole, active);
+        mServer.mRoleServer.Send(role, active);
     }
 
-    ServerObject NewMonster(ServerScene scene, int configIndex, float x)
+    // a monster of that MonsterConfig row in the fight, standing there
+    public ServerObject NewMonster(ServerScene scene, int configIndex, float x)
     {
         ServerObject monster = new ServerObject();
         monster.mID = FIRST_OBJECT_ID + ++scene.mLastObjectID;

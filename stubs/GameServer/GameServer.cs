@@ -74,6 +74,7 @@ public partial class GameServer
         RegisterFashionServer();
         RegisterTitleServer();
         RegisterClimbTowerServer();
+        RegisterArenaServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -107,6 +108,7 @@ public partial class GameServer
     partial void RegisterFashionServer();
     partial void RegisterTitleServer();
     partial void RegisterClimbTowerServer();
+    partial void RegisterArenaServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -4,7 +4,7 @@
 // refused without a ticket, or when the opponent's place has changed), in which the server's AI plays the opponent's role
 // (BattleServer); its end (SC_PVPFinish: a win over a better-placed role takes its place; the level's honour, the diamonds of a
 // new best place), the records of both (CS_RequestPVPRecord) and the way back to the PVP window (CS_NotifyClosePVP); the seasons,
-// on the server's clock (GameServer.txt's PVP_SEASON_SECONDS): at a season's end each placed role gets its level's season
+// on the server's clock (GameServer.txt's PVP_SEASON_TIME, each day): at a season's end each placed role gets its level's season
 // honour (PVPRankingConfig) and is told its place when it next enters the town (SEASON_REFRESH_RANKING)
 using System;
 using System.Collections.Generic;
@@ -47,12 +47,15 @@ public class PVPServer
     public const int OPPONENTS = 4;
     public const float ROLE_ATTACK_RANGE = 100f;
     public const float READY_TIME = 4.5f;
+    // the ends of the walk path of the PVP and arena fights' scene (MapPath/pvp_arena), the area their roles move in
+    public const int AREA_MIN_X = -800;
+    public const int AREA_MAX_X = 1400;
 
     GameServer mServer;
     // the ladder, the first the best
     public List<ServerRole> mRankList = new List<ServerRole>();
-    // the seconds of the season gone by
-    public float mSeasonTime;
+    // the server's clock when the season's end was last looked for
+    DateTime mSeasonClock;
 
     public PVPServer(GameServer server)
     {
@@ -66,6 +69,7 @@ public class PVPServer
         server.Register("CS_RequestRoleData", TellSeason);
         server.Register("CS_SceneSettlementDone", TellSeason);
         server.mProcessFunction += Process;
+        mSeasonClock = server.Now();
     }
 
     // the role's place on the ladder (1 the best), given below all others the first time
@@ -210,46 +214,72 @@ public class PVPServer
     void BeginFight(ServerScene scene)
     {
         ServerRole other = scene.mRole.mPVPTarget;
-        DataRecord config = DataCenter.mCharBase.GetRecord(other.mProfession);
-        ServerObject opponent = new ServerObject();
-        opponent.mID = BattleServer.FIRST_OBJECT_ID + ++scene.mLastObjectID;
-        opponent.mType = OBJECT_TYPE.ePVP_PLAYER;
-        opponent.mConfigIndex = other.mProfession;
-        opponent.mConfig = config;
-        opponent.mAttr = mServer.mBattleServer.RoleAttr(other);
-        opponent.mMaxHp = other.mMaxHp;
-        opponent.mHp = other.mMaxHp;
-        opponent.mMoveSpeed = (float)config["MOVE_SPEED"];
-        opponent.mAttackSkill = (int)config["ATTACK_SKILL"];
+        ServerObject opponent = RoleObject(scene, other, BattleServer.FIRST_OBJECT_ID + ++scene.mLastObjectID, OBJECT_TYPE.ePVP_PLAYER,
+            scene.mPlayer.mX + BattleServer.MONSTER_START_X);
+        opponent.mAttackSkill = (int)opponent.mConfig["ATTACK_SKILL"];
         opponent.mAttackRange = ROLE_ATTACK_RANGE;
-        opponent.mX = scene.mPlayer.mX + BattleServer.MONSTER_START_X;
-        opponent.mTargetX = opponent.mX;
-        opponent.mRandom.SetSeed((uint)opponent.mID, (uint)other.mDBID);
-        scene.mObjectMap[opponent.mID] = opponent;
         scene.mTime = -READY_TIME;
-
         NiceTable objectTable = new NiceTable();
         objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
-        DataRecord record = objectTable.CreateRecord(opponent.mID);
-        record.set("DBID", other.mDBID);
-        record.set("NAME", other.mName);
-        record.set("GENDER", other.mGender);
-        record.set("TYPE", (int)opponent.mType);
-        record.set("CONFIG", opponent.mConfigIndex);
-        record.set("MOVE_SPEED", opponent.mMoveSpeed);
-        record.set("MAX_HP", opponent.mMaxHp);
-        record.set("HP", opponent.mHp);
-        record.set("LEVEL", other.mLevel);
-        record.set("X", opponent.mX);
-        record.set("Y", opponent.mY);
-        record.set("DIR", -1f);
-        record.set("W", (int)opponent.mRandom.W);
-        record.set("Z", (int)opponent.mRandom.Z);
-        NiceData data = mServer.mBattleServer.RoleFightData(other);
-        data.set("OCCUPATION", other.mProfession);
+        RoleRecord(objectTable, other, opponent, -1f);
+        mServer.mBattleServer.CreateActive(scene, scene.mRole, objectTable, true);
+        EnterArea(scene.mRole);
+    }
+
+    // the role's client keeps its role within the fight's area (SC_StartEnterArea; the scene's walls give it none)
+    public void EnterArea(ServerRole role)
+    {
+        tEvent area = mServer.mEventCenter.StartDefaultEvent("SC_StartEnterArea");
+        area.set("AREA_ID", 0);
+        area.set("MIN_X", AREA_MIN_X);
+        area.set("MIN_Y", -BattleServer.AREA_HEIGHT);
+        area.set("MAX_X", AREA_MAX_X);
+        area.set("MAX_Y", BattleServer.AREA_HEIGHT);
+        area.set("GO_DIR", (int)eGoDirection.eGoRight);
+        mServer.mRoleServer.Send(role, area);
+    }
+
+    // a role in the fight, standing there: a copy the server's AI plays (ePVP_PLAYER), or a player's own (eROLE)
+    public ServerObject RoleObject(ServerScene scene, ServerRole role, int id, OBJECT_TYPE type, float x)
+    {
+        ServerObject obj = new ServerObject();
+        obj.mID = id;
+        obj.mType = type;
+        obj.mConfigIndex = role.mProfession;
+        obj.mConfig = DataCenter.mCharBase.GetRecord(role.mProfession);
+        obj.mAttr = mServer.mBattleServer.RoleAttr(role);
+        obj.mMaxHp = role.mMaxHp;
+        obj.mHp = role.mMaxHp;
+        obj.mMoveSpeed = (float)obj.mConfig["MOVE_SPEED"];
+        obj.mX = x;
+        obj.mTargetX = x;
+        obj.mRandom.SetSeed((uint)id, (uint)role.mDBID);
+        scene.mObjectMap[id] = obj;
+        return obj;
+    }
+
+    // the role's object as the other clients make it (a record of LoginServer's OBJECT_TABLE_FIELD), in the enemies' camp
+    public void RoleRecord(NiceTable objectTable, ServerRole role, ServerObject obj, float dir)
+    {
+        DataRecord record = objectTable.CreateRecord(obj.mID);
+        record.set("DBID", role.mDBID);
+        record.set("NAME", role.mName);
+        record.set("GENDER", role.mGender);
+        record.set("TYPE", (int)obj.mType);
+        record.set("CONFIG", obj.mConfigIndex);
+        record.set("MOVE_SPEED", obj.mMoveSpeed);
+        record.set("MAX_HP", obj.mMaxHp);
+        record.set("HP", obj.mHp);
+        record.set("LEVEL", role.mLevel);
+        record.set("X", obj.mX);
+        record.set("Y", obj.mY);
+        record.set("DIR", dir);
+        record.set("W", (int)obj.mRandom.W);
+        record.set("Z", (int)obj.mRandom.Z);
+        NiceData data = mServer.mBattleServer.RoleFightData(role);
+        data.set("OCCUPATION", role.mProfession);
         record.set("DATA", data);
         record.set("CAMP", BattleServer.MONSTER_CAMP);
-        mServer.mBattleServer.CreateActive(scene, objectTable, true);
     }
 
     // the fight is over when one of the two dies
@@ -363,12 +393,18 @@ public class PVPServer
         }
     }
 
-    // the season's clock: at its end each placed role gets its level's SEASON_HONOR
+    // the season ends when the server's clock passes PVP_SEASON_TIME: each placed role gets its level's SEASON_HONOR
     void Process(float secondTime)
     {
-        mSeasonTime += secondTime;
-        int seasonSeconds = mServer.GetIntSetting("PVP_SEASON_SECONDS");
-        if (seasonSeconds > 0 && mSeasonTime >= seasonSeconds)
+        TimeSpan seasonTime;
+        DateTime now = mServer.Now();
+        DateTime end = TimeSpan.TryParse(mServer.GetSetting("PVP_SEASON_TIME"), out seasonTime) ? mSeasonClock.Date + seasonTime : DateTime.MaxValue;
+        if (end <= mSeasonClock)
+        {
+            end = end.AddDays(1);
+        }
+        mSeasonClock = now;
+        if (now >= end)
         {
             EndSeason();
         }
@@ -376,7 +412,6 @@ public class PVPServer
 
     public void EndSeason()
     {
-        mSeasonTime = 0f;
         for (int i = 0; i < mRankList.Count; ++i)
         {
             mRankList[i].mPVPHonor += (int)RankConfig(i + 1)["SEASON_HONOR"];

@@ -14,6 +14,8 @@ public class ArenaMainWindow : tWindow
 		Net.Register("CS_NotifyNeedContinueSearchArena", new WindowEventFactory(this, "OnNetNeedContinueSearch"));
 		EventCenter.StaticRegister("Button_arena_search_button", new WindowEventFactory(this, "OnStartOrStopSearch"));
 		EventCenter.StaticRegister("Button_arena_rule_button", new WindowEventFactory(this, "OnOpenRuleWindow"));
+		EventCenter.StaticRegister("Button_arena_ranking_button", new WindowEventFactory(this, "OnOpenRankingWindow"));
+		EventCenter.StaticRegister("Button_arena_report_button", new WindowEventFactory(this, "OnOpenReportWindow"));
 		EventCenter.StaticRegister("Button_return_town_button", new WindowEventFactory(this, "OnReturnMainTown"));
 	}
 
@@ -74,6 +76,18 @@ public class ArenaMainWindow : tWindow
     public void OnOpenRuleWindow(tNiceData p)
     {
         UI.OpenWindow("ArenaRuleWindow");
+    }
+
+    //查看擂台排行
+    public void OnOpenRankingWindow(tNiceData p)
+    {
+        UI.OpenWindow("ArenaRankingWindow");
+    }
+
+    //查看战报
+    public void OnOpenReportWindow(tNiceData p)
+    {
+        UI.OpenWindow("ArenaReportWindow");
     }
 
     //返回主城
