@@ -5,7 +5,7 @@ using Xunit;
 // The talents, in the shared game: the talent window (TalentWindow, NewTalentWindow) from the main window's
 // talent_button, which level 5 opens: a talent raised with talent points, the next one it opens learnt through its task
 // (SC_GeniusTaskRunning, SC_GeniusTaskComplete), the class step's task that raises the occupation level
-// (CS_RequestUpgradeClassStep); and the refusals: a talent not active or not learnt, too few points, a step too early
+// (CS_RequestUpgradeClassStep, OccupationTransferSuccessWindow); and the refusals: a talent not active or not learnt, too few points, a step too early
 [Collection("Game")]
 public class TalentTests : IDisposable
 {
@@ -100,6 +100,11 @@ public class TalentTests : IDisposable
         Assert.Equal(102, role.mProfession);
         Assert.NotNull(mGame.WaitFor("main_window", 2f));
         Assert.Equal(2, CharacterGameData.Self.mRoleBaseData.mOccupationLevel);
+        // the new class's name and what it adds (CharBase 102)
+        screen = mGame.WaitFor("occupation_transfer_success_window", 2f);
+        Assert.NotNull(screen);
+        Assert.Contains("attr_name label \"生命\"\n        attr_num label \"+500\"", screen);
+        Host.Click("close_occupation_transfer_success_window");
     }
 
     [Fact]
