@@ -79,6 +79,12 @@ public class ActivityServer
         return role.mActivityTable;
     }
 
+    // the role's record of today of the activity (ActivityConfig's ID), for its own job's context
+    public DataRecord GetActivity(ServerRole role, int activityID)
+    {
+        return GetActivities(role).GetRecord(activityID);
+    }
+
     void FillPlayerData(ServerRole role, ArrayNiceData playerData)
     {
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.ACTIVE_DATA, GetActivities(role));
@@ -172,7 +178,7 @@ public class ActivityServer
             resp.set("RESULT", (int)(role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : ERROR_CODE.ERROR_ACTION_NO_ACTION_DATA));
             return;
         }
-        int hour = DateTime.UtcNow.Hour;
+        int hour = mServer.Now().Hour;
         int wave = Array.FindIndex(POWER_GIFT_HOURS, hours => hour >= hours[0] && hour < hours[1]);
         string context = "ACTIVE_CONTEXT" + (wave + 1);
         if (wave < 0)

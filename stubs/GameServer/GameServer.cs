@@ -75,6 +75,7 @@ public partial class GameServer
         RegisterTitleServer();
         RegisterClimbTowerServer();
         RegisterArenaServer();
+        RegisterHangUpServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -109,6 +110,7 @@ public partial class GameServer
     partial void RegisterTitleServer();
     partial void RegisterClimbTowerServer();
     partial void RegisterArenaServer();
+    partial void RegisterHangUpServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -3,7 +3,8 @@ using Xunit;
 
 // World play, in the shared game: the gold mine of the main window's add-gold button (GoldMineWindow: gold dug for the
 // diamonds of the day's dig, refused without them or past the day's digs); the climb tower of the activities
-// (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking)
+// (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking); the town's hang-up
+// in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -23,6 +24,10 @@ public class WorldPlayTests : IDisposable
         UI.CloseWindow("ClimbTowerWindow", true);
         UI.CloseWindow("RankingWindow", true);
         UI.CloseWindow("ActivetyWindow", true);
+        UI.CloseWindow("PutWoodWindow", true);
+        UI.CloseWindow("TownHangUpWindow", true);
+        UI.CloseWindow("MessageWindow", true);
+        mGame.mServer.mSettingMap.Remove("CLOCK");
     }
 
     static string NewName()
@@ -172,5 +177,28 @@ public class WorldPlayTests : IDisposable
         Assert.NotNull(mGame.WaitFor("\"" + DataCenter.mStringList.GetData((int)ERROR_CODE.ERROR_POWER_EXHAUSTED, "DESCRIBE") + "\"", 2f));
         Assert.Equal(0, role.mTodayProvedLevel);
         Assert.NotNull(mGame.WaitFor("climb_tower_window", 1f));
+    }
+
+    [Fact]
+    public void HangUpGivesItsGainsInItsHoursAndTheWoodRaisesThem()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "12:10";
+        ServerRole role = ToTown("8");
+        Assert.NotNull(mGame.WaitFor("final_multiple_num label \"100%\"", 2f));
+        UI.CloseWindow("MessageWindow", true);
+        Host.Click("add_wood_button");
+        Assert.NotNull(mGame.WaitFor("木材不足", 2f));
+
+        mGame.mServer.mRoleServer.AddItem(role, 18001, 1);
+        Host.Wait(1f);
+        Host.Click("add_wood_button");
+        Assert.NotNull(mGame.WaitFor("wood_count label \"0/5\"", 2f));
+        Host.Click("put_wood_ok_button");
+        Assert.NotNull(mGame.WaitFor("final_multiple_num label \"120%\"", 2f));
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 18001));
+
+        int gold = role.mGold;
+        Assert.NotNull(mGame.WaitFor("参加篝火活动,获得", HangUpServer.BOT_INTERVAL + 2f));
+        Assert.Equal(gold + HangUpServer.BOT_GOLD * 120 / 100, role.mGold);
     }
 }
