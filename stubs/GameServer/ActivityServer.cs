@@ -55,7 +55,7 @@ public class ActivityServer
     }
 
     // the role's records of today, a record for each activity of ActivityConfig; a new day begins them again
-    NiceTable GetActivities(ServerRole role)
+    public NiceTable GetActivities(ServerRole role)
     {
         long day = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - ShopServer.GetGlobalInt("DAILY_RESET_TIME") * 3600) / 86400;
         if (role.mActivityDay != day)

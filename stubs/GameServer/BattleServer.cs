@@ -83,8 +83,9 @@ public class ServerScene
     public int mWave;
     public float mTime;
     public int mKilled;
-    // what the dead dropped, for the settlement: RES_TYPE, ITEM_ID, ITEM_NUM
+    // what the dead dropped, for the settlement: RES_TYPE, ITEM_ID, ITEM_NUM; their DROP_NUM multiplied by the odds (an activity's)
     public List<int[]> mDropList = new List<int[]>();
+    public int mDropOdds = 1;
     // the kills that win the fight (SceneConfig's TOTAL_MONSTER, 0: all of all waves), of its TARGET_MONID (0: any monster)
     public int mTotalMonster;
     public int mTargetMonster;
@@ -769,7 +770,7 @@ public class BattleServer
         }
     }
 
-    // the monster's DROP_TYPE, DROP_ID, DROP_NUM fall where it died (SC_DropItems: X, Y, OBJID, ITEMS) and are kept for the
+    // the monster's DROP_TYPE, DROP_ID, DROP_NUM (times the scene's odds) fall where it died (SC_DropItems: X, Y, OBJID, ITEMS) and are kept for the
     // settlement
     void Drop(ServerScene scene, ServerObject dead)
     {
@@ -778,7 +779,7 @@ public class BattleServer
         {
             return;
         }
-        int[] drop = { dropType, (int)dead.mConfig["DROP_ID"], (int)dead.mConfig["DROP_NUM"] };
+        int[] drop = { dropType, (int)dead.mConfig["DROP_ID"], (int)dead.mConfig["DROP_NUM"] * scene.mDropOdds };
         scene.mDropList.Add(drop);
         NiceTable dropTable = new NiceTable();
         dropTable.LoadTableFromText(LoginServer.DROP_TABLE_FIELD);

@@ -76,6 +76,7 @@ public partial class GameServer
         RegisterClimbTowerServer();
         RegisterArenaServer();
         RegisterHangUpServer();
+        RegisterActivityStageServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -111,6 +112,7 @@ public partial class GameServer
     partial void RegisterClimbTowerServer();
     partial void RegisterArenaServer();
     partial void RegisterHangUpServer();
+    partial void RegisterActivityStageServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -573,6 +573,13 @@ public class DailyActivity
             return true;
         }
 
+        //打开活动窗口
+        if (dataEntry.mJoinType == ACTIVETY_JOIN_TYPE.eOpenWindow)
+        {
+            UICommon.OpenWindowByName("ActivityCommonWindow", dataEntry.mActivityId);
+            return true;
+        }
+
         if (UICallBack != null)
         {
             UICallBack.Invoke(false);

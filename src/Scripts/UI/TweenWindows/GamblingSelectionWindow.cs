@@ -94,6 +94,7 @@ public class GamblingSelectionWindow : tWindow
     public override void Init()
     {
         EventCenter.StaticRegister("Button_gambling_start_button", new WindowEventFactory(this, "GamblingStartButton"));
+        EventCenter.StaticRegister("Button_gambling_sweep_button", new WindowEventFactory(this, "GamblingSweepButton"));
     }
     /// <summary>
     /// 窗口打开处理
@@ -138,6 +139,7 @@ public class GamblingSelectionWindow : tWindow
             GameCommon.SetUIText(cardObj, "need_level", string.Format(GameCommon.Translate("需要{0}级"), entry.mNeedLevel));
             GameCommon.GetButtonData(cardObj, "gambling_start_button").set("ENTRY_ID", index);
             GameCommon.GetButtonData(cardObj, "gambling_start_button").set("SCENE_ID", entry.mSceneIndex);
+            GameCommon.GetButtonData(cardObj, "gambling_sweep_button").set("SCENE_ID", entry.mSceneIndex);
             var startButton = GameCommon.FindComponent<ButtonHelper>(cardObj, "gambling_start_button");
             var sweepButton = GameCommon.FindComponent<ButtonHelper>(cardObj, "gambling_sweep_button");
 

@@ -66,6 +66,7 @@ public class MusicWorldDifficaltySelectWindow : tWindow
 
         base.Init();
         EventCenter.StaticRegister("Button_chopon_music_enter_button", new WindowEventFactory(this, "BtnEnterStage"));
+        EventCenter.StaticRegister("Button_chopon_music_sweep_button", new WindowEventFactory(this, "BtnSweepStage"));
     }
     /// <summary>
     /// 窗口打开处理
@@ -102,6 +103,7 @@ public class MusicWorldDifficaltySelectWindow : tWindow
             GameCommon.SetUIText(cardObj, "need_level", string.Format(GameCommon.Translate("需要{0}级"), entry.mNeedLevel));
             GameCommon.GetButtonData(cardObj, "chopon_music_enter_button").set("ENTRY_ID", index);
             GameCommon.GetButtonData(cardObj, "chopon_music_enter_button").set("SCENE_ID", entry.mSceneIndex);
+            GameCommon.GetButtonData(cardObj, "chopon_music_sweep_button").set("SCENE_ID", entry.mSceneIndex);
             var enterButton = GameCommon.FindComponent<ButtonHelper>(cardObj, "chopon_music_enter_button");
             var sweepButton = GameCommon.FindComponent<ButtonHelper>(cardObj, "chopon_music_sweep_button");
 

@@ -1,0 +1,173 @@
+using System;
+using Logic;
+using Xunit;
+
+// The activities' stages, in the shared game: the greedy gambling (GamblingSelectionWindow, the rock-paper-scissors contest of
+// GreedyGamblingWindow whose odds multiply the gold that GoldsShowWindow counts), the music world
+// (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals
+[Collection("Game")]
+public class ActivityStageTests : IDisposable
+{
+    readonly GameFixture mGame;
+    readonly SDK_TYPE mSDKType = CommonParam.UseSDKType;
+
+    public ActivityStageTests(GameFixture game)
+    {
+        mGame = game;
+    }
+
+    public void Dispose()
+    {
+        CommonParam.UseSDKType = mSDKType;
+        UI.CloseAllWindowExceptHostWindow();
+    }
+
+    ServerRole ToTown()
+    {
+        return mGame.EnterTown("A" + Guid.NewGuid().ToString("N").Substring(0, 7));
+    }
+
+    // the activity's go button in the activities window, its window's start button: the screen
+    string StartActivity(int activityID, string windowText)
+    {
+        Host.Click("activety_button");
+        Assert.NotNull(mGame.WaitFor("item_" + activityID, 2f));
+        Host.Click("item_" + activityID + "/active_ok_button");
+        Assert.NotNull(mGame.WaitFor("start_battle_btn", 2f));
+        Host.Click("start_battle_btn");
+        string screen = mGame.WaitFor(windowText, 2f);
+        Assert.NotNull(screen);
+        return screen;
+    }
+
+    // the role attacks the monsters that come up until the screen shows the text: that screen
+    string AttackUntil(string text)
+    {
+        for (int i = 0; i < 150; ++i)
+        {
+            string screen = Host.Show();
+            if (screen.Contains(text))
+            {
+                return screen;
+            }
+            Host.Click("attack_button");
+            Host.Wait(0.3f);
+        }
+        return null;
+    }
+
+    // the request's answer, once the server sent it
+    tEvent Request(string name, params object[] fields)
+    {
+        tEvent answer = null;
+        NetRequest request = Net.StartEvent(name) as NetRequest;
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            request.set((string)fields[i], fields[i + 1]);
+        }
+        request.Start(resp => answer = resp);
+        for (float t = 0f; answer == null && t < 2f; t += Host.FrameTime)
+        {
+            Host.Wait(Host.FrameTime);
+        }
+        Assert.NotNull(answer);
+        return answer;
+    }
+
+    // the greedy gambling's level asked for as its window does; a refusal shows its text
+    void Join(int stageIndex)
+    {
+        tEvent request = Net.StartEvent("CS_RequestJoinDailyActive");
+        request.set("ACTIVITY_ID", 19001);
+        request.set("ACTIVITY_TYPE", (int)ACTIVITY_TYPE.GREEDY_GAMBLING);
+        request.set("SCENE_INDEX", stageIndex);
+        request.Start();
+    }
+
+    [Fact]
+    public void GamblingContestWonMultipliesTheGoldOfItsFight()
+    {
+        ServerRole role = ToTown();
+        string screen = StartActivity(19001, "gambling_selection_window");
+        Assert.Contains("surplus_count label \"3/3\"", screen);
+        Assert.Contains("need_level label \"需要10级\"", screen);
+        Host.Click("gambling_start_button#1");
+        screen = mGame.WaitFor("greedy_gambling_window", 5f);
+        Assert.Contains("head_icon sprite \"dw_tx\"", screen);
+
+        // three cheats win the three rounds: the odds double each time, each cheat costs 20 diamonds more
+        Host.Click("gambling_select_button#4");
+        Assert.NotNull(mGame.WaitFor("result_text label \"杀怪获得金币+2倍\"", 2f));
+        Assert.NotNull(mGame.WaitFor("cost_num label \"20\"", 3f));
+        Host.Wait(2f);
+        Host.Click("gambling_select_button#4");
+        Assert.NotNull(mGame.WaitFor("result_text label \"杀怪获得金币+4倍\"", 2f));
+        Host.Wait(2f);
+        Host.Click("gambling_select_button#4");
+        Assert.NotNull(mGame.WaitFor("streak_win_label label \"3连胜\"", 2f));
+        Assert.Equal(500 - 20 - 40, role.mDiamond);
+        Assert.NotNull(mGame.WaitForGone("greedy_gambling_window", 5f));
+
+        // the three monsters' gold, 20 each, eight times; the stage's 100 besides
+        screen = AttackUntil("battle_win_window");
+        Assert.NotNull(screen);
+        Assert.NotNull(mGame.WaitFor("stat_hint_anim_num_text label \"480\"", 3f));
+        Assert.Contains("activity_des label \"[fad70f]今日已参加贪婪赌局1/3次\"", screen);
+        Assert.Equal(100000 + 580, role.mGold);
+    }
+
+    [Fact]
+    public void GamblingRefusesAHigherLevelAndACheatWithoutDiamondsAndItsCountUsedUp()
+    {
+        ServerRole role = ToTown();
+        Join(19102);
+        Assert.NotNull(mGame.WaitFor("\"等级不足\"", 2f));
+        Assert.Null(role.mScene);
+
+        StartActivity(19001, "gambling_selection_window");
+        Host.Click("gambling_start_button#1");
+        Assert.NotNull(mGame.WaitFor("greedy_gambling_window", 5f));
+        Host.Click("gambling_select_button#4");
+        Assert.NotNull(mGame.WaitFor("cost_num label \"20\"", 3f));
+        role.mDiamond = 10;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        Host.Wait(2f);
+        Host.Click("gambling_select_button#4");
+        Assert.NotNull(mGame.WaitFor("\"钻石不足\"", 2f));
+
+        mGame.mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.GREEDY_GAMBLING, 2);
+        Join(19101);
+        Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
+    }
+
+    [Fact]
+    public void MusicDrawnMultipliesTheExperienceOfItsFightAndAWonStageIsSweptForATicket()
+    {
+        ServerRole role = ToTown();
+        StartActivity(19002, "music_world_difficalty_select_window");
+        Host.Click("chopon_music_enter_button#1");
+        Assert.NotNull(mGame.WaitFor("music_selection_window", 5f));
+        Host.Click("chopin_music_start_button");
+        string screen = mGame.WaitFor("music_notify_window", 8f);
+        Assert.NotNull(screen);
+        int odds = role.mScene.mDropOdds;
+        string music = (string)DataCenter.mChopinMusicsConfig.GetData(role.mOperateData.getInt("MUSIC_ID"), "TITLE");
+        Assert.Contains("name label \"" + music + "\"", screen);
+        Assert.Contains("stat_hint_text label \"经验 x" + odds + "\"", screen);
+
+        // the three monsters' experience, 30 each, times the music's odds; the stage's 50 besides
+        Assert.NotNull(AttackUntil("battle_win_window"));
+        Assert.NotNull(mGame.WaitFor("stat_hint_anim_num_text label \"" + 90 * odds + "\"", 3f));
+        Assert.Equal(50 + 90 * odds, role.mExp + (role.mLevel > 1 ? 100 : 0));
+
+        // the won stage swept for a sweep ticket, not without one
+        Host.Click("win_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+        Assert.Equal((int)ERROR_CODE.ERROR_SAODANG_RESOURCE_INSUFFICIEN, (int)Request("CS_RequestSaoDang", "SCENE_ID", 19111, "IS_FIVE", 0)["RESULT"]);
+        mGame.mServer.mRoleServer.AddItem(role, 10001, 1);
+        tEvent sweep = Request("CS_RequestSaoDang", "SCENE_ID", 19111, "IS_FIVE", 0);
+        Assert.Equal(1, (int)sweep["COUNT"]);
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 10001));
+        Assert.Equal(2, (int)mGame.mServer.mActivityServer.GetActivities(role).GetRecord(19002)["COUNT"]);
+    }
+}
