@@ -25,7 +25,7 @@ public class TableTests
         Assert.Equal(0, (int)global.GetData("TRACE_EFFECT_6", "VALUE"));
         Assert.Equal("GlobalConfig", global.mTableIndex);
         Assert.NotNull(TableManager.GetTable("WindowConfig"));
-        Assert.Equal(0, TableManager.GetTable("ChopinMusics").GetRecordCount());
+        Assert.Equal(0, TableManager.GetTable("ConfigRelations").GetRecordCount());
     }
 
     [Fact]
