@@ -54,6 +54,7 @@ public partial class GameServer
         RegisterMailServer();
         RegisterShopServer();
         RegisterGuildServer();
+        RegisterGuildStageServer();
         RegisterBattleServer();
         RegisterStageServer();
         RegisterSkillServer();
@@ -90,6 +91,7 @@ public partial class GameServer
     partial void RegisterMailServer();
     partial void RegisterShopServer();
     partial void RegisterGuildServer();
+    partial void RegisterGuildStageServer();
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
     partial void RegisterSkillServer();

@@ -43,7 +43,7 @@ public class ServerGuildMember
     public int mTitleExp;
 }
 
-public class ServerGuild
+public partial class ServerGuild
 {
     public int mID;
     public string mName;
@@ -294,12 +294,19 @@ public class GuildServer
             return false;
         }
         record.set("QUOTA_VALUE", (int)record["QUOTA_VALUE"] - 1);
+        SendQuota(role, quota);
+        return true;
+    }
+
+    // tells the role's client one of its quotas (SC_SyncPeriodQuota: QUOTA_VALUE, EXTRA_CTX)
+    public void SendQuota(ServerRole role, PERIOD_QUOTA quota)
+    {
+        DataRecord record = GetQuotaTable(role).GetRecord((int)quota);
         tEvent sync = mServer.mEventCenter.StartDefaultEvent("SC_SyncPeriodQuota");
         sync.set("QUOTA_ID", (int)quota);
         sync.set("QUOTA", (int)record["QUOTA_VALUE"]);
         sync.set("QUOTA_EXTRA", (int)record["EXTRA_CTX"]);
         mServer.mRoleServer.Send(role, sync);
-        return true;
     }
 
     // the role's guild data in PLAYER_DATA; its guild's members hear that it came (SC_GuildMemberLogin)

@@ -1,6 +1,6 @@
 public enum eGuildPage
 {
-	eInfo,
+	eInfo = 1,
 	eMember,
 	eFunction,
 	eChat

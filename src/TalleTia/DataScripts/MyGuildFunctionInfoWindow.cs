@@ -27,7 +27,7 @@ public class MyGuildFunctionInfoWindow : tWindow
 
         Refresh(param);
 
-        if (param.GetType() == typeof(Int32))
+        if (param != null && param.GetType() == typeof(Int32))
         {
             int iType = (Int32)param;
             if (iType > 0)
