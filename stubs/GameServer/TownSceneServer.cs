@@ -113,6 +113,7 @@ public class TownSceneServer
             NiceData attribute = new NiceData();
             attribute.set(CHAR_ATTR_INDEX.ATTR_MAX_HP.ToString(), role.mMaxHp);
             attribute.set(CHAR_ATTR_INDEX.ATTR_MOVE_SPEED.ToString(), (int)GetMoveSpeed(role));
+            attribute.set("OCCUPATION", role.mProfession);
             record.set("DATA", attribute);
         }
         DataBuffer data = new DataBuffer(1024);

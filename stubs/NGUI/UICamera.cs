@@ -59,7 +59,7 @@ public class UICamera : MonoBehaviour
         foreach (Collider2D col in Object.FindObjectsOfType<Collider2D>())
         {
             Bounds b = col.bounds;
-            if (!col.isActiveAndEnabled || world.x < b.min.x || world.x > b.max.x || world.y < b.min.y || world.y > b.max.y)
+            if (!col.isActiveAndEnabled || !IsInterface(col.gameObject) || world.x < b.min.x || world.x > b.max.x || world.y < b.min.y || world.y > b.max.y)
                 continue;
             UIWidget w = col.GetComponent<UIWidget>();
             int depth = w != null ? w.depth : 0;
@@ -72,9 +72,15 @@ public class UICamera : MonoBehaviour
         return hoveredObject != null;
     }
 
+    // the interface's objects lie under the UIRoot, seen by its camera; the rest is the scene, seen by the main camera
+    private static bool IsInterface(GameObject go)
+    {
+        return NGUITools.FindInParents<UIRoot>(go) != null;
+    }
+
     private static void TouchAt(GameObject go)
     {
-        Camera cam = mainCamera;
+        Camera cam = IsInterface(go) ? mainCamera : Camera.main;
         Vector2 pos = cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
         currentTouch.delta = pos - currentTouch.pos;
         currentTouch.pos = pos;
@@ -83,7 +89,8 @@ public class UICamera : MonoBehaviour
         hoveredObject = go;
     }
 
-    // a touch on an object whose collider is off reaches nothing (NGUI's raycast finds only colliders that are on)
+    // a touch on an object whose collider is off reaches nothing (NGUI's raycast finds only colliders that are on); a touch
+    // on the scene reaches the interface's collider there (a back mask that hands it on to the scene's objects)
     public static void Click(GameObject go)
     {
         Collider2D collider = go.GetComponent<Collider2D>();
@@ -92,6 +99,10 @@ public class UICamera : MonoBehaviour
             return;
         }
         TouchAt(go);
+        if (!IsInterface(go) && Raycast(Input.mousePosition))
+        {
+            go = hoveredObject;
+        }
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);

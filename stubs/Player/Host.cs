@@ -25,7 +25,10 @@ public static class Host
         new GameObject("EffectNode");
         GameObject mainCamera = new GameObject("Main Camera");
         mainCamera.tag = "MainCamera";
-        mainCamera.AddComponent<Camera>();
+        // the scene's camera: orthographic, a unit a pixel, as the code's touches on the scene take it (ScreenToWorldPoint)
+        Camera sceneCamera = mainCamera.AddComponent<Camera>();
+        sceneCamera.orthographic = true;
+        sceneCamera.orthographicSize = Screen.height / 2f;
         mainCamera.AddComponent<CameraTrack>();
         new GameObject("MainStart").AddComponent<MainStart>();
     }

@@ -1,7 +1,8 @@
 using System;
 using Xunit;
 
-// Another player, in the shared game and a second player: the head of the other player's chat line opens
+// Another player, in the shared game and a second player: the head of the other player's chat line, or of the other
+// player's role touched in the town (WatchPlayerInfoWindow, through the main window's back mask), opens
 // ClickHeadPopupListWindow, whose check shows SeePlayerWindow with that player's role from the server
 // (CS_OtherPlayerData); from there the player is applied to as a friend and invited to a troop
 [Collection("Game")]
@@ -46,6 +47,26 @@ public class OtherPlayerTests : IDisposable
             Assert.NotNull(mGame.WaitFor("\"你已申请添加" + otherName + "为好友\"", 2f));
             Assert.Contains(role, otherRole.mFriendApplyList);
             Assert.Same(role, otherRole.mInviter);
+        }
+    }
+
+    [Fact]
+    public void RoleTouchedInTheTownOpensItsInfoAndItsHeadThePopup()
+    {
+        string otherName = "O" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        using (SecondPlayer other = new SecondPlayer(otherName))
+        {
+            Assert.NotNull(other.EnterTown(otherName));
+            mGame.EnterTown("O" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            ServerRole otherRole = mGame.mServer.mRoleServer.FindRole(otherName);
+            Assert.NotNull(mGame.WaitFor("Lv.1 " + otherName, 2f));
+            Host.Click("name_" + otherRole.mObjectID + "_" + otherRole.mDBID);
+
+            string screen = mGame.WaitFor("watch_player_info_window", 1f);
+            Assert.Contains("name label \"" + otherName + "\"\n        level label \"Lv.1\"\n        occupation label \"法师\"", screen);
+            Host.Click("watch_player_info_window/grid/item/player_head_icon_button");
+            Assert.NotNull(mGame.WaitFor("popup_name label \"" + otherName + "\"", 1f));
+            Host.Click("watch_player_background_button");
         }
     }
 }
