@@ -69,6 +69,7 @@ public class ServerScene
     public delegate void SettleFunction(ServerScene scene, bool bWin, bool bTimeOver);
     public delegate void BeginFunction(ServerScene scene);
     public delegate void DeadFunction(ServerScene scene, ServerObject dead);
+    public delegate void HitFunction(ServerScene scene, ServerObject attacker, ServerObject target, int damage);
 
     public GameServer mServer;
     public ServerRole mRole;
@@ -97,6 +98,8 @@ public class ServerScene
     public SettleFunction mSettle;
     public BeginFunction mBegin;
     public DeadFunction mDead;
+    // its owner told of each hit once the target's life is taken (mHit: it may set the life, as a world boss's shared one)
+    public HitFunction mHit;
     public List<ServerRole> mRoleList = new List<ServerRole>();
     public int mLastObjectID;
     public ulong mLastSkillID;
@@ -690,6 +693,10 @@ public class BattleServer
         random.SetSeed((uint)(int)hit.get((int)EQUIP_DAMAGE_FIELD.RAND_1), (uint)(int)hit.get((int)EQUIP_DAMAGE_FIELD.RAND_2));
         int damage = FightDamage.PlainDamage(attacker.mAttr, target.mAttr, part, 1, random);
         target.mHp = Math.Max(0, target.mHp - damage);
+        if (scene.mHit != null)
+        {
+            scene.mHit(scene, attacker, target, damage);
+        }
 
         tEvent damageHp = mServer.mEventCenter.StartDefaultEvent("SC_DamageHp");
         damageHp.set("ID", target.mID);
