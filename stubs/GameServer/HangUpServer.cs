@@ -72,15 +72,16 @@ public class HangUpServer
     void Process(float secondTime)
     {
         mWaitTime -= secondTime;
-        DataRecord config = DailyActivity.GetActivityConfigByActivityType(ACTIVITY_TYPE.HANG_UP);
-        if (mWaitTime > 0f || config == null)
+        if (mWaitTime > 0f)
         {
             return;
         }
         mWaitTime = BOT_INTERVAL;
         foreach (ServerRole role in mServer.mRoleServer.GetPlayingRoleList())
         {
-            int multiple = role.mScene == null ? Multiple(role, config, mServer.mActivityServer.GetActivity(role, config.getIndex())) : 0;
+            DataRecord config = DailyActivity.GetActivityConfigByActivityType(ACTIVITY_TYPE.HANG_UP);
+            int multiple = role.mScene == null && config != null
+                ? Multiple(role, config, mServer.mActivityServer.GetActivity(role, config.getIndex())) : 0;
             if (multiple <= 0)
             {
                 continue;
