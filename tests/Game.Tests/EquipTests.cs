@@ -21,7 +21,7 @@ public class EquipTests : IDisposable
     public void Dispose()
     {
         CommonParam.UseSDKType = mSDKType;
-        foreach (string window in new string[] { "ComposeSuccessWindow", "SoldItemWindow", "ItemTipsWindow", "TipsWindow", "RoleEquipWindow" })
+        foreach (string window in new string[] { "ComposeSuccessWindow", "SoldItemWindow", "FrangmentFashionTipsWindow", "ItemTipsWindow", "TipsComparWindow", "TipsWindow", "RoleEquipWindow" })
         {
             UI.CloseWindow(window, true);
         }
@@ -58,9 +58,9 @@ public class EquipTests : IDisposable
     [Fact]
     public void WornEquipmentRaisesTheRoleAttackAndFightPower()
     {
-        ServerRole role = OpenBag("equip_button", 11001);
+        ServerRole role = OpenBag("equip_button", 11001, 11002);
         int attack = Character.Self.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT);
-        Host.Click("bag_icon_button");
+        Host.Click("bag_item(Clone)/bag_icon_button");
         Assert.NotNull(mGame.WaitFor("equip_name label \"[73ff0a]新手长剑\"", 1f));
         Host.Click("wear_equip_button");
 
@@ -70,6 +70,12 @@ public class EquipTests : IDisposable
         // 50 attack (ItemAttribute 1, POWER 2)
         Assert.Equal(attack + 50, Character.Self.GetBaseAttr(CHAR_ATTR_INDEX.ATTR_ATT));
         Assert.Equal(100, Character.Self.mAttributeData.mFightPower);
+        // another sword's tips beside the worn one's (TipsComparWindow)
+        Host.Click("bag_icon_button");
+        string screen = mGame.WaitFor("tips_compar_window", 1f);
+        Assert.NotNull(screen);
+        Assert.Contains("equip_name label \"[23aaff]精钢长剑\"", screen);
+        Assert.Contains("equip_name label \"[73ff0a]新手长剑\"", screen);
     }
 
     [Fact]
@@ -127,6 +133,24 @@ public class EquipTests : IDisposable
         Assert.Contains("equip_name label \"[23aaff]精钢长剑\"", screen);
         Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
         Assert.NotNull(ServerEquip(role, 11002));
+    }
+
+    [Fact]
+    public void FashionFragmentsShowTheirFashionAndComposeIt()
+    {
+        ServerRole role = mGame.EnterTown("E" + Guid.NewGuid().ToString("N").Substring(0, 7));
+        mGame.mServer.mRoleServer.AddItem(role, 11203, 5);
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("role_equip_window", 2f));
+        Host.Click("equip_frangment_button");
+        Host.Wait(0.5f);
+        Host.Click("bag_icon_button");
+        Assert.Contains("name label \"[23aaff]樱花发饰\"", mGame.WaitFor("frangment_fashion_tips_window", 1f));
+        Host.Click("item_common_button");
+
+        Assert.NotNull(mGame.WaitFor("compose_success_window", 2f));
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11203));
+        Assert.NotNull(CharacterGameData.Self.mRoleEquipData.GetHighestQualtiyLevelEquip(11501));
     }
 
     [Fact]

@@ -94,6 +94,8 @@ public class StageTests : IDisposable
         screen = mGame.WaitFor("common_battle_window", 5f);
         Assert.NotNull(screen);
         Assert.Contains("name_100001_-1 label \"[23ff23]山贼\"", screen);
+        // the stage's element (SceneConfig's UI_PROPERTY: ice)
+        Assert.Contains("property_ice sprite", screen);
         Assert.Equal(94, role.mPower);
 
         // the monsters come up to the role and attack it
