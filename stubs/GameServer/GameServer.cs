@@ -55,6 +55,7 @@ public partial class GameServer
         RegisterShopServer();
         RegisterGuildServer();
         RegisterGuildStageServer();
+        RegisterGuildTreasureServer();
         RegisterBattleServer();
         RegisterStageServer();
         RegisterSkillServer();
@@ -92,6 +93,7 @@ public partial class GameServer
     partial void RegisterShopServer();
     partial void RegisterGuildServer();
     partial void RegisterGuildStageServer();
+    partial void RegisterGuildTreasureServer();
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
     partial void RegisterSkillServer();

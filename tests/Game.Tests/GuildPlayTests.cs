@@ -114,4 +114,134 @@ public class GuildPlayTests : IDisposable
         Assert.NotNull(mGame.WaitFor("surplus_count label \"1/3\"", 3f));
         Assert.Equal(500 - 100 - 20, role.mDiamond);
     }
+
+    // the role buries a small treasure map (GuildTreasure 16001, given to it) from the guild treasure of its function page:
+    // the screen of its team
+    string BuryTreasure(ServerRole role)
+    {
+        mGame.mServer.mRoleServer.AddItem(role, 16001, 1);
+        OpenFunction("activity_function_1", "guild_treasure_start_button");
+        Host.Click("guild_treasure_start_button");
+        Assert.Contains("num label \"1\"", mGame.WaitFor("guild_create_treasure_button", 2f));
+        Host.Click("guild_create_treasure_button");
+        Assert.Contains("total_time label \"2小时\"", mGame.WaitFor("guild_create_treasure_confirm_button", 2f));
+        Host.Click("guild_create_treasure_confirm_button");
+        string screen = mGame.WaitFor("member_count label \"1/2\"", 3f);
+        Assert.NotNull(screen);
+        Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 16001));
+        return screen;
+    }
+
+    // the second player runs the commands, then shows its screen every few seconds until it shows the text: that screen
+    // (its game time runs ahead of the shared game's, whose server answers it)
+    static string RunUntil(SecondPlayer second, string text, params string[] commands)
+    {
+        string screen = second.Run(commands);
+        for (int i = 0; i < 10 && screen != null && !screen.Contains(text); ++i)
+        {
+            screen = second.Run("wait 2", "show");
+        }
+        return screen;
+    }
+
+    // a second player in the town gets a small treasure map by the GM command
+    static void GiveTreasureMap(SecondPlayer second)
+    {
+        second.Run("type item_id_input 16001", "type item_num_input 1", "click gm_commod_btn_bg", "wait 4");
+    }
+
+    // a second player's new role in the guild (which lets it in at once), on its function page
+    static void JoinGuild(SecondPlayer second, string guildName)
+    {
+        Assert.NotNull(second.EnterTown(NewName()));
+        GiveTreasureMap(second);
+        RunUntil(second, "search_guild_button", "click guild_button", "show");
+        RunUntil(second, "reset_search_button", "type input_search_info " + guildName, "click search_guild_button", "show");
+        RunUntil(second, "my_guild_window", "click apply_jion_guild_button", "show");
+        Assert.Contains("activity_function_1", RunUntil(second, "activity_function_1", "click guild_function_button", "show"));
+    }
+
+    [Fact]
+    public void GuildTreasureIsJoinedItsDropsPickedAndSettled()
+    {
+        ServerRole role = ToGuildFunctions();
+        role.mGuild.mAutoApply = true;
+        BuryTreasure(role);
+        ServerTreasure treasure = role.mTreasure;
+        using (SecondPlayer joiner = new SecondPlayer(NewName()))
+        using (SecondPlayer picker = new SecondPlayer(NewName()))
+        {
+            JoinGuild(joiner, role.mGuild.mName);
+            string ownerName = "name label \"[afff72]" + role.mName + "[-]的寻宝团\"";
+            Assert.Contains(ownerName, RunUntil(joiner, ownerName, "click activity_function_1/guild_function_detail_button", "show"));
+            Assert.Contains("member_count label \"2/2\"", RunUntil(joiner, "2/2", "click guild_treasure_join_button", "show"));
+            Assert.Equal(2, treasure.mMemberList.Count);
+
+            JoinGuild(picker, role.mGuild.mName);
+            ServerRole pickerRole = role.mGuild.mMemberList[2].mRole;
+            RunUntil(picker, "guild_treasure_start_button", "click activity_function_1/guild_function_detail_button", "show");
+            RunUntil(picker, "guild_create_treasure_button", "click guild_treasure_start_button", "show");
+            RunUntil(picker, "guild_create_treasure_confirm_button", "click guild_create_treasure_button", "show");
+            Assert.Contains("1/2", RunUntil(picker, "1/2", "click guild_create_treasure_confirm_button", "show"));
+            treasure.mNextDropTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Assert.Contains("discard_num label \"200\"", RunUntil(picker, "discard_num label \"200\"", "click guild_treasure_show_type_button#2", "show"));
+            int gold = pickerRole.mGold;
+            Assert.Contains("拾取成功,获得金币x50。 对方获得金币x50", RunUntil(picker, "拾取成功", "click guild_treasure_pickup_button", "show"));
+            Assert.Equal(gold + 50, pickerRole.mGold);
+            Assert.Contains("你已经拾取过了,给别人留点吧", picker.Run("click guild_treasure_pickup_button", "wait 1", "show"));
+        }
+
+        Host.Wait(31f);
+        Host.Click("guild_treasure_event_button");
+        Assert.NotNull(mGame.WaitFor("帮您拾取了遗落的资源", 2f));
+        Host.Click("guild_treasure_event_window_close_button");
+        treasure.mEndTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
+        int roleGold = role.mGold;
+        Host.Click("guild_treasure_already_join_back_button");
+        OpenFunction("activity_function_1", "guild_treasure_receive_button");
+        Host.Click("guild_treasure_receive_button");
+        Assert.NotNull(mGame.WaitFor("本次寻宝结束,共获得金币x", 3f));
+        Assert.NotNull(mGame.WaitFor("guild_treasure_not_join_window", 2f));
+        Assert.True(role.mGold > roleGold);
+        Assert.Null(role.mTreasure);
+    }
+
+    [Fact]
+    public void GuildTreasureOfAnotherGuildIsRobbed()
+    {
+        ServerRole role = ToGuildFunctions();
+        BuryTreasure(role);
+        ServerTreasure target;
+        using (SecondPlayer other = new SecondPlayer(NewName()))
+        {
+            Assert.NotNull(other.EnterTown(NewName()));
+            string otherGuild = NewName();
+            GiveTreasureMap(other);
+            RunUntil(other, "creat_guild_ok_button", "click guild_button", "wait 4", "click creat_guild_button", "show");
+            RunUntil(other, "my_guild_base_info_window", "type creat_guild_window/name_input " + otherGuild, "click creat_guild_ok_button", "show");
+            RunUntil(other, "activity_function_1", "click guild_function_button", "show");
+            ServerRole otherRole = mGame.mServer.mGuildServer.mGuildList.Find(guild => guild.mName == otherGuild).mMemberList[0].mRole;
+            RunUntil(other, "guild_treasure_start_button", "click activity_function_1/guild_function_detail_button", "show");
+            RunUntil(other, "guild_create_treasure_button", "click guild_treasure_start_button", "show");
+            RunUntil(other, "guild_create_treasure_confirm_button", "click guild_create_treasure_button", "show");
+            Assert.Contains("member_count label \"1/2\"", RunUntil(other, "1/2", "click guild_create_treasure_confirm_button", "show"));
+            target = otherRole.mTreasure;
+            target.mStartTime -= 600;
+
+            Host.Click("guild_treasure_rob_button");
+            Assert.Contains("guild_name label \"公会: " + otherGuild + "\"", mGame.WaitFor("estimate_income label \"200\"", 3f));
+            Host.Click("guild_treasure_rob_start_button");
+            Assert.NotNull(mGame.WaitFor("win_icon", 3f));
+            Assert.Equal(1, role.mTreasure.mRobCount);
+            Assert.True(target.mBonus < 0f);
+            Host.Click("guild_treasure_rob_result_window_close_button");
+            Assert.Contains("打劫(2/3)", mGame.WaitForGone("guild_treasure_rob_result_window", 2f));
+            Host.Wait(31f);
+            Host.Click("guild_treasure_event_button");
+            Assert.NotNull(mGame.WaitFor("带领大家打劫了" + otherRole.mName + "的寻宝团, 大家平分了资源", 2f));
+
+            other.Run("wait 31");
+            Assert.Contains("带领成员打劫了您的寻宝团", RunUntil(other, "带领成员打劫了您的寻宝团", "click guild_treasure_event_button", "show"));
+        }
+    }
 }
