@@ -63,7 +63,7 @@ public class ServerObject
 
 // a fight of one role; its owner gives the monsters of each wave and settles it (mSettle: won, time over). An owner may begin
 // it itself (mBegin: it makes the objects, no waves) and have its own rule for the dead (mDead: no drops, relive or waves); in a
-// fight between players the other's client sees it too (mRoleList)
+// fight between players the other's client sees it too, and a troop's members fight it together (mRoleList)
 public class ServerScene
 {
     public delegate void SettleFunction(ServerScene scene, bool bWin, bool bTimeOver);
@@ -260,12 +260,12 @@ public class BattleServer
         }
         tEvent waves = mServer.mEventCenter.StartDefaultEvent("SC_TotaWaves");
         waves.set("WAVES", scene.mWaveList.Count);
-        mServer.mRoleServer.Send(scene.mRole, waves);
+        Send(scene, waves);
         NextWave(scene);
         tEvent state = mServer.mEventCenter.StartDefaultEvent("SC_StageState");
         state.set("STARTED_WAVES", scene.mWave);
         state.set("REMAIN_TIME", (int)scene.mConfig["TIME_LIMIT"]);
-        mServer.mRoleServer.Send(scene.mRole, state);
+        Send(scene, state);
     }
 
     // the role leaves its fight (back to the town, or into another)
@@ -295,7 +295,7 @@ public class BattleServer
             area.set("MAX_X", (int)(startX + MONSTER_START_X + MONSTER_SPACE * monsters.Length));
             area.set("MAX_Y", AREA_HEIGHT);
             area.set("GO_DIR", (int)eGoDirection.eGoRight);
-            mServer.mRoleServer.Send(scene.mRole, area);
+            Send(scene, area);
         }
         List<ServerObject> bossList = new List<ServerObject>();
         NiceTable objectTable = new NiceTable();
@@ -336,11 +336,18 @@ public class BattleServer
             record.set("DIR", 1f);
             record.set("DATA", flag.mData);
         }
-        CreateActive(scene, scene.mRole, objectTable, scene.mWave == 1);
+        foreach (ServerRole role in scene.mRoleList)
+        {
+            CreateActive(scene, role, objectTable, scene.mWave == 1);
+            if (scene.mWave == 1 && scene.mRoleList.Count > 1)
+            {
+                CreateActive(scene, role, FellowTable(scene, role), false);
+            }
+        }
 
         tEvent wave = mServer.mEventCenter.StartDefaultEvent("SC_WavesStart");
         wave.set("WAVE", scene.mWave);
-        mServer.mRoleServer.Send(scene.mRole, wave);
+        Send(scene, wave);
         foreach (ServerObject boss in bossList)
         {
             tEvent findBoss = mServer.mEventCenter.StartDefaultEvent("SC_FindBoss");
@@ -349,20 +356,38 @@ public class BattleServer
             findBoss.set("MIN_Y", -AREA_HEIGHT);
             findBoss.set("MAX_X", (int)(boss.mX + MONSTER_START_X));
             findBoss.set("MAX_Y", AREA_HEIGHT);
-            mServer.mRoleServer.Send(scene.mRole, findBoss);
+            Send(scene, findBoss);
             if ((int)scene.mConfig["BOSS_TALK"] > 0)
             {
                 tEvent talk = mServer.mEventCenter.StartDefaultEvent("SC_StartStageTalk");
                 talk.set("TALK_INDEX", (int)scene.mConfig["BOSS_TALK"]);
-                mServer.mRoleServer.Send(scene.mRole, talk);
+                Send(scene, talk);
             }
         }
     }
 
+    // the fight's other players as the role's client makes them, in its camp (a troop fighting together)
+    NiceTable FellowTable(ServerScene scene, ServerRole role)
+    {
+        NiceTable objectTable = new NiceTable();
+        objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
+        foreach (ServerRole other in scene.mRoleList)
+        {
+            if (other != role)
+            {
+                ServerObject obj = scene.mObjectMap[other.mObjectID];
+                mServer.mPVPServer.RoleRecord(objectTable, other, obj, 1f);
+                objectTable.GetRecord(obj.mID).set("CAMP", ROLE_CAMP);
+            }
+        }
+        return objectTable;
+    }
+
     // the objects of the table (records of LoginServer's OBJECT_TABLE_FIELD) come into the fight of the role's client, with the
-    // scene's own role's character the first time (SC_CreateActive)
+    // role's own character the first time (SC_CreateActive)
     public void CreateActive(ServerScene scene, ServerRole role, NiceTable objectTable, bool bWithPlayer)
     {
+        ServerObject player = bWithPlayer ? scene.mObjectMap[role.mObjectID] : scene.mPlayer;
         DataBuffer objects = new DataBuffer(1024);
         objectTable.serialize(ref objects);
 
@@ -372,15 +397,15 @@ public class BattleServer
         active.set("IS_TREASURE", false);
         if (bWithPlayer)
         {
-            active.set("PLAYER_ID", scene.mPlayer.mID);
-            active.set("PLAYER_MAXHP", scene.mPlayer.mMaxHp);
+            active.set("PLAYER_ID", player.mID);
+            active.set("PLAYER_MAXHP", player.mMaxHp);
             active.set("QUALIFIED", true);
-            active.set("X", scene.mPlayer.mX);
-            active.set("Y", scene.mPlayer.mY);
-            active.set("W", (int)scene.mPlayer.mRandom.W);
-            active.set("Z", (int)scene.mPlayer.mRandom.Z);
+            active.set("X", player.mX);
+            active.set("Y", player.mY);
+            active.set("W", (int)player.mRandom.W);
+            active.set("Z", (int)player.mRandom.Z);
         }
-        active.set("RAND_SEED", ((ulong)scene.mPlayer.mRandom.W << 32) | scene.mPlayer.mRandom.Z);
+        active.set("RAND_SEED", ((ulong)player.mRandom.W << 32) | player.mRandom.Z);
         mServer.mRoleServer.Send(role, active);
     }
 
@@ -517,7 +542,7 @@ public class BattleServer
             move.set("DEST_DIR", targetX > actor.mX ? 1 : -1);
             move.set("ANIM", string.Empty);
             move.set("STOP", false);
-            mServer.mRoleServer.Send(scene.mRole, move);
+            Send(scene, move);
         }
         float step = actor.mMoveSpeed * secondTime;
         actor.mX = Math.Abs(actor.mTargetX - actor.mX) <= step ? actor.mTargetX : actor.mX + Math.Sign(actor.mTargetX - actor.mX) * step;
@@ -529,17 +554,21 @@ public class BattleServer
     {
         actor.mAttackWait = ATTACK_INTERVAL;
         actor.mBusyTime = ATTACK_TIME;
-        tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
-        use.set(0, actor.mID);
-        use.set(1, actor.mAttackSkill);
-        use.set(2, target.mX > actor.mX);
-        use.set(4, target.mID);
-        use.set(6, actor.mX);
-        use.set(7, actor.mY);
-        use.set(9, ++scene.mLastSkillID);
-        use.set(10, true);
-        use.set(13, 1);
-        mServer.mRoleServer.Send(scene.mRole, use);
+        ++scene.mLastSkillID;
+        foreach (ServerRole role in scene.mRoleList)
+        {
+            tEvent use = mServer.mEventCenter.StartDefaultEvent("SC_UseSkill");
+            use.set(0, actor.mID);
+            use.set(1, actor.mAttackSkill);
+            use.set(2, target.mX > actor.mX);
+            use.set(4, target.mID);
+            use.set(6, actor.mX);
+            use.set(7, actor.mY);
+            use.set(9, scene.mLastSkillID);
+            use.set(10, actor.mID == role.mObjectID || target.mID == role.mObjectID);
+            use.set(13, 1);
+            mServer.mRoleServer.Send(role, use);
+        }
     }
 
     // the role moves (CS_ActiveMove: 0 ID, 1 2 where it stands, 3 its path, 4 5 where it goes), stops or turns (CS_SyncPosition:
@@ -801,7 +830,7 @@ public class BattleServer
         dropEvent.set("Y", dead.mY);
         dropEvent.set("OBJID", dead.mID);
         dropEvent.set("ITEMS", items);
-        mServer.mRoleServer.Send(scene.mRole, dropEvent);
+        Send(scene, dropEvent);
     }
 
     // the dead role takes the offered relive (RELIVE) for GlobalConfig's RELIVE_DIAMOND diamonds and fights on with full life

@@ -1,9 +1,9 @@
 // Stands in for the game server's stages: each role's progress (stars won, counts, chapters' star awards) sent with its data
 // (PLAYER_DATA's STAGE_DATA, STAGE_MAP), entering a stage (CS_RequestEnterStage: refused while it is locked, the level too low,
-// its counts used up or the vitality too little), its fight (BattleServer) with the monsters of its SceneConfig row and its
-// settlement (SC_SceneSettlement: stars, gold, experience and items given to the role), the way back to the town
-// (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets CS_RequestBuySaoDangJuan, extra counts
-// CS_RequestBuyExtraClearCount), the stages' and chapters' awards (CS_RequestStateOpenReward, CS_RequestStageChapterStars,
+// its counts used up or the vitality too little; a troop's leader takes its members), its fight (BattleServer) with the
+// monsters of its SceneConfig row and its settlement (SC_SceneSettlement: stars, gold, experience and items given to the
+// role), the way back to the town (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets
+// CS_RequestBuySaoDangJuan, extra counts CS_RequestBuyExtraClearCount), the stages' and chapters' awards (CS_RequestStateOpenReward, CS_RequestStageChapterStars,
 // CS_RequestMapReward) and a new
 // role's first battle, the guide (CS_RequestFirstGuideRoleData, CS_NotifyGuideFinish), when GameServer.txt names its scene
 // (NEW_ROLE_GUIDE_SCENE)
@@ -151,20 +151,100 @@ public class StageServer
         mServer.mRoleServer.SendRoleChanged(role);
     }
 
-    // SCENE_INDEX: the stage the role fights, if it may (else the code of why not, CanFight), for its vitality (StartStage)
+    // SCENE_INDEX: the stage the role fights, if it may (else the code of why not, CanFight), for its vitality (StartStage); a
+    // troop's leader takes its members along (TroopCanFight)
     void EnterStage(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         int stageIndex = (int)request["SCENE_INDEX"];
         DataRecord stage = DataCenter.mSceneConfig.GetRecord(stageIndex);
         ERROR_CODE result = role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : CanFight(role, stage, 1);
+        List<ServerRole> memberList = result != ERROR_CODE.ERROR_NONE || role.mTroop == null ? new List<ServerRole>()
+            : role.mTroop.mMemberList.FindAll(member => member != role);
+        if (memberList.Count > 0)
+        {
+            result = TroopCanFight(role, stage, memberList, resp);
+        }
         resp.set("RESULT", (int)result);
         if (result != ERROR_CODE.ERROR_NONE)
         {
             return;
         }
         SpendPower(role, (int)stage["COST_POWER"]);
-        StartStage(client, role, stage, Settle);
+        ServerScene scene = StartStage(client, role, stage, Settle);
+        if (memberList.Count > 0)
+        {
+            client.mAfterAnswerList.Find(evt => evt.GetEventName() == "SC_SceneTeleport").set("TEAM_MODE", true);
+        }
+        foreach (ServerRole member in memberList)
+        {
+            SpendPower(member, (int)stage["COST_POWER"]);
+            JoinStage(scene, member);
+        }
+    }
+
+    // why the troop may not fight the stage together: the role not its leader, its members more than TEAM_NUM_MAX (a stage of one:
+    // not a troop's) or fewer than TEAM_NUM_MIN, a member not in the town or unable to fight it (PALYER_NAME: who)
+    ERROR_CODE TroopCanFight(ServerRole role, DataRecord stage, List<ServerRole> memberList, tEvent resp)
+    {
+        int count = memberList.Count + 1;
+        if (role.mTroop.mLeader != role)
+        {
+            return ERROR_CODE.ERROR_SCENE_LEADER_ONLY;
+        }
+        if (count > (int)stage["TEAM_NUM_MAX"])
+        {
+            return (int)stage["TEAM_NUM_MAX"] <= 1 ? ERROR_CODE.ERROR_NOT_TEAM_STAGE : ERROR_CODE.ERROR_PEPOLE_COUNT_TOO_BIG;
+        }
+        if (count < (int)stage["TEAM_NUM_MIN"])
+        {
+            return ERROR_CODE.ERROR_PEPOLE_COUNT_TOO_SMALL;
+        }
+        foreach (ServerRole member in memberList)
+        {
+            ERROR_CODE result = member.mScene != null || mServer.mRoleServer.GetClient(member) == null
+                ? ERROR_CODE.ERROR_TEAMMATE_NOT_IN_SAME_SCENE : TeammateCode(CanFight(member, stage, 1));
+            if (result != ERROR_CODE.ERROR_NONE)
+            {
+                resp.set("PALYER_NAME", member.mName);
+                return result;
+            }
+        }
+        return ERROR_CODE.ERROR_NONE;
+    }
+
+    // a member's reason not to fight, as the leader is told it
+    static ERROR_CODE TeammateCode(ERROR_CODE result)
+    {
+        switch (result)
+        {
+            case ERROR_CODE.ERROR_LOW_LEVEL:
+                return ERROR_CODE.ERROR_TEAMATE_LEVEL_TOO_SMALL;
+            case ERROR_CODE.ERROR_SCENE_NOT_UNLOCK:
+                return ERROR_CODE.ERROR_TEAMATE_SCENE_NOT_UNLOCK;
+            case ERROR_CODE.ERROR_CLEAR_COUNT_EXCESS:
+                return ERROR_CODE.ERROR_TEAMATE_CLEAR_COUNT_EXCESS;
+            case ERROR_CODE.ERROR_POWER_EXHAUSTED:
+                return ERROR_CODE.ERROR_TEAMATE_POWER_EXHAUSTED;
+        }
+        return result;
+    }
+
+    // a member of the leader's troop leaves the town for the leader's fight (SC_SceneTeleport, TEAM_MODE), where it stands by the
+    // leader, one of the fight's players
+    void JoinStage(ServerScene scene, ServerRole member)
+    {
+        mServer.mTownSceneServer.LeaveTown(member);
+        DataRecord record = StageRecord(member, scene.mSceneIndex);
+        record.set("LAST_ACCESS_COUNT", (int)record["LAST_ACCESS_COUNT"] + 1);
+        tEvent teleport = mServer.mEventCenter.StartDefaultEvent("SC_SceneTeleport");
+        teleport.set("SCENE_INDEX", scene.mSceneIndex);
+        teleport.set("SCENE_ID", scene.mSceneIndex);
+        teleport.set("TEAM_MODE", true);
+        mServer.mRoleServer.Send(member, teleport);
+        mServer.mPVPServer.RoleObject(scene, member, member.mObjectID, OBJECT_TYPE.eROLE, scene.mPlayer.mX);
+        scene.mRoleList.Add(member);
+        member.mScene = scene;
     }
 
     // the role leaves the town for the stage (SC_SceneTeleport after the answer) and fights it: its MONSTER MONSTER_NUM times,
@@ -215,7 +295,15 @@ public class StageServer
     // (SC_SceneSettlement: AW_TYPE_i, AW_INDEX_i, AW_NUM_i the awards, FW_TYPE1 .. the first-win award)
     public void Settle(ServerScene scene, bool bWin, bool bTimeOver)
     {
-        ServerRole role = scene.mRole;
+        foreach (ServerRole role in scene.mRoleList)
+        {
+            Settle(scene, role, bWin, bTimeOver);
+        }
+    }
+
+    // the settlement of one of the fight's players (a troop's each)
+    void Settle(ServerScene scene, ServerRole role, bool bWin, bool bTimeOver)
+    {
         DataRecord stage = scene.mConfig;
         tEvent settlement = mServer.mEventCenter.StartDefaultEvent("SC_SceneSettlement");
         settlement.set("IS_WIN", bWin);

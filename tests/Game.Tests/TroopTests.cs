@@ -5,8 +5,9 @@ using Xunit;
 // The troops, in the shared game and a second player: the main window's troop_button opens CreateTroopWindow, whose
 // create page makes a troop (MyTroopWindow); an application by the other player (SeeTroopWindow) waits for the
 // leader's approval (TroopApplyListWindow); the troop's chat channel; the leader's place handed on
-// (ClickHeadPopupListWindow) and the troop left; an invitation (InviteFriendListWindow) and matching; refused: a
-// level out of the troop's range (its apply button disabled), a member who is not the leader sending one away
+// (ClickHeadPopupListWindow) and the troop left; an invitation (InviteFriendListWindow) and matching; a stage entered by
+// the leader with its troop, settled for each; refused: a level out of the troop's range (its apply button disabled), a
+// member who is not the leader sending one away, a stage while a member may not fight it
 [Collection("Game")]
 public class TroopTests : IDisposable
 {
@@ -126,6 +127,50 @@ public class TroopTests : IDisposable
             Host.Click("tween_meesage_ok_button");
             Assert.NotNull(mGame.WaitFor("\"加入队伍成功\"", 2f));
             Assert.Same(otherRole.mTroop, role.mTroop);
+        }
+    }
+
+    [Fact]
+    public void TroopEntersAStageTogetherWhenEachMemberMayAndIsSettledTogether()
+    {
+        string otherName = NewName();
+        using (SecondPlayer other = new SecondPlayer(otherName))
+        {
+            Assert.NotNull(other.EnterTown(otherName));
+            ServerRole role = mGame.EnterTown(NewName());
+            ServerRole otherRole = mGame.mServer.mRoleServer.FindRole(otherName);
+            Host.Click("troop_button");
+            Host.Click("create_toggle_button");
+            Host.Click("create_troop_button");
+            Assert.NotNull(mGame.WaitFor("my_troop_window", 2f));
+            Host.Click("my_troop_close_button");
+            other.Run("click troop_button", "wait 2", "click match_troop_button", "wait 2");
+            Assert.True(WaitUntil(() => otherRole.mTroop == role.mTroop, 2f));
+
+            otherRole.mPower = 0;
+            Host.Click("stage_button");
+            Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+            Host.Click("point_10/stage_info/stage_head_background_button");
+            Assert.NotNull(mGame.WaitFor("enter_stage_window", 1f));
+            Host.Click("enter_stage_button");
+            Assert.NotNull(mGame.WaitFor("\"队友" + otherName + "体力不足\"", 2f));
+            otherRole.mPower = 100;
+            Host.Click("enter_stage_button");
+            Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+            Assert.Same(role.mScene, otherRole.mScene);
+            string screen = other.Run("wait 10", "show");
+            Assert.Contains("common_battle_window", screen);
+            Assert.Contains("Lv.1 " + role.mName, screen);
+            Assert.NotNull(mGame.WaitFor("Lv.1 " + otherName, 2f));
+
+            Host.Wait(4f);
+            for (int i = 0; i < 100 && !Host.Show().Contains("battle_win_window"); ++i)
+            {
+                Host.Click("attack_button");
+                Host.Wait(0.3f);
+            }
+            Assert.Contains("battle_win_window", other.Run("wait 5", "show"));
+            Assert.Equal(1, (int)otherRole.mStageTable.GetRecord(10001)["CLEAR_COUNT"]);
         }
     }
 
