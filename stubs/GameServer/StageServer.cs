@@ -1,9 +1,9 @@
 // Stands in for the game server's stages: each role's progress (stars won, counts, chapters' star awards) sent with its data
 // (PLAYER_DATA's STAGE_DATA, STAGE_MAP), entering a stage (CS_RequestEnterStage: refused while it is locked, the level too low,
-// its counts used up or the vitality too little; a troop's leader takes its members), its fight (BattleServer) with the
-// monsters of its SceneConfig row and its settlement (SC_SceneSettlement: stars, gold, experience and items given to the
-// role), the way back to the town (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets
-// CS_RequestBuySaoDangJuan, extra counts CS_RequestBuyExtraClearCount), the stages' and chapters' awards (CS_RequestStateOpenReward, CS_RequestStageChapterStars,
+// its counts used up or the vitality too little), its fight (BattleServer) with the monsters of its SceneConfig row and its
+// settlement (SC_SceneSettlement: stars, gold, experience and items given to the role), the way back to the town
+// (CS_SceneSettlementDone), the sweep of a won stage (CS_RequestSaoDang, its tickets CS_RequestBuySaoDangJuan, extra counts
+// CS_RequestBuyExtraClearCount), the stages' and chapters' awards (CS_RequestStateOpenReward, CS_RequestStageChapterStars,
 // CS_RequestMapReward) and a new
 // role's first battle, the guide (CS_RequestFirstGuideRoleData, CS_NotifyGuideFinish), when GameServer.txt names its scene
 // (NEW_ROLE_GUIDE_SCENE)

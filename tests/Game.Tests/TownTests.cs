@@ -107,6 +107,11 @@ public class TownTests : IDisposable
         Assert.Equal(5, role.mLevel);
         Assert.Equal(7, role.mSkillPoint);
         Assert.Equal(7, CharacterGameData.Self.mRoleBaseData.mSkillPoint);
+
+        // two levels' notices at once: the second is shown once the first is over, from its event kept till then
+        SendGMCommand("1", "", "");
+        SendGMCommand("10", "", "");
+        Assert.NotNull(mGame.WaitFor("text label \"恭喜玩家" + name + "等级提升到10级, 实力大增!\"", 8f));
     }
 
     [Fact]
