@@ -4,7 +4,10 @@
 // which holds the fight until it is over: the greedy gambling's rock-paper-scissors contest (OP_GamblingRSPCompet), whose odds
 // multiply the gold that the monsters drop, and the music world's music (OP_ChopinMusicSelection), whose ChopinMusics EXP_ODDS
 // multiply the experience they drop (SC_SceneOperate, CS_RequestStageView, SC_SceneOperateRefresh, SC_SceneOperateClose); its
-// settlement (the drops, the stage's GOLD and EXP) and the sweep of a won activity stage (CS_RequestSaoDang)
+// settlement (the drops, the stage's GOLD and EXP) and the sweep of a won activity stage (CS_RequestSaoDang). A WaiZhuan
+// (BIOGRAGHY_ID, DIFFICULTY: its WaiZhuanActivity row, open on its OPEN_TIME's weekdays from MIN_LEVEL once MIN_STAGE is won)
+// is fought part after part, its stages of ACTIVITY_SMALL_ID BIOGRAGHY_ID * 10 + DIFFICULTY in their STAGE_ORDER: a part won
+// leads to the next when the role asks again, the last counts for the daily missions' WaiZhuan
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -27,6 +30,8 @@ public partial class ServerRole
     public string mSceneOperate;
     public NiceData mOperateData;
     public float mOperateCloseWait;
+    // the part of its WaiZhuan that it fights next, 0: it begins one
+    public int mWaiZhuanNextStage;
 }
 
 public class ActivityStageServer
@@ -63,8 +68,8 @@ public class ActivityStageServer
         return null;
     }
 
-    // why the role may not enter the activity's stage; ERROR_NONE: it may
-    ERROR_CODE CanJoin(ServerRole role, DataRecord activity, DataRecord stage)
+    // why the role may not enter the activity's stage (going on with a WaiZhuan it began, today's count aside); ERROR_NONE: it may
+    ERROR_CODE CanJoin(ServerRole role, DataRecord activity, DataRecord stage, bool bContinued)
     {
         if (role == null)
         {
@@ -83,33 +88,49 @@ public class ActivityStageServer
             return ERROR_CODE.ERROR_LOW_LEVEL;
         }
         int count = (int)mServer.mActivityServer.GetActivities(role).GetRecord(activity.getIndex())["COUNT"];
-        if ((int)activity["NUM_FINISH"] > 0 && count >= (int)activity["NUM_FINISH"])
+        if (!bContinued && (int)activity["NUM_FINISH"] > 0 && count >= (int)activity["NUM_FINISH"])
         {
             return ERROR_CODE.ERROR_ACTION_ACCESS_COUNT_EXCESS;
         }
         return ERROR_CODE.ERROR_NONE;
     }
 
-    // an activity with an operate of its stage: the role enters the stage it chose, the operate opens and holds the fight
+    // an activity's stage: the one the role chose, or the part of its WaiZhuan; the activity's operate opens and holds the fight
     void JoinActivity(GameClientNet client, tEvent request, tEvent resp)
     {
         ACTIVITY_TYPE type = (ACTIVITY_TYPE)(int)request["ACTIVITY_TYPE"];
         string operate = OperateName(type);
-        if (operate == null)
+        if (operate == null && type != ACTIVITY_TYPE.WAIZHUAN)
         {
             return;
         }
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         DataRecord activity = DataCenter.mActivetyConfig.GetRecord((int)request["ACTIVITY_ID"]);
         DataRecord stage = DataCenter.mSceneConfig.GetRecord((int)request["SCENE_INDEX"]);
-        ERROR_CODE result = CanJoin(role, activity, stage);
+        ERROR_CODE result = ERROR_CODE.ERROR_NONE;
+        if (type == ACTIVITY_TYPE.WAIZHUAN)
+        {
+            result = WaiZhuanStage(role, activity, (int)request["BIOGRAGHY_ID"], (int)request["DIFFICULTY"], out stage);
+        }
+        bool bContinued = stage != null && role != null && stage.getIndex() == role.mWaiZhuanNextStage;
+        if (result == ERROR_CODE.ERROR_NONE)
+        {
+            result = CanJoin(role, activity, stage, bContinued);
+        }
         resp.set("RESULT", (int)result);
         if (result != ERROR_CODE.ERROR_NONE)
         {
             return;
         }
-        mServer.mActivityServer.AddActivityCount(role, type, 1);
+        if (!bContinued)
+        {
+            mServer.mActivityServer.AddActivityCount(role, type, 1);
+        }
         ServerScene scene = mServer.mStageServer.StartStage(client, role, stage, Settle);
+        if (operate == null)
+        {
+            return;
+        }
         scene.mTime = -OPERATE_HOLD;
 
         role.mSceneOperate = operate;
@@ -130,6 +151,56 @@ public class ActivityStageServer
             role.mOperateData.set("WIN_STREAK", 0);
         }
         client.mAfterAnswerList.Add(OperateEvent("SC_SceneOperate", role));
+    }
+
+    // the WaiZhuan's part the role fights now (the next of the one it won, else the first), if the WaiZhuan is open to it
+    ERROR_CODE WaiZhuanStage(ServerRole role, DataRecord activity, int biographyID, int difficulty, out DataRecord stage)
+    {
+        stage = null;
+        DataRecord waiZhuan = null;
+        foreach (DataRecord record in DataCenter.mWaiZhuanConfig.GetAllRecord().Values)
+        {
+            if ((int)record["BIOGRAPHY_ID"] == biographyID && (int)record["DIFFICULTY"] == difficulty)
+            {
+                waiZhuan = record;
+            }
+        }
+        List<DataRecord> parts = WaiZhuanParts(activity, biographyID * 10 + difficulty);
+        if (role == null || waiZhuan == null || parts.Count == 0)
+        {
+            return role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : ERROR_CODE.ERROR_INVALID_REQUEST;
+        }
+        int weekDay = (int)DateTime.UtcNow.DayOfWeek;
+        if (Array.IndexOf(((string)waiZhuan["OPEN_TIME"]).Split('_'), (weekDay == 0 ? 7 : weekDay).ToString()) < 0)
+        {
+            return ERROR_CODE.ERROR_ACTION_NOT_IN_TIME_RANGE;
+        }
+        DataRecord minStage = role.mStageTable.GetRecord((int)waiZhuan["MIN_STAGE"]);
+        if ((int)waiZhuan["MIN_STAGE"] != 0 && (minStage == null || (int)minStage["BEST_STAR"] == 0))
+        {
+            return ERROR_CODE.ERROR_SCENE_NOT_UNLOCK;
+        }
+        if (role.mLevel < (int)waiZhuan["MIN_LEVEL"])
+        {
+            return ERROR_CODE.ERROR_LOW_LEVEL;
+        }
+        stage = parts.Find(part => part.getIndex() == role.mWaiZhuanNextStage) ?? parts[0];
+        return ERROR_CODE.ERROR_NONE;
+    }
+
+    // the stages of a WaiZhuan's difficulty (its ACTIVITY_SMALL_ID) in their STAGE_ORDER
+    static List<DataRecord> WaiZhuanParts(DataRecord activity, int smallID)
+    {
+        List<DataRecord> parts = new List<DataRecord>();
+        foreach (DataRecord record in DataCenter.mSceneConfig.GetAllRecord().Values)
+        {
+            if (activity != null && (int)record["ACTIVITY_ID"] == activity.getIndex() && (int)record["ACTIVITY_SMALL_ID"] == smallID)
+            {
+                parts.Add(record);
+            }
+        }
+        parts.Sort((a, b) => ((int)a["STAGE_ORDER"]).CompareTo((int)b["STAGE_ORDER"]));
+        return parts;
     }
 
     // the role's operate as its client's view takes it: SCENE_OPNAME, OP_DATA
@@ -304,6 +375,20 @@ public class ActivityStageServer
             }
             settlement.set("EXP", (int)scene.mConfig["EXP"]);
         }
+        role.mWaiZhuanNextStage = 0;
+        if ((int)DataCenter.mActivetyConfig.GetData(activityID, "TYPE") == (int)ACTIVITY_TYPE.WAIZHUAN && bWin)
+        {
+            List<DataRecord> parts = WaiZhuanParts(DataCenter.mActivetyConfig.GetRecord(activityID), (int)scene.mConfig["ACTIVITY_SMALL_ID"]);
+            int part = parts.FindIndex(record => record.getIndex() == scene.mSceneIndex);
+            if (part + 1 < parts.Count)
+            {
+                role.mWaiZhuanNextStage = parts[part + 1].getIndex();
+            }
+            else
+            {
+                mServer.mDailyMissionServer.AddProgress(role, "WaiZhuan", 1);
+            }
+        }
         mServer.mRoleServer.Send(role, settlement);
         LOG.log("Activity stage settled > " + role.mName + " " + scene.mSceneIndex + (bWin ? " won" : " lost"));
     }
@@ -321,7 +406,7 @@ public class ActivityStageServer
             return;
         }
         int ticket = (int)DataCenter.mGlobalConfig.GetData("SAODANG_JUAN_INDEX", "VALUE");
-        ERROR_CODE result = CanJoin(role, activity, stage);
+        ERROR_CODE result = CanJoin(role, activity, stage, false);
         if (result == ERROR_CODE.ERROR_NONE && !(bool)stage["SWEEP_ABLE"])
         {
             result = ERROR_CODE.ERROR_SAODANG_NOT_PRESENT;

@@ -4,7 +4,8 @@ using UnityEngine;
 public class UITexture : UIBasicSprite
 {
     public Texture mainTexture;
-    public Shader shader;
+    // NGUI draws a texture with its colored shader until one is set
+    public Shader shader = Shader.Find("Unlit/Transparent Colored");
 
     public override void MakePixelPerfect()
     {

@@ -4,7 +4,8 @@ using Xunit;
 
 // The activities' stages, in the shared game: the greedy gambling (GamblingSelectionWindow, the rock-paper-scissors contest of
 // GreedyGamblingWindow whose odds multiply the gold that GoldsShowWindow counts), the music world
-// (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals
+// (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals;
+// the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them)
 [Collection("Game")]
 public class ActivityStageTests : IDisposable
 {
@@ -169,5 +170,34 @@ public class ActivityStageTests : IDisposable
         Assert.Equal(1, (int)sweep["COUNT"]);
         Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 10001));
         Assert.Equal(2, (int)mGame.mServer.mActivityServer.GetActivities(role).GetRecord(19002)["COUNT"]);
+    }
+
+    [Fact]
+    public void WaiZhuanOfTheDailyMissionsIsFoughtPartAfterPartAndCountsForItsMission()
+    {
+        ServerRole role = ToTown();
+        Host.Click("daily_mission_button");
+        Assert.NotNull(mGame.WaitFor("name label \"外传\"", 2f));
+        Host.Click("daily_mission_go_button#5");
+        string screen = mGame.WaitFor("lock_text label \"角色达到5级解锁\"", 2f);
+        Assert.Contains("count label \"3/3\"", screen);
+        Host.Click("waizhuan_select_button#2");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"角色达到5级解锁\"", 2f));
+        Host.Click("waizhuan_select_button#1");
+        Assert.NotNull(mGame.WaitFor("lock_text label \"10级解锁\"", 2f));
+        Host.Click("waizhuan_difficult_button");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"10级解锁\"", 2f));
+
+        Host.Click("waizhuan_start_button");
+        Assert.NotNull(mGame.WaitFor("stage_wellcome label \"山贼往事·闯山寨\"", 5f));
+        screen = AttackUntil("waizhuan_settlement_next_window");
+        Assert.Contains("stage_text_2 label \"阶段2: 战头目\"", screen);
+        Assert.DoesNotContain("waizhuan_window", screen);
+        Host.Click("waizhuan_settlement_next_scene_button");
+        Assert.NotNull(mGame.WaitFor("stage_wellcome label \"山贼往事·战头目\"", 5f));
+        screen = AttackUntil("battle_win_window");
+        Assert.Contains("activity_des label \"[fad70f]完成外传《山贼往事》\"", screen);
+        Assert.Equal(1, (int)mGame.mServer.mActivityServer.GetActivities(role).GetRecord(19003)["COUNT"]);
+        Assert.Equal(1, (int)role.mDailyMissionTable.GetRecord(19001)["PROGRESS"]);
     }
 }

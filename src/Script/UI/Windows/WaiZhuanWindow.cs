@@ -55,6 +55,7 @@ public class WaiZhuanWindow : tWindow
 
     public override void Close()
     {
+        SetVisible(true, "total_info");
         TweenTotalInfo(true, base.Close, Time.deltaTime);
 
         mSelectButtonObj = null;
