@@ -1,13 +1,14 @@
 // Stands in for the game server's activity stages: a stage of an activity (its SceneConfig's ACTIVITY_ID) entered from the
 // activity's window (CS_RequestJoinDailyActive: ACTIVITY_ID, ACTIVITY_TYPE, SCENE_INDEX; refused below the activity's LEVEL_OPEN
-// or the stage's OPEN_LEVEL, or with today's NUM_FINISH used up), fought as a stage (BattleServer) after the scene's operate,
+// or the stage's OPEN_LEVEL, with today's NUM_FINISH used up or less vitality than its COST_POWER), fought as a stage (BattleServer) after the scene's operate,
 // which holds the fight until it is over: the greedy gambling's rock-paper-scissors contest (OP_GamblingRSPCompet), whose odds
 // multiply the gold that the monsters drop, and the music world's music (OP_ChopinMusicSelection), whose ChopinMusics EXP_ODDS
 // multiply the experience they drop (SC_SceneOperate, CS_RequestStageView, SC_SceneOperateRefresh, SC_SceneOperateClose); its
 // settlement (the drops, the stage's GOLD and EXP) and the sweep of a won activity stage (CS_RequestSaoDang). A WaiZhuan
 // (BIOGRAGHY_ID, DIFFICULTY: its WaiZhuanActivity row, open on its OPEN_TIME's weekdays from MIN_LEVEL once MIN_STAGE is won)
 // is fought part after part, its stages of ACTIVITY_SMALL_ID BIOGRAGHY_ID * 10 + DIFFICULTY in their STAGE_ORDER: a part won
-// leads to the next when the role asks again, the last counts for the daily missions' WaiZhuan
+// leads to the next when the role asks again, the last counts for the daily missions' WaiZhuan. The activity boss's stages
+// (TEAM_BOSS_STAGE, MONO_BOSS_STAGE: SCENE_INDEX, one of ActivityFightBossWindow's) are fought with no operate
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -43,6 +44,10 @@ public class ActivityStageServer
     public const int CHEAT_DIAMOND = 20;
     // the rock-paper-scissors bets (GreedyGamblingWindow's eFingerGuess): stone, scissors, cloth, and the cheat that wins
     public const int BET_CHEAT = 4;
+
+    // the activities fought in a stage of theirs besides those with an operate
+    static readonly ACTIVITY_TYPE[] STAGE_ACTIVITIES = { ACTIVITY_TYPE.WAIZHUAN, ACTIVITY_TYPE.TEAM_BOSS_STAGE,
+        ACTIVITY_TYPE.MONO_BOSS_STAGE };
 
     GameServer mServer;
     Random mRandom = new Random();
@@ -92,6 +97,11 @@ public class ActivityStageServer
         {
             return ERROR_CODE.ERROR_ACTION_ACCESS_COUNT_EXCESS;
         }
+        mServer.mTownServer.UpdatePower(role);
+        if (role.mPower < (int)stage["COST_POWER"])
+        {
+            return ERROR_CODE.ERROR_POWER_EXHAUSTED;
+        }
         return ERROR_CODE.ERROR_NONE;
     }
 
@@ -100,7 +110,7 @@ public class ActivityStageServer
     {
         ACTIVITY_TYPE type = (ACTIVITY_TYPE)(int)request["ACTIVITY_TYPE"];
         string operate = OperateName(type);
-        if (operate == null && type != ACTIVITY_TYPE.WAIZHUAN)
+        if (operate == null && Array.IndexOf(STAGE_ACTIVITIES, type) < 0)
         {
             return;
         }
@@ -126,6 +136,8 @@ public class ActivityStageServer
         {
             mServer.mActivityServer.AddActivityCount(role, type, 1);
         }
+        role.mPower -= (int)stage["COST_POWER"];
+        mServer.mRoleServer.SendRoleChanged(role);
         ServerScene scene = mServer.mStageServer.StartStage(client, role, stage, Settle);
         if (operate == null)
         {

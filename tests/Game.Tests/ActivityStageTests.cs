@@ -5,7 +5,8 @@ using Xunit;
 // The activities' stages, in the shared game: the greedy gambling (GamblingSelectionWindow, the rock-paper-scissors contest of
 // GreedyGamblingWindow whose odds multiply the gold that GoldsShowWindow counts), the music world
 // (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals;
-// the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them)
+// the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them); the activity
+// boss (ActivityFightBossWindow)
 [Collection("Game")]
 public class ActivityStageTests : IDisposable
 {
@@ -199,5 +200,32 @@ public class ActivityStageTests : IDisposable
         Assert.Contains("activity_des label \"[fad70f]完成外传《山贼往事》\"", screen);
         Assert.Equal(1, (int)mGame.mServer.mActivityServer.GetActivities(role).GetRecord(19003)["COUNT"]);
         Assert.Equal(1, (int)role.mDailyMissionTable.GetRecord(19001)["PROGRESS"]);
+    }
+
+    [Fact]
+    public void ActivityBossIsFoughtForItsVitalityAndRefusedWithout()
+    {
+        ServerRole role = ToTown();
+        string screen = StartActivity(19004, "fighting_num label \"300\"");
+        Assert.Contains("count_info label \"3/3\"", screen);
+        Host.Click("fight_boss_difficult_button");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"10级开放\"", 2f));
+        Host.Click("fight_boss_type_button#2");
+        Assert.NotNull(mGame.WaitFor("lock_text label \"达到10级后解锁\"", 2f));
+
+        role.mPower = 5;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        Host.Click("fight_boss_type_button#1");
+        Assert.NotNull(mGame.WaitForGone("lock_text", 2f));
+        Host.Click("fight_boss_start_button");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"体力不足\"", 2f));
+        role.mPower = 100;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        Host.Click("fight_boss_start_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(90, role.mPower);
+        screen = AttackUntil("battle_win_window");
+        Assert.Contains("activity_des label \"[fad70f]今日已参加血色堡垒1/3次\"", screen);
+        Assert.Equal(100000 + 800, role.mGold);
     }
 }

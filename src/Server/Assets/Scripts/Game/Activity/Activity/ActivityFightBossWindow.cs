@@ -68,7 +68,7 @@ public class ActivityFightBossWindow : tWindow
                 InitStageDic();
 
                 meType = eFightBossModel.eCommon;
-                if (param.GetType() == typeof(int))
+                if (param is int)
                 {
                     int iTag = (int)param;
                     if (iTag > 0)
