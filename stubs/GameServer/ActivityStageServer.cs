@@ -47,7 +47,7 @@ public class ActivityStageServer
 
     // the activities fought in a stage of theirs besides those with an operate
     static readonly ACTIVITY_TYPE[] STAGE_ACTIVITIES = { ACTIVITY_TYPE.WAIZHUAN, ACTIVITY_TYPE.TEAM_BOSS_STAGE,
-        ACTIVITY_TYPE.MONO_BOSS_STAGE };
+        ACTIVITY_TYPE.MONO_BOSS_STAGE, ACTIVITY_TYPE.YABIAO };
 
     GameServer mServer;
     Random mRandom = new Random();
@@ -122,6 +122,10 @@ public class ActivityStageServer
         {
             result = WaiZhuanStage(role, activity, (int)request["BIOGRAGHY_ID"], (int)request["DIFFICULTY"], out stage);
         }
+        else if (stage == null && activity != null)
+        {
+            stage = ActivityStage(activity);
+        }
         bool bContinued = stage != null && role != null && stage.getIndex() == role.mWaiZhuanNextStage;
         if (result == ERROR_CODE.ERROR_NONE)
         {
@@ -139,6 +143,10 @@ public class ActivityStageServer
         role.mPower -= (int)stage["COST_POWER"];
         mServer.mRoleServer.SendRoleChanged(role);
         ServerScene scene = mServer.mStageServer.StartStage(client, role, stage, Settle);
+        if (type == ACTIVITY_TYPE.YABIAO)
+        {
+            mServer.mEscortServer.Escort(scene);
+        }
         if (operate == null)
         {
             return;
@@ -163,6 +171,19 @@ public class ActivityStageServer
             role.mOperateData.set("WIN_STREAK", 0);
         }
         client.mAfterAnswerList.Add(OperateEvent("SC_SceneOperate", role));
+    }
+
+    // the stage of an activity that has one (the escort's), its first of SceneConfig
+    static DataRecord ActivityStage(DataRecord activity)
+    {
+        foreach (DataRecord record in DataCenter.mSceneConfig.GetAllRecord().Values)
+        {
+            if ((int)record["ACTIVITY_ID"] == activity.getIndex())
+            {
+                return record;
+            }
+        }
+        return null;
     }
 
     // the WaiZhuan's part the role fights now (the next of the one it won, else the first), if the WaiZhuan is open to it
@@ -360,8 +381,9 @@ public class ActivityStageServer
     }
 
     // the activity stage is over: a win gives its awards and keeps the stage as won (the role's stage record, which its sweep
-    // needs); the client is told (SC_SceneSettlement, ACT_COUNT the times the activity was joined today)
-    void Settle(ServerScene scene, bool bWin, bool bTimeOver)
+    // needs); the client is told (SC_SceneSettlement, HAVE_AWARD and the GOLDS of a win, ACT_COUNT the times the activity was
+    // joined today)
+    public void Settle(ServerScene scene, bool bWin, bool bTimeOver)
     {
         ServerRole role = scene.mRole;
         role.mOperateData = null;
@@ -372,6 +394,7 @@ public class ActivityStageServer
         settlement.set("IS_TIMEOVER", bTimeOver);
         settlement.set("SCENE_ID", scene.mSceneIndex);
         settlement.set("ACT_COUNT", (int)mServer.mActivityServer.GetActivities(role).GetRecord(activityID)["COUNT"]);
+        settlement.set("HAVE_AWARD", bWin);
         if (bWin)
         {
             DataRecord record = role.mStageTable.GetRecord(scene.mSceneIndex);
@@ -386,6 +409,7 @@ public class ActivityStageServer
                 mServer.mMailServer.AddResource(role, new ResourceReward(awardList[i][1], awardList[i][0], awardList[i][2]));
             }
             settlement.set("EXP", (int)scene.mConfig["EXP"]);
+            settlement.set("GOLDS", awardList.Find(award => award[0] == (int)RESOURCE_TYPE.RESOURCE_GOLD)?[2] ?? 0);
         }
         role.mWaiZhuanNextStage = 0;
         if ((int)DataCenter.mActivetyConfig.GetData(activityID, "TYPE") == (int)ACTIVITY_TYPE.WAIZHUAN && bWin)

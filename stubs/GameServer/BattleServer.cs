@@ -101,6 +101,8 @@ public class ServerScene
     // its owner told of each hit once the target's life is taken (mHit: it may set the life, as a world boss's shared one)
     public HitFunction mHit;
     public List<ServerRole> mRoleList = new List<ServerRole>();
+    // the object that the monsters go for (an escort's cart, which fights on the role's side), the role when none
+    public ServerObject mMonsterTarget;
     public int mLastObjectID;
     public ulong mLastSkillID;
 }
@@ -307,22 +309,7 @@ public class BattleServer
             {
                 bossList.Add(monster);
             }
-            DataRecord record = objectTable.CreateRecord(monster.mID);
-            record.set("NAME", (string)monster.mConfig["NAME"]);
-            record.set("TYPE", (int)monster.mType);
-            record.set("CONFIG", monster.mConfigIndex);
-            record.set("MOVE_SPEED", monster.mMoveSpeed);
-            record.set("MAX_HP", monster.mMaxHp);
-            record.set("HP", monster.mHp);
-            record.set("LEVEL", 1);
-            record.set("X", monster.mX);
-            record.set("Y", monster.mY);
-            record.set("DIR", monster.mX > scene.mPlayer.mX ? -1f : 1f);
-            record.set("W", (int)monster.mRandom.W);
-            record.set("Z", (int)monster.mRandom.Z);
-            record.set("DATA", AttrData(monster.mAttr, monster.mHp));
-            record.set("CAMP", MONSTER_CAMP);
-            record.set("AREA_ID", scene.mWave - 1);
+            MonsterRecord(objectTable, scene, monster).set("AREA_ID", scene.mWave - 1);
         }
         foreach (ServerObject flag in scene.mWave == 1 ? scene.mFlagList : new List<ServerObject>())
         {
@@ -410,6 +397,27 @@ public class BattleServer
     }
 
     // a monster of that MonsterConfig row in the fight, standing there
+    // the monster's record of the objects that come into the fight (LoginServer's OBJECT_TABLE_FIELD), in the monsters' camp
+    public DataRecord MonsterRecord(NiceTable objectTable, ServerScene scene, ServerObject monster)
+    {
+        DataRecord record = objectTable.CreateRecord(monster.mID);
+        record.set("NAME", (string)monster.mConfig["NAME"]);
+        record.set("TYPE", (int)monster.mType);
+        record.set("CONFIG", monster.mConfigIndex);
+        record.set("MOVE_SPEED", monster.mMoveSpeed);
+        record.set("MAX_HP", monster.mMaxHp);
+        record.set("HP", monster.mHp);
+        record.set("LEVEL", 1);
+        record.set("X", monster.mX);
+        record.set("Y", monster.mY);
+        record.set("DIR", monster.mX > scene.mPlayer.mX ? -1f : 1f);
+        record.set("W", (int)monster.mRandom.W);
+        record.set("Z", (int)monster.mRandom.Z);
+        record.set("DATA", AttrData(monster.mAttr, monster.mHp));
+        record.set("CAMP", MONSTER_CAMP);
+        return record;
+    }
+
     public ServerObject NewMonster(ServerScene scene, int configIndex, float x)
     {
         ServerObject monster = new ServerObject();
@@ -465,11 +473,12 @@ public class BattleServer
                 continue;
             }
             ServerObject nearest = null;
+            ServerObject target = scene.mMonsterTarget ?? scene.mPlayer;
             foreach (ServerObject monster in scene.mObjectMap.Values)
             {
-                if (!monster.IsPlayed() && !monster.IsDead())
+                if (!monster.IsPlayed() && !monster.IsDead() && monster != target)
                 {
-                    Think(scene, monster, scene.mPlayer, secondTime);
+                    Think(scene, monster, target, secondTime);
                     if (nearest == null || Math.Abs(monster.mX - scene.mPlayer.mX) < Math.Abs(nearest.mX - scene.mPlayer.mX))
                     {
                         nearest = monster;

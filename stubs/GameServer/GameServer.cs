@@ -79,6 +79,7 @@ public partial class GameServer
         RegisterArenaServer();
         RegisterHangUpServer();
         RegisterActivityStageServer();
+        RegisterEscortServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -117,6 +118,7 @@ public partial class GameServer
     partial void RegisterArenaServer();
     partial void RegisterHangUpServer();
     partial void RegisterActivityStageServer();
+    partial void RegisterEscortServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

@@ -6,7 +6,7 @@ using Xunit;
 // GreedyGamblingWindow whose odds multiply the gold that GoldsShowWindow counts), the music world
 // (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals;
 // the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them); the activity
-// boss (ActivityFightBossWindow)
+// boss (ActivityFightBossWindow); the escort (YaBiaoStage's cart, WaBaoRewardWindow)
 [Collection("Game")]
 public class ActivityStageTests : IDisposable
 {
@@ -227,5 +227,26 @@ public class ActivityStageTests : IDisposable
         screen = AttackUntil("battle_win_window");
         Assert.Contains("activity_des label \"[fad70f]今日已参加血色堡垒1/3次\"", screen);
         Assert.Equal(100000 + 800, role.mGold);
+    }
+
+    [Fact]
+    public void EscortCartGuardedToItsEndBringsItsGoldAndIsLostWhenDestroyed()
+    {
+        ServerRole role = ToTown();
+        string screen = StartActivity(19005, "镖车\"");
+        Assert.Contains(role.mName + "的", screen);
+        Host.Click("auto_battle");
+        Assert.NotNull(mGame.WaitFor("battle_win_window", 60f));
+        int golds = role.mGold - 100000;
+        Assert.Contains(golds, new int[] { 1000, 2000, 4000, 8000 });
+        Host.Click("win_goto_town_button");
+        screen = mGame.WaitFor("wabao_reward_window", 10f);
+        Assert.Contains("describe label \"您成功护送的奖励：\"", screen);
+        Assert.Contains("count label \"" + golds + "\"", screen);
+
+        // left to the monsters, the cart is destroyed
+        StartActivity(19005, "镖车\"");
+        Assert.NotNull(mGame.WaitFor("battle_fail_window", 60f));
+        Assert.Equal(100000 + golds, role.mGold);
     }
 }
