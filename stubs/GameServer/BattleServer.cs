@@ -557,7 +557,8 @@ public class BattleServer
         actor.mX = Math.Abs(actor.mTargetX - actor.mX) <= step ? actor.mTargetX : actor.mX + Math.Sign(actor.mTargetX - actor.mX) * step;
     }
 
-    // the object uses its attack skill on the target; the client reports the hits (SC_UseSkill: 0 ID, 1 SKILL, 2 facing right,
+    // the object uses its attack skill on the target; the client of the attacker or the attacked reports the hits, the owner's client
+    // those on an object that no client plays (SC_UseSkill: 0 ID, 1 SKILL, 2 facing right,
     // 4 TARGET, 6 7 where, 9 the skill's id, 10 the damage reported, 13 its level)
     void Attack(ServerScene scene, ServerObject actor, ServerObject target)
     {
@@ -574,7 +575,7 @@ public class BattleServer
             use.set(6, actor.mX);
             use.set(7, actor.mY);
             use.set(9, scene.mLastSkillID);
-            use.set(10, actor.mID == role.mObjectID || target.mID == role.mObjectID);
+            use.set(10, actor.mID == role.mObjectID || target.mID == role.mObjectID || !target.IsPlayed() && role == scene.mRole);
             use.set(13, 1);
             mServer.mRoleServer.Send(role, use);
         }
