@@ -181,7 +181,7 @@ public class GuildStageWindow : tWindow
     private void ShowAddButton()
     {
         int maxCount = 0 ;
-        DataTable.DataRecord record = DataCenter.mPeriodQuotasConfig.GetRecord((int)PERIOD_QUOTA.GUILD_STAGE_QUOTA);
+        DataTable.DataRecord record = DataCenter.mPeriodQuotasConfig.GetRecord(1);
         if (record != null)
         {
             maxCount = (int)record["MAX_BUY_COUNT"];
@@ -383,7 +383,7 @@ public class GuildStageWindow : tWindow
         
         int needVip = 0;
         int cost = 0;
-        DataTable.DataRecord record = DataCenter.mPeriodQuotasConfig.GetRecord((int)PERIOD_QUOTA.GUILD_STAGE_QUOTA);
+        DataTable.DataRecord record = DataCenter.mPeriodQuotasConfig.GetRecord(1);
         if (record != null)
         {
             needVip = (int)record["MAX_BUY_COUNT"];
@@ -417,7 +417,7 @@ public class GuildStageWindow : tWindow
             }
 
             NetRequest req = Net.Start("CS_RequestBuyQuota") as NetRequest;
-            req.set("QUOTA_ID", (int)PERIOD_QUOTA.GUILD_STAGE_QUOTA);
+            req.set("QUOTA_ID", 1);
             req.Start((buyResp) =>
             {
                 int result = (int)buyResp["RESULT"];
