@@ -106,7 +106,7 @@ public class ActivityServer
             int before = (int)record["COUNT"];
             int need = Math.Max(1, (int)config["ACTIVITY_COUNT"]);
             record.set("COUNT", before + count);
-            record.set("LAST_SETTLE_TIME", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            record.set("LAST_SETTLE_TIME", (int)new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds());
             if (before < need && before + count >= need)
             {
                 role.mActivityPoint += (int)config["ACTIVITY_POINT"];

@@ -78,6 +78,7 @@ public partial class GameServer
         RegisterClimbTowerServer();
         RegisterArenaServer();
         RegisterHangUpServer();
+        RegisterWorldBossServer();
         RegisterActivityStageServer();
         RegisterEscortServer();
     }
@@ -117,6 +118,7 @@ public partial class GameServer
     partial void RegisterClimbTowerServer();
     partial void RegisterArenaServer();
     partial void RegisterHangUpServer();
+    partial void RegisterWorldBossServer();
     partial void RegisterActivityStageServer();
     partial void RegisterEscortServer();
 

@@ -1,10 +1,12 @@
 using System;
+using Logic;
 using Xunit;
 
 // World play, in the shared game: the gold mine of the main window's add-gold button (GoldMineWindow: gold dug for the
 // diamonds of the day's dig, refused without them or past the day's digs); the climb tower of the activities
 // (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking); the town's hang-up
-// in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow)
+// in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow); the world boss
+// in the town in its hours (WorldBossNpcWindow's Lua script, WorldBossWindow: its fight, its death and awards, refused after it)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -27,6 +29,10 @@ public class WorldPlayTests : IDisposable
         UI.CloseWindow("PutWoodWindow", true);
         UI.CloseWindow("TownHangUpWindow", true);
         UI.CloseWindow("MessageWindow", true);
+        UI.CloseWindow("WorldBossSettlementWindow", true);
+        UI.CloseWindow("WorldBossWindow", true);
+        UI.CloseWindow("WorldBossNpcWindow", true);
+        UI.CloseWindow("WorldBossDamageListWindow", true);
         mGame.mServer.mSettingMap.Remove("CLOCK");
     }
 
@@ -200,5 +206,73 @@ public class WorldPlayTests : IDisposable
         int gold = role.mGold;
         Assert.NotNull(mGame.WaitFor("参加篝火活动,获得", HangUpServer.BOT_INTERVAL + 2f));
         Assert.Equal(gold + HangUpServer.BOT_GOLD * 120 / 100, role.mGold);
+    }
+
+    // the world boss's NPC in the town clicked: the screen of its window once it shows the text
+    string ToWorldBoss(string text)
+    {
+        Assert.NotNull(mGame.WaitFor("npc_info_world_", 2f));
+        Host.Click("world_boss_model");
+        string screen = mGame.WaitFor(text, 2f);
+        Assert.NotNull(screen);
+        return screen;
+    }
+
+    [Fact]
+    public void WorldBossIsFoughtFromItsNpcAndItsKillerAwarded()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "12:31";
+        ServerRole role = ToTown("10");
+        string screen = ToWorldBoss("count label \"剩余次数(10/10)\"");
+        Assert.Contains("world_boss_npc_window", screen);
+        Assert.Contains("surplus_hp label \"100%\"", screen);
+
+        mGame.mServer.mWorldBossServer.mHp = 100;
+        Host.Click("world_boss_fight_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.NotNull(mGame.WaitFor("self_damage_info label \"您共造成0%的伤害\"", 2f));
+        screen = AttackUntil("world_boss_settlement_window");
+        Assert.NotNull(screen);
+        Assert.Contains("kill_icon", screen);
+        Assert.Contains("damage_num label \"100\"", screen);
+        Assert.Equal(0, mGame.mServer.mWorldBossServer.mHp);
+        Assert.Equal(100000 + 100, role.mGold);
+        Assert.Equal(2, role.mMailList.Count);
+
+        Host.Click("world_boss_back_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+        tEvent join = Net.StartEvent("CS_RequestJoinDailyActive");
+        join.set("ACTIVITY_ID", 18004);
+        join.Start();
+        Assert.NotNull(mGame.WaitFor("\"世界领主已经被击杀\"", 2f));
+    }
+
+    [Fact]
+    public void WorldBossIsRefusedOutOfItsHoursAndSoonAfterAFightWithoutDiamonds()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "10:00";
+        ToTown("10");
+        Assert.Null(mGame.WaitFor("npc_info_world_", 1f));
+        tEvent join = Net.StartEvent("CS_RequestJoinDailyActive");
+        join.set("ACTIVITY_ID", 18004);
+        join.Start();
+        Assert.NotNull(mGame.WaitFor("\"不在活动时间内\"", 2f));
+
+        // a fight a moment ago: the next one sooner costs diamonds
+        mGame.mServer.mSettingMap["CLOCK"] = "20:31";
+        ServerRole role = ToTown("10");
+        mGame.mServer.mActivityServer.GetActivity(role, 18004).set("LAST_SETTLE_TIME", (int)CommonParam.NowServerTime());
+        ToWorldBoss("cost_shadow_num label");
+        role.mDiamond = 0;
+        Host.Click("world_boss_fight_button");
+        Host.Click("message_with_sprite_ok_button");
+        Assert.NotNull(mGame.WaitFor("\"钻石不足\"", 2f));
+        Assert.Null(role.mScene);
+
+        role.mDiamond = 500;
+        Host.Click("world_boss_fight_button");
+        Host.Click("message_with_sprite_ok_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.InRange(role.mDiamond, 500 - 20, 499);
     }
 }

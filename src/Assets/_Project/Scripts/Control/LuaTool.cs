@@ -14,6 +14,8 @@ public class LuaTool
         tWindowWrap.Register(msLuaMgr.L);
         ObjectManagerWrap.Register(msLuaMgr.L);
         SkillWrap.Register(msLuaMgr.L);
+        CEventWrap.Register(msLuaMgr.L);
+        UIWrap.Register(msLuaMgr.L);
     }
 
     static public void CloseLua()

@@ -17,6 +17,7 @@ public class WorldBossScene : StageScene
             battle.AddStageBuffs(mConfig, DataCenter.mBufferConfig);
 
         CommonBattleWindow.Self.ShowAutoBattleButton(true);
+        UI.OpenWindow("WorldBossDamageListWindow");
     }
     public override void Settlement(Logic.tEvent evt)
     {
