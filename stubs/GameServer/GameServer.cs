@@ -81,6 +81,7 @@ public partial class GameServer
         RegisterWorldBossServer();
         RegisterActivityStageServer();
         RegisterEscortServer();
+        RegisterWaBaoServer();
     }
 
     // each job family's answers register here from its own file (partial GameServer: RoleServer.cs, MiscServer.cs, ...)
@@ -121,6 +122,7 @@ public partial class GameServer
     partial void RegisterWorldBossServer();
     partial void RegisterActivityStageServer();
     partial void RegisterEscortServer();
+    partial void RegisterWaBaoServer();
 
     // a setting's value, empty when GameServer.txt has none
     public string GetSetting(string name)

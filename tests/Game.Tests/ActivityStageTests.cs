@@ -6,7 +6,8 @@ using Xunit;
 // GreedyGamblingWindow whose odds multiply the gold that GoldsShowWindow counts), the music world
 // (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals;
 // the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them); the activity
-// boss (ActivityFightBossWindow); the escort (YaBiaoStage's cart, WaBaoRewardWindow)
+// boss (ActivityFightBossWindow); the escort (YaBiaoStage's cart, WaBaoRewardWindow); the treasure digging (WaBaoAINode's walk,
+// WaBaoWindow, its award, the monster of WaBaoMonsterWindow whose NPC's WaBaoNpcWindow leads to the digging again)
 [Collection("Game")]
 public class ActivityStageTests : IDisposable
 {
@@ -248,5 +249,45 @@ public class ActivityStageTests : IDisposable
         StartActivity(19005, "镖车\"");
         Assert.NotNull(mGame.WaitFor("battle_fail_window", 60f));
         Assert.Equal(100000 + golds, role.mGold);
+    }
+
+    [Fact]
+    public void TreasureDugBringsItsAwardOrAMonsterWhoseNpcLeadsToTheDiggingAgain()
+    {
+        ServerRole role = ToTown();
+        int items = mGame.mServer.mRoleServer.GetItemCount(role, 10002);
+        mGame.mServer.mWaBaoServer.mMonsterPercent = 0;
+        string screen = StartActivity(19006, "name_label label \"挖宝\"");
+        Assert.Contains("info_label label \"去(" + role.mWaBaoX + "," + role.mWaBaoY + ")挖宝\"", screen);
+        Assert.NotNull(mGame.WaitFor("describe label \"挖宝中...\"", 20f));
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"挖出了下面物品：\"", 5f));
+        Assert.Equal(100000 + 800, role.mGold);
+        Assert.Equal(items + 1, mGame.mServer.mRoleServer.GetItemCount(role, 10002));
+
+        // the monster shows itself, stands at the place, and its NPC's window gives way to the digging, done by itself again
+        mGame.mServer.mWaBaoServer.mMonsterPercent = 100;
+        StartActivity(19006, "name_label label \"挖宝\"");
+        screen = mGame.WaitFor("wabao_monster_window", 25f);
+        Assert.NotNull(screen);
+        NpcObject monster = CharacterGameData.Self.mActivityNpcList[CharacterGameData.Self.mActivityNpcList.Count - 1];
+        Assert.Contains("monster_name label \"" + monster.mName + "\"", screen);
+        Assert.Equal(ACTIVITY_TYPE.WABAO, (ACTIVITY_TYPE)monster.mType);
+        Assert.NotNull(mGame.WaitFor("code label \"1/3\"", 8f));
+        mGame.mServer.mWaBaoServer.mMonsterPercent = 0;
+        Host.Click("start_battle_btn");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"挖出了下面物品：\"", 25f));
+        Assert.Equal(3, (int)mGame.mServer.mActivityServer.GetActivity(role, 19006)["COUNT"]);
+        mGame.mServer.mWaBaoServer.mMonsterPercent = 30;
+
+        // refused: a dig with no place to dig at, a fourth of the day
+        tEvent dig = Net.StartEvent("CS_RequestDailyActivityRunOnce");
+        dig.set("ACTIVITY_ID", 19006);
+        dig.Start();
+        Assert.NotNull(mGame.WaitFor("\"没有进行中的挖宝\"", 2f));
+        tEvent start = Net.StartEvent("CS_RequestDailyActivityStart");
+        start.set("ACTIVITY_ID", 19006);
+        start.set("ACTIVITY_TYPE", (int)ACTIVITY_TYPE.WABAO);
+        start.Start();
+        Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
     }
 }

@@ -1,0 +1,15 @@
+-- WaBaoNpcWindow: an activity's NPC in the town (a TreasureMapRealm row: the treasure digging's monsters), which the code
+-- reaches as a LuaWindow (Activity_Realm_Npc_Event opens it with the NPC's NPC_ID, ACTIVITY_ID, ...; WaBaoMonsterWindow
+-- does so when the monster a dig brought up has shown itself). It gives way to its NPC's activity's window
+-- (ActivityCommonWindow), where the digging goes on, done by itself again (WaBaoAINode left it silent); an NPC of no
+-- activity has none.
+WaBaoNpcWindow = {}
+
+function WaBaoNpcWindow:OnOpen(win)
+    local activityID = win:getInt("ACTIVITY_ID")
+    win:Close()
+    AdjustAutoDoTask.ResetAutoDoTaskFlag()
+    if activityID > 0 then
+        UICommon.OpenWindowByName("ActivityCommonWindow", activityID)
+    end
+end
