@@ -56,6 +56,7 @@ public partial class GameServer
         RegisterGuildServer();
         RegisterGuildStageServer();
         RegisterGuildTreasureServer();
+        RegisterGuildBattleServer();
         RegisterBattleServer();
         RegisterStageServer();
         RegisterSkillServer();
@@ -97,6 +98,7 @@ public partial class GameServer
     partial void RegisterGuildServer();
     partial void RegisterGuildStageServer();
     partial void RegisterGuildTreasureServer();
+    partial void RegisterGuildBattleServer();
     partial void RegisterBattleServer();
     partial void RegisterStageServer();
     partial void RegisterSkillServer();

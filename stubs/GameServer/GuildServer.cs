@@ -140,7 +140,6 @@ public class GuildServer
         server.Register("CS_RequestAskFragment", AskFragment);
         server.Register("CS_RequestFragmentDonate", DonateFragment);
         server.Register("CS_GuildChat", Chat);
-        server.Register("CD_RequestGuildDefenceArrangementInfo", BattleState);
         server.Register("CS_RequestDailyMissionInfo", MemberLevel);
     }
 
@@ -1295,16 +1294,6 @@ public class GuildServer
             resp.set("GMEMBER_LEVEL", self.mTitleLevel);
             resp.set("GMEMBER_EXP", self.mTitleExp);
         }
-    }
-
-    // the guild battle's state that MyGuildWindow asks for, of a guild in no battle (ERROR_GUILD_ONT_IN_BATTLE): none
-    // today, none started
-    void BattleState(GameClientNet client, tEvent request, tEvent resp)
-    {
-        resp.set("RESULT", (int)ERROR_CODE.ERROR_GUILD_ONT_IN_BATTLE);
-        resp.set("TODAY_BATTLE", false);
-        resp.set("IS_BATTLE_START", false);
-        resp.set("WAIT_START_TIME", Now());
     }
 
     // CONTEXT: a member's message to its guild, which every member's client gets (SC_GuildChat), its own too

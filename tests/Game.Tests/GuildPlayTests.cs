@@ -244,4 +244,92 @@ public class GuildPlayTests : IDisposable
             Assert.Contains("带领成员打劫了您的寻宝团", RunUntil(other, "带领成员打劫了您的寻宝团", "click guild_treasure_event_button", "show"));
         }
     }
+
+    // from the function page, the guild battle window (GuildBattleWindow) of a guild that has not signed up: the screen
+    string OpenBattle()
+    {
+        return OpenFunction("activity_function_2", "guild_battle_join_button");
+    }
+
+    [Fact]
+    public void GuildBattleIsSignedUpArrangedFoughtAndStopped()
+    {
+        GuildBattleServer battle = mGame.mServer.mGuildBattleServer;
+        battle.mStartList = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, TimeSpan>>();
+        ServerRole role = ToGuildFunctions();
+        role.mGuild.mFunds = 150;
+        Host.Click("close_my_guild_window_button");
+        Assert.NotNull(mGame.WaitFor("guild_button", 2f));
+        Host.Click("guild_button");
+        Assert.NotNull(mGame.WaitFor("guild_function_button", 3f));
+        Host.Click("guild_function_button");
+        Assert.Contains("time label \"", OpenBattle());
+        Host.Click("guild_battle_join_button");
+        Assert.Contains("cost_num label \"[ffd23c]100\"", mGame.WaitFor("guild_battle_join_sure_button", 2f));
+        role.mGuild.mFunds = 50;
+        Host.Click("guild_battle_join_sure_button");
+        Assert.NotNull(mGame.WaitFor("\"公会资金不足\"", 3f));
+        role.mGuild.mFunds = 150;
+        Host.Click("guild_battle_join_sure_button");
+        Assert.NotNull(mGame.WaitFor("\"成功报名公会战\"", 3f));
+        Assert.Equal(50, role.mGuild.mFunds);
+
+        Host.Click("guild_battle_adjust_button");
+        Host.Click("self_info/guild_battle_outside_up_tower_button");
+        Assert.Contains("title_text label \"外围上寨(0/2)\"", mGame.WaitFor("guild_battle_dispatch_button", 2f));
+        Host.Click("guild_battle_dispatch_button");
+        Assert.Contains("name label \"" + role.mName + "\"", mGame.WaitFor("guild_battle_withdraw_button", 3f));
+        Assert.Equal(role, role.mGuild.mDefenceMap["5_0"]);
+        Host.Click("guild_battle_array_window_close_button");
+        Host.Click("guild_battle_adjust_sure_button");
+
+        using (SecondPlayer enemy = new SecondPlayer(NewName()))
+        {
+            Assert.NotNull(enemy.EnterTown(NewName()));
+            string enemyGuild = NewName();
+            RunUntil(enemy, "creat_guild_ok_button", "click guild_button", "wait 4", "click creat_guild_button", "show");
+            RunUntil(enemy, "my_guild_base_info_window", "type creat_guild_window/name_input " + enemyGuild, "click creat_guild_ok_button", "show");
+            mGame.mServer.mGuildServer.mGuildList.Find(guild => guild.mName == enemyGuild).mFunds = 100;
+            RunUntil(enemy, "guild_button", "click close_my_guild_window_button", "show");
+            RunUntil(enemy, "guild_function_button", "click guild_button", "show");
+            RunUntil(enemy, "activity_function_2", "click guild_function_button", "show");
+            RunUntil(enemy, "guild_battle_join_button", "click activity_function_2/guild_function_detail_button", "show");
+            RunUntil(enemy, "guild_battle_join_sure_button", "click guild_battle_join_button", "show");
+            Assert.Contains("成功报名公会战", RunUntil(enemy, "成功报名公会战", "click guild_battle_join_sure_button", "show"));
+
+            battle.StartBattle();
+            Assert.NotNull(mGame.WaitFor("\"公会战开始\"", 3f));
+            Assert.NotNull(mGame.WaitFor("name label \"" + enemyGuild + "\"", 3f));
+            Assert.Contains("公会战开始", RunUntil(enemy, "公会战开始", "show"));
+        }
+        Host.Click("enemy_info/guild_battle_outside_up_tower_button");
+        Assert.Contains("title_text label \"外围上寨(2/2)\"", mGame.WaitFor("guild_battle_attack_button", 2f));
+        Host.Click("guild_battle_attack_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(4, role.mBattleAttackCount);
+        Host.Click("auto_battle");
+        Assert.Contains("获得10公会战积分", mGame.WaitFor("guild_bagttle_win_goto_town_button", 120f));
+        Host.Click("guild_bagttle_win_goto_town_button");
+        Assert.Contains("self_score label \"10\"", mGame.WaitFor("self_score label \"10\"", 15f) ?? Host.Show());
+        Host.Click(Host.Find("monster_point_middle_up").transform.GetChild(1).name + "/npc_model");
+        Assert.Contains("win_score label \"5\"", mGame.WaitFor("guild_battle_monster_enter_button", 2f));
+        Host.Click("guild_battle_monster_enter_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Host.Click("auto_battle");
+        Assert.Contains("获得5公会战积分", mGame.WaitFor("guild_bagttle_win_goto_town_button", 120f));
+        Host.Click("guild_bagttle_win_goto_town_button");
+        Assert.Contains("monster_count_down label", mGame.WaitFor("self_score label \"15\"", 15f) ?? Host.Show());
+
+        Host.Click("add_guild_battle_count_button");
+        Host.Click("message_with_sprite_ok_button");
+        Assert.Contains("num label \"4\"", mGame.WaitFor("num label \"4\"", 3f) ?? Host.Show());
+        Assert.Equal(500 - 100 - 20, role.mDiamond);
+
+        battle.StopBattle();
+        Assert.NotNull(mGame.WaitFor("\"本次公会战结束!\"", 3f));
+        Assert.Contains("self_win_result", mGame.WaitFor("guild_battle_settlement_sure_button", 3f));
+        Host.Click("guild_battle_settlement_sure_button");
+        Host.Click("guild_battle_all_result_button");
+        Assert.Contains("name label \"" + role.mGuild.mName + "\"", mGame.WaitFor("win_icon", 3f));
+    }
 }

@@ -10,6 +10,7 @@ internal class SC_NotifyGuildBattleActivityStop : CEvent
 	{
 		CharacterGameData.Self.mRoleGuildData.GuildBattleOver();
 		UI.ShowTopMessage(GameCommon.Translate("本次公会战结束!"));
+		UI.OpenWindow("GuildBattleSettlementWindow", getData());
 		GuildBattleWindow window = UI.GetWindow("GuildBattleWindow") as GuildBattleWindow;
 		if (window != null && window.IsOpen())
 		{
