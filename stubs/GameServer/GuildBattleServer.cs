@@ -388,18 +388,15 @@ public class GuildBattleServer
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         ERROR_CODE result = CanPrepare(role, "GUILD_BATTLE_SIGNUP_LIMIT_TIME");
         ServerGuild guild = role == null ? null : role.mGuild;
-        if (result != ERROR_CODE.ERROR_NONE)
-        {
-        }
-        else if (guild.mBattleSignUp)
+        if (result == ERROR_CODE.ERROR_NONE && guild.mBattleSignUp)
         {
             result = ERROR_CODE.ERROR_INVALID_REQUEST;
         }
-        else if (guild.mMemberList.Count < GlobalInt("GUILD_BATTLE_MIN_MEMBER"))
+        else if (result == ERROR_CODE.ERROR_NONE && guild.mMemberList.Count < GlobalInt("GUILD_BATTLE_MIN_MEMBER"))
         {
             result = ERROR_CODE.ERROR_CONDITION_NOTMATCH;
         }
-        else if (guild.mFunds < GlobalInt("GUILD_BATTLE_SIGNUP_COST"))
+        else if (result == ERROR_CODE.ERROR_NONE && guild.mFunds < GlobalInt("GUILD_BATTLE_SIGNUP_COST"))
         {
             result = ERROR_CODE.ERROR_GUILD_NO_ENOUGH_MONDEY;
         }
