@@ -8,7 +8,8 @@
 // (BIOGRAGHY_ID, DIFFICULTY: its WaiZhuanActivity row, open on its OPEN_TIME's weekdays from MIN_LEVEL once MIN_STAGE is won)
 // is fought part after part, its stages of ACTIVITY_SMALL_ID BIOGRAGHY_ID * 10 + DIFFICULTY in their STAGE_ORDER: a part won
 // leads to the next when the role asks again, the last counts for the daily missions' WaiZhuan. The activity boss's stages
-// (TEAM_BOSS_STAGE, MONO_BOSS_STAGE: SCENE_INDEX, one of ActivityFightBossWindow's) are fought with no operate
+// (TEAM_BOSS_STAGE, MONO_BOSS_STAGE: SCENE_INDEX, one of ActivityFightBossWindow's) and the King's Ruins' abyss (TICKET_STAGE: the
+// activity's stage, an AbyssStageScene) are fought with no operate
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -47,7 +48,7 @@ public class ActivityStageServer
 
     // the activities fought in a stage of theirs besides those with an operate
     static readonly ACTIVITY_TYPE[] STAGE_ACTIVITIES = { ACTIVITY_TYPE.WAIZHUAN, ACTIVITY_TYPE.TEAM_BOSS_STAGE,
-        ACTIVITY_TYPE.MONO_BOSS_STAGE, ACTIVITY_TYPE.YABIAO };
+        ACTIVITY_TYPE.MONO_BOSS_STAGE, ACTIVITY_TYPE.YABIAO, ACTIVITY_TYPE.TICKET_STAGE };
 
     GameServer mServer;
     Random mRandom = new Random();

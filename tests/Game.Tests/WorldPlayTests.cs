@@ -6,7 +6,8 @@ using Xunit;
 // diamonds of the day's dig, refused without them or past the day's digs); the climb tower of the activities
 // (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking); the town's hang-up
 // in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow); the world boss
-// in the town in its hours (WorldBossNpcWindow's Lua script, WorldBossWindow: its fight, its death and awards, refused after it)
+// in the town in its hours (WorldBossNpcWindow's Lua script, WorldBossWindow: its fight, its death and awards, refused after it);
+// the King's Ruins' abyss of the activities (AbyssStageScene with its KingRuinPromptWindow, refused past the day's count)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -33,6 +34,7 @@ public class WorldPlayTests : IDisposable
         UI.CloseWindow("WorldBossWindow", true);
         UI.CloseWindow("WorldBossNpcWindow", true);
         UI.CloseWindow("WorldBossDamageListWindow", true);
+        UI.CloseWindow("ActivityCommonWindow", true);
         mGame.mServer.mSettingMap.Remove("CLOCK");
     }
 
@@ -274,5 +276,33 @@ public class WorldPlayTests : IDisposable
         Host.Click("message_with_sprite_ok_button");
         Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
         Assert.InRange(role.mDiamond, 500 - 20, 499);
+    }
+
+    [Fact]
+    public void KingsRuinsAbyssIsFoughtFromItsActivityAndRefusedPastTheDaysCount()
+    {
+        ServerRole role = ToTown("10");
+        ToActivity(18005);
+        Assert.NotNull(mGame.WaitFor("start_battle_btn", 2f));
+        Host.Click("start_battle_btn");
+        Assert.NotNull(mGame.WaitFor("king_ruin_prompt_window", 5f));
+        Assert.NotNull(mGame.WaitForGone("king_ruin_prompt_window", 10f));
+        string screen = AttackUntil("battle_win_window");
+        Assert.NotNull(screen);
+        Assert.Contains("activity_des label \"[fad70f]今日已参加王者遗迹1/2次\"", screen);
+        Assert.Equal(100000 + 150, role.mGold);
+
+        Host.Click("win_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+        mGame.mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.TICKET_STAGE, 1);
+        Host.Click("activety_button");
+        screen = mGame.WaitFor("wzyj", 2f);
+        Assert.Contains("complete_text label \"已完成\"", screen.Substring(screen.IndexOf("item_18005")));
+        tEvent join = Net.StartEvent("CS_RequestJoinDailyActive");
+        join.set("ACTIVITY_ID", 18005);
+        join.set("ACTIVITY_TYPE", (int)ACTIVITY_TYPE.TICKET_STAGE);
+        join.Start();
+        Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
+        Assert.Null(role.mScene);
     }
 }

@@ -244,7 +244,7 @@ public class BattleWinWindow : tWindow {
                 rewarObj.transform.localPosition = new Vector3(0f, 18f, 0f);
                 descLabelY = 102f;
 
-                if (type == 118)
+                if (type == 119)
                 {
                     //试炼之塔
                     int towerId = (int)GameScene.Self.mConfig["ACTIVITY_SMALL_ID"];
