@@ -169,9 +169,13 @@ public class GuildBattleServer
         return Math.Max(0L, UnixTime(mStartTime.AddMinutes(GlobalInt("GUILD_BATTLE_TIME"))) - Now());
     }
 
-    // the battle starts when the server's clock comes to a start and stops its minutes later
+    // the battle starts when the server's clock comes to a start and stops its minutes later (seen while roles play)
     void Process(float secondTime)
     {
+        if (mServer.mRoleServer.GetPlayingRoleList().Count == 0)
+        {
+            return;
+        }
         DateTime now = mServer.Now();
         bool bOn = Starts().Exists(start => start <= now && now < start.AddMinutes(GlobalInt("GUILD_BATTLE_TIME")));
         if (bOn != mbWasOn)
