@@ -158,14 +158,17 @@ public class WorldPlayTests : IDisposable
         string screen = mGame.WaitFor("sweep_times_text label \"第3层\"", 3f);
         Assert.NotNull(screen);
         Assert.Contains("sweep_times_text label \"第1层\"", screen);
+        Assert.Contains("climb_tower_window", screen);
         Assert.Equal(3, role.mTodayProvedLevel);
         Assert.Equal(500 - 30, role.mDiamond);
         Assert.Equal(100000 + 200 + 300 + 500, role.mGold);
         UI.CloseWindow("ClimbTowerSweepResultWindow", true);
 
+        UI.CloseWindow("ClimbTowerWindow", true);
         UI.CloseWindow("ActivetyWindow", true);
         ToActivity(18002);
         Assert.NotNull(mGame.WaitFor("highest_history_num label \"3\"", 2f));
+        Assert.Contains("tower_3", Host.Show());
         Host.Click("climb_tower_ranking_button");
         screen = mGame.WaitFor("title_num label \"通关层数\"", 2f);
         Assert.NotNull(screen);

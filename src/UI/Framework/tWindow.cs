@@ -106,7 +106,7 @@ public class tWindow : CEvent
         mGameObjUI = null;
     }
 
-    // 打开窗口, 已经打开时刷新
+    // 打开窗口, 已经打开时重新打开 (子类的 Open 接着按 param 显示)
     public virtual void Open(object param)
     {
         if (!CreateWindowUI())
@@ -116,7 +116,7 @@ public class tWindow : CEvent
 
         if (IsOpen())
         {
-            Refresh(param);
+            OnOpen();
             return;
         }
 
