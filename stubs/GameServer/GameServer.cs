@@ -80,6 +80,7 @@ public partial class GameServer
         RegisterArenaServer();
         RegisterHangUpServer();
         RegisterWorldBossServer();
+        RegisterWorldBattleServer();
         RegisterActivityStageServer();
         RegisterEscortServer();
         RegisterWaBaoServer();
@@ -122,6 +123,7 @@ public partial class GameServer
     partial void RegisterArenaServer();
     partial void RegisterHangUpServer();
     partial void RegisterWorldBossServer();
+    partial void RegisterWorldBattleServer();
     partial void RegisterActivityStageServer();
     partial void RegisterEscortServer();
     partial void RegisterWaBaoServer();

@@ -7,7 +7,8 @@ using Xunit;
 // (ClimbTowerWindow: its floors fought in turn as stages, swept up to the highest passed, its ranking); the town's hang-up
 // in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow); the world boss
 // in the town in its hours (WorldBossNpcWindow's Lua script, WorldBossWindow: its fight, its death and awards, refused after it);
-// the King's Ruins' abyss of the activities (AbyssStageScene with its KingRuinPromptWindow, refused past the day's count)
+// the King's Ruins' abyss of the activities (AbyssStageScene with its KingRuinPromptWindow, refused past the day's count); the
+// world battle in its hours (an opponent found for the search, the fight and its result, refused below its level and out of them)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -35,6 +36,7 @@ public class WorldPlayTests : IDisposable
         UI.CloseWindow("WorldBossNpcWindow", true);
         UI.CloseWindow("WorldBossDamageListWindow", true);
         UI.CloseWindow("ActivityCommonWindow", true);
+        UI.CloseWindow("WorldBattleWindow", true);
         mGame.mServer.mSettingMap.Remove("CLOCK");
     }
 
@@ -308,4 +310,46 @@ public class WorldPlayTests : IDisposable
         Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
         Assert.Null(role.mScene);
     }
+
+    // the requests of WorldBattleWindow: the role's season (the role enters the world battle), then the search
+    void EnterWorldBattle()
+    {
+        Net.StartEvent("CS_RequestEnterWorldBattle").Start();
+        Host.Wait(1f);
+    }
+
+    [Fact]
+    public void WorldBattleFindsAnOpponentInItsHoursAndTheFightEndsWithItsResult()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "21:45";
+        ServerRole other = ToTown("10");
+        EnterWorldBattle();
+        ServerRole role = ToTown("10");
+        EnterWorldBattle();
+        EventCenter.Self.StartEvent("CS_RequestSearchWorldPlayer").Start();
+        string screen = mGame.WaitFor("world_battle_scene_window", 10f);
+        Assert.NotNull(screen);
+        Assert.Contains("other_max_hp_label label \"/" + other.mMaxHp + "\"", screen);
+        screen = AttackUntil("cross_server_war_goto_town_button");
+        Assert.NotNull(screen);
+        bool bWin = screen.Contains("world_battle_win_window");
+        Assert.Equal(bWin ? 1 : 0, role.mWorldBattleStar);
+        Assert.Equal(100000 + (bWin ? WorldBattleServer.WIN_GOLD : WorldBattleServer.LOST_GOLD) * 2, role.mGold);
+        Host.Click("cross_server_war_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+    }
+
+    [Fact]
+    public void WorldBattleIsRefusedBelowItsLevelAndOutOfItsHours()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "20:00";
+        ToTown("5");
+        UI.OpenWindow("WorldBattleWindow");
+        Assert.NotNull(mGame.WaitFor("\"你等级不够跨服战要求10级\"", 2f));
+        ToTown("10");
+        EnterWorldBattle();
+        EventCenter.Self.StartEvent("CS_RequestSearchWorldPlayer").Start();
+        Assert.NotNull(mGame.WaitFor("\"天下第一尚未开启\"", 2f));
+    }
 }
+
