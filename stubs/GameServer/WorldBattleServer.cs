@@ -153,8 +153,7 @@ public class WorldBattleServer
         DataBuffer serverList = new DataBuffer(64);
         serverList.write(1);
         serverList.writeString(SERVER_NAME);
-        List<ServerRole> ranking = mServer.mRoleServer.GetPlayingRoleList().FindAll(r => r.mWorldBattleStar > 0 || r == role);
-        ranking.Sort((a, b) => a.mWorldBattleStar != b.mWorldBattleStar ? b.mWorldBattleStar.CompareTo(a.mWorldBattleStar) : a.mDBID.CompareTo(b.mDBID));
+        List<ServerRole> ranking = Ranking();
         DateTime seasonEnd = now.Date.AddDays(7 - ((int)now.DayOfWeek + 6) % 7);
         resp.set("FAIL", false);
         resp.set("SERVER_LIST", serverList);
@@ -171,6 +170,14 @@ public class WorldBattleServer
         resp.set("WIN_RATE", role.mWorldBattleFights == 0 ? "0%" : (role.mWorldBattleWins * 100 / role.mWorldBattleFights) + "%");
         resp.set("LAST_REFRESH_LAST_SECONDS", (int)(seasonEnd - now).TotalSeconds);
         resp.set("BATTLE_COUNT", role.mWorldBattleTodayFights);
+    }
+
+    // the roles of the world battle, the most stars first
+    public List<ServerRole> Ranking()
+    {
+        List<ServerRole> ranking = new List<ServerRole>(mRoleList);
+        ranking.Sort((a, b) => a.mWorldBattleStar != b.mWorldBattleStar ? b.mWorldBattleStar.CompareTo(a.mWorldBattleStar) : a.mDBID.CompareTo(b.mDBID));
+        return ranking;
     }
 
     // RESULT false and ERROR out of the battle's hours; else the role waits for an opponent
