@@ -107,6 +107,10 @@ public class WorldBattleServer
                 Match(role);
             }
         }
+        if (mServer.mRoleServer.GetPlayingRoleList().Count == 0)
+        {
+            return;
+        }
         bool bStarted = IsStarted();
         if (bStarted == mbStarted)
         {
