@@ -176,6 +176,13 @@ public class RoleServer
         evt.set("POWER", role.mPower);
         evt.set("POWER_FRUSH_TIME", role.mPowerTime);
         Send(role, evt);
+
+        // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life)
+        tEvent charPublic = mServer.mEventCenter.StartDefaultEvent("SC_CharPublic");
+        charPublic.set("ID", role.mObjectID);
+        charPublic.set("LEVEL", role.mLevel);
+        charPublic.set("HP", role.mMaxHp);
+        Send(role, charPublic);
     }
 
     // the role's experience grows; each level's LEVEL_EXP (LevelExp) reached raises its level, up to the table's last

@@ -105,6 +105,7 @@ public class TownTests : IDisposable
         Assert.NotNull(mGame.WaitFor("role_exp_bar slider 0.06", 2f));
         ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
         Assert.Equal(5, role.mLevel);
+        Assert.Equal(5, Character.Self.GetLevel());
         Assert.Equal(7, role.mSkillPoint);
         Assert.Equal(7, CharacterGameData.Self.mRoleBaseData.mSkillPoint);
 
