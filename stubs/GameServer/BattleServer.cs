@@ -264,6 +264,11 @@ public class BattleServer
         waves.set("WAVES", scene.mWaveList.Count);
         Send(scene, waves);
         NextWave(scene);
+        SendState(scene);
+    }
+
+    public void SendState(ServerScene scene)
+    {
         tEvent state = mServer.mEventCenter.StartDefaultEvent("SC_StageState");
         state.set("STARTED_WAVES", scene.mWave);
         state.set("REMAIN_TIME", (int)scene.mConfig["TIME_LIMIT"]);
@@ -596,17 +601,7 @@ public class BattleServer
         {
             if (other != role)
             {
-                tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
-                move.set("ID", role.mObjectID);
-                move.set("X", (float)evt.get(1));
-                move.set("Y", (float)evt.get(2));
-                move.set("PATH", 0);
-                move.set("DEST_X", (float)evt.get(4));
-                move.set("DEST_Y", (float)evt.get(5));
-                move.set("DEST_SPEED", 0f);
-                move.set("ANIM", string.Empty);
-                move.set("STOP", false);
-                mServer.mRoleServer.Send(other, move);
+                mServer.mRoleServer.Send(other, mServer.mTownSceneServer.MoveEvent(role, evt, 0f));
             }
         }
     }

@@ -93,10 +93,7 @@ public class EscortServer
         }
         mServer.mBattleServer.CreateActive(scene, role, objectTable, true);
 
-        tEvent state = mServer.mEventCenter.StartDefaultEvent("SC_StageState");
-        state.set("STARTED_WAVES", 1);
-        state.set("REMAIN_TIME", (int)scene.mConfig["TIME_LIMIT"]);
-        mServer.mRoleServer.Send(role, state);
+        mServer.mBattleServer.SendState(scene);
         tEvent area = mServer.mEventCenter.StartDefaultEvent("SC_StartEnterArea");
         area.set("AREA_ID", 0);
         area.set("MIN_X", (int)scene.mPlayer.mX);

@@ -573,16 +573,7 @@ public class GuildBattleServer
     // the defender's role comes, played by the server's AI once the client's count down is over (as a PVP fight's)
     void BeginDefender(ServerScene scene, ServerRole defender)
     {
-        ServerObject opponent = mServer.mPVPServer.RoleObject(scene, defender, BattleServer.FIRST_OBJECT_ID + ++scene.mLastObjectID,
-            OBJECT_TYPE.ePVP_PLAYER, scene.mPlayer.mX + BattleServer.MONSTER_START_X);
-        opponent.mAttackSkill = (int)opponent.mConfig["ATTACK_SKILL"];
-        opponent.mAttackRange = PVPServer.ROLE_ATTACK_RANGE;
-        scene.mTime = -PVPServer.READY_TIME;
-        NiceTable objectTable = new NiceTable();
-        objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
-        mServer.mPVPServer.RoleRecord(objectTable, defender, opponent, -1f);
-        mServer.mBattleServer.CreateActive(scene, scene.mRole, objectTable, true);
-        mServer.mPVPServer.EnterArea(scene.mRole);
+        mServer.mPVPServer.BringOpponent(scene, defender);
     }
 
     // MONSTER_POS: a member with an attack left fights a monster of the battle field that is there (GuildBattleMonster's

@@ -213,7 +213,12 @@ public class PVPServer
     // the opponent's role comes, the server's AI playing it once the client's count down is over
     void BeginFight(ServerScene scene)
     {
-        ServerRole other = scene.mRole.mPVPTarget;
+        BringOpponent(scene, scene.mRole.mPVPTarget);
+    }
+
+    // the other role comes into the fight, played by the server's AI once the client's count down is over
+    public void BringOpponent(ServerScene scene, ServerRole other)
+    {
         ServerObject opponent = RoleObject(scene, other, BattleServer.FIRST_OBJECT_ID + ++scene.mLastObjectID, OBJECT_TYPE.ePVP_PLAYER,
             scene.mPlayer.mX + BattleServer.MONSTER_START_X);
         opponent.mAttackSkill = (int)opponent.mConfig["ATTACK_SKILL"];

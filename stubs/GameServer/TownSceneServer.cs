@@ -178,19 +178,25 @@ public class TownSceneServer
         {
             if (other != role)
             {
-                tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
-                move.set("ID", role.mObjectID);
-                move.set("X", (float)evt.get(1));
-                move.set("Y", (float)evt.get(2));
-                move.set("PATH", 0);
-                move.set("DEST_X", role.mTownX);
-                move.set("DEST_Y", role.mTownY);
-                move.set("DEST_SPEED", GetMoveSpeed(role));
-                move.set("ANIM", string.Empty);
-                move.set("STOP", false);
-                mServer.mRoleServer.Send(other, move);
+                mServer.mRoleServer.Send(other, MoveEvent(role, evt, GetMoveSpeed(role)));
             }
         }
+    }
+
+    // the step as the other clients see it (SC_ActiveMove), at that speed
+    public tEvent MoveEvent(ServerRole role, tEvent evt, float speed)
+    {
+        tEvent move = mServer.mEventCenter.StartDefaultEvent("SC_ActiveMove");
+        move.set("ID", role.mObjectID);
+        move.set("X", (float)evt.get(1));
+        move.set("Y", (float)evt.get(2));
+        move.set("PATH", 0);
+        move.set("DEST_X", (float)evt.get(4));
+        move.set("DEST_Y", (float)evt.get(5));
+        move.set("DEST_SPEED", speed);
+        move.set("ANIM", string.Empty);
+        move.set("STOP", false);
+        return move;
     }
 
     // the character's position and action (ID, X, Y, PATH, ACTION, RIGHT, -, ON_GROUND)

@@ -246,16 +246,7 @@ public class WorldBattleServer
     void BeginFight(ServerScene scene)
     {
         ServerRole other = mOpponentMap[scene];
-        ServerObject opponent = mServer.mPVPServer.RoleObject(scene, other, BattleServer.FIRST_OBJECT_ID + ++scene.mLastObjectID,
-            OBJECT_TYPE.ePVP_PLAYER, scene.mPlayer.mX + BattleServer.MONSTER_START_X);
-        opponent.mAttackSkill = (int)opponent.mConfig["ATTACK_SKILL"];
-        opponent.mAttackRange = PVPServer.ROLE_ATTACK_RANGE;
-        scene.mTime = -PVPServer.READY_TIME;
-        NiceTable objectTable = new NiceTable();
-        objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
-        mServer.mPVPServer.RoleRecord(objectTable, other, opponent, -1f);
-        mServer.mBattleServer.CreateActive(scene, scene.mRole, objectTable, true);
-        mServer.mPVPServer.EnterArea(scene.mRole);
+        mServer.mPVPServer.BringOpponent(scene, other);
         mServer.mRoleServer.Send(scene.mRole, mServer.mEventCenter.StartDefaultEvent("SC_NotifyWorldBattleSceneStart"));
     }
 

@@ -261,25 +261,9 @@ public class WorldBossServer
         boss.mHp = mHp;
         NiceTable objectTable = new NiceTable();
         objectTable.LoadTableFromText(LoginServer.OBJECT_TABLE_FIELD);
-        DataRecord record = objectTable.CreateRecord(boss.mID);
-        record.set("NAME", (string)boss.mConfig["NAME"]);
-        record.set("TYPE", (int)boss.mType);
-        record.set("CONFIG", boss.mConfigIndex);
-        record.set("MOVE_SPEED", boss.mMoveSpeed);
-        record.set("MAX_HP", boss.mMaxHp);
-        record.set("HP", boss.mHp);
-        record.set("LEVEL", (int)mConfig["LEVEL"]);
-        record.set("X", boss.mX);
-        record.set("DIR", -1f);
-        record.set("W", (int)boss.mRandom.W);
-        record.set("Z", (int)boss.mRandom.Z);
-        record.set("DATA", mServer.mBattleServer.AttrData(boss.mAttr, boss.mHp));
-        record.set("CAMP", BattleServer.MONSTER_CAMP);
+        mServer.mBattleServer.MonsterRecord(objectTable, scene, boss).set("LEVEL", (int)mConfig["LEVEL"]);
         mServer.mBattleServer.CreateActive(scene, scene.mRole, objectTable, true);
-        tEvent state = mServer.mEventCenter.StartDefaultEvent("SC_StageState");
-        state.set("STARTED_WAVES", 1);
-        state.set("REMAIN_TIME", (int)scene.mConfig["TIME_LIMIT"]);
-        mServer.mRoleServer.Send(scene.mRole, state);
+        mServer.mBattleServer.SendState(scene);
     }
 
     // a hit on the boss takes the life that the fights share; the one that kills it ends the other fights on it
