@@ -10,6 +10,6 @@ function WaBaoNpcWindow:OnOpen(win)
     win:Close()
     AdjustAutoDoTask.ResetAutoDoTaskFlag()
     if activityID > 0 then
-        UICommon.OpenWindowByName("ActivityCommonWindow", activityID)
+        UI.OpenWindow("ActivityCommonWindow", activityID)
     end
 end

@@ -16,7 +16,6 @@ public class LuaTool
         SkillWrap.Register(msLuaMgr.L);
         CEventWrap.Register(msLuaMgr.L);
         UIWrap.Register(msLuaMgr.L);
-        UICommonWrap.Register(msLuaMgr.L);
         AdjustAutoDoTaskWrap.Register(msLuaMgr.L);
     }
 
