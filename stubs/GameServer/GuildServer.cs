@@ -193,7 +193,7 @@ public class GuildServer
             }
             tEvent evt = mServer.mEventCenter.StartDefaultEvent(eventName);
             fill(evt);
-            if (mServer.mRoleServer.GetClient(member.mRole) == client)
+            if (client != null && mServer.mRoleServer.GetClient(member.mRole) == client)
             {
                 client.mAfterAnswerList.Add(evt);
             }

@@ -209,6 +209,22 @@ public class GuildTests : IDisposable
         Assert.Contains("guild_position label \"会长\"", mGame.WaitFor("guild_govern_button", 2f));
     }
 
+    // a member logs in while another is offline: its data comes (SC_GuildMemberLogin to those that play), it reaches the town
+    [Fact]
+    public void MemberLogsInWhileAnotherIsOffline()
+    {
+        string guildName = ToOwnGuild();
+        using (SecondPlayer second = new SecondPlayer(NewName()))
+        {
+            JoinGuild(second, guildName);
+        }
+        mGame.RestartToLoginWindow();
+        Host.Click("login_button");
+        Assert.NotNull(mGame.WaitFor("creat_role_ok_button", 10f));
+        Host.Click("creat_role_ok_button");
+        Assert.NotNull(mGame.WaitFor("guild_button", 10f));
+    }
+
     [Fact]
     public void MemberLeavesButNotTheLeaderOfOthers()
     {
