@@ -249,8 +249,8 @@ public class GuildTests : IDisposable
         }
     }
 
-    // the requests that no window of the game sends, sent as it would: the leader's CS_SetGuildPosition and
-    // CS_KickGuildMember; the member's client shows what it hears
+    // the member list's head (ClickHeadPopupListWindow): the leader makes a member vice-leader (CS_SetGuildPosition),
+    // who may start an impeachment then, and kicks it (CS_KickGuildMember); the member's client shows what it hears
     [Fact]
     public void LeaderAppointsAndKicksAMember()
     {
@@ -258,22 +258,26 @@ public class GuildTests : IDisposable
         using (SecondPlayer second = new SecondPlayer(NewName()))
         {
             ServerRole member = JoinGuild(second, guildName);
-            Logic.tEvent appoint = Net.StartEvent("CS_SetGuildPosition");
-            appoint.set("PLAYER_ID", member.mDBID);
-            appoint.set("POSITION", (int)GUILD_POSTION.ELDER);
-            appoint.Start();
+            ReopenGuild();
+            Host.Click("guild_member_button");
+            Assert.NotNull(mGame.WaitFor("name label \"" + member.mName + "\"", 2f));
+            Host.Click("member_item(Clone)/member_info/player_head_icon_button#2");
+            Assert.Contains("popup_guild_kick_button", mGame.WaitFor("popup_guild_elder_button", 1f));
+            Host.Click("popup_guild_elder_button");
             Assert.NotNull(mGame.WaitFor(member.mName + " 成为公会副会长\"", 3f));
             Assert.Contains("您已成为 " + guildName + " 公会副会长", second.Run("wait 2", "show"));
+            Assert.Contains("\"现在不能弹劾会长\"", second.Run("click guild_member_button", "wait 2", "click guild_impeachment_president_button",
+                "wait 2", "click guild_impeach_start_button", "wait 2", "show"));
 
-            Logic.tEvent kick = Net.StartEvent("CS_KickGuildMember");
-            kick.set("PLAYER_ID", member.mDBID);
-            kick.Start();
+            Host.Click("member_item(Clone)/member_info/player_head_icon_button#2");
+            Assert.NotNull(mGame.WaitFor("popup_guild_normal_button", 1f));
+            Host.Click("popup_guild_kick_button");
             string screen = second.Run("wait 2", "show");
             Assert.Contains("你被踢出公会", screen);
             Assert.DoesNotContain("my_guild_window", screen);
             Assert.Null(member.mGuild);
 
-            kick = Net.StartEvent("CS_KickGuildMember");
+            Logic.tEvent kick = Net.StartEvent("CS_KickGuildMember");
             kick.set("PLAYER_ID", member.mDBID);
             kick.Start();
             Assert.NotNull(mGame.WaitFor("\"对方不是本公会成员\"", 3f));
@@ -432,8 +436,8 @@ public class GuildTests : IDisposable
         }
     }
 
-    // the invitation that no window of the game sends, sent as it would (CS_GuildInviteMember): the invited player's
-    // client asks it (SC_GuildInviteMember, AutoTweenMessageWindow) and its yes joins it to the guild
+    // the leader's invitation from the head of a player's chat line (ClickHeadPopupListWindow, CS_GuildInviteMember): the
+    // invited player's client asks it (SC_GuildInviteMember, AutoTweenMessageWindow) and its yes joins it to the guild
     [Fact]
     public void InvitedPlayerJoinsOnceAndNoMore()
     {
@@ -443,14 +447,18 @@ public class GuildTests : IDisposable
             string name = NewName();
             Assert.NotNull(second.EnterTown(name));
             ServerRole invited = mGame.mServer.mRoleServer.FindRole(name);
-            Logic.tEvent invite = Net.StartEvent("CS_GuildInviteMember");
-            invite.set("PLAYER_ID", invited.mDBID);
-            invite.Start();
+            second.Run("click switch_button", "wait 1", "type chat_input hello", "click chat_send_button", "wait 1");
+            Host.Click("close_my_guild_window_button");
+            Host.Click("switch_button");
+            Assert.NotNull(mGame.WaitFor("chat_text_button label \"hello\"", 2f));
+            Host.Click("chat_slot/player_head_icon_button");
+            Assert.NotNull(mGame.WaitFor("popup_guild_invite_button", 1f));
+            Host.Click("popup_guild_invite_button");
             Assert.Contains("邀请你加入公会", second.Run("wait 2", "show"));
             Assert.Contains("申请加入公会成功", second.Run("click tween_meesage_ok_button", "wait 2", "show"));
             Assert.Equal(guildName, invited.mGuild.mName);
 
-            invite = Net.StartEvent("CS_GuildInviteMember");
+            Logic.tEvent invite = Net.StartEvent("CS_GuildInviteMember");
             invite.set("PLAYER_ID", invited.mDBID);
             invite.Start();
             Assert.NotNull(mGame.WaitFor("\"已经是公会成员\"", 3f));

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// 点击玩家头像后弹出的操作列表: 查看信息 私聊 加为好友 邀请组队, 好友的 送花 删除好友, 队长对队员的 转让队长 请离队伍
-/// (后两个按钮的事件在 MyTroopWindow)
+/// (后两个按钮的事件在 MyTroopWindow), 公会会长对成员的 任免副会长 转让会长 和会长副会长的 踢出公会, 会长对公会外玩家的 邀请入会
 /// 窗口数据 FORCE_CHECK_INFO: 不在线也可以查看信息
 /// </summary>
 public class ClickHeadPopupListWindow : tWindow
@@ -18,6 +18,11 @@ public class ClickHeadPopupListWindow : tWindow
         EventCenter.StaticRegister("Button_popup_invite_troop_button", new WindowEventFactory(this, "InviteTroopButton"));
         EventCenter.StaticRegister("Button_popup_send_flower_button", new WindowEventFactory(this, "SendFlowerButton"));
         EventCenter.StaticRegister("Button_popup_delete_friend_button", new WindowEventFactory(this, "DeleteFriendButton"));
+        EventCenter.StaticRegister("Button_popup_guild_elder_button", new WindowEventFactory(this, "GuildPositionButton"));
+        EventCenter.StaticRegister("Button_popup_guild_normal_button", new WindowEventFactory(this, "GuildPositionButton"));
+        EventCenter.StaticRegister("Button_popup_guild_leader_button", new WindowEventFactory(this, "GuildPositionButton"));
+        EventCenter.StaticRegister("Button_popup_guild_kick_button", new WindowEventFactory(this, "GuildKickButton"));
+        EventCenter.StaticRegister("Button_popup_guild_invite_button", new WindowEventFactory(this, "GuildInviteButton"));
     }
 
     public override void Open(object param)
@@ -62,6 +67,18 @@ public class ClickHeadPopupListWindow : tWindow
             SetButtonData(buttonName, "ID", (int)mPlayer.mID);
             SetButtonData(buttonName, "PLAYER_NAME", mPlayer.mName);
         }
+        // 公会: 会长任免副会长 转让会长, 职位更高的可以踢出, 会长邀请公会外的玩家
+        RoleGuildData guildData = CharacterGameData.Self.mRoleGuildData;
+        GuildMemberData member = guildData.GetMemberData((int)mPlayer.mID);
+        bool isLower = member != null && member.mPosition < guildData.mSelfMemberData.mPosition;
+        SetVisible("popup_guild_elder_button", isLower && guildData.IsLeader() && member.mPosition == (int)GUILD_POSTION.NORMAL);
+        SetVisible("popup_guild_normal_button", isLower && guildData.IsLeader() && member.mPosition == (int)GUILD_POSTION.ELDER);
+        SetVisible(isLower && guildData.IsLeader(), "popup_guild_leader_button");
+        SetVisible(isLower, "popup_guild_kick_button");
+        SetVisible("popup_guild_invite_button", guildData.IsLeader() && member == null && mPlayer.mOnLine);
+        SetButtonData("popup_guild_elder_button", "POSITION", (int)GUILD_POSTION.ELDER);
+        SetButtonData("popup_guild_normal_button", "POSITION", (int)GUILD_POSTION.NORMAL);
+        SetButtonData("popup_guild_leader_button", "POSITION", (int)GUILD_POSTION.LEADER);
         return true;
     }
 
@@ -116,6 +133,31 @@ public class ClickHeadPopupListWindow : tWindow
         tEvent deleteEvent = Net.StartEvent("CS_RequestDeleteFriend");
         deleteEvent.set("FRIEND_ID", (int)mPlayer.mID);
         deleteEvent.Start();
+        Close();
+    }
+
+    public void GuildPositionButton(NiceData data)
+    {
+        tEvent evt = Net.StartEvent("CS_SetGuildPosition");
+        evt.set("PLAYER_ID", (int)mPlayer.mID);
+        evt.set("POSITION", (int)data.get("POSITION"));
+        evt.Start();
+        Close();
+    }
+
+    public void GuildKickButton(NiceData data)
+    {
+        tEvent evt = Net.StartEvent("CS_KickGuildMember");
+        evt.set("PLAYER_ID", (int)mPlayer.mID);
+        evt.Start();
+        Close();
+    }
+
+    public void GuildInviteButton(NiceData data)
+    {
+        tEvent evt = Net.StartEvent("CS_GuildInviteMember");
+        evt.set("PLAYER_ID", (int)mPlayer.mID);
+        evt.Start();
         Close();
     }
 
