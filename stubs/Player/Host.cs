@@ -20,7 +20,7 @@ public static class Host
         uiCamera.AddComponent<Camera>().orthographic = true;
         uiCamera.AddComponent<UICamera>();
         GameObject background = new GameObject("common_background_panel");
-        background.transform.SetParent(uiRoot.transform, false);
+        background.transform.SetParent(uiCamera.transform, false);
         background.AddComponent<UITexture>();
         new GameObject("EffectNode");
         GameObject mainCamera = new GameObject("Main Camera");

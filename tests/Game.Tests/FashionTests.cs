@@ -122,7 +122,7 @@ public class FashionTests : IDisposable
         Assert.NotNull(mGame.WaitFor("\"数量不足,请去商城购买合成器\"", 1f));
         Host.Click("fashion_compose_ok_button");
         Host.Wait(0.5f);
-        Assert.DoesNotContain("\n  message_window", Host.Show());
+        Assert.DoesNotContain("\n    message_window", Host.Show());
         Assert.Equal(2, CountFashions(role, 11501));
     }
 

@@ -106,7 +106,7 @@ public class MiscTests : IDisposable
 
         string screen = mGame.WaitFor("set_up_window", 1f);
         Assert.Contains("volume_slider slider 0.4", screen);
-        Assert.Contains("set_up_close_button sprite \"\"\n      select_sprite", screen);
+        Assert.Contains("set_up_close_button sprite \"\"\n        select_sprite", screen);
         Assert.Equal(-1, PlayerPrefs.GetInt(SoundManager.msSoundOpenStateKey));
         Assert.Equal(0.4f, PlayerPrefs.GetFloat(SoundManager.msVolumeRateKey));
     }

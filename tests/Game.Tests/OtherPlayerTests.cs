@@ -63,7 +63,7 @@ public class OtherPlayerTests : IDisposable
             Host.Click("name_" + otherRole.mObjectID + "_" + otherRole.mDBID);
 
             string screen = mGame.WaitFor("watch_player_info_window", 1f);
-            Assert.Contains("name label \"" + otherName + "\"\n        level label \"Lv.1\"\n        occupation label \"法师\"", screen);
+            Assert.Contains("name label \"" + otherName + "\"\n          level label \"Lv.1\"\n          occupation label \"法师\"", screen);
             Host.Click("watch_player_info_window/grid/item/player_head_icon_button");
             Assert.NotNull(mGame.WaitFor("popup_name label \"" + otherName + "\"", 1f));
             Host.Click("watch_player_background_button");

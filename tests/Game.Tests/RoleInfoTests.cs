@@ -42,8 +42,8 @@ public class RoleInfoTests : IDisposable
         // the mage's attack and defence (CharBase), its life the server's
         string screen = mGame.WaitFor("role_details_window", 1f);
         Assert.NotNull(screen);
-        Assert.Contains("att_attr label \"攻击\"\n        num label \"120\"", screen);
-        Assert.Contains("def_attr label \"生命\"\n        num label \"1000\"", screen);
+        Assert.Contains("att_attr label \"攻击\"\n          num label \"120\"", screen);
+        Assert.Contains("def_attr label \"生命\"\n          num label \"1000\"", screen);
         Host.Click("role_details_window_close_button");
         Host.Click("small_tips_button");
         Assert.NotNull(mGame.WaitFor("des_text label \"培养和升级装备的货币\"", 1f));

@@ -106,7 +106,7 @@ public class SkillTests : IDisposable
     {
         ServerRole role = ToSkillWindow("10", "");
         Host.Click("setup_button");
-        Assert.Contains("skill_button2 sprite \"\"\n          skill_icon sprite \"12011\"", mGame.WaitFor("setup_button_sure", 1f));
+        Assert.Contains("skill_button2 sprite \"\"\n            skill_icon sprite \"12011\"", mGame.WaitFor("setup_button_sure", 1f));
         Host.Drag("skill_item(Clone)/select_skill_button", "skill_button3");
         Host.Click("setup_button_sure");
 
@@ -118,8 +118,8 @@ public class SkillTests : IDisposable
         // the battle's skill buttons are the mounted skills
         Host.Click("close_skill_window_button");
         string screen = ToStageBattle();
-        Assert.Contains("skill_button1 sprite \"\"\n      skill_icon sprite \"12001\"", screen);
-        Assert.Contains("skill_button3 sprite \"\"\n      skill_icon sprite \"12011\"", screen);
+        Assert.Contains("skill_button1 sprite \"\"\n        skill_icon sprite \"12001\"", screen);
+        Assert.Contains("skill_button3 sprite \"\"\n        skill_icon sprite \"12011\"", screen);
         Assert.DoesNotContain("get_new_skill_window", screen);
     }
 
@@ -132,7 +132,7 @@ public class SkillTests : IDisposable
         Host.Wait(4f);
         Host.Click("skill_button1");
 
-        Assert.NotNull(mGame.WaitFor("skill_cd_icon sprite \"\"\n        cd_Label label \"5\"", 1f));
+        Assert.NotNull(mGame.WaitFor("skill_cd_icon sprite \"\"\n          cd_Label label \"5\"", 1f));
         Host.Wait(1f);
         Assert.Contains(role.mScene.mObjectMap.Values, monster => monster.mType == OBJECT_TYPE.eMONSTER && monster.mHp < monster.mMaxHp);
     }
@@ -156,10 +156,10 @@ public class SkillTests : IDisposable
         Host.Click("close_skill_window_button");
         string screen = ToStageBattle();
         Assert.Contains("name label \"冲锋\"", screen);
-        Assert.Contains("skill_button2 sprite \"\"\n    skill_button3", screen);
+        Assert.Contains("skill_button2 sprite \"\"\n      skill_button3", screen);
 
         screen = mGame.WaitForGone("get_new_skill_window", 8f);
-        Assert.Contains("skill_button2 sprite \"\"\n      skill_icon sprite \"12011\"", screen);
+        Assert.Contains("skill_button2 sprite \"\"\n        skill_icon sprite \"12011\"", screen);
     }
 
     [Fact]

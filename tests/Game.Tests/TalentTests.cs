@@ -103,7 +103,7 @@ public class TalentTests : IDisposable
         // the new class's name and what it adds (CharBase 102)
         screen = mGame.WaitFor("occupation_transfer_success_window", 2f);
         Assert.NotNull(screen);
-        Assert.Contains("attr_name label \"生命\"\n        attr_num label \"+500\"", screen);
+        Assert.Contains("attr_name label \"生命\"\n          attr_num label \"+500\"", screen);
         Host.Click("close_occupation_transfer_success_window");
     }
 

@@ -146,13 +146,13 @@ public class TownTests : IDisposable
     {
         string name = NewName();
         ToTown(name);
-        Assert.Contains("    mail_tip_btn sprite \"\"\n    gm_commod", Host.Show());
+        Assert.Contains("    mail_tip_btn sprite \"\"\n      gm_commod", Host.Show());
         mGame.mServer.mMailServer.SendMail(mGame.mServer.mRoleServer.FindRole(name), 13001, (int)RESOURCE_TYPE.RESOURCE_ITEM, MiscServer.CHANGE_NAME_CARD_INDEX, 1);
         Assert.NotNull(mGame.WaitFor("\"你有新邮件未读取\"", 2f));
         Host.Click("role_equip_button");
         Assert.NotNull(mGame.WaitFor("role_equip_window", 1f));
         Host.Click("close_role_equip_window_button");
-        Assert.Contains("    mail_tip_btn sprite \"\"\n      new_icon", mGame.WaitFor(" main_window\n", 2f));
+        Assert.Contains("    mail_tip_btn sprite \"\"\n        new_icon", mGame.WaitFor(" main_window\n", 2f));
 
         Assert.Contains("open_icon", Host.Show());
         Host.Click("launch_shrink_button");

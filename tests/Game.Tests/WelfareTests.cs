@@ -143,7 +143,7 @@ public class WelfareTests : IDisposable
         ServerRole role = ToTown();
         Assert.Equal((int)ERROR_CODE.ERROR_MISSION_NOT_COMPLETE, (int)Request("CS_RequestAcceptMissionAward", "MISSION_INDEX", 14001)["RESULT"]);
         Request("CS_RequestCheckSign", "SIGN", 0, "DAY", Today());
-        Assert.NotNull(mGame.WaitFor("daily_mission_button sprite \"\"\n      new_icon", 2f));
+        Assert.NotNull(mGame.WaitFor("daily_mission_button sprite \"\"\n        new_icon", 2f));
 
         Host.Click("daily_mission_button");
         string screen = mGame.WaitFor("count_des label \"0/2\"", 2f);
@@ -218,7 +218,7 @@ public class WelfareTests : IDisposable
         Assert.Contains("gift_need_num label \"60\"", mGame.WaitFor("des label \"可购买VIP1专属礼包\"", 2f));
         Assert.NotNull(mGame.WaitFor("first_cash_button", 2f));
         Host.Click("first_cash_button");
-        Assert.NotNull(mGame.WaitFor("first_cash_btn sprite \"\"\n      label label \"充值\"", 2f));
+        Assert.NotNull(mGame.WaitFor("first_cash_btn sprite \"\"\n        label label \"充值\"", 2f));
     }
 
     [Fact]
@@ -261,7 +261,7 @@ public class WelfareTests : IDisposable
 
         Host.Click("ten_luck_draw_button#1");
         Assert.NotNull(mGame.WaitFor("luck_draw_result_window", 2f));
-        Assert.NotNull(mGame.WaitFor("\n    close_button sprite", 4f));
+        Assert.NotNull(mGame.WaitFor("\n      close_button sprite", 4f));
         Assert.Equal(11, role.mEquipTable.GetRecordCount());
         Assert.Equal(100000 - 90000, role.mGold);
         Assert.Equal(11, (int)role.mLotteryTable.GetRecord(1)["TOTAL_COUNT"]);

@@ -5,7 +5,7 @@ using DataTable;
 using UnityEngine;
 using Xunit;
 
-// A window opens from its view (WindowConfig row -> Resources/UI/Prefab/<PREFAB>) under UIRoot,
+// A window opens from its view (WindowConfig row -> Resources/UI/Prefab/<PREFAB>) under UIRoot/Camera,
 // and a click on a button reaches the method the window registered for Button_<button name>.
 public class WindowTests : IDisposable
 {
@@ -39,7 +39,7 @@ public class WindowTests : IDisposable
         Net.Init();
         if (GameObject.Find("UIRoot") == null)
         {
-            new GameObject("UIRoot");
+            new GameObject("Camera").transform.SetParent(new GameObject("UIRoot").transform, false);
         }
         NiceTable config = new NiceTable();
         config.LoadTableFromText("INDEX\tPREFAB\tBUNDLE\tROOT\tANCHOR\tCACHE\tTYPE\tOPEN_SOUND\tCLOSE_SOUND\n"
@@ -57,7 +57,7 @@ public class WindowTests : IDisposable
         MessageWindow win = OpenMessage(ok => answer = ok);
 
         Assert.True(win.IsOpen());
-        Assert.Equal("UIRoot", win.mGameObjUI.transform.parent.name);
+        Assert.Equal("Camera", win.mGameObjUI.transform.parent.name);
         Assert.Equal("Leave the guild?", win.GetText("text"));
 
         win.GetSub("message_ok_button").SendMessage("OnClick");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Logic;
 using DataTable;
 
-// 窗口基类: 一个窗口是一个事件, 由 WindowFactory 按名字创建一次, 界面按 WindowConfig 表的配置在 UIRoot 下创建
+// 窗口基类: 一个窗口是一个事件, 由 WindowFactory 按名字创建一次, 界面按 WindowConfig 表的配置在 UIRoot 的界面相机 Camera 下创建
 public class tWindow : CEvent
 {
     static public Camera mUICamera = null;
@@ -72,9 +72,9 @@ public class tWindow : CEvent
         }
 
         GameObject parent = GameObject.Find(mRootName);
-        if (parent != null && !string.IsNullOrEmpty(mAnchor))
+        if (parent != null)
         {
-            parent = GameCommon.FindObject(parent, mAnchor);
+            parent = GameCommon.FindObject(parent, string.IsNullOrEmpty(mAnchor) ? "Camera" : mAnchor);
         }
         if (parent == null)
         {
