@@ -1,7 +1,8 @@
 // Stands in for the game server's answers to the main window: the GM command (a role's level, skill points,
 // experience and items), the functions that a role's level opens (Function; the client tells each change with
-// CS_NotifyOpenFunction), the notices to every player (SC_NotifyNotice: a level reached that NoticeConfig names,
-// the operator's GM notice), and vitality: its recovery, and the vitality bought with diamonds (PhyPowerBuy)
+// CS_NotifyOpenFunction), the role's guide (the client tells the next one with CS_ChangedGuideID), the notices to
+// every player (SC_NotifyNotice: a level reached that NoticeConfig names, the operator's GM notice), and vitality:
+// its recovery, and the vitality bought with diamonds (PhyPowerBuy)
 using System;
 using DataTable;
 using Logic;
@@ -20,6 +21,8 @@ public partial class ServerRole
 {
     // the functions open to it, a bit each by Function's INDEX (OpenFunction), as its client last told; -1: not yet
     public long mOpenFunctionMask = -1;
+    // its guide (Guide: INDEX = guide id x 100 + step), as its client last told; 0: the first
+    public int mGuideID;
     // the times it bought vitality on the day mPowerBuyDay (days since 1970)
     public int mPowerBuyCount;
     public long mPowerBuyDay;
@@ -37,12 +40,13 @@ public class TownServer
         server.Register("CS_GM_AddExp", AddExp);
         server.Register("CS_GM_AddItem", AddItem);
         server.RegisterEvent("CS_NotifyOpenFunction", NotifyOpenFunction);
+        server.RegisterEvent("CS_ChangedGuideID", ChangedGuideID);
         server.Register("CS_RequestBuyPhyPower", BuyPhyPower);
         server.RegisterEvent("CS_RequestPhyPower", RequestPhyPower);
         server.mRoleServer.mPlayerDataFunction += FillPlayerData;
     }
 
-    // GUIDE_ID2: the open functions; a role that enters the first time has those that its level opens
+    // GUIDE_ID: the role's guide; GUIDE_ID2: the open functions; a role that enters the first time has those that its level opens
     void FillPlayerData(ServerRole role, ArrayNiceData playerData)
     {
         if (role.mOpenFunctionMask < 0)
@@ -56,6 +60,7 @@ public class TownServer
                 }
             }
         }
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUIDE_ID, role.mGuideID);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUIDE_ID2, role.mOpenFunctionMask);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.POWER_BUY_COUNT, GetPowerBuyCount(role));
     }
@@ -145,6 +150,16 @@ public class TownServer
         else
         {
             role.mOpenFunctionMask &= ~(1L << index);
+        }
+    }
+
+    // the role's guide is over: GUIDE_ID, the next one, is where it goes on at its next login
+    void ChangedGuideID(GameClientNet client, tEvent evt)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        if (role != null)
+        {
+            role.mGuideID = (int)evt["GUIDE_ID"];
         }
     }
 

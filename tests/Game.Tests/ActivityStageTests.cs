@@ -255,6 +255,7 @@ public class ActivityStageTests : IDisposable
     public void TreasureDugBringsItsAwardOrAMonsterWhoseNpcLeadsToTheDiggingAgain()
     {
         ServerRole role = ToTown();
+        mGame.PassGuide(role);
         int items = mGame.mServer.mRoleServer.GetItemCount(role, 10002);
         mGame.mServer.mWaBaoServer.mMonsterPercent = 0;
         string screen = StartActivity(19006, "name_label label \"挖宝\"");

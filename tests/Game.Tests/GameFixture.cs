@@ -133,6 +133,24 @@ public class GameFixture : IDisposable
         return mServer.mRoleServer.FindRole(name);
     }
 
+    // the role past its town guide (Guide), as one that went through it before: while the guide is up, it holds the tasks'
+    // and the digging's walks (TaskData.GoToDoTask, WaBaoAINode); the server keeps the next guide's id for a new login
+    public void PassGuide(ServerRole role)
+    {
+        role.mGuideID = 1001;
+        LoginAgain();
+    }
+
+    // a new login of the account's role, back in the town
+    public void LoginAgain()
+    {
+        RestartToLoginWindow();
+        Host.Click("login_button");
+        Assert.NotNull(WaitFor("creat_role_ok_button", 10f));
+        Host.Click("creat_role_ok_button");
+        Assert.NotNull(WaitFor("task_troop_window", 10f));
+    }
+
     public void Dispose()
     {
         Net.Stop();

@@ -37,6 +37,7 @@ public class TalentTests : IDisposable
         GameFixture.TypeText("name_input", name);
         Host.Click("creat_role_ok_button");
         Assert.NotNull(mGame.WaitFor("no_task label", 10f));
+        mGame.PassGuide(mGame.mServer.mRoleServer.FindRole(name));
         GameFixture.TypeText("level_input", level);
         Host.Click("gm_commod_btn_bg");
         Assert.NotNull(mGame.WaitFor("talent_button", 10f));

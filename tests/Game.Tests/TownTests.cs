@@ -5,7 +5,8 @@ using Xunit;
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
 // text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
 // the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons; walking in
-// the town with the joystick over its walk map, and the other players there; the town's NPCs and its tasks
+// the town with the joystick over its walk map, and the other players there; the town's NPCs and its tasks; a new role's
+// guide (Guide, GuideWindow*) into its first stage, kept as done by the server
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -235,6 +236,7 @@ public class TownTests : IDisposable
     {
         string name = NewName();
         ToTown(name);
+        mGame.PassGuide(mGame.mServer.mRoleServer.FindRole(name));
         string screen = mGame.WaitFor("name_label label \"拜见村长\"", 2f);
         Assert.NotNull(screen);
         Assert.Contains("info_label label \"去(800,0)拜见主城的村长\"", screen);
@@ -258,5 +260,25 @@ public class TownTests : IDisposable
         LuaWindow taskWindow = UI.GetWindow("TaskWindow") as LuaWindow;
         Assert.NotNull(taskWindow.RunLuaFun("GetTaskBtn", taskWindow));
         Assert.False(taskWindow.IsOpen());
+    }
+
+    [Fact]
+    public void NewRoleIsGuidedIntoItsFirstStageAndTheDoneGuideDoesNotComeBack()
+    {
+        string name = NewName();
+        ToTown(name);
+        string screen = mGame.WaitFor("click_guide_rdown", 2f);
+        Assert.Contains("text label \"点击这里, 进入关卡\"", screen);
+        Host.Click("click_guide_rdown");
+        Assert.Contains("text label \"选择第一个关卡\"", mGame.WaitFor("click_guide_ltop", 2f));
+        Host.Click("click_guide_ltop");
+        Assert.Contains("enter_stage_window", mGame.WaitFor("click_guide_rdown2", 2f));
+        Host.Click("click_guide_rdown2");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(1001, mGame.mServer.mRoleServer.FindRole(name).mGuideID);
+
+        // a new login: the town without the guide
+        mGame.LoginAgain();
+        Assert.Null(mGame.WaitFor("click_guide", 1f));
     }
 }
