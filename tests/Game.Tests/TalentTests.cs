@@ -37,6 +37,7 @@ public class TalentTests : IDisposable
         GameFixture.TypeText("name_input", name);
         Host.Click("creat_role_ok_button");
         Assert.NotNull(mGame.WaitFor("no_task label", 10f));
+        mGame.PassGuide(mGame.mServer.mRoleServer.FindRole(name));
         GameFixture.TypeText("level_input", level);
         Host.Click("gm_commod_btn_bg");
         Assert.NotNull(mGame.WaitFor("talent_button", 10f));
@@ -103,7 +104,7 @@ public class TalentTests : IDisposable
         // the new class's name and what it adds (CharBase 102)
         screen = mGame.WaitFor("occupation_transfer_success_window", 2f);
         Assert.NotNull(screen);
-        Assert.Contains("attr_name label \"生命\"\n        attr_num label \"+500\"", screen);
+        Assert.Contains("attr_name label \"生命\"\n          attr_num label \"+500\"", screen);
         Host.Click("close_occupation_transfer_success_window");
     }
 
