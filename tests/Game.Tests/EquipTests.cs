@@ -2,11 +2,11 @@ using System;
 using DataTable;
 using Xunit;
 
-// The bag and equipment, in the shared game: the main window's role_equip_button opens the bag (RoleEquipWindow),
-// an equipment's tips (TipsWindow) wear it (CS_UseEquip): the role's attributes and fight power grow
-// (FightingNumChangeWindow), or sell it (CS_SellEquip); an item's tips (ItemTipsWindow) open a chest (CS_UseItem),
-// compose equipment from fragments (CS_EquipComposition, ComposeSuccessWindow) or sell items (SoldItemWindow,
-// CS_SellItem)
+// The bag and equipment, in the shared game: the main window's role_equip_button opens the bag (RoleEquipWindow), an
+// equipment's tips (TipsWindow) wear it (CS_UseEquip): the role's attributes and fight power grow
+// (FightingNumChangeWindow), or sell it (CS_SellEquip); a gem's tips are its own (GemTipsWindow); an item's tips
+// (ItemTipsWindow) open a chest (CS_UseItem), compose equipment from fragments (CS_EquipComposition,
+// ComposeSuccessWindow) or sell items (SoldItemWindow, CS_SellItem)
 [Collection("Game")]
 public class EquipTests : IDisposable
 {
@@ -21,7 +21,7 @@ public class EquipTests : IDisposable
     public void Dispose()
     {
         CommonParam.UseSDKType = mSDKType;
-        foreach (string window in new string[] { "ComposeSuccessWindow", "SoldItemWindow", "FrangmentFashionTipsWindow", "ItemTipsWindow", "TipsComparWindow", "TipsWindow", "RoleEquipWindow" })
+        foreach (string window in new string[] { "ComposeSuccessWindow", "GemTipsWindow", "SoldItemWindow", "FrangmentFashionTipsWindow", "ItemTipsWindow", "TipsComparWindow", "TipsWindow", "RoleEquipWindow" })
         {
             UI.CloseWindow(window, true);
         }
@@ -133,6 +133,23 @@ public class EquipTests : IDisposable
         Assert.Contains("equip_name label \"[23aaff]精钢长剑\"", screen);
         Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
         Assert.NotNull(ServerEquip(role, 11002));
+        // the bag refreshed after the compose (ITEM_TYPE 10, as RoleEquipWindow reads it)
+        Assert.NotNull(mGame.WaitForGone("bag_icon_button sprite \"sp_1\"", 1f));
+    }
+
+    [Fact]
+    public void GemInTheBagOpensItsTipsWithItsUpgrade()
+    {
+        OpenBag("item_button");
+        string[] icons = Array.FindAll(Host.Show().Split('\n'), line => line.Contains("bag_icon_button sprite"));
+        Host.Click("bag_icon_button#" + (Array.FindIndex(icons, line => line.Contains("\"bs_h1\"")) + 1));
+
+        // ITEM_TYPE 4, as RoleEquipWindow reads it: the gem's own tips
+        string screen = mGame.WaitFor("gem_tips_window", 1f);
+        Assert.NotNull(screen);
+        Assert.Contains("item_name label \"[73ff0a]1级红宝石\"", screen);
+        Assert.Contains("upgrated_gem_button", screen);
+        Assert.DoesNotContain("item_tips_window", screen);
     }
 
     [Fact]
