@@ -348,6 +348,9 @@ public class EquipServer
                     AddEquip(role, id);
                 }
                 break;
+            case RESOURCE_TYPE.RESOURCE_PET:
+                mServer.mPetServer.AddPet(role, id, count);
+                break;
         }
     }
 

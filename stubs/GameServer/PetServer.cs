@@ -1,9 +1,9 @@
 // Stands in for the game server's pets of a role: a pet combined from its fragments (PetConfig's PATCH and STAR,
-// GlobalConfig's PetRisingStarCount<star>) and raised a star with more; named, greeted, taken into battle; fed with food
-// (ItemConfig's VALUE: experience, LevelExp's PET_EXP a level, up to its evolution's LEVEL_MAX and its master's level
-// + 10); its equipment worn from the bag (PetEvolve's EQUIP_<slot>, PetEquip's LEVEL) and, all worn, evolved for the
-// evolution's cost (COST_TYPE, COST_COUNT), which opens the skills of that evolution; its skills raised with skill
-// books (GeniusConfig's LEARN_LEVEL, LEARN_LEVEL_UP and CONSUME)
+// GlobalConfig's PetRisingStarCount<star>) or drawn (AddPet), and raised a star with more; named, greeted, taken into
+// battle; fed with food (ItemConfig's VALUE: experience, LevelExp's PET_EXP a level, up to its evolution's LEVEL_MAX
+// and its master's level + 10); its equipment worn from the bag (PetEvolve's EQUIP_<slot>, PetEquip's LEVEL) and, all
+// worn, evolved for the evolution's cost (COST_TYPE, COST_COUNT), which opens the skills of that evolution; its skills
+// raised with skill books (GeniusConfig's LEARN_LEVEL, LEARN_LEVEL_UP and CONSUME)
 using DataTable;
 using Logic;
 
@@ -137,13 +137,10 @@ public class PetServer
             resp.set("RESULT", (int)(role == null ? ERROR_CODE.ERROR_ROLE_NOTEXIST : ERROR_CODE.ERROR_INVALID_PET));
             return;
         }
-        foreach (DataRecord owned in role.mPetTable.GetAllRecord().Values)
+        if (Owns(role, config.getIndex()))
         {
-            if ((int)owned["PET_INDEX"] == config.getIndex())
-            {
-                resp.set("RESULT", (int)ERROR_CODE.ERROR_INVALID_PET);
-                return;
-            }
+            resp.set("RESULT", (int)ERROR_CODE.ERROR_INVALID_PET);
+            return;
         }
         int fragments = 0;
         for (int star = 1; star <= (int)config["STAR"]; star++)
@@ -154,6 +151,25 @@ public class PetServer
         {
             return;
         }
+        resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
+        resp.set("ID", NewPet(role, config));
+    }
+
+    static bool Owns(ServerRole role, int petIndex)
+    {
+        foreach (DataRecord owned in role.mPetTable.GetAllRecord().Values)
+        {
+            if ((int)owned["PET_INDEX"] == petIndex)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // a new pet of the PetConfig row: its ID
+    int NewPet(ServerRole role, DataRecord config)
+    {
         DataRecord pet = role.mPetTable.CreateRecord(++mLastPetID);
         pet.set("PET_INDEX", config.getIndex());
         pet.set("LEVEL", 1);
@@ -169,8 +185,22 @@ public class PetServer
             pet.set("EQUIP_" + slot, 0);
             pet.set("SKILL_" + slot, slot == 1 ? 1 : 0);
         }
-        resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
-        resp.set("ID", mLastPetID);
+        return mLastPetID;
+    }
+
+    // a pet drawn (RESOURCE_PET): a new one, or, owned already, GlobalConfig's PET_STAR_<count> of its fragments
+    // (LuckDrawSingleResultWindow)
+    public void AddPet(ServerRole role, int petIndex, int count)
+    {
+        if (Owns(role, petIndex))
+        {
+            mServer.mRoleServer.AddItem(role, (int)DataCenter.mPetConfig.GetData(petIndex, "PATCH"),
+                (int)DataCenter.mGlobalConfig.GetData("PET_STAR_" + count, "VALUE"));
+        }
+        else
+        {
+            NewPet(role, DataCenter.mPetConfig.GetRecord(petIndex));
+        }
     }
 
     // ID one star up, to PetRisingStarMaxCount, for the fragments of the next star

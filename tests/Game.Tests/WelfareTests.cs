@@ -269,6 +269,28 @@ public class WelfareTests : IDisposable
     }
 
     [Fact]
+    public void PetDrawOpensAtLevel20AndGivesAPet()
+    {
+        ServerRole role = ToTown();
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("free_info label", 2f));
+        Host.Click("single_luck_draw_button#3");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"20级开放\"", 1f));
+        UI.CloseWindow("LuckDrawWindow", true);
+
+        // the GM's level 20 (LevelExp's rows above 10) opens the pet draw (Function 19): PetConfig's LUCK_DRAW pets
+        GameFixture.TypeText("level_input", "20");
+        Host.Click("gm_commod_btn_bg");
+        Assert.NotNull(mGame.WaitFor("level_label label \"20\"", 2f));
+        Assert.Equal(20, role.mLevel);
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("free_info label", 2f));
+        Host.Click("single_luck_draw_button#3");
+        Assert.NotNull(mGame.WaitFor("luck_draw_single_result_window", 2f));
+        Assert.Equal(1, role.mPetTable.GetRecordCount());
+    }
+
+    [Fact]
     public void LuckDrawIsRefusedWithoutDiamondsAndItsTenthDrawIsBetter()
     {
         ServerRole role = ToTown();
