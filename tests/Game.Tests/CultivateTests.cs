@@ -4,9 +4,10 @@ using Xunit;
 
 // Cultivation, in the shared game: the main window's role_cultivate_button opens RoleCultivateWindow on the worn
 // equipment: strengthening eats other equipment (CS_EquipIntensify), refining spends gold and stones (CS_EquipForge,
-// refused without them), gems are inset and unloaded (CS_EquipmentInsetGem, CS_EquipmentUnloadGem, GemTipsWindow),
-// decomposed into forge points that upgrade them (GemDescomposeWindow, GemUpgratedWindow), an orange equipment is
-// enchanted for diamonds (ChangeEnchantmentWindow) and its enchantment rises a star for orange fragments and gold
+// refused without them), gems are inset and unloaded (CS_EquipmentInsetGem, CS_EquipmentUnloadGem, GemTipsWindow; a
+// second of a colour refused), decomposed into forge points that upgrade them (GemDescomposeWindow, GemUpgratedWindow),
+// an orange equipment is enchanted for diamonds (ChangeEnchantmentWindow) and its enchantment rises a star for orange
+// fragments and gold
 [Collection("Game")]
 public class CultivateTests : IDisposable
 {
@@ -142,6 +143,28 @@ public class CultivateTests : IDisposable
 
         Assert.NotNull(mGame.WaitFor("\"宝石已达到最大等级\"", 2f));
         Assert.Equal(11402, (int)sword["GEM_1"]);
+        Assert.Equal(0, role.mForgePoint);
+    }
+
+    [Fact]
+    public void SecondGemOfAColourAndADecomposeOfNothingAreRefusedWithTheirTexts()
+    {
+        ServerRole role;
+        DataRecord sword = Cultivate("gem_button", 11001, out role);
+        Host.Click("add_gem_flag_button");
+        Assert.NotNull(mGame.WaitFor("cultivate_bag_icon sprite \"bs_h1\"", 1f));
+        Host.Click("cultivate_bag_icon_button");
+        Assert.NotNull(mGame.WaitFor("gem_icon_button", 2f));
+        Host.Click("add_gem_flag_button");
+        Host.Click("cultivate_bag_icon_button");
+
+        // StringList's texts of the codes (104, 107) that the server and GemDescomposeWindow answer
+        Assert.NotNull(mGame.WaitFor("\"同一件装备不能镶嵌两颗同色的宝石\"", 2f));
+        Assert.Equal(0, (int)sword["GEM_2"]);
+        Host.Click("add_forge_num_button");
+        Assert.NotNull(mGame.WaitFor("gem_descompose_window", 1f));
+        Host.Click("decompose_ok_button");
+        Assert.NotNull(mGame.WaitFor("\"请先选择要分解的宝石\"", 1f));
         Assert.Equal(0, role.mForgePoint);
     }
 
