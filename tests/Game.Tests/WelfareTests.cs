@@ -196,6 +196,27 @@ public class WelfareTests : IDisposable
     }
 
     [Fact]
+    public void LevelGiftIsBoughtWithDiamondsOnceItsLevelIsReached()
+    {
+        ServerRole role = ToTown();
+        Host.Click("welfare_button");
+        Assert.NotNull(mGame.WaitFor("label label \"等级礼包\"", 2f));
+        Host.Click("welfare_left_slot_btn#3");
+        Assert.Contains("label_price label \"50\"", mGame.WaitFor("label_level label \"5级\"", 2f));
+        Host.Click("welfare_right_slot_btn");
+        Assert.NotNull(mGame.WaitFor("\"请提升等级后再来\"", 1f));
+
+        GameFixture.TypeText("level_input", "5");
+        Host.Click("gm_commod_btn_bg");
+        Assert.NotNull(mGame.WaitFor("level_label label \"5\"", 2f));
+        Host.Click("welfare_right_slot_btn");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"等级礼包\"", 2f));
+        Assert.Equal(500 - 50, role.mDiamond);
+        Assert.Equal(100000 + 20000, role.mGold);
+        Assert.Equal(2, mGame.mServer.mRoleServer.GetItemCount(role, 14002));
+    }
+
+    [Fact]
     public void RechargeStaysUnpaidAndWhatNeedsItIsRefused()
     {
         ServerRole role = ToTown();
