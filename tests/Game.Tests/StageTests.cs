@@ -1,11 +1,12 @@
 using System;
 using Xunit;
 
-// The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow, its elite stages and
-// vitality bought), a stage entered from it (EnterStageWindow) or refused, its fight (the monsters the server makes from their
-// rows, in waves, the role's attack weighed by the server's damage rule, the monsters' attacks on the role, a boss's entry, the
-// auto battle) and settlement (BattleWinWindow, BattleFailWindow, BattleReliveWindow), back to the town or the stage again;
-// the sweep of a won stage, the stages' and chapters' awards, and a new role's first battle with the guide
+// The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow, its elite and hero
+// stages and vitality bought), a stage entered from it (EnterStageWindow) or refused, its fight (the monsters the
+// server makes from their rows, in waves, the role's attack weighed by the server's damage rule, the monsters' attacks
+// on the role, a boss's entry, the auto battle) and settlement (BattleWinWindow, BattleFailWindow, BattleReliveWindow),
+// back to the town or the stage again; the sweep of a won stage, the stages' and chapters' awards, and a new role's
+// first battle with the guide
 [Collection("Game")]
 public class StageTests : IDisposable
 {
@@ -324,6 +325,22 @@ public class StageTests : IDisposable
         Assert.Contains("name_100001_-1 label \"[23ff23]山贼\"", mGame.WaitFor("common_battle_window", 5f));
         Assert.Equal(160 - 12, role.mPower);
         Assert.Equal(10101, role.mScene.mSceneIndex);
+    }
+
+    [Fact]
+    public void HeroStagesHaveTheirOwnMap()
+    {
+        ServerRole role = ToTown(NewName());
+        Host.Click("stage_button");
+        Assert.NotNull(mGame.WaitFor("stage_head_background_button", 2f));
+        Host.Click("hero_stage_button");
+        Assert.NotNull(mGame.WaitFor("chapter_name_icon_1 sprite \"yx_1\"", 2f));
+        Host.Click("point_10/stage_info/stage_head_background_button");
+        Assert.Contains("stage_name label \"1-1  山贼营寨\"", mGame.WaitFor("enter_stage_window", 1f));
+        Host.Click("enter_stage_button");
+        Assert.NotNull(mGame.WaitFor("common_battle_window", 5f));
+        Assert.Equal(10201, role.mScene.mSceneIndex);
+        Assert.Equal(100 - 18, role.mPower);
     }
 
     [Fact]
