@@ -6,9 +6,9 @@ using Xunit;
 
 // The pets, in the shared game: the pet window (PetWindow) from the main window's pet_button with the pets of
 // PetConfig, a pet combined from the fragments that a new role carries, raised a star, named, greeted and taken into
-// battle, where it follows its master in the town and in a stage; its tips (PetTipsWindow); fed, its equipment worn,
-// evolved, its skill raised with skill books; and the server's refusals: too few fragments, equipment not all worn, a
-// pet too low for its skill or too high above its master
+// battle, where it follows its master in the town and in a stage, its learnt skills' buffers on its master; its tips
+// (PetTipsWindow); fed, its equipment worn, evolved, its skill raised with skill books; and the server's refusals: too
+// few fragments, equipment not all worn, a pet too low for its skill or too high above its master
 [Collection("Game")]
 public class PetTests : IDisposable
 {
@@ -114,6 +114,8 @@ public class PetTests : IDisposable
         Host.Click("point_10/stage_info/stage_head_background_button");
         Host.Click("enter_stage_button");
         Assert.Contains("label \"Lv.1 小火龙\"", mGame.WaitFor("common_battle_window", 5f));
+        // its learnt skill's buffer on its master (GeniusConfig's BUFFER_ID: 烈焰之心, attack +10 at level 1)
+        Assert.Equal(10f, Character.Self.mAffectList.Find(buffer => buffer.mGeniusId == 12231).GetConfigFixedAttrValue());
 
         Host.Drag("yao_button", new Vector2(100f, 0f), 2f);
         Host.Wait(2f);
