@@ -82,6 +82,8 @@ public class FriendTests : IDisposable
             Assert.NotNull(mGame.WaitFor("你成功送花给[ff0012]" + otherName, 2f));
             Assert.Equal("好友赠送", otherRole.mMailList[0].mTitle);
             Assert.Equal(name + "送给你一朵花", otherRole.mMailList[0].mInfo);
+            // the flower in the friend's mail: ResourceConfig's RESOURCE_FLOWER row
+            Assert.Contains("icon sprite \"xianhua\"", other.Run("click mail_tip_btn", "wait 2", "show"));
 
             other.Dispose();
             Assert.NotNull(mGame.WaitFor("online_offline_click label \"离线\"", 3f));
