@@ -69,7 +69,14 @@ public class PVPServer
         server.Register("CS_RequestRoleData", TellSeason);
         server.Register("CS_SceneSettlementDone", TellSeason);
         server.mProcessFunction += Process;
+        server.mRoleServer.mPlayerDataFunction += FillPlayerData;
         mSeasonClock = server.Now();
+    }
+
+    // HORNOR_POINT: the honour it has to spend (the PVP shop)
+    void FillPlayerData(ServerRole role, ArrayNiceData playerData)
+    {
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.HORNOR_POINT, role.mPVPHonor);
     }
 
     // the role's place on the ladder (1 the best), given below all others the first time
@@ -317,7 +324,7 @@ public class PVPServer
             diamond = (int)config["RANK_DIAMOND"];
         }
         role.mPVPHonor += honor;
-        if (diamond > 0)
+        if (diamond > 0 || honor > 0)
         {
             role.mDiamond += diamond;
             mServer.mRoleServer.SendRoleChanged(role);

@@ -162,7 +162,7 @@ public class RoleServer
         evt.Free();
     }
 
-    // tells the role's client its gold, diamonds, level, experience, vitality and skill points (SC_CharSelf), after
+    // tells the role's client its gold, diamonds, level, experience, vitality, skill points and honour (SC_CharSelf), after
     // a rule changed them
     public void SendRoleChanged(ServerRole role)
     {
@@ -175,6 +175,7 @@ public class RoleServer
         evt.set("SP", role.mSkillPoint);
         evt.set("POWER", role.mPower);
         evt.set("POWER_FRUSH_TIME", role.mPowerTime);
+        evt.set("HORNOR_POINT", role.mPVPHonor);
         Send(role, evt);
 
         // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life)

@@ -331,6 +331,13 @@ public class ShopServer
                 role.mGuildContribution -= cost;
                 mServer.mGuildServer.SendContribution(role);
                 return ERROR_CODE.ERROR_NONE;
+            case RESOURCE_TYPE.RESOURCE_HORNOR:
+                if (role.mPVPHonor < cost)
+                {
+                    return ERROR_CODE.ERROR_NO_ENOUGH_RESOURCE;
+                }
+                role.mPVPHonor -= cost;
+                break;
             default:
                 return ERROR_CODE.ERROR_NO_ENOUGH_RESOURCE;
         }

@@ -3,7 +3,7 @@ using Xunit;
 
 // The PVP ladder, in the shared game: the PVP window of the main window's pvp button, the opponents placed above the role, a fight
 // with one of them played by the server's AI, its end and the places swapped, the records and the season told back in the town;
-// a fight refused without a ticket, a ticket bought with diamonds and refused without them
+// a fight refused without a ticket, a ticket bought with diamonds and refused without them; the PVP shop paid in honour
 [Collection("Game")]
 public class PVPTests : IDisposable
 {
@@ -84,6 +84,8 @@ public class PVPTests : IDisposable
         Assert.Equal(rank, mGame.mServer.mPVPServer.Rank(defender));
         Assert.Contains("rank_num label \"1\"", screen);
         Assert.Equal(4, role.mPVPTicket);
+        Assert.True(role.mPVPHonor > 0);
+        Assert.Equal(role.mPVPHonor, CharacterGameData.Self.mRoleBaseData.mHornorPoint);
 
         // a season ends: back in the town the PVP window opens again and tells the place
         mGame.mServer.mPVPServer.EndSeason();
@@ -101,6 +103,31 @@ public class PVPTests : IDisposable
         Assert.Equal(-rank, (int)defender.mPVPRecordTable.GetRecord(1)["RANKING"]);
         Host.Click("pvp_record_back_button");
         Host.Click("close_pvp_window_button");
+    }
+
+    [Fact]
+    public void PVPShopSellsForHonourAndRefusesWithoutIt()
+    {
+        string name = NewName();
+        ToPVPWindow(name);
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(name);
+        Host.Click("pvp_shop_button");
+        Assert.NotNull(mGame.WaitFor("label_describe_no_refresh label \"用竞技场的荣誉购买\"", 2f));
+        Host.Click("right_slot_btn#2");
+        Assert.Contains("sprite_currency sprite \"rongyu\"", mGame.WaitFor("shop_buy_window", 1f));
+        Host.Click("buy_btn");
+        Assert.NotNull(mGame.WaitFor("\"荣誉不足\"", 1f));
+        Host.Click("close_shop_buy_win_btn");
+
+        // the honour that won fights give (WIN_HONOR) pays the shop's price
+        role.mPVPHonor = 50;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        Assert.NotNull(mGame.WaitFor("icon sprite \"rongyu\"\n        num label \"50\"", 2f));
+        Host.Click("right_slot_btn#2");
+        Host.Click("buy_btn");
+        Assert.NotNull(mGame.WaitFor("\"购买成功\"", 2f));
+        Assert.Equal(50 - 20, role.mPVPHonor);
+        Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 10002));
     }
 
     [Fact]
