@@ -196,6 +196,27 @@ public class WelfareTests : IDisposable
     }
 
     [Fact]
+    public void LevelGiftIsBoughtWithDiamondsOnceItsLevelIsReached()
+    {
+        ServerRole role = ToTown();
+        Host.Click("welfare_button");
+        Assert.NotNull(mGame.WaitFor("label label \"等级礼包\"", 2f));
+        Host.Click("welfare_left_slot_btn#3");
+        Assert.Contains("label_price label \"50\"", mGame.WaitFor("label_level label \"5级\"", 2f));
+        Host.Click("welfare_right_slot_btn");
+        Assert.NotNull(mGame.WaitFor("\"请提升等级后再来\"", 1f));
+
+        GameFixture.TypeText("level_input", "5");
+        Host.Click("gm_commod_btn_bg");
+        Assert.NotNull(mGame.WaitFor("level_label label \"5\"", 2f));
+        Host.Click("welfare_right_slot_btn");
+        Assert.NotNull(mGame.WaitFor("task_name_label label \"等级礼包\"", 2f));
+        Assert.Equal(500 - 50, role.mDiamond);
+        Assert.Equal(100000 + 20000, role.mGold);
+        Assert.Equal(2, mGame.mServer.mRoleServer.GetItemCount(role, 14002));
+    }
+
+    [Fact]
     public void RechargeStaysUnpaidAndWhatNeedsItIsRefused()
     {
         ServerRole role = ToTown();
@@ -266,6 +287,28 @@ public class WelfareTests : IDisposable
         Assert.Equal(100000 - 90000, role.mGold);
         Assert.Equal(11, (int)role.mLotteryTable.GetRecord(1)["TOTAL_COUNT"]);
         Assert.Equal(1, (int)role.mDailyMissionTable.GetRecord(14003)["PROGRESS"]);
+    }
+
+    [Fact]
+    public void PetDrawOpensAtLevel20AndGivesAPet()
+    {
+        ServerRole role = ToTown();
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("free_info label", 2f));
+        Host.Click("single_luck_draw_button#3");
+        Assert.NotNull(mGame.WaitFor("no_pic_text label \"20级开放\"", 1f));
+        UI.CloseWindow("LuckDrawWindow", true);
+
+        // the GM's level 20 (LevelExp's rows above 10) opens the pet draw (Function 19): PetConfig's LUCK_DRAW pets
+        GameFixture.TypeText("level_input", "20");
+        Host.Click("gm_commod_btn_bg");
+        Assert.NotNull(mGame.WaitFor("level_label label \"20\"", 2f));
+        Assert.Equal(20, role.mLevel);
+        Host.Click("luck_draw_button");
+        Assert.NotNull(mGame.WaitFor("free_info label", 2f));
+        Host.Click("single_luck_draw_button#3");
+        Assert.NotNull(mGame.WaitFor("luck_draw_single_result_window", 2f));
+        Assert.Equal(1, role.mPetTable.GetRecordCount());
     }
 
     [Fact]
