@@ -122,7 +122,7 @@ public class PVPTests : IDisposable
         // the honour that won fights give (WIN_HONOR) pays the shop's price
         role.mPVPHonor = 50;
         mGame.mServer.mRoleServer.SendRoleChanged(role);
-        Assert.NotNull(mGame.WaitFor("icon sprite \"rongyu\"\n        num label \"50\"", 2f));
+        Assert.NotNull(mGame.WaitFor("icon sprite \"rongyu\"\n          num label \"50\"", 2f));
         Host.Click("right_slot_btn#2");
         Host.Click("buy_btn");
         Assert.NotNull(mGame.WaitFor("\"购买成功\"", 2f));
