@@ -102,7 +102,7 @@ public abstract class UITweener : MonoBehaviour
         Sample(mFactor, false);
     }
 
-    internal void Sample(float factor, bool isFinished)
+    public void Sample(float factor, bool isFinished)
     {
         float val = Mathf.Clamp01(factor);
         OnUpdate(animationCurve != null ? animationCurve.Evaluate(val) : val, isFinished);

@@ -143,6 +143,24 @@ public class WorldPlayTests : IDisposable
         Assert.Contains("highest_history_num label \"1\"", screen);
     }
 
+    // the second win of a session: its BattleWinWindow doesn't end with the first one's close, cut short by the way back
+    [Fact]
+    public void ClimbTowerFloorsAreWonOneAfterAnotherInOneSession()
+    {
+        ServerRole role = ToTown("10");
+        ToActivity(18002);
+        for (int floor = 1; floor <= 2; ++floor)
+        {
+            Assert.NotNull(mGame.WaitFor("climb_tower_fight_button", 10f));
+            Host.Click("climb_tower_fight_button");
+            Assert.NotNull(AttackUntil("battle_win_window"));
+            Assert.Null(mGame.WaitForGone("battle_win_window", 2f));
+            Host.Click("win_goto_town_button");
+        }
+        Assert.NotNull(mGame.WaitFor("highest_history_num label \"2\"", 10f));
+        Assert.Equal(2, role.mProvedLevel);
+    }
+
     [Fact]
     public void ClimbTowerSweepsTheFloorsPassedBeforeAndRanksTheRoles()
     {

@@ -143,6 +143,16 @@ public class tWindow : CEvent
         if (mGameObjUI != null)
         {
             mGameObjUI.SetActiveBetter(false);
+            // 没播完的动画 (被关全部窗口打断的关闭动画) 停在打开的样子: 再打开时不会播完它又关闭
+            foreach (UITweener tween in mGameObjUI.GetComponentsInChildren<UITweener>(true))
+            {
+                if (tween.enabled && tween.style == UITweener.Style.Once)
+                {
+                    tween.tweenFactor = 1f;
+                    tween.Sample(1f, true);
+                    tween.enabled = false;
+                }
+            }
         }
         UI.OnWindowClose(this);
         if (mPlayOpenSound && mCfgCloseSound > 0)
