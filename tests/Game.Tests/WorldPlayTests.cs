@@ -272,6 +272,21 @@ public class WorldPlayTests : IDisposable
         Assert.NotNull(mGame.WaitFor("\"世界领主已经被击杀\"", 2f));
     }
 
+    // the NPC's event closed the main window: the boss's window closed, the town has it back, and the NPC answers again
+    [Fact]
+    public void WorldBossWindowClosedGivesTheTownItsMainWindowBack()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "12:31";
+        mGame.mServer.mWorldBossServer.mHp = 100;
+        ToTown("10");
+        Assert.DoesNotContain("main_window", ToWorldBoss("world_boss_window_close_button"));
+        Host.Click("world_boss_window_close_button");
+        string screen = mGame.WaitFor("main_window", 2f);
+        Assert.NotNull(screen);
+        Assert.DoesNotContain("world_boss_npc_window", screen);
+        ToWorldBoss("world_boss_window_close_button");
+    }
+
     [Fact]
     public void WorldBossIsRefusedOutOfItsHoursAndSoonAfterAFightWithoutDiamonds()
     {

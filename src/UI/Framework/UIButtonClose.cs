@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// 关闭按钮: 点击时关闭所在的窗口, 设置了 mCloseHandle 时改为调用它
+// 关闭按钮: 点击时关闭所在的窗口并调用窗口的 mClickCloseCallBack (如窗口自己的关闭处理), 设置了 mCloseHandle 时改为调用它
 public class UIButtonClose : MonoBehaviour
 {
     public Action mCloseHandle = null;
@@ -20,7 +20,13 @@ public class UIButtonClose : MonoBehaviour
         tWindow window = UI.GetWindowByObject(gameObject);
         if (window != null)
         {
+            Action callBack = window.mClickCloseCallBack;
+            window.mClickCloseCallBack = null;
             window.Close();
+            if (callBack != null)
+            {
+                callBack();
+            }
         }
     }
 }
