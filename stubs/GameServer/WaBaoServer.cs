@@ -5,7 +5,10 @@
 // (CS_RequestDailyActivityRunOnce: X, Y), the task is done and counted, and the dig brings up the activity's award (its
 // AwardConfig row, the activity's ID: RESULT_TABLE) or, mMonsterPercent times in a hundred, a monster of the digging's
 // TreasureMapRealm rows (those the client takes for the activity: DailyActivity.GetActivityIDTypeByTreasureMapConfigIndex),
-// which stands at the place in the town (SC_DailyNPC) and leads to the digging again (WaBaoMonsterWindow, WaBaoNpcWindow)
+// which stands at the place in the town (SC_DailyNPC) and leads to the digging again (WaBaoMonsterWindow, WaBaoNpcWindow).
+// The team digging (WABAO_TEAM) is begun by a troop's leader with at least the activity's NUM_MIN members, each of them
+// within the day's count: the leader digs, the members see it dig (TeamWindow) and each is counted and given what it brings
+// up (SC_DailyActivityRunOnce)
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -57,10 +60,18 @@ public class WaBaoServer
         return "wabao_" + activityID.ToString();
     }
 
-    // ACTIVITY_ID, ACTIVITY_TYPE WABAO: START_TASK, the task given after the answer, or RUN_TASK_NAME, the one it holds
+    // the roles that dig: the troop's members for the team digging, else the role alone
+    static List<ServerRole> Diggers(ServerRole role, int activityType)
+    {
+        return activityType == (int)ACTIVITY_TYPE.WABAO_TEAM && role.mTroop != null ? role.mTroop.mMemberList : new List<ServerRole> { role };
+    }
+
+    // ACTIVITY_ID, ACTIVITY_TYPE WABAO or WABAO_TEAM: START_TASK, the task given after the answer, or RUN_TASK_NAME, the
+    // one it holds
     void Start(GameClientNet client, tEvent request, tEvent resp)
     {
-        if ((int)request["ACTIVITY_TYPE"] != (int)ACTIVITY_TYPE.WABAO)
+        int type = (int)request["ACTIVITY_TYPE"];
+        if (type != (int)ACTIVITY_TYPE.WABAO && type != (int)ACTIVITY_TYPE.WABAO_TEAM)
         {
             resp.set("RESULT", (int)ERROR_CODE.ERROR_ACTION_NO_ACTION_DATA);
             return;
@@ -83,7 +94,15 @@ public class WaBaoServer
         {
             result = ERROR_CODE.ERROR_ACTION_LVEL_TOO_SMALL;
         }
-        else if ((int)mServer.mActivityServer.GetActivity(role, activityID)["COUNT"] >= (int)activity["NUM_FINISH"])
+        else if (type == (int)ACTIVITY_TYPE.WABAO_TEAM && (role.mTroop == null || role.mTroop.mMemberList.Count < (int)activity["NUM_MIN"]))
+        {
+            result = ERROR_CODE.ERROR_PEPOLE_COUNT_TOO_SMALL;
+        }
+        else if (type == (int)ACTIVITY_TYPE.WABAO_TEAM && role.mTroop.mLeader != role)
+        {
+            result = ERROR_CODE.ERROR_SCENE_LEADER_ONLY;
+        }
+        else if (Diggers(role, type).Exists(digger => (int)mServer.mActivityServer.GetActivity(digger, activityID)["COUNT"] >= (int)activity["NUM_FINISH"]))
         {
             result = ERROR_CODE.ERROR_ACTION_ACCESS_COUNT_EXCESS;
         }
@@ -134,12 +153,14 @@ public class WaBaoServer
     }
 
     // ACTIVITY_ID of the digging, X, Y of its place: IS_MONSTER with the monster's NPC_INDEX and ID, or RESULT_TABLE
-    // (RESOURCE_TYPE, RESOURCE_ID, RESOURCE_COUNT) of the award; refused to a role that holds no task to dig there
+    // (RESOURCE_TYPE, RESOURCE_ID, RESOURCE_COUNT) of the award, to the digger and the troop's other members; refused to a
+    // role that holds no task to dig there
     void RunOnce(GameClientNet client, tEvent request, tEvent resp)
     {
         int activityID = (int)request["ACTIVITY_ID"];
         DataRecord activity = DataCenter.mActivetyConfig.GetRecord(activityID);
-        if (activity == null || (int)activity["TYPE"] != (int)ACTIVITY_TYPE.WABAO)
+        int type = activity == null ? 0 : (int)activity["TYPE"];
+        if (type != (int)ACTIVITY_TYPE.WABAO && type != (int)ACTIVITY_TYPE.WABAO_TEAM)
         {
             return;
         }
@@ -150,9 +171,6 @@ public class WaBaoServer
             return;
         }
         role.mWaBaoActivity = 0;
-        mServer.mActivityServer.AddActivityCount(role, ACTIVITY_TYPE.WABAO, 1);
-        resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
-        resp.set("ACTIVITY_ID", activityID);
         tEvent finish = mServer.mEventCenter.StartDefaultEvent("SC_NodifyTaskFinish");
         finish.set("TASK_NAME", TaskName(activityID));
         finish.set("RESULT", true);
@@ -161,25 +179,53 @@ public class WaBaoServer
         List<int> monsterList = new List<int>();
         foreach (int index in DataCenter.mTreasureMapRealm.GetAllRecord().Keys)
         {
-            if (DailyActivity.GetActivityIDTypeByTreasureMapConfigIndex(index)[1] == (int)ACTIVITY_TYPE.WABAO)
+            if (DailyActivity.GetActivityIDTypeByTreasureMapConfigIndex(index)[1] == type)
             {
                 monsterList.Add(index);
             }
         }
-        if (monsterList.Count > 0 && mRandom.Next(100) < mMonsterPercent)
+        int monsterIndex = monsterList.Count > 0 && mRandom.Next(100) < mMonsterPercent ? monsterList[mRandom.Next(monsterList.Count)] : 0;
+        mLastMonsterID += monsterIndex > 0 ? 1 : 0;
+        foreach (ServerRole digger in Diggers(role, type))
         {
-            int monsterIndex = monsterList[mRandom.Next(monsterList.Count)];
-            resp.set("IS_MONSTER", true);
-            resp.set("NPC_INDEX", monsterIndex);
-            resp.set("ID", ++mLastMonsterID);
+            tEvent dug = digger == role ? resp : mServer.mEventCenter.StartDefaultEvent("SC_DailyActivityRunOnce");
+            tEvent npc = Dig(digger, dug, activityID, (ACTIVITY_TYPE)type, monsterIndex);
+            if (digger != role)
+            {
+                mServer.mRoleServer.Send(digger, dug);
+            }
+            if (npc != null)
+            {
+                npc.set("X", role.mWaBaoX);
+                npc.set("Y", role.mWaBaoY);
+                if (digger == role)
+                {
+                    client.mAfterAnswerList.Add(npc);
+                }
+                else
+                {
+                    mServer.mRoleServer.Send(digger, npc);
+                }
+            }
+        }
+    }
+
+    // the digger's part of a dig, counted: the monster (the event that brings it to the town) or the award
+    tEvent Dig(ServerRole digger, tEvent dug, int activityID, ACTIVITY_TYPE type, int monsterIndex)
+    {
+        mServer.mActivityServer.AddActivityCount(digger, type, 1);
+        dug.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
+        dug.set("ACTIVITY_ID", activityID);
+        if (monsterIndex > 0)
+        {
+            dug.set("IS_MONSTER", true);
+            dug.set("NPC_INDEX", monsterIndex);
+            dug.set("ID", mLastMonsterID);
             tEvent npc = mServer.mEventCenter.StartDefaultEvent("SC_DailyNPC");
             npc.set("NPC_INDEX", monsterIndex);
             npc.set("ID", mLastMonsterID);
-            npc.set("X", role.mWaBaoX);
-            npc.set("Y", role.mWaBaoY);
             npc.set("TYPE", 0);
-            client.mAfterAnswerList.Add(npc);
-            return;
+            return npc;
         }
         NiceTable resultTable = new NiceTable();
         resultTable.SetField("RESOURCE_TYPE", FIELD_TYPE.FIELD_INT, 0);
@@ -189,12 +235,13 @@ public class WaBaoServer
         for (int i = 1; award != null && i <= 2 && (int)award["AWARD_TYPE_" + i] > 0; ++i)
         {
             ResourceReward reward = new ResourceReward((int)award["AWARD_ID_" + i], (int)award["AWARD_TYPE_" + i], (int)award["AWARD_NUM_" + i]);
-            mServer.mMailServer.AddResource(role, reward);
+            mServer.mMailServer.AddResource(digger, reward);
             DataRecord record = resultTable.CreateRecord(i);
             record.set("RESOURCE_TYPE", reward.mRewardType);
             record.set("RESOURCE_ID", reward.mRewardID);
             record.set("RESOURCE_COUNT", reward.mRewardCount);
         }
-        resp.set("RESULT_TABLE", resultTable);
+        dug.set("RESULT_TABLE", resultTable);
+        return null;
     }
 }

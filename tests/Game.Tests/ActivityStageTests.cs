@@ -7,7 +7,8 @@ using Xunit;
 // (MusicWorldDifficaltySelectWindow, MusicSelectionWindow's music, MusicNotifyWindow, ExpShowWindow), their sweep and refusals;
 // the WaiZhuan of the daily missions (WaiZhuanWindow, its parts with WaiZhuanSettlementNextWindow between them); the activity
 // boss (ActivityFightBossWindow); the escort (YaBiaoStage's cart, WaBaoRewardWindow); the treasure digging (WaBaoAINode's walk,
-// WaBaoWindow, its award, the monster of WaBaoMonsterWindow whose NPC's WaBaoNpcWindow leads to the digging again)
+// WaBaoWindow, its award, the monster of WaBaoMonsterWindow whose NPC's WaBaoNpcWindow leads to the digging again) and the
+// team digging of a troop made from its window, dug by the leader for each member (a second player)
 [Collection("Game")]
 public class ActivityStageTests : IDisposable
 {
@@ -289,5 +290,38 @@ public class ActivityStageTests : IDisposable
         start.set("ACTIVITY_TYPE", (int)ACTIVITY_TYPE.WABAO);
         start.Start();
         Assert.NotNull(mGame.WaitFor("\"今日次数已用完\"", 2f));
+    }
+
+    [Fact]
+    public void TeamDiggingIsRefusedAloneAndDugByTheTroopsLeaderForEachMember()
+    {
+        string otherName = "A" + Guid.NewGuid().ToString("N").Substring(0, 7);
+        using (SecondPlayer other = new SecondPlayer(otherName))
+        {
+            Assert.NotNull(other.EnterTown(otherName));
+            ServerRole role = ToTown();
+            ServerRole otherRole = mGame.mServer.mRoleServer.FindRole(otherName);
+            StartActivity(19007, "\"队伍人数不足\"");
+
+            Host.Click("activety_button");
+            Assert.NotNull(mGame.WaitFor("item_19007", 2f));
+            Host.Click("item_19007/active_ok_button");
+            Assert.NotNull(mGame.WaitFor("make_team_btn", 2f));
+            Host.Click("make_team_btn");
+            Host.Click("create_toggle_button");
+            Host.Click("create_troop_button");
+            Assert.NotNull(mGame.WaitFor("目标:[-] 组队挖宝", 2f));
+            Host.Click("my_troop_close_button");
+            other.Run("click troop_button", "wait 2", "click match_troop_button", "wait 2");
+            Host.Wait(1f);
+            Assert.Same(role.mTroop, otherRole.mTroop);
+
+            StartActivity(19007, "name_label label \"组队挖宝\"");
+            Assert.NotNull(mGame.WaitFor("task_name_label label \"挖出了下面物品：\"", 25f));
+            Assert.Contains("task_name_label label \"挖出了下面物品：\"", other.Run("wait 1", "show"));
+            Assert.Equal(100000 + 600, role.mGold);
+            Assert.Equal(100000 + 600, otherRole.mGold);
+            Assert.Equal(1, (int)mGame.mServer.mActivityServer.GetActivity(otherRole, 19007)["COUNT"]);
+        }
     }
 }
