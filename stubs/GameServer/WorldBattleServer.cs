@@ -5,7 +5,10 @@
 // hours; CS_NotifyStopSearchWorldBattleTarget ends it): after SEARCH_WAIT seconds the role of the world battle nearest in stars
 // is found, whose copy the server's AI plays in the fight (WorldBattleScene, as the PVP ladder's opponent; this server is its
 // world's, so the client stays on it); the fight's end (SC_NotifyWorldBattleResult: a win's stars and gold, the day's first
-// WORLD_BATTLE_TIMES_REWARD_COUNT fights' doubled) and the way back to the town (CS_RequestReturnMainTown).
+// WORLD_BATTLE_TIMES_REWARD_COUNT fights' doubled) and the way back to the town (CS_RequestReturnMainTown). In the fight each side
+// has FOOD food (WorldBattleItemWindow, opened by SC_OpenUseItemWindow): the role eats (CS_RequestUseItem), the opponent's AI
+// eats below half its life (SC_NotifyPlayerUseItem); the role's rage fills with the life it loses (SC_NotifyNuQiVaule) and, full,
+// is used (CS_RequestUseNuQi) to double its next RAGE_HITS hits.
 using System;
 using System.Collections.Generic;
 using DataTable;
@@ -29,6 +32,11 @@ public partial class ServerRole
     public int mWorldBattleFights;
     public int mWorldBattleWins;
     public int mWorldBattleTodayFights;
+    // in its fight: the food it and its opponent have left, its rage (0 to 100) and the hits its used rage still doubles
+    public int mWorldBattleFood;
+    public int mWorldBattleOpponentFood;
+    public int mWorldBattleRage;
+    public int mWorldBattleRageHits;
 }
 
 public class WorldBattleServer
@@ -43,6 +51,12 @@ public class WorldBattleServer
     public const int WIN_STAR = 1;
     public const int WIN_GOLD = 2000;
     public const int LOST_GOLD = 500;
+    // the food of each side in a fight and the part of the life one gives, the part of its life the role loses to fill its rage,
+    // the hits a used rage doubles
+    public const int FOOD = 3;
+    public const int FOOD_LIFE_PERCENT = 30;
+    public const int RAGE_LIFE_PERCENT = 50;
+    public const int RAGE_HITS = 3;
 
     GameServer mServer;
     // whether the battle is on, and the roles searching an opponent
@@ -60,6 +74,8 @@ public class WorldBattleServer
         server.Register("CS_RequestSearchWorldPlayer", SearchWorldPlayer);
         server.RegisterEvent("CS_NotifyStopSearchWorldBattleTarget", StopSearch);
         server.RegisterEvent("CS_RequestReturnMainTown", ReturnMainTown);
+        server.Register("CS_RequestUseItem", UseItem);
+        server.Register("CS_RequestUseNuQi", UseNuQi);
         server.mProcessFunction += Process;
     }
 
@@ -238,6 +254,7 @@ public class WorldBattleServer
         ServerScene scene = mServer.mBattleServer.StartScene(role, SCENE_INDEX, new List<int[]>(), Settle);
         scene.mBegin = BeginFight;
         scene.mDead = Dead;
+        scene.mHit = Hit;
         mOpponentMap[scene] = other;
         LOG.log("World battle > " + role.mName + " fights " + other.mName);
     }
@@ -248,6 +265,85 @@ public class WorldBattleServer
         ServerRole other = mOpponentMap[scene];
         mServer.mPVPServer.BringOpponent(scene, other);
         mServer.mRoleServer.Send(scene.mRole, mServer.mEventCenter.StartDefaultEvent("SC_NotifyWorldBattleSceneStart"));
+        ServerRole role = scene.mRole;
+        role.mWorldBattleFood = FOOD;
+        role.mWorldBattleOpponentFood = FOOD;
+        role.mWorldBattleRage = 0;
+        role.mWorldBattleRageHits = 0;
+        tEvent open = mServer.mEventCenter.StartDefaultEvent("SC_OpenUseItemWindow");
+        open.set("NUM", role.mWorldBattleFood);
+        mServer.mRoleServer.Send(role, open);
+    }
+
+    // a hit, its life taken: the role's rage fills with the life it loses (full at RAGE_LIFE_PERCENT of its life); a hit of its
+    // used rage counts twice, and the opponent's AI eats once its life is below half
+    void Hit(ServerScene scene, ServerObject attacker, ServerObject target, int damage)
+    {
+        ServerRole role = scene.mRole;
+        if (target == scene.mPlayer)
+        {
+            role.mWorldBattleRage = Math.Min(100, role.mWorldBattleRage + damage * 100 * 100 / (target.mMaxHp * RAGE_LIFE_PERCENT));
+            tEvent rage = mServer.mEventCenter.StartDefaultEvent("SC_NotifyNuQiVaule");
+            rage.set("RATE", role.mWorldBattleRage);
+            mServer.mRoleServer.Send(role, rage);
+            return;
+        }
+        if (role.mWorldBattleRageHits > 0)
+        {
+            --role.mWorldBattleRageHits;
+            target.mHp = Math.Max(0, target.mHp - damage);
+        }
+        if (!target.IsDead() && target.mHp < target.mMaxHp / 2 && role.mWorldBattleOpponentFood > 0)
+        {
+            --role.mWorldBattleOpponentFood;
+            tEvent eat = mServer.mEventCenter.StartDefaultEvent("SC_NotifyPlayerUseItem");
+            eat.set("ADD_HP", Eat(target).ToString());
+            eat.set("ID", target.mID);
+            eat.set("NOW_HP", target.mHp);
+            mServer.mRoleServer.Send(role, eat);
+        }
+    }
+
+    // one of the fight's side eats: the life it gets back
+    static int Eat(ServerObject obj)
+    {
+        int add = Math.Min(obj.mMaxHp * FOOD_LIFE_PERCENT / 100, obj.mMaxHp - obj.mHp);
+        obj.mHp += add;
+        return add;
+    }
+
+    // the role eats in its fight, while it lives, has lost life and has food: NOW_NUM (the food left), NOW_HP and ADD_HP_INFO (the life it got
+    // back, none when it could not eat)
+    void UseItem(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        ServerScene scene = role == null ? null : role.mScene;
+        if (scene == null)
+        {
+            return;
+        }
+        int add = 0;
+        if (mOpponentMap.ContainsKey(scene) && !scene.mPlayer.IsDead() && scene.mPlayer.mHp < scene.mPlayer.mMaxHp && role.mWorldBattleFood > 0)
+        {
+            --role.mWorldBattleFood;
+            add = Eat(scene.mPlayer);
+        }
+        resp.set("NOW_NUM", role.mWorldBattleFood);
+        resp.set("NOW_HP", scene.mPlayer.mHp);
+        resp.set("ADD_HP_INFO", add > 0 ? string.Format(GameCommon.Translate("吃下食物恢复了{0}点生命"), add) : string.Empty);
+    }
+
+    // the role's full rage is used in its fight (RESULT): its next RAGE_HITS hits count twice
+    void UseNuQi(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
+        bool bFull = role != null && role.mScene != null && mOpponentMap.ContainsKey(role.mScene) && role.mWorldBattleRage >= 100;
+        resp.set("RESULT", bFull);
+        if (bFull)
+        {
+            role.mWorldBattleRage = 0;
+            role.mWorldBattleRageHits = RAGE_HITS;
+        }
     }
 
     void Dead(ServerScene scene, ServerObject dead)

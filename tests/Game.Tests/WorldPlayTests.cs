@@ -8,7 +8,8 @@ using Xunit;
 // in its hours by the server's clock (TownHangUpWindow: its gains, the wood put on its fire in PutWoodWindow); the world boss
 // in the town in its hours (WorldBossNpcWindow's Lua script, WorldBossWindow: its fight, its death and awards, refused after it);
 // the King's Ruins' abyss of the activities (AbyssStageScene with its KingRuinPromptWindow, refused past the day's count); the
-// world battle in its hours (an opponent found for the search, the fight and its result, refused below its level and out of them)
+// world battle in its hours (an opponent found for the search, the fight with its food and rage (WorldBattleItemWindow) and its
+// result, refused below its level and out of them)
 [Collection("Game")]
 public class WorldPlayTests : IDisposable
 {
@@ -370,6 +371,35 @@ public class WorldPlayTests : IDisposable
         Assert.Equal(100000 + (bWin ? WorldBattleServer.WIN_GOLD : WorldBattleServer.LOST_GOLD) * 2, role.mGold);
         Host.Click("cross_server_war_goto_town_button");
         Assert.NotNull(mGame.WaitFor("main_window", 10f));
+    }
+
+    [Fact]
+    public void WorldBattlesFoodAndRageAreUsedInItsFight()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = "21:45";
+        ToTown("10");
+        EnterWorldBattle();
+        ServerRole role = ToTown("10");
+        EnterWorldBattle();
+        EventCenter.Self.StartEvent("CS_RequestSearchWorldPlayer").Start();
+        Assert.NotNull(mGame.WaitFor("num_Label label \"" + WorldBattleServer.FOOD + "\"", 10f));
+
+        // the opponent's hits fill the rage; the role eats
+        for (int i = 0; i < 40 && role.mScene.mPlayer.mHp == role.mMaxHp; ++i)
+        {
+            Host.Wait(0.5f);
+        }
+        Assert.InRange(role.mWorldBattleRage, 1, 99);
+        Assert.NotNull(mGame.WaitFor("num_Label2 label \"" + role.mWorldBattleRage + "\"", 2f));
+        Host.Click("use_item_button");
+        Assert.NotNull(mGame.WaitFor("吃下食物恢复了", 2f));
+        Assert.Contains("num_Label label \"" + (WorldBattleServer.FOOD - 1) + "\"", Host.Show());
+
+        // its full rage is used
+        role.mWorldBattleRage = 100;
+        Host.Click("use_item_button2");
+        Assert.NotNull(mGame.WaitFor("\"成功使用蛮荒之力\"", 2f));
+        Assert.Equal(WorldBattleServer.RAGE_HITS, role.mWorldBattleRageHits);
     }
 
     [Fact]
