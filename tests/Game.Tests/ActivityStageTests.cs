@@ -301,6 +301,7 @@ public class ActivityStageTests : IDisposable
         {
             Assert.NotNull(other.EnterTown(otherName));
             ServerRole role = ToTown();
+            mGame.PassGuide(role);
             ServerRole otherRole = mGame.mServer.mRoleServer.FindRole(otherName);
             StartActivity(19007, "\"队伍人数不足\"");
 
