@@ -22,8 +22,10 @@ public class MiscServer
     GameServer mServer;
     // the announcements that the login server hands out with the partition list
     NiceTable mAnnouncementTable = new NiceTable();
-    // the gift keys that the server holds, each to be used once: key -> used
+    // the gift keys that the server holds, each to be used once: key -> used, and the gift of each, mailed to the role
+    // that uses it (RESOURCE_TYPE, index, count, ...)
     Dictionary<string, bool> mCdKeyMap = new Dictionary<string, bool>();
+    Dictionary<string, int[]> mCdKeyGiftMap = new Dictionary<string, int[]>();
 
     public MiscServer(GameServer server)
     {
@@ -38,6 +40,8 @@ public class MiscServer
         AddAnnouncement(1, "欢迎来到游戏", "1970-01-01", "00:00:00", "2099-12-31", "23:59:59", "欢迎来到本地服务器\\n祝您游戏愉快");
         mCdKeyMap["GIFT2026"] = false;
         mCdKeyMap["WELCOME8"] = false;
+        mCdKeyGiftMap["GIFT2026"] = new int[] { (int)RESOURCE_TYPE.RESOURCE_DIAMOND, 0, 100, (int)RESOURCE_TYPE.RESOURCE_GOLD, 0, 20000 };
+        mCdKeyGiftMap["WELCOME8"] = new int[] { (int)RESOURCE_TYPE.RESOURCE_GOLD, 0, 8888, (int)RESOURCE_TYPE.RESOURCE_ITEM, PetServer.APPLE_INDEX, 8 };
 
         server.Register("CL_RequestServerInfo", SendAnnouncements);
         server.Register("CS_UseCDKey", UseCdKey);
@@ -66,13 +70,18 @@ public class MiscServer
         }
     }
 
-    // CDKEY: a key the server holds and nobody used yet
+    // CDKEY: a key the server holds and nobody used yet; its gift comes to the playing role by mail
     void UseCdKey(GameClientNet client, tEvent request, tEvent resp)
     {
+        ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         string key = (string)request.get("CDKEY");
         bool used;
         ERROR_CODE result = ERROR_CODE.ERROR_NONE;
-        if (key == null || !mCdKeyMap.TryGetValue(key, out used))
+        if (role == null)
+        {
+            result = ERROR_CODE.ERROR_ROLE_NOTEXIST;
+        }
+        else if (key == null || !mCdKeyMap.TryGetValue(key, out used))
         {
             result = ERROR_CODE.ERROR_INVALID_CDKEY;
         }
@@ -84,6 +93,7 @@ public class MiscServer
         {
             mCdKeyMap[key] = true;
             LOG.log("Cd key used > " + key);
+            mServer.mMailServer.SendMail(role, MailServer.AWARD_MAIL, mCdKeyGiftMap[key]);
         }
         resp.set("RESULT", (int)result);
     }

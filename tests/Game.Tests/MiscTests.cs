@@ -3,8 +3,9 @@ using UnityEngine;
 using Xunit;
 
 // The small windows, in the shared game: the server's announcement at the start, the exit window on Android's back
-// key; from the town's settings (SetUpWindow): the sound settings kept, a gift key sent to the server, the real name
-// check; from the bag (RoleEquipWindow, ItemTipsWindow): the rename card, whose new name the server gives the role
+// key; from the town's settings (SetUpWindow): the sound settings kept, a gift key sent to the server (its gift mailed),
+// the real name check; from the bag (RoleEquipWindow, ItemTipsWindow): the rename card, whose new name the server gives
+// the role
 [Collection("Game")]
 public class MiscTests : IDisposable
 {
@@ -120,6 +121,10 @@ public class MiscTests : IDisposable
         Host.Type("cd_key_window/input", "WELCOME8");
         Host.Click("cd_key_exchange_button");
         Assert.DoesNotContain("cd_key_window", mGame.WaitFor("\"兑换成功,请到邮箱中查看\"", 3f));
+        // its gift comes by mail
+        Assert.NotNull(mGame.WaitFor("\"你有新邮件未读取\"", 2f));
+        ServerRole role = mGame.mServer.mRoleServer.FindRole(CharacterGameData.Self.mRoleBaseData.mName);
+        Assert.Equal(8888, role.mMailList[0].mItemList[0].mRewardCount);
 
         Host.Click("gift_code_button");
         Host.Type("cd_key_window/input", "WELCOME8");
