@@ -312,7 +312,7 @@ public class GuildServer
     void PlayerData(ServerRole role, ArrayNiceData playerData)
     {
         bool today = role.mGuildDonateDay == DateTime.UtcNow.Date;
-        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUILD_SIGNED, role.mGuildSignDay == DateTime.UtcNow.Date);
+        playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUILD_SIGNED, role.mGuildSignDay == mServer.Now().Date);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUILD_DONATE, today ? role.mGuildDonate : 0);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.GUILD_CONTRIBUTION_LEFT, role.mGuildContribution);
         playerData.set((int)CS_RequestRoleData.PLAYER_DATA.PERIOD_INT_QUOTA, GetQuotaTable(role));
@@ -964,13 +964,13 @@ public class GuildServer
         ServerRole role;
         ServerGuildMember self;
         ERROR_CODE result = GetSelf(client, out role, out self);
-        if (result == ERROR_CODE.ERROR_NONE && role.mGuildSignDay == DateTime.UtcNow.Date)
+        if (result == ERROR_CODE.ERROR_NONE && role.mGuildSignDay == mServer.Now().Date)
         {
             result = ERROR_CODE.ERROR_GUILD_SIGN_REPEATED;
         }
         else if (result == ERROR_CODE.ERROR_NONE)
         {
-            role.mGuildSignDay = DateTime.UtcNow.Date;
+            role.mGuildSignDay = mServer.Now().Date;
             ++role.mGuild.mPoint;
             DataRecord record = role.mGuild.GetRecord();
             for (int i = 1; i < 10; i++)

@@ -68,9 +68,9 @@ public class GuildTreasureServer
         server.Register("CS_RequestSettleGuildTreasure", SettleTreasure);
     }
 
-    static long Now()
+    long Now()
     {
-        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
     }
 
     // the team's drops and events up to now: each drop replaces the last (no one has picked it yet) and brings the next event
@@ -100,7 +100,7 @@ public class GuildTreasureServer
         return Math.Max(0f, (float)treasure.mConfig["SPEED"] * (end - treasure.mStartTime) / 60f + treasure.mBonus);
     }
 
-    static int RobbableNum(ServerTreasure treasure)
+    int RobbableNum(ServerTreasure treasure)
     {
         return (int)(Gain(treasure, Now()) * (int)DataCenter.mGlobalConfig.GetData("GUILD_TREASURE_ROB_PERCENT", "VALUE") / 100);
     }

@@ -92,9 +92,9 @@ public class PVPServer
     // the tickets of a new day
     void UpdateTicket(ServerRole role)
     {
-        if (role.mPVPTicketDay != DateTime.Today)
+        if (role.mPVPTicketDay != mServer.Now().Date)
         {
-            role.mPVPTicketDay = DateTime.Today;
+            role.mPVPTicketDay = mServer.Now().Date;
             role.mPVPTicket = PVP_DAY_TICKETS;
             role.mPVPBuyTicket = 0;
         }

@@ -314,7 +314,7 @@ public class RoleServer
         role.mGold = mServer.GetIntSetting("NEW_ROLE_GOLD");
         role.mDiamond = mServer.GetIntSetting("NEW_ROLE_DIAMOND");
         role.mPower = POWER_MAX;
-        role.mRegisterTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        role.mRegisterTime = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
         role.mPowerTime = role.mRegisterTime;
         // NEW_ROLE_ITEMS: ITEM_INDEX:ITEM_NUM, ...
         foreach (string item in mServer.GetSetting("NEW_ROLE_ITEMS").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))

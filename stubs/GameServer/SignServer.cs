@@ -151,12 +151,12 @@ public class SignServer
     // the online awards taken today; a new day begins them again, counting from then
     int GetOnlineAwardFlag(ServerRole role)
     {
-        long today = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400;
+        long today = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds() / 86400;
         if (role.mOnlineAwardDay != today)
         {
             role.mOnlineAwardDay = today;
             role.mOnlineAwardFlag = 0;
-            role.mOnlineCountStart = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            role.mOnlineCountStart = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
         }
         return role.mOnlineAwardFlag;
     }
@@ -205,7 +205,7 @@ public class SignServer
             ++nextStep;
         }
         DataRecord timeStep = DataCenter.mOnlineTimeStep.GetRecord(step);
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        long now = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
         if (step != nextStep || timeStep == null)
         {
             resp.set("RESULT", (int)ERROR_CODE.ERROR_CONDITION_NOTMATCH);

@@ -76,7 +76,7 @@ public class TownServer
     // at POWER_MAX or above it counts from now
     public void UpdatePower(ServerRole role)
     {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        long now = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
         if (role.mPower < RoleServer.POWER_MAX)
         {
             long points = (now - role.mPowerTime) / RoleServer.POWER_INTERVAL;

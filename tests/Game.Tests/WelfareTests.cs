@@ -21,6 +21,7 @@ public class WelfareTests : IDisposable
     {
         CommonParam.UseSDKType = mSDKType;
         UI.CloseAllWindowExceptHostWindow();
+        mGame.mServer.mSettingMap.Remove("CLOCK");
     }
 
     // a new role in the town: the server's role
@@ -135,6 +136,21 @@ public class WelfareTests : IDisposable
         Assert.Equal(1, role.mOnlineAwardFlag);
         Assert.Equal(100000 + 3000, role.mGold);
         Assert.Equal(1, mGame.mServer.mRoleServer.GetItemCount(role, 14001));
+    }
+
+    // the online award's count-down and vitality's recovery, when the server's clock is not the machine's
+    [Fact]
+    public void OnlineAwardAndVitalityCountOnTheServersClock()
+    {
+        mGame.mServer.mSettingMap["CLOCK"] = DateTime.UtcNow.AddHours(3).ToString("HH:mm");
+        ServerRole role = ToTown();
+        Host.Click("on_line_button");
+        Assert.NotNull(mGame.WaitFor("countdown_time label \"00:00:", 2f));
+        UI.CloseWindow("OnLineAwardWindow", true);
+
+        role.mPower = 50;
+        mGame.mServer.mRoleServer.SendRoleChanged(role);
+        Assert.NotNull(mGame.WaitFor("vitality_num label \"50/100\"", 2f));
     }
 
     [Fact]
