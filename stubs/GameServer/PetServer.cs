@@ -216,7 +216,7 @@ public class PetServer
         }
     }
 
-    // ID goes into battle (FIGHT), the role's other pets out of it, or out of it
+    // ID goes into battle (FIGHT), the role's other pets out of it, or out of it; the others in the town see it (SC_PetInfo)
     void UsePet(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole role;
@@ -230,6 +230,11 @@ public class PetServer
             other.set("USE_SLOT", 0);
         }
         pet.set("USE_SLOT", (bool)request["FIGHT"] ? 1 : 0);
+        mServer.mTownSceneServer.SendToOthers(role, "SC_PetInfo", evt =>
+        {
+            evt.set("USER_ID", role.mObjectID);
+            mServer.mTownSceneServer.SetPet(role, evt.getData());
+        });
     }
 
     // ID eats COUNT of the food ITEM_INDEX: LEVEL and EXP after it, and CRITICAL (1: no critical meal)

@@ -177,12 +177,18 @@ public class RoleServer
         evt.set("POWER_FRUSH_TIME", role.mPowerTime);
         Send(role, evt);
 
-        // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life)
-        tEvent charPublic = mServer.mEventCenter.StartDefaultEvent("SC_CharPublic");
-        charPublic.set("ID", role.mObjectID);
-        charPublic.set("LEVEL", role.mLevel);
-        charPublic.set("HP", role.mMaxHp);
-        Send(role, charPublic);
+        // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life), to its client and the others in
+        // the town
+        Action<tEvent> charPublic = publicEvt =>
+        {
+            publicEvt.set("ID", role.mObjectID);
+            publicEvt.set("LEVEL", role.mLevel);
+            publicEvt.set("HP", role.mMaxHp);
+        };
+        tEvent selfPublic = mServer.mEventCenter.StartDefaultEvent("SC_CharPublic");
+        charPublic(selfPublic);
+        Send(role, selfPublic);
+        mServer.mTownSceneServer.SendToOthers(role, "SC_CharPublic", charPublic);
     }
 
     // the role's experience grows; each level's LEVEL_EXP (LevelExp) reached raises its level, up to the table's last

@@ -2,6 +2,7 @@
 // its walking told to the others in the town (CS_ActiveMove, CS_SyncPosition -> SC_ActiveMove, SC_SyncPosition),
 // and the players who come (SC_CreateActive's object list: each sees the others with their names) and go
 // (SC_NotifyPlayerLeaveScene)
+using System;
 using System.Collections.Generic;
 using DataTable;
 using Logic;
@@ -114,6 +115,7 @@ public class TownSceneServer
             attribute.set(CHAR_ATTR_INDEX.ATTR_MAX_HP.ToString(), role.mMaxHp);
             attribute.set(CHAR_ATTR_INDEX.ATTR_MOVE_SPEED.ToString(), (int)GetMoveSpeed(role));
             attribute.set("OCCUPATION", role.mProfession);
+            SetPet(role, attribute);
             record.set("DATA", attribute);
         }
         DataBuffer data = new DataBuffer(1024);
@@ -121,6 +123,35 @@ public class TownSceneServer
         tEvent evt = mServer.mEventCenter.StartDefaultEvent("SC_CreateActive");
         evt.set(0, data);
         return evt;
+    }
+
+    // the role's pet in battle as the others see it (PET_ID, PET_EVOLVE, PET_LEVEL, PET_NAME, PET_TIP; none: PET_ID 0)
+    public void SetPet(ServerRole role, tNiceData data)
+    {
+        DataRecord pet = mServer.mPetServer.GetUsingPet(role);
+        data.set("PET_ID", pet == null ? 0 : (int)pet["PET_INDEX"]);
+        data.set("PET_EVOLVE", pet == null ? 0 : (int)pet["EVOLVE"]);
+        data.set("PET_LEVEL", pet == null ? 0 : (int)pet["LEVEL"]);
+        data.set("PET_NAME", pet == null ? string.Empty : (string)pet["NAME"]);
+        data.set("PET_TIP", pet == null ? string.Empty : (string)pet["TIP"]);
+    }
+
+    // sends the others in the town of the role (none while it is not there) the event that fill fills
+    public void SendToOthers(ServerRole role, string eventName, Action<tEvent> fill)
+    {
+        if (!mTownRoleMap.ContainsKey(role))
+        {
+            return;
+        }
+        foreach (ServerRole other in mTownRoleMap.Keys)
+        {
+            if (other != role)
+            {
+                tEvent evt = mServer.mEventCenter.StartDefaultEvent(eventName);
+                fill(evt);
+                mServer.mRoleServer.Send(other, evt);
+            }
+        }
     }
 
     // the role leaves the town (its client closed, or it enters another scene): the others see it go

@@ -5,7 +5,8 @@ using Xunit;
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
 // text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
 // the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons; walking in
-// the town with the joystick over its walk map, and the other players there; the town's NPCs and its tasks
+// the town with the joystick over its walk map, and the other players there, their pets and levels; the town's NPCs and
+// its tasks
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -228,6 +229,23 @@ public class TownTests : IDisposable
         }
         Assert.NotNull(mGame.WaitForGone("Lv.1 " + other, 5f));
         Assert.Null(FindRoleObject(other));
+    }
+
+    [Fact]
+    public void AnotherPlayersPetAndLevelAreSeenAsTheyChange()
+    {
+        string other = NewName();
+        using (SecondPlayer second = new SecondPlayer("a" + other))
+        {
+            Assert.NotNull(second.EnterTown(other));
+            second.Run("click pet_button", "wait 2", "click pet_compose_button", "wait 2", "click compose_window/pet_close_small_window",
+                "click pet_fight_button", "wait 2");
+            ToTown(NewName());
+            Assert.NotNull(mGame.WaitFor("label \"Lv.1 小火龙\"", 3f));
+
+            second.Run("click pet_fight_button", "wait 2", "click close_pet_window_button", "type level_input 5", "click gm_commod_btn_bg", "wait 2");
+            Assert.DoesNotContain("小火龙", mGame.WaitFor("label \"Lv.5 " + other + "\"", 3f));
+        }
     }
 
     [Fact]
