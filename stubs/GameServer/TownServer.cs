@@ -1,6 +1,6 @@
 // Stands in for the game server's answers to the main window: the GM command (a role's level, skill points,
-// experience and items), the functions that a role's level opens (Function; the client tells each change with
-// CS_NotifyOpenFunction), the notices to every player (SC_NotifyNotice: a level reached that NoticeConfig names,
+// experience, items and equipment), the functions that a role's level opens (Function; the client tells each change
+// with CS_NotifyOpenFunction), the notices to every player (SC_NotifyNotice: a level reached that NoticeConfig names,
 // the operator's GM notice), and vitality: its recovery, and the vitality bought with diamonds (PhyPowerBuy)
 using System;
 using DataTable;
@@ -36,6 +36,7 @@ public class TownServer
         server.Register("CS_GM_SetSkillPoint", SetSkillPoint);
         server.Register("CS_GM_AddExp", AddExp);
         server.Register("CS_GM_AddItem", AddItem);
+        server.Register("CS_GM_AddEquip", AddEquip);
         server.RegisterEvent("CS_NotifyOpenFunction", NotifyOpenFunction);
         server.Register("CS_RequestBuyPhyPower", BuyPhyPower);
         server.RegisterEvent("CS_RequestPhyPower", RequestPhyPower);
@@ -232,6 +233,26 @@ public class TownServer
             return;
         }
         mServer.mRoleServer.AddItem(role, itemIndex, count);
+    }
+
+    // COUNT pieces (one without it) of the equipment ID (EquipConfig)
+    void AddEquip(GameClientNet client, tEvent request, tEvent resp)
+    {
+        ServerRole role = GetRole(client, resp);
+        int equipIndex = (int)request["ID"];
+        if (role == null)
+        {
+            return;
+        }
+        if (DataCenter.mEquipConfig.GetRecord(equipIndex) == null)
+        {
+            resp.set("RESULT", (int)ERROR_CODE.ERROR_INVALID_EQUIP);
+            return;
+        }
+        for (int i = Math.Max(1, (int)request["COUNT"]); i > 0; --i)
+        {
+            mServer.mEquipServer.AddEquip(role, equipIndex);
+        }
     }
 
     // every player hears of the levels above oldLevel up to the role's that NoticeConfig has a level notice of

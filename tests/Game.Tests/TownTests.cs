@@ -117,6 +117,23 @@ public class TownTests : IDisposable
     }
 
     [Fact]
+    public void GMCommandGivesEquipment()
+    {
+        string name = NewName();
+        ToTown(name);
+        GameFixture.TypeText("equip_id_input", "11001");
+        GameFixture.TypeText("item_num_input", "2");
+        Host.Click("gm_commod_btn_bg");
+        Host.Wait(0.5f);
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("bag_icon_button sprite \"wq_1\"", 2f));
+        Host.Click("close_role_equip_window_button");
+        Assert.Equal(2, mGame.mServer.mRoleServer.FindRole(name).mEquipTable.GetRecordCount());
+        GameFixture.TypeText("equip_id_input", string.Empty);
+        GameFixture.TypeText("item_num_input", string.Empty);
+    }
+
+    [Fact]
     public void VitalityIsBoughtWithDiamondsUntilTheyAreTooFew()
     {
         ToTown(NewName());
