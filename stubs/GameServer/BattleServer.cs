@@ -462,6 +462,10 @@ public class BattleServer
                 scene.mReliveWait -= secondTime;
                 if (scene.mReliveWait <= 0f)
                 {
+                    // nobody relived in the offer's time: the relive window closes (OPEN false) over the lost fight
+                    tEvent close = mServer.mEventCenter.StartDefaultEvent("SC_NotifyOpenReliveWindow");
+                    close.set("OPEN", false);
+                    mServer.mRoleServer.Send(scene.mRole, close);
                     Settle(scene, false, false);
                 }
                 continue;

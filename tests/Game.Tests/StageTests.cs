@@ -196,6 +196,19 @@ public class StageTests : IDisposable
     }
 
     [Fact]
+    public void DeadRoleNotRelivedInTheOffersTimeLosesAndTheOfferCloses()
+    {
+        ServerRole role = ToTown(NewName());
+        EnterStage("point_10");
+        role.mScene.mPlayer.mHp = 1;
+        Assert.NotNull(mGame.WaitFor("battle_relive_window", 10f));
+        Assert.NotNull(mGame.WaitForGone("battle_relive_window", BattleServer.RELIVE_WAIT + 2f));
+        Assert.NotNull(mGame.WaitFor("battle_fail_window", 5f));
+        Host.Click("fight_again_goto_town_button");
+        Assert.NotNull(mGame.WaitFor("main_window", 10f));
+    }
+
+    [Fact]
     public void StageOverTimeIsLostAndWonStageIsFoughtAgain()
     {
         ServerRole role = ToTown(NewName());
