@@ -55,7 +55,8 @@ public class FriendTests : IDisposable
             Assert.NotNull(mGame.WaitFor("\"你已申请添加" + otherName + "为好友\"", 2f));
 
             string screen = other.Run("click friend_button", "wait 1", "click common_down_apply_list", "wait 2", "show",
-                "click friend_apply_list_window_item_agree_button", "wait 2", "click friend_apply_list_window_buttons_close_window", "wait 1");
+                "click friend_apply_list_window_item_agree_button", "wait 2", "click friend_apply_list_window_buttons_close_window", "wait 1",
+                "click close_friend_chat_window_btn", "wait 1");
             Assert.Contains("friend_apply_list_window_item_name_label label \"" + name + "\"", screen);
             Assert.Contains(otherRole, role.mFriendList);
 
@@ -73,8 +74,10 @@ public class FriendTests : IDisposable
             GameFixture.TypeText("common_down_input", "hello friend");
             Host.Click("common_down_send");
             Assert.NotNull(mGame.WaitFor("self_text label \"hello friend\"", 2f));
-            screen = other.Run("click friend_chat_window_toggle_recently_contact", "wait 1", "show");
+            // the private chat reached the other's closed window: its recent contacts
+            screen = other.Run("wait 1", "click friend_button", "wait 1", "click friend_chat_window_toggle_recently_contact", "wait 1", "show");
             Assert.Contains("other_text label \"hello friend\"", screen);
+            Assert.Contains("recent_left_notnull", screen);
 
             Host.Click("friend_left_slot_icon_btn");
             Assert.NotNull(mGame.WaitFor("popup_send_flower_button", 1f));

@@ -20,7 +20,12 @@ public class SC_Chat : CEvent
         if (msg.Channel == CHAT_CHANNEL.CHAT_WHISPER)
         {
             msg.TargetDBID = (ulong)(int)get("TARGET_ID");
-            UI.RunActive("FriendChatWindow", "GetMessageFromServer", msg);
+            // 好友窗口关着时也记下最近联系人
+            FriendChatWindow friendChatWindow = UI.GetWindow("FriendChatWindow") as FriendChatWindow;
+            if (friendChatWindow != null)
+            {
+                friendChatWindow.GetMessageFromServer(msg);
+            }
         }
         else
         {
