@@ -57,6 +57,17 @@ public class GuildStageServer
         return guild.mStageAttendCount;
     }
 
+    // the guild's stage progress: the clears of all its stages
+    public static int Progress(ServerGuild guild)
+    {
+        int progress = 0;
+        foreach (int clear in guild.mStageClearMap.Values)
+        {
+            progress += clear;
+        }
+        return progress;
+    }
+
     int ClearCount(ServerGuild guild, int stageIndex)
     {
         int count;
@@ -82,13 +93,11 @@ public class GuildStageServer
             return;
         }
         NiceTable stageTable = StageServer.NewTable("STAGE_INDEX:INT CLEAR_COUNT:INT");
-        int progress = 0;
         foreach (KeyValuePair<int, int> clear in guild.mStageClearMap)
         {
             stageTable.CreateRecord(clear.Key).set("CLEAR_COUNT", clear.Value);
-            progress += clear.Value;
         }
-        resp.set("STAGE_PROGRESS", progress);
+        resp.set("STAGE_PROGRESS", Progress(guild));
         resp.set("DAILY_ATTEND_COUNT", AttendCount(guild));
         resp.set("STAGE_DATA", stageTable);
     }

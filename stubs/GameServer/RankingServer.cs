@@ -115,13 +115,16 @@ public class RankingServer
     }
 
     // RANKING_FIELD (RANK_LEVEL, RANK_STAGE_PROGRESS): RESULT, SELF (the playing role's guild's place), STAGE_PROGRESS
-    // and RANKING_LIST: the count, then ID, NAME, icon, LEVEL, EXP and stage progress of each guild; the server keeps
-    // no guild stage progress, so both rank by level and experience
+    // and RANKING_LIST: the count, then ID, NAME, icon, LEVEL, EXP and stage progress (GuildStageServer) of each guild;
+    // the stage ranking by progress first, both then by level and experience
     void GuildRank(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole self = mServer.mRoleServer.GetPlayingRole(client);
         List<ServerGuild> guildList = new List<ServerGuild>(mServer.mGuildServer.mGuildList);
-        guildList.Sort((a, b) => a.mLevel != b.mLevel ? b.mLevel.CompareTo(a.mLevel) : b.mExp != a.mExp ? b.mExp.CompareTo(a.mExp) : a.mID.CompareTo(b.mID));
+        bool bStage = (string)request["RANKING_FIELD"] == "RANK_STAGE_PROGRESS";
+        guildList.Sort((a, b) => bStage && GuildStageServer.Progress(a) != GuildStageServer.Progress(b)
+            ? GuildStageServer.Progress(b).CompareTo(GuildStageServer.Progress(a))
+            : a.mLevel != b.mLevel ? b.mLevel.CompareTo(a.mLevel) : b.mExp != a.mExp ? b.mExp.CompareTo(a.mExp) : a.mID.CompareTo(b.mID));
         int count = Math.Min(guildList.Count, MAX_RANKING);
         DataBuffer data = new DataBuffer();
         data.write(count);
@@ -132,12 +135,12 @@ public class RankingServer
             data.write(guildList[i].mIcon);
             data.write(guildList[i].mLevel);
             data.write(guildList[i].mExp);
-            data.write(0);
+            data.write(GuildStageServer.Progress(guildList[i]));
         }
         int place = self == null || self.mGuild == null ? 0 : guildList.IndexOf(self.mGuild) + 1;
         resp.set("RESULT", (int)ERROR_CODE.ERROR_NONE);
         resp.set("SELF", place <= count ? place : 0);
-        resp.set("STAGE_PROGRESS", "0");
+        resp.set("STAGE_PROGRESS", (self == null || self.mGuild == null ? 0 : GuildStageServer.Progress(self.mGuild)).ToString());
         resp.set("RANKING_LIST", data);
     }
 }

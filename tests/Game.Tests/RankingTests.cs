@@ -3,7 +3,7 @@ using Xunit;
 
 // The rankings, in the shared game: the main window's ranking_button opens RankingWindow on the level ranking that
 // the server computes from the roles it keeps, the role's own place marked; its pages ask for the others; a guild's
-// window (MyGuildBaseInfoWindow) opens the guild ranking (CS_GuildRank)
+// window (MyGuildBaseInfoWindow) opens the guild rankings (CS_GuildRank: by level, by the guild stages' progress)
 [Collection("Game")]
 public class RankingTests : IDisposable
 {
@@ -44,7 +44,7 @@ public class RankingTests : IDisposable
     [Fact]
     public void GuildWindowOpensTheGuildRanking()
     {
-        mGame.EnterTown("K" + Guid.NewGuid().ToString("N").Substring(0, 7));
+        ServerRole role = mGame.EnterTown("K" + Guid.NewGuid().ToString("N").Substring(0, 7));
         string guildName = "K" + Guid.NewGuid().ToString("N").Substring(0, 5);
         Host.Click("guild_button");
         Assert.NotNull(mGame.WaitFor("creat_guild_button", 2f));
@@ -58,5 +58,13 @@ public class RankingTests : IDisposable
         Assert.NotNull(screen);
         Assert.Contains("title_name label \"公会名\"", screen);
         Assert.Contains("self_name label \"" + guildName + "\"", screen);
+
+        // the guild stages' ranking: the guilds by their progress (GuildStageServer)
+        role.mGuild.mStageClearMap[16001] = 1000;
+        Host.Click("rank_type_button#5");
+        screen = mGame.WaitFor("name label \"" + guildName + "\"\n          occupation label \"1\"\n          num label \"1000\"", 2f);
+        Assert.Contains("title_num label \"副本进度\"", screen);
+        Assert.Contains("self_rank label \"1\"", screen);
+        Assert.Contains("self_num label \"1000\"", screen);
     }
 }
