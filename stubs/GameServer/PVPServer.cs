@@ -133,7 +133,7 @@ public class PVPServer
     }
 
     // NOW_RANK, MAX_RANK, HORNOR_POINT, and the opponents: the roles placed next above (at the top, next below), COUNT of them,
-    // PLAYER_DATA each: id, name, gender, level, fight power, place, occupation, best place, equipment
+    // PLAYER_DATA each: id, name, gender, level, fight power, place, occupation, best place, equipment (the pieces worn)
     void PVPPlayer(GameClientNet client, tEvent request, tEvent resp)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
@@ -152,12 +152,20 @@ public class PVPServer
                 continue;
             }
             ServerRole other = mRankList[i];
-            int[] equipList = new int[0];
+            List<int> wornList = new List<int>();
+            foreach (DataRecord equip in other.mEquipTable.GetAllRecord().Values)
+            {
+                if ((int)equip["USE_SLOT"] != 0)
+                {
+                    wornList.Add((int)equip["EQUIP_INDEX"]);
+                }
+            }
+            int[] equipList = wornList.ToArray();
             data.write(other.mDBID);
             data.writeString(other.mName);
             data.write((byte)other.mGender);
             data.write(other.mLevel);
-            data.write(0);
+            data.write(mServer.mEquipServer.GetFightPower(other));
             data.write(i + 1);
             data.write((short)other.mProfession);
             data.write(other.mPVPMaxRank);

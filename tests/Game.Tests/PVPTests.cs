@@ -1,9 +1,9 @@
 using System;
 using Xunit;
 
-// The PVP ladder, in the shared game: the PVP window of the main window's pvp button, the opponents placed above the role, a fight
-// with one of them played by the server's AI, its end and the places swapped, the records and the season told back in the town;
-// a fight refused without a ticket, a ticket bought with diamonds and refused without them
+// The PVP ladder, in the shared game: the PVP window of the main window's pvp button, the opponents placed above the role
+// (their fight power), a fight with one of them played by the server's AI, its end and the places swapped, the records and
+// the season told back in the town; a fight refused without a ticket, a ticket bought with diamonds and refused without them
 [Collection("Game")]
 public class PVPTests : IDisposable
 {
@@ -100,6 +100,24 @@ public class PVPTests : IDisposable
         Assert.Contains("您挑战了玩家 [FAC33CFF]" + defenderName + "[-],并战胜了对手,名次上升到[FAC33CFF]" + (rank - 1) + "[-]", screen);
         Assert.Equal(-rank, (int)defender.mPVPRecordTable.GetRecord(1)["RANKING"]);
         Host.Click("pvp_record_back_button");
+        Host.Click("close_pvp_window_button");
+    }
+
+    [Fact]
+    public void OpponentShowsItsFightPower()
+    {
+        string defenderName = NewName();
+        ToPVPWindow(defenderName);
+        Host.Click("close_pvp_window_button");
+        ServerRole defender = mGame.mServer.mRoleServer.FindRole(defenderName);
+        defender.mEquipTable.GetRecord(mGame.mServer.mEquipServer.AddEquip(defender, 11001)).set("USE_SLOT", 1);
+
+        string screen = ToPVPWindow(NewName());
+        Assert.Contains("name label \"" + defenderName + "\"\n          level label \"Lv.1\"\n          fighting_num label \"100\"", screen);
+        Host.Click(Opponent(screen, defenderName));
+        Assert.Contains("name label \"" + defenderName + "\"\n      level label \"Lv.1\"\n      fighting_num label \"100\"",
+            mGame.WaitFor("pvp_start_button", 2f));
+        Host.Click("pvp_start_window_close_button");
         Host.Click("close_pvp_window_button");
     }
 
