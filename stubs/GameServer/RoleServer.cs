@@ -178,12 +178,18 @@ public class RoleServer
         evt.set("HORNOR_POINT", role.mPVPHonor);
         Send(role, evt);
 
-        // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life)
-        tEvent charPublic = mServer.mEventCenter.StartDefaultEvent("SC_CharPublic");
-        charPublic.set("ID", role.mObjectID);
-        charPublic.set("LEVEL", role.mLevel);
-        charPublic.set("HP", role.mMaxHp);
-        Send(role, charPublic);
+        // its character's level (SC_CharPublic: a higher LEVEL raises it, with its life), to its client and the others in
+        // the town
+        Action<tEvent> charPublic = publicEvt =>
+        {
+            publicEvt.set("ID", role.mObjectID);
+            publicEvt.set("LEVEL", role.mLevel);
+            publicEvt.set("HP", role.mMaxHp);
+        };
+        tEvent selfPublic = mServer.mEventCenter.StartDefaultEvent("SC_CharPublic");
+        charPublic(selfPublic);
+        Send(role, selfPublic);
+        mServer.mTownSceneServer.SendToOthers(role, "SC_CharPublic", charPublic);
     }
 
     // the role's experience grows; each level's LEVEL_EXP (LevelExp) reached raises its level, up to the table's last
@@ -315,7 +321,7 @@ public class RoleServer
         role.mGold = mServer.GetIntSetting("NEW_ROLE_GOLD");
         role.mDiamond = mServer.GetIntSetting("NEW_ROLE_DIAMOND");
         role.mPower = POWER_MAX;
-        role.mRegisterTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        role.mRegisterTime = new DateTimeOffset(mServer.Now()).ToUnixTimeSeconds();
         role.mPowerTime = role.mRegisterTime;
         // NEW_ROLE_ITEMS: ITEM_INDEX:ITEM_NUM, ...
         foreach (string item in mServer.GetSetting("NEW_ROLE_ITEMS").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))

@@ -5,8 +5,8 @@ using Xunit;
 // The town, in the shared game: the common windows that the jobs open (a question, a cost, an invitation, the help
 // text, the server's notices); the GM command of the main window, whose level-up opens the functions of that level;
 // the main window's own jobs: vitality bought with diamonds, the mail tip, its launched and shrunk buttons; walking in
-// the town with the joystick over its walk map, and the other players there; the town's NPCs and its tasks; a new role's
-// guide (Guide, GuideWindow*) into its first stage, kept as done by the server
+// the town with the joystick over its walk map, and the other players there, their pets and levels; the town's NPCs and
+// its tasks; a new role's guide (Guide, GuideWindow*) into its first stage, kept as done by the server
 [Collection("Game")]
 public class TownTests : IDisposable
 {
@@ -114,6 +114,23 @@ public class TownTests : IDisposable
         SendGMCommand("1", "", "");
         SendGMCommand("10", "", "");
         Assert.NotNull(mGame.WaitFor("text label \"恭喜玩家" + name + "等级提升到10级, 实力大增!\"", 8f));
+    }
+
+    [Fact]
+    public void GMCommandGivesEquipment()
+    {
+        string name = NewName();
+        ToTown(name);
+        GameFixture.TypeText("equip_id_input", "11001");
+        GameFixture.TypeText("item_num_input", "2");
+        Host.Click("gm_commod_btn_bg");
+        Host.Wait(0.5f);
+        Host.Click("role_equip_button");
+        Assert.NotNull(mGame.WaitFor("bag_icon_button sprite \"wq_1\"", 2f));
+        Host.Click("close_role_equip_window_button");
+        Assert.Equal(2, mGame.mServer.mRoleServer.FindRole(name).mEquipTable.GetRecordCount());
+        GameFixture.TypeText("equip_id_input", string.Empty);
+        GameFixture.TypeText("item_num_input", string.Empty);
     }
 
     [Fact]
@@ -229,6 +246,23 @@ public class TownTests : IDisposable
         }
         Assert.NotNull(mGame.WaitForGone("Lv.1 " + other, 5f));
         Assert.Null(FindRoleObject(other));
+    }
+
+    [Fact]
+    public void AnotherPlayersPetAndLevelAreSeenAsTheyChange()
+    {
+        string other = NewName();
+        using (SecondPlayer second = new SecondPlayer("a" + other))
+        {
+            Assert.NotNull(second.EnterTown(other));
+            second.Run("click pet_button", "wait 2", "click pet_compose_button", "wait 2", "click compose_window/pet_close_small_window",
+                "click pet_fight_button", "wait 2");
+            ToTown(NewName());
+            Assert.NotNull(mGame.WaitFor("label \"Lv.1 小火龙\"", 3f));
+
+            second.Run("click pet_fight_button", "wait 2", "click close_pet_window_button", "type level_input 5", "click gm_commod_btn_bg", "wait 2");
+            Assert.DoesNotContain("小火龙", mGame.WaitFor("label \"Lv.5 " + other + "\"", 3f));
+        }
     }
 
     [Fact]
