@@ -62,7 +62,7 @@ public class RankingTests : IDisposable
         // the guild stages' ranking: the guilds by their progress (GuildStageServer)
         role.mGuild.mStageClearMap[16001] = 1000;
         Host.Click("rank_type_button#5");
-        screen = mGame.WaitFor("name label \"" + guildName + "\"\n          occupation label \"1\"\n          num label \"1000\"", 2f);
+        screen = mGame.WaitFor("name label \"" + guildName + "\"\n            occupation label \"1\"\n            num label \"1000\"", 2f);
         Assert.Contains("title_num label \"副本进度\"", screen);
         Assert.Contains("self_rank label \"1\"", screen);
         Assert.Contains("self_num label \"1000\"", screen);
