@@ -2,7 +2,8 @@ using System;
 using Xunit;
 
 // The chat, in the shared game and a second player: a message on the world channel of the main window's chat window
-// (ChatWindow) reaches the other player's chat window, its sensitive words hidden (SensitiveCharacter); the world
+// (ChatWindow) reaches the other player's chat window, its sensitive words hidden (SensitiveCharacter), and its sender's
+// head leads to a whisper (ClickHeadPopupListWindow, FriendChatWindow's recent contacts); the world
 // channel's free messages of a day, then its cost (WorldChatCost) confirmed (ChatMessageWithSpriteWindow) and paid;
 // refused: an empty message, the cost unpaid
 [Collection("Game")]
@@ -49,6 +50,11 @@ public class ChatTests : IDisposable
             string screen = other.Run("click switch_button", "wait 1", "show");
             Assert.Contains("name label \"" + name + "\"", screen);
             Assert.Contains("chat_text_button label \"hello ***\"", screen);
+
+            // the message's head: a whisper to its sender, a stranger, among the recent contacts
+            screen = other.Run("click chat_slot/player_head_icon_button", "wait 1", "click popup_whisper_button", "wait 1", "show");
+            Assert.Contains("recent_left_notnull", screen);
+            Assert.Contains("label_click label \"" + name + "\"", screen);
         }
     }
 

@@ -106,7 +106,7 @@ public class ClickHeadPopupListWindow : tWindow
         FriendChatWindow chatWindow = UI.GetWindow("FriendChatWindow") as FriendChatWindow;
         chatWindow.mStranger = mPlayer;
         Close();
-        UI.OpenWindow("FriendChatWindow");
+        UI.OpenWindow("FriendChatWindow", 1); // 最近联系人
     }
 
     public void AddFriendButton(NiceData data)
