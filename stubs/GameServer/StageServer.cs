@@ -53,6 +53,7 @@ public class StageServer
         server.Register("CS_RequestEnterStage", EnterStage);
         server.Register("CS_SceneSettlementDone", SettlementDone);
         server.Register("CS_SceneSettlementDone", server.mTownSceneServer.EnterTown);
+        server.Register("CS_SceneSettlementDone", server.mTaskServer.SendNpcList);
         server.Register("CS_RequestSaoDang", Sweep);
         server.Register("CS_RequestBuySaoDangJuan", BuySweepTicket);
         server.Register("CS_RequestBuyExtraClearCount", BuyExtraClearCount);

@@ -66,8 +66,9 @@ public class TaskServer
         return 0;
     }
 
-    // the town's NPCs after the role enters: RESULT_TABLE of NPC_INDEX (TreasureMapRealm), NPC_ID, X, Y, TIME, TYPE
-    void SendNpcList(GameClientNet client, tEvent request, tEvent resp)
+    // the town's NPCs after the role enters (its data, back from a fight): RESULT_TABLE of NPC_INDEX (TreasureMapRealm),
+    // NPC_ID, X, Y, TIME, TYPE
+    public void SendNpcList(GameClientNet client, tEvent request, tEvent resp)
     {
         if ((int)resp["RESULT"] != (int)ERROR_CODE.ERROR_NONE)
         {

@@ -88,6 +88,7 @@ public class StageTests : IDisposable
     public void StageFromTheMapIsWonWithTheRolesAttackAndItsAwardsGiven()
     {
         ServerRole role = ToTown(NewName());
+        mGame.PassGuide(role);
         string screen = ToEnterStage("point_10");
         Assert.Contains("stage_name label \"1-1  林间小道\"", screen);
         Assert.Contains("cost_vitality label \"6\"", screen);
@@ -123,6 +124,11 @@ public class StageTests : IDisposable
         Assert.Contains("point_11", screen);
         Host.Click("close_enter_stage_window");
         Host.Click("close_stage_info_window");
+
+        // and the town's NPCs stand there again: the task's walk to 村长 finishes it
+        Assert.Contains("npc_name label \"村长\"", mGame.WaitFor("name_label label \"拜见村长\"", 2f));
+        Host.Click("btn");
+        Assert.NotNull(mGame.WaitFor("name_label label \"寻找铁匠\"", 6f));
     }
 
     [Fact]
