@@ -95,14 +95,18 @@ public class TownServer
         }
     }
 
-    // the client asks for its vitality now (POWER: what it counts): it is told the server's
+    // the client asks for its vitality now (POWER: what it counts): it is told the server's where the two differ (told
+    // the same, it would ask again at once)
     void RequestPhyPower(GameClientNet client, tEvent evt)
     {
         ServerRole role = mServer.mRoleServer.GetPlayingRole(client);
         if (role != null)
         {
             UpdatePower(role);
-            mServer.mRoleServer.SendRoleChanged(role);
+            if (role.mPower != (int)evt["POWER"])
+            {
+                mServer.mRoleServer.SendRoleChanged(role);
+            }
         }
     }
 

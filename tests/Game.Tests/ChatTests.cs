@@ -40,6 +40,11 @@ public class ChatTests : IDisposable
         using (SecondPlayer other = new SecondPlayer(otherName))
         {
             Assert.NotNull(other.EnterTown(otherName));
+            // the other's vitality below its top a minute, as after a stage: its client counts it and asks the server
+            ServerRole otherRole = mGame.mServer.mRoleServer.FindRole(otherName);
+            otherRole.mPower -= 6;
+            otherRole.mPowerTime -= 60;
+            mGame.mServer.mRoleServer.SendRoleChanged(otherRole);
             string name = NewName();
             mGame.EnterTown(name);
             Host.Click("switch_button");
@@ -55,6 +60,12 @@ public class ChatTests : IDisposable
             screen = other.Run("click chat_slot/player_head_icon_button", "wait 1", "click popup_whisper_button", "wait 1", "show");
             Assert.Contains("recent_left_notnull", screen);
             Assert.Contains("label_click label \"" + name + "\"", screen);
+            screen = other.Run("type common_down_input hi", "click common_down_send", "wait 1", "show");
+            Assert.Contains("self_text label \"hi\"", screen);
+            Host.Click("friend_button");
+            Assert.NotNull(mGame.WaitFor("friend_chat_window_toggle_recently_contact", 1f));
+            Host.Click("friend_chat_window_toggle_recently_contact");
+            Assert.NotNull(mGame.WaitFor("other_text label \"hi\"", 2f));
         }
     }
 
