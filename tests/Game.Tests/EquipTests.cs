@@ -133,8 +133,11 @@ public class EquipTests : IDisposable
         Assert.Contains("equip_name label \"[23aaff]精钢长剑\"", screen);
         Assert.Equal(0, mGame.mServer.mRoleServer.GetItemCount(role, 11201));
         Assert.NotNull(ServerEquip(role, 11002));
-        // the bag refreshed after the compose (ITEM_TYPE 10, as RoleEquipWindow reads it)
-        Assert.NotNull(mGame.WaitForGone("bag_icon_button sprite \"sp_1\"", 1f));
+        // the bag refreshed after the compose (ITEM_TYPE 10, as RoleEquipWindow reads it): an emptied slot without its count
+        screen = mGame.WaitForGone("bag_icon_button sprite \"sp_1\"", 1f);
+        Assert.NotNull(screen);
+        string[] lines = screen.Substring(0, screen.IndexOf("role_property_window")).Split('\n');
+        Assert.Equal(Array.FindAll(lines, line => line.Contains("bag_icon_button")).Length, Array.FindAll(lines, line => line.Contains(" num label")).Length);
     }
 
     [Fact]
