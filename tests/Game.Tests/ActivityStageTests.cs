@@ -257,6 +257,12 @@ public class ActivityStageTests : IDisposable
     {
         ServerRole role = ToTown();
         mGame.PassGuide(role);
+        // the town's 村长 touched by his name (the back mask hands it on to his model's collider): his NPC's window, of no
+        // activity, gives the town its main window back
+        Assert.NotNull(mGame.WaitFor("npc_name label \"村长\"", 2f));
+        Host.Click("npc_info_-111/npc_name");
+        Assert.Equal(-111, UI.GetWindow("WaBaoNpcWindow").getInt("NPC_ID"));
+        Assert.NotNull(mGame.WaitFor("main_window", 1f));
         int items = mGame.mServer.mRoleServer.GetItemCount(role, 10002);
         mGame.mServer.mWaBaoServer.mMonsterPercent = 0;
         string screen = StartActivity(19006, "name_label label \"挖宝\"");
@@ -275,6 +281,13 @@ public class ActivityStageTests : IDisposable
         Assert.Contains("monster_name label \"" + monster.mName + "\"", screen);
         Assert.Equal(ACTIVITY_TYPE.WABAO, (ACTIVITY_TYPE)monster.mType);
         Assert.NotNull(mGame.WaitFor("code label \"1/3\"", 8f));
+        // closed, that window gives the town back, where the monster stands with its name in sight of the camera that follows
+        // the role; touched, it leads to the digging again
+        Host.Click("close_win_btn");
+        Assert.Contains("npc_info_" + monster.GetID(), mGame.WaitFor("main_window", 2f));
+        Host.Click("npc_info_" + monster.GetID() + "/npc_name");
+        Assert.NotNull(mGame.WaitFor("code label \"1/3\"", 2f));
+        Host.Wait(1f);
         mGame.mServer.mWaBaoServer.mMonsterPercent = 0;
         Host.Click("start_battle_btn");
         Assert.NotNull(mGame.WaitFor("task_name_label label \"挖出了下面物品：\"", 25f));

@@ -2,7 +2,8 @@
 -- reaches as a LuaWindow (Activity_Realm_Npc_Event opens it with the NPC's NPC_ID, ACTIVITY_ID, ...; WaBaoMonsterWindow
 -- does so when the monster a dig brought up has shown itself). It gives way to its NPC's activity's window
 -- (ActivityCommonWindow), where the digging goes on, done by itself again (WaBaoAINode left it silent); an NPC of no
--- activity has none. That window closed, the town's main window (which the NPC's event closed) comes back.
+-- activity (the town's 村长) has none. That window closed, or at once for none, the town's main window (which the NPC's
+-- event closed) comes back.
 WaBaoNpcWindow = {}
 
 function WaBaoNpcWindow:OnOpen(win)
@@ -13,5 +14,7 @@ function WaBaoNpcWindow:OnOpen(win)
         UI.OpenWindow("ActivityCommonWindow", activityID).mClickCloseCallBack = function()
             UI.OpenWindow("MainWindow", nil)
         end
+    else
+        UI.OpenWindow("MainWindow", nil)
     end
 end
