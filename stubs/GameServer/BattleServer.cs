@@ -596,7 +596,7 @@ public class BattleServer
     // SC_UseSkill: their clients don't report its hits)
     void ActiveMove(GameClientNet client, tEvent evt)
     {
-        ServerRole role = MoveTo(client, evt, 1, 2);
+        ServerRole role = MoveTo(client, evt, 4, 5);
         if (role == null)
         {
             return;

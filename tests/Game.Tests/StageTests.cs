@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 // The stages, in the shared game: the stage map of the main window's stage button (StageInfoWindow, its elite and hero
@@ -313,6 +314,18 @@ public class StageTests : IDisposable
     {
         ServerRole role = ToTown(NewName());
         EnterStage("point_10");
+
+        // the role walks in among the monsters, where the server has it too: the camera follows it within the scene's walls,
+        // and they stay on the screen
+        Host.Drag("yao_button", new Vector2(100f, 0f), 2f);
+        Host.Wait(1f);
+        Assert.True(Character.Self.GetPosition().x > 640f);
+        Assert.Equal(Character.Self.GetPosition().x, role.mScene.mPlayer.mX);
+        string screen = Host.Show();
+        Assert.Contains("Lv.1 " + role.mName, screen);
+        Assert.Contains("name_100001_-1 label", screen);
+        Assert.Contains("name_100003_-1 label", screen);
+
         Host.Click("auto_battle");
         Assert.Contains("stop sprite", Host.Show());
         Assert.NotNull(mGame.WaitFor("battle_win_window", 30f));
