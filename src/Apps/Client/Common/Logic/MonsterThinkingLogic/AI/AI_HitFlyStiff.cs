@@ -220,7 +220,7 @@ public class AI_HitFlyStiff : ObjectAI
 
 		if(!OnChangePosition(ref now, owner.GetPosition()))
 		{
-			mDestLine = owner.mWalkGround.mWalkPath.Hit(now.x, out lastPos);
+			mDestLine = owner.mWalkGround != null ? owner.mWalkGround.mWalkPath.Hit(now.x, out lastPos) : null;
 			if(mDestLine != null && OnChangePosition(ref now, owner.GetPosition()))
 			{
 				now.x = lastPos.x;
@@ -238,7 +238,7 @@ public class AI_HitFlyStiff : ObjectAI
 			now = owner.GetPosition();
 						
 			mDestLine = owner.mWalkGround;
-			LinePath no = mDestLine.HitLinePath(now.x, out lastPos);
+			LinePath no = mDestLine != null ? mDestLine.HitLinePath(now.x, out lastPos) : null;
 			if(no != null)
 			{
 				now.y = lastPos.y;
