@@ -657,6 +657,9 @@ public class GainWayWindow : tWindow
     public void GainWaySuitSelectButton(NiceData data)
     {
         int index = (int)data.get("EQUIP_INDEX");
+        InitResourceData(RESOURCE_TYPE.RESOURCE_EQUIP, index);
+        mGainWayRecord = null;
+        InitGainWayRecrod();
         ShowNoSuitWinodw(index);
     }
 
