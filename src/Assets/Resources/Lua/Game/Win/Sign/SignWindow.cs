@@ -37,6 +37,10 @@ public class SignWindow : tWindow
 
     static public void InitMonthlySignInfo(DataTable.NiceTable configTable, DateTime nowTime)
     {
+        if (msTomonth != nowTime.Month)
+        {
+            msMonthlySignInfo.Clear();
+        }
         msMaxDaysInTomonth = CalculateMonthDays(nowTime);
         msTomonth = nowTime.Month;
 
