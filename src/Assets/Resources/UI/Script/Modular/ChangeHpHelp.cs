@@ -26,7 +26,7 @@ public class ChangeHpHelp : MonoBehaviour
         }	
 
 		enabled = true;
-        mStep = (int)((maxHp / totalTime) * Time.deltaTime);
+        mStep = Mathf.Max(1, (int)((maxHp / totalTime) * Time.deltaTime));
         if (targetHp < beginHp)
             mStep = -mStep;
     }
