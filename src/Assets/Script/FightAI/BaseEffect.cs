@@ -106,7 +106,7 @@ public class BaseEffect : Logic.BaseEvent
 
     public override bool Update(float secondTime)
     {
-        if (mOwner != null && mLocation != null)
+        if (mbFollow && mOwner != null && mLocation != null)
         {
             SetPosition(mLocation.Update(mOwner));
         }
@@ -158,6 +158,7 @@ public class BaseEffect : Logic.BaseEvent
     {
         mbFollow = false;
         SetPosition(pos);
+        SetDirection(dir, !(bool)mConfig["LOCK_DIR"]);
     }
 
     /// <summary>
