@@ -238,7 +238,7 @@ public class GuideHelpForBattle
             return false;
         }
 
-        if ((Character.Self.GetPosition() - targetPos).x < 20.0f)
+        if (Mathf.Abs((Character.Self.GetPosition() - targetPos).x) < 20.0f)
         {
             if (onComplete != null)
                 onComplete();
