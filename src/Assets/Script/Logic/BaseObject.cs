@@ -425,6 +425,10 @@ public class BaseObject : System.IDisposable
 			return skill;
 		}
 
+		if (skill != null)
+		{
+			skill.Finish();
+		}
 		return null;
 	}
 
@@ -606,8 +610,9 @@ public class BaseObject : System.IDisposable
 			mFadeInOrOutEvent = null;
 		}
 
-		foreach (Transform child in mMainObject.transform)
+		for (int i = mMainObject.transform.childCount - 1; i >= 0; --i)
 		{
+			Transform child = mMainObject.transform.GetChild(i);
 			child.gameObject.active = false;
 			GameObject.Destroy(child.gameObject);
 			child.gameObject.transform.parent = null;
@@ -794,9 +799,11 @@ public class BaseObject : System.IDisposable
 		if (mMainObject != null)
 		{
 			Vector3 temp = new Vector3();
-			temp.x = s.x / mMainObject.transform.parent.localScale.x;
-			temp.y = s.y / mMainObject.transform.parent.localScale.y;
-			temp.z = s.z / mMainObject.transform.parent.localScale.z;
+			Transform parent = mMainObject.transform.parent;
+			Vector3 parentScale = parent != null ? parent.localScale : Vector3.one;
+			temp.x = s.x / parentScale.x;
+			temp.y = s.y / parentScale.y;
+			temp.z = s.z / parentScale.z;
 			mMainObject.transform.localScale = temp;
 		}
 	}
@@ -1766,7 +1773,7 @@ public class BaseObject : System.IDisposable
 	public bool CheckCanHitTarget(BaseObject target)
 	{
 		float missRate = 0.0f;
-		return UnityEngine.Random.value < missRate;
+		return UnityEngine.Random.value >= missRate;
 	}
 
 	/// <summary>
