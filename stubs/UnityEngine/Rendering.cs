@@ -30,6 +30,12 @@ namespace UnityEngine
             set { mMaterials = value; }
         }
 
+        public Material[] sharedMaterials
+        {
+            get { return materials; }
+            set { materials = value; }
+        }
+
         public Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
@@ -48,6 +54,12 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
+
+        public Mesh sharedMesh
+        {
+            get { return mesh; }
+            set { mesh = value; }
+        }
     }
 
     public class Mesh : Object

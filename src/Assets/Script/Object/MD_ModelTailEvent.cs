@@ -89,6 +89,10 @@ public class MD_ModelTailEvent : CEvent
                 {
                     mf = mTailObject.AddComponent<MeshFilter>();
                 }
+                if (mf.sharedMesh != null)
+                {
+                    GameObject.Destroy(mf.sharedMesh);
+                }
                 mf.mesh = GameObject.Instantiate(meshFilter.mesh);
 
                 //重建渲染
@@ -102,6 +106,7 @@ public class MD_ModelTailEvent : CEvent
                 {
                     mr = mTailObject.AddComponent<MeshRenderer>();
                 }
+                DestroyMaterials(mr);
                 mr.material = new Material(renderer.material);
                 mr.material.shader = Shader.Find("Spine/Tail");
                 mr.material.color = c;
@@ -118,6 +123,7 @@ public class MD_ModelTailEvent : CEvent
                         materials[i].mainTexture = renderer.materials[i].mainTexture;
                         materials[i].color = new Color(c.r, c.g, c.b, c.a - id * ((c.a - 0.01f) / msTailMaxCount));
                     }
+                    DestroyMaterials(mr);
                     mr.materials = materials;
                 }
             }
@@ -166,6 +172,16 @@ public class MD_ModelTailEvent : CEvent
         {
             MeshRenderer r = mTailObject.GetComponent<MeshRenderer>();
             r.sortingOrder = older;
+        }
+    }
+
+    private static void DestroyMaterials(MeshRenderer mr)
+    {
+        var olds = mr.sharedMaterials;
+        if (olds == null) return;
+        for (int i = 0; i < olds.Length; i++)
+        {
+            if (olds[i] != null) GameObject.Destroy(olds[i]);
         }
     }
 
