@@ -125,6 +125,14 @@ public class GameBuffer : Logic.CEvent
             }
         }
         owner.RemoveFinishedAffectedBuffer();
+        if (owner.mBufferBuffers.ContainsKey((int)instanceId))
+        {
+            var oldBuffer = owner.mBufferBuffers[(int)instanceId];
+            if (oldBuffer != null && !oldBuffer.GetFinished())
+            {
+                oldBuffer.Finish();
+            }
+        }
 
         GameBuffer buffer = CreateBuffer((int)evt["BUFF"], (int)evt["MASTER_ID"]);
         if (buffer == null)
