@@ -138,7 +138,7 @@ public class LinePath
 
     private double determinant(double v1, double v2, double v3, double v4)  // 行列式  
     {
-        return (v1 * v3 - v2 * v4);
+        return (v1 * v4 - v2 * v3);
     }
     public bool Intersect(Vector2 lineB, Vector2 lineE)
     {
