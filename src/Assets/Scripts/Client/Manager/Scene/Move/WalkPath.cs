@@ -190,7 +190,7 @@ public class WalkPath
                         }
                         else
                         {
-                            if (startPath.mEnd.x < (pos.x + xLen))
+                            if (startPath.mEnd.x < (pos.x - xLen))
                                 return null;
                         }
                     }
