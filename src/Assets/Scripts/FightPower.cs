@@ -86,7 +86,7 @@ public static class FightPower
 				if (groupId <= 0)
 					continue;
 
-				int Count = groups.Values.Count;
+				int Count = pair.Value.Count;
 
 				var record = DataCenter.mEquipGroup.GetRecord(groupId);
 				if (record == null)
@@ -307,15 +307,18 @@ public static class FightPower
 			//装备
 			for (int j = 0; j < pet.mEquipList.Count; j++)
 			{
-				int equipId = pet.mEquipList[0];
+				int equipId = pet.mEquipList[j];
 				if (equipId > 0)
 				{
 					var pet_Equip_record = DataCenter.mPetEquip.GetRecord(equipId);
 					if (pet_Equip_record != null)
 					{
-						int attrType = (int)pet_Equip_record["ATTR_TYPE_" + (j + 1)];
-						float attrNum = (float)pet_Equip_record["ATTR_NUM_" + (j + 1)];
-						CaculateEffect(attrType, attrNum, attrValues);
+						for (int k = 1; k < 6; k++)
+						{
+							int attrType = (int)pet_Equip_record["ATTR_TYPE_" + k];
+							float attrNum = (float)pet_Equip_record["ATTR_NUM_" + k];
+							CaculateEffect(attrType, attrNum, attrValues);
+						}
 					}
 					else
 					{
