@@ -50,10 +50,10 @@ public class RoleSkillDragDrop : UIDragDropItem
                 }
             }
             //这里去掉摧毁掉自己的语句，类似父子关系，drop一定会摧毁drag,所以之前的mParent=null改为了clone对象的摧毁
-            int preChildCount = surface.transform.childCount;
+            int preChildCount = surface ? surface.transform.childCount : 0;
             if (preChildCount != 0)
             {
-                for (int i = 0; i < preChildCount; i++)
+                for (int i = preChildCount - 1; i >= 0; i--)
                 {
                     if (surface.transform.GetChild(i).gameObject.name == mTrans.name)
                     {
@@ -75,7 +75,7 @@ public class RoleSkillDragDrop : UIDragDropItem
                 mTrans.parent = mParent;
             }
             GameObject RootObject = GameObject.Find("contents_right_for_setup_slots");
-            if (surface.name == "UIRoot" || surface.transform.parent.gameObject.name != RootObject.name)
+            if (surface == null || surface.name == "UIRoot" || surface.transform.parent.gameObject.name != RootObject.name)
             {
                 NGUITools.Destroy(gameObject);
             }
