@@ -85,6 +85,12 @@ public class GuildTests : IDisposable
         Assert.DoesNotContain("creat_guild_window", mGame.WaitForGone("creat_guild_window", 2f));
         Assert.Equal(500 - 100, role.mDiamond);
         Assert.Equal(guildName, role.mGuild.mName);
+
+        // a guild's member opens the troop window with the guild's team types, two of them of the same types (TeamConfig 19004, 19007)
+        Host.Click("close_my_guild_window_button");
+        Host.Click("troop_button");
+        Assert.Contains("label label \"创建队伍\"", mGame.WaitFor("create_troop_window", 1f));
+        UI.CloseWindow("CreateTroopWindow", true);
     }
 
     [Fact]

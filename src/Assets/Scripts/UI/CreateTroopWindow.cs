@@ -318,6 +318,7 @@ public class CreateTroopWindow : tWindow
                 {
                     if (mTroopDic[typeFirst].ContainsKey(typeSecond))
                     {
+                        typeIndex = mTroopDic[typeFirst][typeSecond].Count;
                         mTroopDic[typeFirst][typeSecond].Add(typeIndex, index);
                     }
                     else
@@ -1153,7 +1154,7 @@ public class CreateTroopWindow : tWindow
 
         if (bIsMatching)
         {
-            int index = mCurSelectTypeFirst == 1 ? mIndexForAllTroop : mCurSelectTypeIndex;
+            int index = mCurSelectTypeFirst <= 1 ? mIndexForAllTroop : mCurSelectTypeIndex;
             DataRecord record = DataCenter.mTeamConfig.GetRecord(index);
             string strName = (string)record["TYPE_DES"];
 
