@@ -183,6 +183,7 @@ public class FirstGuideWindow : tWindow {
             return;
         }
 
+        meFirstGuideFinishType = eFirstGuideFinishType.eFinishByRole;
         ShowClickMask(bMask);
         ShowClickButton(true);
         if(timeOut >= 0)
@@ -293,6 +294,10 @@ public class FirstGuideWindow : tWindow {
         }
         ShowClickButton(false);
         ShowClickMask(false);
+        if (null != mClickCoroutine)
+        {
+            MainStart.Instance.StopWait(mClickCoroutine);
+        }
         mClickCoroutine = null;
     }
 }
