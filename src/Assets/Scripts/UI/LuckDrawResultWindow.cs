@@ -82,6 +82,13 @@ public class LuckDrawResultWindow : tWindow
                 if (petData == null)
                 {
                     LOG.logError("petData is null >>> " + index.ToString());
+                    ++pos;
+                    if (pos >= 10)
+                    {
+                        ActivationCloseFunc(true);
+                        if (mbGainPet) { CharacterGameData.Self.mRolePetData.RefreshPetDataFromServer(); }
+                        break;
+                    }
                     continue;
                 }
                 if (mShowStartPos < pos)
