@@ -40,6 +40,7 @@ public class CountDownMessageWindow : MessageWindow
     }
     public override void OnClose()
     {
+        base.OnClose();
         Reset();
     }
 
