@@ -73,6 +73,7 @@ public class TaskTroopWindow : tWindow
             {
                 msIsFirstOpen = false;
                 UpdateTaskUI();
+                CallOnOpenCallBack();
             }
             else
             {
