@@ -185,7 +185,7 @@ public class RankingWindow : tWindow
         UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(grid.gameObject);
         if (scrollView != null)
         {
-            if (!scrollView.panel.IsVisible(mSelectObj.transform.position))
+            if (mSelectObj != null && !scrollView.panel.IsVisible(mSelectObj.transform.position))
             {
                 float fDragAmount = (float)index / (float)count;
                 scrollView.SetDragAmount(0, fDragAmount, false);
