@@ -100,7 +100,7 @@ public class ActivityDataEntry
 		{
 			return false;
 		}
-		if (mNextResetTime < DateTime.Now) // 如果需要重置
+		if (mNextResetTime < GameCommon.NowServerDateTime()) // 如果需要重置
 		{
 			CharacterGameData.Self.mActivityData.mIsNeeReGetFromServer = true; // 置为需要从服务器获取最新数据
 			return false;
@@ -201,7 +201,9 @@ public class ActivityDataEntry
             {
                 return DateTime.Now;
             }
-            nowTime = nowTime.AddHours(24 - nowTime.Hour);
+            nowTime = nowTime.AddHours(24 - nowTime.Hour + 10);
+            nowTime = nowTime.AddMinutes(-nowTime.Minute);
+            nowTime = nowTime.AddSeconds(-nowTime.Second);
             return GameCommon.ServerUTCTimeToLocalTime(nowTime);
         }
         return utc;
