@@ -116,7 +116,7 @@ public class RoleBaseData
 				//显示界面设置exp数
 				CommonBattleWindow.Self.SetRoleExpLabel();
 				MainWindow mainWin = UI.GetWindow("MainWindow") as MainWindow;
-				if (mainWin.IsOpen())
+				if (mainWin != null && mainWin.IsOpen())
 				{
 					mainWin.SetRoleExpLabel();
 				}
@@ -415,12 +415,12 @@ public class RoleBaseData
 				//退出队伍，更新
 				CharacterGameData.Self.mRoleTroopData.LevelTroop();
 				MainWindow win = UI.GetWindow("MainWindow") as MainWindow;
-				if (win.IsOpen())
+				if (win != null && win.IsOpen())
 				{
 					win.SetMemeberInfo();
 				}
 				MyTroopWindow my = UI.GetWindow("MyTroopWindow") as MyTroopWindow;
-				if (my.IsOpen())
+				if (my != null && my.IsOpen())
 				{
 					UI.CloseWindow("MyTroopWindow");
 					UI.OpenWindow("MainWindow");
