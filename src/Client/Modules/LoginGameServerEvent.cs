@@ -182,6 +182,7 @@ public class CS_QuestEnterGame : Logic.tNetEvent
                     if (LoginGameServerEvent.msEnterGSEvent != null && LoginGameServerEvent.msEnterGSEvent.mWaitSendEvent != null)
                     {
                         LoginGameServerEvent.msEnterGSEvent.mWaitSendEvent.DoEvent();
+                        mbSucceed = true;
                         Finish();
                         return;
                     }
