@@ -215,7 +215,7 @@ public class EnterStageWindow : tWindow
                 showText = (string)stageStarConditonRecord[showTextKeyName + (maxStarNum - ConditionIndex).ToString()];
             }
             bool haveGetStar = false;
-            if (ConditionIndex < mStageData.mHadStarList.Count)
+            if (maxStarNum - 1 - ConditionIndex < mStageData.mHadStarList.Count)
             {
                 haveGetStar = mStageData.mHadStarList[maxStarNum - 1 - ConditionIndex];
             }
