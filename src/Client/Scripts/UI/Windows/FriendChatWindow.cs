@@ -123,7 +123,13 @@ public class FriendChatWindow : tWindow
 
     public void UpdateDataAndUI()
     {
+        PlayerBasicInfo lastF = mCurF;
+        PlayerBasicInfo lastR = mCurR;
+        MailStruct lastM = mCurM;
         Reset();
+        mCurF = lastF;
+        mCurR = lastR;
+        mCurM = lastM;
         _GetDataList();
         UpdateUI();
     }
