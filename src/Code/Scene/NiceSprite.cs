@@ -6,6 +6,8 @@ using UnityEngine;
 public class NiceSprite
 {
     public GameObject mSprite;
+    private Mesh mMesh;
+    private Material mMaterial;
 
     // bAttach: 作为 parent 的子节点; 否则只放在 parent 的位置
     public static NiceSprite Create(string name, Texture texture, bool bAttach, GameObject parent)
@@ -13,11 +15,13 @@ public class NiceSprite
         NiceSprite sprite = new NiceSprite();
         sprite.mSprite = new GameObject(name);
         MeshFilter filter = sprite.mSprite.AddComponent<MeshFilter>();
-        filter.mesh = new Mesh();
+        sprite.mMesh = new Mesh();
+        filter.mesh = sprite.mMesh;
         MeshRenderer renderer = sprite.mSprite.AddComponent<MeshRenderer>();
         if (texture != null)
         {
-            renderer.material.mainTexture = texture;
+            sprite.mMaterial = renderer.material;
+            sprite.mMaterial.mainTexture = texture;
         }
         if (parent != null)
         {
@@ -57,6 +61,16 @@ public class NiceSprite
         {
             GameObject.Destroy(mSprite);
             mSprite = null;
+        }
+        if (mMesh != null)
+        {
+            Object.Destroy(mMesh);
+            mMesh = null;
+        }
+        if (mMaterial != null)
+        {
+            Object.Destroy(mMaterial);
+            mMaterial = null;
         }
     }
 }
