@@ -57,6 +57,7 @@ public class ConfigTableVerify
 			{ 
 				LOG.logError(string.Format("TableVerifyer: table of <{0}> was NOT loaded!", fileName));
 				ret = false;
+				continue;
 			}
 
 			if(!_VerifyConstraint(record, table)) { ret = false; }
