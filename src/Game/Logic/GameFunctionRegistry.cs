@@ -273,6 +273,7 @@ public abstract class GameFunction : IWatchable
 	{
 		StateWatch stateWatch = new StateWatch();
 		stateWatch.mWatchContext = watchContex;
+		stateWatch.mWatchTarget = this;
 		stateWatch.mWatherId = this.mStateWatchers.Count;
 		this.mStateWatchers.Add(stateWatch);
 		return stateWatch;
