@@ -36,6 +36,10 @@ public class HpBar
         if (mRoleCurHp < 0 || intSetVal == mRoleCurHp)
         {
             mRoleCurHpLabel.text = intSetVal.ToString();
+            if (mRoleMaxHp > 0)
+            {
+                mRoleHpSlider.value = (float)intSetVal / mRoleMaxHp;
+            }
             if (intSetVal == mRoleMaxHp)
             {
                 ChangeHpHelp chHelp = mRoleCurHpLabel.gameObject.GetComponent<ChangeHpHelp>();
