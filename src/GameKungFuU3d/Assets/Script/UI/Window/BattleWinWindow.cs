@@ -406,7 +406,7 @@ public class BattleWinWindow : tWindow {
                 if (expAfterMerge > 0)
                 {
                     float deltaTime = Time.deltaTime;
-                    EventCenter.WaitUpdate(this, "UpdateProgress", (int)(expAfterMerge * deltaTime / changeNumTime), deltaTime);
+                    EventCenter.WaitUpdate(this, "UpdateProgress", Math.Max(1, (int)(expAfterMerge * deltaTime / changeNumTime)), deltaTime);
                 }
             });
         }
@@ -473,7 +473,7 @@ public class BattleWinWindow : tWindow {
         ShowAward(grid, mItemList, firstAwardCount);
 
         //如果为队伍 && 不为队长 则设置不可点击左下角的按钮
-        bool tj = CharacterGameData.Self.mRoleTroopData.HaveTroop() && !CharacterGameData.Self.mRoleTroopData.mbIsLeader;
+        bool tj = CharacterGameData.Self.mRoleTroopData != null && CharacterGameData.Self.mRoleTroopData.HaveTroop() && !CharacterGameData.Self.mRoleTroopData.mbIsLeader;
         EnableReturnButton(!tj);
 
         return true;
