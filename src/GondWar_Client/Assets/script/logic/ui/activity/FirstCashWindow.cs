@@ -44,15 +44,19 @@ public class FirstCashWindow : tWindow
 
     private void CheckStage()
     {
+        mStage = 1;
         foreach (WelfareActivity wa in CharacterGameData.Self.mWelfareData.mFirstCash.mWelfareActivities)
         {
             if (wa.CanGet && wa.HadGet)
             {
                 mStage++;
             }
-            ChangeStage(mStage);
-            break;
+            else
+            {
+                break;
+            }
         }
+        ChangeStage(mStage);
     }
 
 	private void ChangeStage(int stage)
@@ -169,7 +173,7 @@ public class FirstCashWindow : tWindow
                         mwnd.VisibleFirstCashBtn();
                     }
                     CheckStage();
-                    if (mStage < CharacterGameData.Self.mWelfareData.mFirstCash.mWelfareActivities.Count)
+                    if (mStage <= CharacterGameData.Self.mWelfareData.mFirstCash.mWelfareActivities.Count)
                     {
                         WelfareActivity wa2 = CharacterGameData.Self.mWelfareData.mFirstCash.mWelfareActivities[mStage - 1];
                         if (wa2 == null || wa2.HadGet)
