@@ -67,6 +67,7 @@ public class GuildImpeachWindow : tWindow
             label1.spacingX = (label1.text.Length > 2) ? 0 : 10;
         }
         GameCommon.GetButtonData(tButtonOpp).set("AGREE", false);
+        GameCommon.GetButtonData(tButtonOpp).set("MESSAGE", tErrorMessage);
 
         tButtonOpp = GetSub("guild_impeach_agree_button");
         tLabels = tButtonOpp.GetComponentsInChildren<UILabel>();
@@ -76,6 +77,7 @@ public class GuildImpeachWindow : tWindow
             label1.spacingX = (label1.text.Length > 2) ? 0 : 10;
         }
         GameCommon.GetButtonData(tButtonOpp).set("AGREE", true);
+        GameCommon.GetButtonData(tButtonOpp).set("MESSAGE", tErrorMessage);
        
         return true;
     }
