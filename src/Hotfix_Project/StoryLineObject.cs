@@ -29,7 +29,7 @@ public class StoryLineObject : EventObject
 
     private void InitActionConfig(DataTable.DataRecord config)
     {
-        DataTable.DataRecord record = mConfigRecord;
+        DataTable.DataRecord record = config;
 
         mLockMovement = (bool)record["LOCK_MOVE"];
     }
