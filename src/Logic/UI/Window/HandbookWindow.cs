@@ -36,12 +36,12 @@ public class HandbookWindow : tWindow
         // 初始化全部数据
         InitAllType();
 
-        // 初始化当前应该显示的数据
-        InitCurType();
-
         InitDic();
 
         CheckType();
+
+        // 初始化当前应该显示的数据
+        InitCurType();
 
         // 显示类型按钮
         ShowType();
@@ -299,7 +299,7 @@ public class HandbookWindow : tWindow
         List<eHandbookType> removeList = new List<eHandbookType>();
         foreach (eHandbookType e in mTypeList)
         {
-            if (!mDic.ContainsKey(e))
+            if (!IsPet(e) && !mDic.ContainsKey(e))
             {
                 removeList.Add(e);
             }
