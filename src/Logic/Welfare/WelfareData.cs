@@ -50,7 +50,7 @@ public class WelfareActivity
                 int resID = (int)record[string.Format("RESOURCE_ID_{0}", i)];
                 int resType = (int)record[string.Format("RESOURCE_TYPE_{0}", i)];
                 int resCount = (int)record[string.Format("RESOURCE_COUNT_{0}", i)];
-                bool isShowEffect = (bool)record[string.Format("EFFECT_" ,1)];
+                bool isShowEffect = (bool)record[string.Format("EFFECT_{0}", i)];
 
                 if (resCount <= 0 || resType <= 0)
                 {
