@@ -184,6 +184,8 @@ public class PathMoveComponent : Move2DComponent
         {
             mWalkLength = len;
             mStartLen = 0;
+            mTargetMovePos.x = obj.GetPosition().x + (bRight ? len : -len);
+            mTargetMovePos.y = obj.GetPosition().y;
             mbRight = bRight;
             mbMoving = true;
             return true;
