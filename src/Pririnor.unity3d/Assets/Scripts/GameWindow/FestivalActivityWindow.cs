@@ -574,7 +574,7 @@ public class FestivalActivityWindow : tWindow
             bool bEnough = UICommon.EnoughResource(costData.meType, costData.mIndex, activity.mParam3, false);
             string color = bEnough ? GameCommon.GetStrColorByRGB(255, 210, 60) : "[ff0000]";
             GameCommon.SetUIText(obj, "price", string.Format("{0}{1}", color, activity.mParam3));
-            GameCommon.SetUIText(obj, "name", UICommon.GetResourceName(res.mRewardType, res.mRewardID));
+            GameCommon.SetUIText(obj, "name", res != null ? UICommon.GetResourceName(res.mRewardType, res.mRewardID) : string.Empty);
         }
         else
         {
@@ -619,7 +619,7 @@ public class FestivalActivityWindow : tWindow
         GameObject smallTips = GameCommon.FindObject(obj, "small_tips_button");
         ShowSmallTipsButton(smallTips, res);
 
-        GameCommon.SetUIText(obj, "name", UICommon.GetResourceName(res.mRewardType, res.mRewardID));
+        GameCommon.SetUIText(obj, "name", res != null ? UICommon.GetResourceName(res.mRewardType, res.mRewardID) : string.Empty);
         GameCommon.SetUIVisiable(obj, activity.HadGet, "already_receive_sprite");
         GameCommon.SetUIVisiable(obj, activity.HadGet || !activity.CanGet, "mask");
         GameCommon.SetUIText(obj, "need_recharge_num", string.Format("{0}$", activity.mParam1));
