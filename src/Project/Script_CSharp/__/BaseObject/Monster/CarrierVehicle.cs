@@ -197,7 +197,7 @@ class CarrierVehicle : GameMonster {
 		WaitForFixedUpdate wait = new WaitForFixedUpdate();
 		// put passenger to fight scene
 		var tmp = mAllPassengers;
-		mAllPassengers = mEmptyObjList;
+		mAllPassengers = new List<ActiveObject>();
 
 		foreach (ActiveObject actObj in tmp) {			
 			if (actObj.IsDead()) {
