@@ -249,6 +249,7 @@ public class UITitleAndName : CEvent
 			int titleLevel = WorldBattleWindow.ToWorldBattleLevel(roleObject.mWorldBattleStar, out currentLevelStar);		
 			if(titleLevel > 0)
 			{
+				mWorldBattleTitleSprite.enabled = true;
 				GameCommon.SetSprite(mWorldBattleTitleSprite.gameObject, "CrossServerWarAtlas", string.Format("dw3_{0}", titleLevel), true);				
 				mWorldBattleTitleSprite.pivot = UIWidget.Pivot.Right;
 				mWorldBattleTitleSprite.gameObject.transform.localScale = new Vector3 (0.35f, 0.35f, 1f);
