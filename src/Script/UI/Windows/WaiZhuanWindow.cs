@@ -785,6 +785,9 @@ public class WaiZhuanWindow : tWindow
         }
 
 
+        if (sActivityEntryData == null)
+            return;
+
         NiceData dataTemp = new ExNiceData();
         dataTemp.set("BIO_ID", mBiographyID);
 
