@@ -19,6 +19,7 @@ public class CollectAttackedMonstersEvent : Logic.CEvent
     public void SetCurrentMonster(GameMonster monster, bool isInitCurrentHp = true)
     {
         mCurMonster = monster;
+        mTargetHp = isInitCurrentHp ? mCurMonster.GetMaxHp() : mCurMonster.GetHp();
 
         if (mBattleWindow != null)
         {
