@@ -340,6 +340,7 @@ public abstract class GameScene
             SceneDraw.SceneOptimize(mSceneObject, optimize_obj);
 
             GameObject.Destroy(mSceneObject);
+            mSceneObject = optimize_obj;
 
             CameraTrack track = Camera.main.GetComponent<CameraTrack>();
             if (track != null)
@@ -636,12 +637,13 @@ public abstract class GameScene
         
         Vector2 lastHit = Vector2.zero;
         LinePath lastPath = null;
+        float lastDis = 0;
         
         foreach (WalkPath wp in mPathList.Values)
         {
             Vector2 hit;
             LinePath line;
-            if (wp.Intersect(pos.x, out hit, out line))
+            if (wp.Intersect(pos.x, out hit, out line) && hit.y <= pos.y)
             {
                 float fDis = Mathf.Abs(hit.y - pos.y);
                 
@@ -651,11 +653,18 @@ public abstract class GameScene
                     {
                         lastPath = result;
                         lastHit = hitPoint;
+                        lastDis = resultDis;
                     }
 
                     result = line;
                     resultDis = fDis;
                     hitPoint = hit;
+                }
+                else if (lastPath == null || fDis < lastDis)
+                {
+                    lastPath = line;
+                    lastHit = hit;
+                    lastDis = fDis;
                 }
             }
         }
