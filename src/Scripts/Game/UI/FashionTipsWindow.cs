@@ -171,7 +171,7 @@ public class FashionTipsWindow : tWindow
         SetText("quality_text", color + UICommon.GetFashionQualityName(mCurData.mQuality));
         SetText("location_text", GameCommon.Translate("\x90e8\x4f4d:  ") + GetStrLocation());
         SetText("gender_text", GameCommon.Translate("\x6027\x522b:  ") + UICommon.GetGenderByType((int)fashionData["GENDER"]));
-        SetText("score", string.Format(GameCommon.Translate("\x8bc4\x5206: "), mCurData.mScore));
+        SetText("score", string.Format(GameCommon.Translate("\x8bc4\x5206: ") + "{0}", mCurData.mScore));
         UICommon.SetResSprite(GetSub("icon"), 6, mCurData.mIndex);
         UICommon.SetResFrameSpriteWithQuality(mGameObjUI, "frame_icon", mCurData.mQuality, false); 
     }
@@ -221,7 +221,7 @@ public class FashionTipsWindow : tWindow
                 suitNameBgObj.transform.localPosition = new Vector3(originPos.x, -labelPosY, originPos.z);
                 SetText("suit_name", string.Format("【{0}】", (string)suitData["NAME"]));
                 labelPosY += mLabelWhitLineHeight + mSpace;
-                for (int i = 1; i < mMaxSuitAttrCount; ++i)
+                for (int i = 1; i <= mMaxSuitAttrCount; ++i)
                 {
                     int actieNum = (int)suitData["ACTIVE_NUM_" + i.ToString()];                    
                     if (actieNum != 0)
