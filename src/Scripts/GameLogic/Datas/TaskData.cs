@@ -380,7 +380,7 @@ public class ClientTaskData
 			return;
 		}
 
-		realTask = task;
+		AcceptedList[AcceptedList.IndexOf(realTask)] = task;
 
 		AcceptedListChanged();
 	}
