@@ -54,9 +54,9 @@ public class LocalizedLanguage
     /// </summary>
     public string TranslateChineseCode(string containChineseCode)
     {
-        containChineseCode = containChineseCode.Replace(",", "，");
-        containChineseCode = containChineseCode.Replace("\n", "\\n");
-        string translateStr = (string)DataCenter.mTranslateChineseCode.GetData(containChineseCode, "TRANSLATION_STR");
+        string key = containChineseCode.Replace(",", "，");
+        key = key.Replace("\n", "\\n");
+        string translateStr = (string)DataCenter.mTranslateChineseCode.GetData(key, "TRANSLATION_STR");
         if (string.IsNullOrEmpty(translateStr))
             return containChineseCode;
 
