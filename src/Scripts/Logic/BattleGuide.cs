@@ -28,6 +28,7 @@ public abstract class GuideFlagFunction
 
 	protected bool mAwaked = false;
 	protected bool mIsStoping = false;
+	protected bool mIsDone = false;
 	protected bool mIsCanDone = false;
 
 	protected bool mIsResetCharPos = false;
@@ -311,6 +312,7 @@ public abstract class GuideFlagFunction
 
 	public void Done()
 	{
+		mIsDone = true;
 		if (mDeferWaitEvent != null)
 		{
 			MainStart.Instance.StopCoroutine(mDeferWaitEvent);
@@ -382,6 +384,12 @@ public abstract class GuideFlagFunction
 		{
 			mIsStoping = true;
 			mGuideHelp.StopGuiding();
+		}
+
+		if (!mIsDone && (mIsResetCharPos || mIsBlockInput))
+		{
+			mGuideHelp.ShowMask(false);
+			mGuideHelp.ShowText(false);
 		}
 
 		_OnDestroy();
