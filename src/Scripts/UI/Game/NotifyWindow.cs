@@ -93,6 +93,19 @@ public class NotifyWindow : tWindow
             if (string.IsNullOrEmpty(strShowText))
             {
                 LOG.logError("notify show text isNullOrEmpty");
+                if (mNotifyList.Count > 0)
+                {
+                    mNotifyList.RemoveAt(0);
+                }
+                mbCanShow = true;
+                if (mNotifyList.Count == 0)
+                {
+                    Close();
+                }
+                else
+                {
+                    ShowText();
+                }
                 return;
             }
 
