@@ -642,13 +642,13 @@ public class RoleSkillWindow : tWindow
         if (mbShow)
         {
             List<ResourceData> lCostList = mCurSelectedSkill.GetUpgrateCostList();
-            resourceNotEnough = mCurSelectedSkill.EnoughCost(lCostList, false);
+            resourceNotEnough = !mCurSelectedSkill.EnoughCost(lCostList, false);
             ShowCostGridInfo(lCostGrid, lCostList);
         }
 
         GameObject lUpgradeButton = GameCommon.FindObject(lParent, "skill_upgrade_button");
 
-        bool ShowRed = !string.IsNullOrEmpty(lUpgradeMessage) && !resourceNotEnough;
+        bool ShowRed = !string.IsNullOrEmpty(lUpgradeMessage) || resourceNotEnough;
         eButtonLabelOutlineColor lLabelColorType = ShowRed ? eButtonLabelOutlineColor.eRed : eButtonLabelOutlineColor.eGreen;
 
         UICommon.SetButtonInfo(lUpgradeButton, lLabelColorType);
