@@ -48,10 +48,10 @@ public class ChatWindow : tWindow
     public override bool Refresh(object param)
     {
         mbThenOpenIt = (bool)param;
-        ChatTweenPositionButton(null);
         InitUI();
+        ChatTweenPositionButton(null);
         mCurChatChannel = CharacterGameData.Self.mRoleTroopData.HaveTroop()
-            ? CHAT_CHANNEL.CHAT_GUILD
+            ? CHAT_CHANNEL.CHAT_TEAM
             : CHAT_CHANNEL.CHAT_WORLD;
         InitChatPageButton();
         ShowSpriteGryWhenChannelInactive();
