@@ -311,7 +311,7 @@ public class MsgFragmentTeam : tMsgFragment
 
     public override string ToString()
     {
-        return GameCommon.Translate(string.Format("队长[u][b]{0}[-][/u]正在喊人，队伍有{1}人，需要等级[u][b]{2}~{3}[-][/u]级的玩家，需要审核入队", Leader, MemberCount, MinLevel, MaxLevel));
+        return string.Format(GameCommon.Translate("队长[u][b]{0}[-][/u]正在喊人，队伍有{1}人，需要等级[u][b]{2}~{3}[-][/u]级的玩家，需要审核入队"), Leader, MemberCount, MinLevel, MaxLevel);
     }
 }
 
