@@ -161,5 +161,9 @@ public class AI_PetFly : ObjectAI
         {
             mPetObj.PlayAnim(actName, false);
         }
+        else
+        {
+            mbPlayAniming = false;
+        }
     }
 }
