@@ -3866,7 +3866,7 @@ public class RoleCultivateWindow : tWindow
         }
         foreach (ResourceData tempData in mBagTempSelectedList)
         {
-            if (tempData.mDBID == data.mDBID)
+            if (tempData.mDBID == data.mDBID && tempData.meType == data.meType && tempData.mIndex == data.mIndex)
             {
                 return true;
             }
