@@ -42,7 +42,7 @@ public class ChatSmallWindow : tWindow
     {
         GameCommon.SetUIText(obj, "channel_text", GetStringByChannelType(msg.Channel));
 
-        string text = string.Empty;
+        string text = ((long)msg.SenderDBId == CharacterGameData.Self.mRoleBaseData.mDBID ? GameCommon.Translate("我") : msg.SenderName) + "：";
         int start, end;
 
         // construct text and event;
@@ -52,7 +52,6 @@ public class ChatSmallWindow : tWindow
         {
             MsgFragmentType type = tbase.GetMsgFragmentType();
 
-            text = ((long)msg.SenderDBId == CharacterGameData.Self.mRoleBaseData.mDBID ? GameCommon.Translate("我") : msg.SenderName) + "：";
             text += tbase.ToString();
             switch (type)
             {
