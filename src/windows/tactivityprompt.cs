@@ -179,10 +179,7 @@ public class ActivityPromptWindow : tWindow
             if (dmgNum > countList[i])
             {
                 foregroundColor = i + 2;
-                if (i != 0)
-                {
-                    iDammageNum = countList[i - 1];
-                }
+                iDammageNum = countList[i];
             }
         }
         SetText("private_count", string.Format(GameCommon.Translate("{0}击杀"), dmgNum));
@@ -215,9 +212,9 @@ public class ActivityPromptWindow : tWindow
         }
         countList.Sort((int lhs1, int lhs2) => lhs1.CompareTo(lhs2));
         int foregroundColor = countList.Count;
-        if (((msCityWarSuccessPromptFlag >> foregroundColor) & 1) == 0)
+        if (((msCityWarSuccessPromptFlag >> (foregroundColor - 1)) & 1) == 0)
         {
-            msCityWarSuccessPromptFlag |= foregroundColor;
+            msCityWarSuccessPromptFlag |= 1 << (foregroundColor - 1);
             this.ShowActivityCityWarResultPrompt(-1);
         }
         msbCityWarStartPrompt = false;
