@@ -124,6 +124,10 @@ public class AI_PetMove : AI_MoveTo
         {
             mPetObj.PlayAnim(actName, false);
         }
+        else
+        {
+            mbPlayAniming = false;
+        }
     }
 
     private void Move()
