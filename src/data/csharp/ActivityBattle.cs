@@ -17,8 +17,8 @@ public class MonoBossActivity : DailyActivity
             CS_RequestJoinDailyActive start = Net.StartEvent("CS_RequestJoinDailyActive") as CS_RequestJoinDailyActive;
             start.set("ACTIVITY_ID", this.mActivityId);
             start.set("ACTIVITY_TYPE", (int)type);
-            int num = (int)viewData["SCENE_ID"];
-            start.set("SCENE_INDEX", num);
+            int sceneId = (int)viewData["SCENE_ID"];
+            start.set("SCENE_INDEX", sceneId);
             start.Start(delegate (tEvent resp) {
                 ERROR_CODE error_code = (ERROR_CODE)((int)resp.get("RESULT"));
                 if (error_code != ERROR_CODE.ERROR_NONE)
@@ -51,8 +51,8 @@ public class TeamBossActivity : DailyActivity
             CS_RequestJoinDailyActive start = Net.StartEvent("CS_RequestJoinDailyActive") as CS_RequestJoinDailyActive;
             start.set("ACTIVITY_ID", this.mActivityId);
             start.set("ACTIVITY_TYPE", (int)type);
-            int num = (int)viewData["SCENE_ID"];
-            start.set("SCENE_INDEX", num);
+            int sceneId = (int)viewData["SCENE_ID"];
+            start.set("SCENE_INDEX", sceneId);
             start.Start(delegate (tEvent resp) {
                 ERROR_CODE error_code = (ERROR_CODE)((int)resp.get("RESULT"));
                 if (error_code != ERROR_CODE.ERROR_NONE)
@@ -85,8 +85,8 @@ public class ChopinMusicWorld : DailyActivity
             CS_RequestJoinDailyActive start = Net.StartEvent("CS_RequestJoinDailyActive") as CS_RequestJoinDailyActive;
             start.set("ACTIVITY_ID", this.mActivityId);
             start.set("ACTIVITY_TYPE", (int)type);
-            int num = (int)viewData["SCENE_ID"];
-            start.set("SCENE_INDEX", num);
+            int sceneId = (int)viewData["SCENE_ID"];
+            start.set("SCENE_INDEX", sceneId);
             start.Start(delegate (tEvent resp) {
                 ERROR_CODE error_code = (ERROR_CODE)((int)resp.get("RESULT"));
                 if (error_code != ERROR_CODE.ERROR_NONE)
@@ -118,8 +118,8 @@ public class GreedyGambling : DailyActivity
             CS_RequestJoinDailyActive start = Net.StartEvent("CS_RequestJoinDailyActive") as CS_RequestJoinDailyActive;
             start.set("ACTIVITY_ID", this.mActivityId);
             start.set("ACTIVITY_TYPE", (int)type);
-            int num = (int)viewData["SCENE_ID"];
-            start.set("SCENE_INDEX", num);
+            int sceneId = (int)viewData["SCENE_ID"];
+            start.set("SCENE_INDEX", sceneId);
             start.Start(delegate (tEvent resp) {
                 ERROR_CODE error_code = (ERROR_CODE)((int)resp.get("RESULT"));
                 if (error_code != ERROR_CODE.ERROR_NONE)
@@ -145,10 +145,10 @@ public class WaiZhuanActivity : DailyActivity
         CS_RequestJoinDailyActive start = Net.StartEvent("CS_RequestJoinDailyActive") as CS_RequestJoinDailyActive;
         start.set("ACTIVITY_ID", this.mActivityId);
         start.set("ACTIVITY_TYPE", (int)type);
-        int num = (int)viewData.get("BIO_ID");
-        start.set("BIOGRAGHY_ID", num);
-        int num2 = (int)viewData.get("BIO_DIFFICULT");
-        start.set("DIFFICULTY", num2);
+        int bioId = (int)viewData.get("BIO_ID");
+        start.set("BIOGRAGHY_ID", bioId);
+        int difficulty = (int)viewData.get("BIO_DIFFICULT");
+        start.set("DIFFICULTY", difficulty);
         start.Start(delegate (tEvent resp) {
             ERROR_CODE error_code = (ERROR_CODE)((int)resp.get("RESULT"));
             if (error_code != ERROR_CODE.ERROR_NONE)
@@ -169,9 +169,9 @@ public class WaiZhuanActivity : DailyActivity
 
     public override void HandleActivityTaskShow(ClientTask task)
     {
-        int num = 0;
-        task.mData.get("NPC_CONFIG_ID", out num);
-        if (num > 0)
+        int npcConfigId = 0;
+        task.mData.get("NPC_CONFIG_ID", out npcConfigId);
+        if (npcConfigId > 0)
         {
             ActivityDataEntry activityEntry = CharacterGameData.Self.mActivityData.GetActivityEntry(this.mActivityId);
             if (activityEntry != null)
@@ -196,12 +196,12 @@ public class WaiZhuanActivity : DailyActivity
 
     public override void HandleActivityTaskFinished(ClientTask task, SC_NodifyTaskFinish deleteEvent)
     {
-        int num = 0;
-        task.mData.get("NPC_CONFIG_ID", out num);
-        if (num > 0)
+        int npcConfigId = 0;
+        task.mData.get("NPC_CONFIG_ID", out npcConfigId);
+        if (npcConfigId > 0)
         {
             ActivityDataEntry activityEntry = CharacterGameData.Self.mActivityData.GetActivityEntry(this.mActivityId);
-            if (activityEntry != null && activityEntry.mNowNPCObject != null && activityEntry.mNowNPCObject.mNpcConfigIndex == num)
+            if (activityEntry != null && activityEntry.mNowNPCObject != null && activityEntry.mNowNPCObject.mNpcConfigIndex == npcConfigId)
             {
                 activityEntry.mNowNPCObject.Destroy();
                 activityEntry.mNowNPCObject.OnDestroy();
