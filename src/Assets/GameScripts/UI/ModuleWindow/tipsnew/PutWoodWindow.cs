@@ -30,30 +30,30 @@ public class PutWoodWindow : tWindow
 
     public override bool Refresh(object param)
     {
-        int num = 0;
+        int putWoodNum = 0;
         if (param.GetType() == typeof(int))
         {
-            num = (int)param;
+            putWoodNum = (int)param;
         }
-        int num1 = (int)DataCenter.mGlobalConfig.GetData("ONLINE_BOT_FIRE_ID", "VALUE");
-        DataTable.DataRecord item = DataCenter.mItemConfig.GetRecord(num1);
+        int fireItemId = (int)DataCenter.mGlobalConfig.GetData("ONLINE_BOT_FIRE_ID", "VALUE");
+        DataTable.DataRecord item = DataCenter.mItemConfig.GetRecord(fireItemId);
         if (item == null)
         {
-            LOG.logError(string.Concat("ItemConfig DataRecord is null >>> ", num1.ToString()));
+            LOG.logError(string.Concat("ItemConfig DataRecord is null >>> ", fireItemId.ToString()));
             return false;
         }
-        UICommon.SetResSprite(this.mGameObjUI, "icon", 5, num1);
+        UICommon.SetResSprite(this.mGameObjUI, "icon", (int)RESOURCE_TYPE.RESOURCE_ITEM, fireItemId);
         UICommon.SetResFrameBgSpriteWithQuality(this.GetSub("frame_icon"), (int)item["QUALITY"]);
-        UICommon.SetResName(this.mGameObjUI, "name", RESOURCE_TYPE.RESOURCE_ITEM, num1, -1);
-        int itemCountByID = CharacterGameData.Self.mRoleItemData.GetItemCountByID(num1);
+        UICommon.SetResName(this.mGameObjUI, "name", RESOURCE_TYPE.RESOURCE_ITEM, fireItemId, -1);
+        int itemCountByID = CharacterGameData.Self.mRoleItemData.GetItemCountByID(fireItemId);
         this.SetText("gain_count", itemCountByID.ToString());
-        int num2 = (int)DataCenter.mGlobalConfig.GetData("MAX_ONLINE_BOT_FIRE_NUM", "VALUE");
-        this.SetText("wood_count", string.Format("{0}/{1}", num, num2));
-        this.SetText("plus_count", string.Format("{0}%", num * 20));
+        int maxFireNum = (int)DataCenter.mGlobalConfig.GetData("MAX_ONLINE_BOT_FIRE_NUM", "VALUE");
+        this.SetText("wood_count", string.Format("{0}/{1}", putWoodNum, maxFireNum));
+        this.SetText("plus_count", string.Format("{0}%", putWoodNum * 20));
         GameObject sub = this.GetSub("put_wood_ok_button");
         if (sub != null)
         {
-            GameCommon.GetButtonData(sub).set("ENOUGH", num >= num2);
+            GameCommon.GetButtonData(sub).set("ENOUGH", putWoodNum >= maxFireNum);
         }
         return true;
     }
@@ -65,29 +65,26 @@ public class PutWoodWindow : tWindow
             UI.ShowTopMessage(GameCommon.Translate("火焰已经足够旺了,不能再加入木材了"));
             return;
         }
-        int num = this.mTodayActivityTimes;
         NetRequest req = Net.StartEvent("CS_OnlineBotAddFire") as NetRequest;
         req.Start((tEvent resp) =>
         {
-            ERROR_CODE eRRORCODE = (ERROR_CODE)((int)resp.get("RESULT"));
-            if (eRRORCODE != ERROR_CODE.ERROR_NONE)
+            ERROR_CODE errorCode = (ERROR_CODE)((int)resp.get("RESULT"));
+            if (errorCode != ERROR_CODE.ERROR_NONE)
             {
-                UI.ShowTopMessage(eRRORCODE);
+                UI.ShowTopMessage(errorCode);
                 return;
             }
             ActivityDataEntry activityDataEntry = null;
-            CharacterGameData.Self.mActivityData.GetActivityEntryByType(17, ref activityDataEntry);
+            CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)ACTIVITY_TYPE.HANG_UP, ref activityDataEntry);
             if (activityDataEntry != null)
             {
                 if (this.mTodayActivityTimes != 1)
                 {
-                    ActivityDataEntry activityDataEntry1 = activityDataEntry;
-                    activityDataEntry1.mActivityContext2 = activityDataEntry1.mActivityContext2 + 1;
+                    activityDataEntry.mActivityContext2 = activityDataEntry.mActivityContext2 + 1;
                 }
                 else
                 {
-                    ActivityDataEntry activityDataEntry2 = activityDataEntry;
-                    activityDataEntry2.mActivityContext1 = activityDataEntry2.mActivityContext1 + 1;
+                    activityDataEntry.mActivityContext1 = activityDataEntry.mActivityContext1 + 1;
                 }
             }
             TownHangUpWindow window = UI.GetWindow("TownHangUpWindow") as TownHangUpWindow;
