@@ -13,42 +13,42 @@ internal class DC_NotifyGuildBattleState : CEvent
 		{
 			return false;
 		}
-		int num = (int)base.get("STATE");
-		bool _IS_MONSTER = (bool)base.get("IS_MONSTER");
-		if (!_IS_MONSTER)
+		int state = (int)base.get("STATE");
+		bool isMonster = (bool)base.get("IS_MONSTER");
+		if (!isMonster)
 		{
-			int num1 = (int)base.get("GUILD_ID");
-			int num2 = CharacterGameData.Self.mRoleGuildData.mID;
-			bool flag = num1 == num2;
-			string str = (string)base.get("TOWER_INDEX");
-			if (flag)
+			int guildId = (int)base.get("GUILD_ID");
+			int selfGuildId = CharacterGameData.Self.mRoleGuildData.mID;
+			bool isSelfGuild = guildId == selfGuildId;
+			string towerIndex = (string)base.get("TOWER_INDEX");
+			if (isSelfGuild)
 			{
-				GuildBattleTowerData guildBattleTowerDatum = CharacterGameData.Self.mRoleGuildData.ChangeTowerState(str, num);
+				GuildBattleTowerData selfTowerData = CharacterGameData.Self.mRoleGuildData.ChangeTowerState(towerIndex, state);
 				GuildBattleSelfTowerWindow selfTowerWindow = UI.GetWindow("GuildBattleSelfTowerWindow") as GuildBattleSelfTowerWindow;
-				if (selfTowerWindow != null && selfTowerWindow.IsOpen() && guildBattleTowerDatum != null)
+				if (selfTowerWindow != null && selfTowerWindow.IsOpen() && selfTowerData != null)
 				{
-					selfTowerWindow.RefreshAgain(guildBattleTowerDatum);
+					selfTowerWindow.RefreshAgain(selfTowerData);
 				}
 			}
 			else
 			{
-				GuildBattleTowerData guildBattleTowerDatum1 = window.ChangeEnemyTowerState(str, num);
+				GuildBattleTowerData enemyTowerData = window.ChangeEnemyTowerState(towerIndex, state);
 				GuildBattleEnemyTowerWindow enemyTowerWindow = UI.GetWindow("GuildBattleEnemyTowerWindow") as GuildBattleEnemyTowerWindow;
-				if (enemyTowerWindow != null && enemyTowerWindow.IsOpen() && guildBattleTowerDatum1 != null)
+				if (enemyTowerWindow != null && enemyTowerWindow.IsOpen() && enemyTowerData != null)
 				{
-					enemyTowerWindow.RefreshAgain(guildBattleTowerDatum1);
+					enemyTowerWindow.RefreshAgain(enemyTowerData);
 				}
 			}
 			window.ShowAllTowersInfo();
 		}
 		else
 		{
-			int num3 = (int)base.get("TOWER_INDEX");
-			GuildBattleUIMonsterData guildBattleUIMonsterDatum = window.ChangeMonsterState(num3, num);
+			int monsterPos = (int)base.get("TOWER_INDEX");
+			GuildBattleUIMonsterData monsterData = window.ChangeMonsterState(monsterPos, state);
 			GuildBattleMonsterShowWindow monsterShowWindow = UI.GetWindow("GuildBattleMonsterShowWindow") as GuildBattleMonsterShowWindow;
-			if (guildBattleUIMonsterDatum != null && monsterShowWindow != null && monsterShowWindow.IsOpen())
+			if (monsterData != null && monsterShowWindow != null && monsterShowWindow.IsOpen())
 			{
-				monsterShowWindow.RefreshAgain(guildBattleUIMonsterDatum);
+				monsterShowWindow.RefreshAgain(monsterData);
 			}
 		}
 		return base._DoEvent();
