@@ -8,9 +8,9 @@ internal class SC_KickGuildMember : CEvent
 
 	public override bool _DoEvent()
 	{
-		int num = (int)base.get("ID");
-		bool mDBID = CharacterGameData.Self.mRoleBaseData.mDBID == num;
-		if (mDBID)
+		int memberId = (int)base.get("ID");
+		bool isSelf = CharacterGameData.Self.mRoleBaseData.mDBID == memberId;
+		if (isSelf)
 		{
 			CharacterGameData.Self.mRoleGuildData.Clear();
 			CharacterGameData.Self.mRoleGuildData = null;
@@ -25,9 +25,9 @@ internal class SC_KickGuildMember : CEvent
 		}
 		else
 		{
-			string str = (string)base.get("NAME");
-			UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’被剔除公会"), str));
-			CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent lhs1, tEvent lhs2) => {
+			string memberName = (string)base.get("NAME");
+			UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’被剔除公会"), memberName));
+			CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent response, tEvent request) => {
 				tWindow window = UI.GetWindow("MyGuildMemberInfoWindow");
 				if (window != null && window.IsOpen())
 				{
