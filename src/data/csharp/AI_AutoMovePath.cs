@@ -42,14 +42,14 @@ public class AI_AutoMovePath : AI_MoveTo
             this.Finish();
             return false;
         }
-        POS pOS = new POS(((int)base.GetOwner().GetPosition().x + this.mX) / CommonParam.GroundGirdSize, (float)(((int)base.GetOwner().GetPosition().y + this.mY) / CommonParam.GroundGirdSize));
-        POS pOS2 = new POS((float)(((int)this.mTargetPos.x + this.mX) / CommonParam.GroundGirdSize), (float)(((int)this.mTargetPos.y + this.mY) / CommonParam.GroundGirdSize));
-        if (pOS == pOS2)
+        POS startPos = new POS(((int)base.GetOwner().GetPosition().x + this.mX) / CommonParam.GroundGirdSize, (float)(((int)base.GetOwner().GetPosition().y + this.mY) / CommonParam.GroundGirdSize));
+        POS targetPos = new POS((float)(((int)this.mTargetPos.x + this.mX) / CommonParam.GroundGirdSize), (float)(((int)this.mTargetPos.y + this.mY) / CommonParam.GroundGirdSize));
+        if (startPos == targetPos)
         {
             this.Finish();
             return true;
         }
-        this.mBlockData.FindPath(pOS, this.mBlockData.FindNearePositionCanPass(pOS, pOS2), ref this.mPath);
+        this.mBlockData.FindPath(startPos, this.mBlockData.FindNearePositionCanPass(startPos, targetPos), ref this.mPath);
         if (this.mPath.Count <= 1)
         {
             this.Finish();
@@ -91,19 +91,19 @@ public class AI_AutoMovePath : AI_MoveTo
     public virtual void MoveToNextPosition()
     {
         this.mCurIndex++;
-        int num = this.mCurIndex;
+        int startIndex = this.mCurIndex;
         int count = this.mPath.Count;
-        if (num + 1 < count)
+        if (startIndex + 1 < count)
         {
-            bool flag = this.mPath[num].mX == this.mPath[num + 1].mX;
-            bool flag2 = this.mPath[num].mZ == this.mPath[num + 1].mZ;
-            if (flag || flag2)
+            bool sameX = this.mPath[startIndex].mX == this.mPath[startIndex + 1].mX;
+            bool sameZ = this.mPath[startIndex].mZ == this.mPath[startIndex + 1].mZ;
+            if (sameX || sameZ)
             {
-                for (int i = num; i < count; i++)
+                for (int i = startIndex; i < count; i++)
                 {
                     if (i + 1 < count)
                     {
-                        if (flag)
+                        if (sameX)
                         {
                             if (this.mPath[i].mX != this.mPath[i + 1].mX)
                             {
@@ -111,7 +111,7 @@ public class AI_AutoMovePath : AI_MoveTo
                             }
                             this.mCurIndex++;
                         }
-                        else if (flag2)
+                        else if (sameZ)
                         {
                             if (this.mPath[i].mZ != this.mPath[i + 1].mZ)
                             {
@@ -123,8 +123,8 @@ public class AI_AutoMovePath : AI_MoveTo
                 }
             }
         }
-        POS pOS = this.mPath[this.mCurIndex];
-        Vector3 targetPosition = new Vector3((float)(pOS.mX * CommonParam.GroundGirdSize - this.mX), (float)(pOS.mZ * CommonParam.GroundGirdSize - this.mY), 0f);
+        POS nextPos = this.mPath[this.mCurIndex];
+        Vector3 targetPosition = new Vector3((float)(nextPos.mX * CommonParam.GroundGirdSize - this.mX), (float)(nextPos.mZ * CommonParam.GroundGirdSize - this.mY), 0f);
         base.GetOwner().MoveTo(targetPosition, null, null);
     }
 
