@@ -78,11 +78,11 @@ public class EmptyMoveObject : BaseObject
         {
             return;
         }
-        int iD = obj.GetID();
-        int num = -(iD + 401);
-        if (num >= 0 && num < EmptyMoveObject.mPool.Count)
+        int objId = obj.GetID();
+        int poolIndex = -(objId + 401);
+        if (poolIndex >= 0 && poolIndex < EmptyMoveObject.mPool.Count)
         {
-            EmptyMoveObject.mPool[num] = obj;
+            EmptyMoveObject.mPool[poolIndex] = obj;
         }
     }
 
@@ -120,8 +120,8 @@ public class EmptyMoveObject : BaseObject
         }
         Vector3 position = this.mTargetObj.GetPosition();
         position.y += this.mOffsetY;
-        bool flag = this.mTargetObj.GetDirection().x > 0f;
-        if (flag)
+        bool facingRight = this.mTargetObj.GetDirection().x > 0f;
+        if (facingRight)
         {
             position.x += this.mOffsetX;
         }
@@ -129,11 +129,11 @@ public class EmptyMoveObject : BaseObject
         {
             position.x -= this.mOffsetX;
         }
-        Vector3 vector = position - this.GetPosition();
-        Vector3 position2;
-        this.mCurveWave.Update(onceTime, this.GetPosition(), vector, out position2);
-        this.SetPosition(position2);
-        if (Vector3.SqrMagnitude(vector) < this.mDistance2 * this.mDistance2)
+        Vector3 toTarget = position - this.GetPosition();
+        Vector3 nextPosition;
+        this.mCurveWave.Update(onceTime, this.GetPosition(), toTarget, out nextPosition);
+        this.SetPosition(nextPosition);
+        if (Vector3.SqrMagnitude(toTarget) < this.mDistance2 * this.mDistance2)
         {
             this.Die();
         }
