@@ -448,9 +448,9 @@ public class StageScene : GameScene
             if (activityEntry.HaveAllComplete())
             {
                 confitemValue += string.Format("{0}[-]", activityEntry.mAccessCount);
-                int type2 = (int)activityEntry.mActivityConfigRecord["CIRCLE_TYPE"];
+                int circleType = (int)activityEntry.mActivityConfigRecord["CIRCLE_TYPE"];
                 string typeName = GameCommon.Translate("今天");
-                if (type2 == (int)ACTIVITY_TIME_TYPE.WEEK) typeName = GameCommon.Translate("本周");
+                if (circleType == (int)ACTIVITY_TIME_TYPE.WEEK) typeName = GameCommon.Translate("本周");
                 promptString = string.Format(GameCommon.Translate("您{0}的{1}已经全部做完"), typeName, confitemName);
             }
             else
