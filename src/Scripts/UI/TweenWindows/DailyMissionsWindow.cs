@@ -152,10 +152,10 @@ public class DailyMissionsWindow : tWindow
 
     private int DefaultSort(DailyMissionDataItem a, DailyMissionDataItem b)
     {
-        SortListParam s1 = new SortListParam(a.IsAlreadyReceive(), b.IsAlreadyReceive(), true);
-        SortListParam s2 = new SortListParam(a.IsComplete(), b.IsComplete(), false);
-        SortListParam s3 = new SortListParam(a.mOrder, b.mOrder, true);
-        return UICommon.SortList(s1, s2, s3);
+        SortListParam receiveParam = new SortListParam(a.IsAlreadyReceive(), b.IsAlreadyReceive(), true);
+        SortListParam completeParam = new SortListParam(a.IsComplete(), b.IsComplete(), false);
+        SortListParam orderParam = new SortListParam(a.mOrder, b.mOrder, true);
+        return UICommon.SortList(receiveParam, completeParam, orderParam);
     }
     /// <summary>
     /// 领取奖励成功
