@@ -50,10 +50,10 @@ public class GuildBattleEnemyTowerWindow : tWindow
 
     public virtual int SortGarrison(GuildBattleGarrisonData a, GuildBattleGarrisonData b)
     {
-        SortListParam param1 = new SortListParam(a.meState == eGuildBattleGarrisonState.eCommon, b.meState == eGuildBattleGarrisonState.eCommon);
-        SortListParam param2 = new SortListParam(a.meState == eGuildBattleGarrisonState.eFighting, b.meState == eGuildBattleGarrisonState.eFighting);
-        SortListParam param3 = new SortListParam(a.mbEmpty, b.mbEmpty, true);
-        return UICommon.SortList(new SortListParam[] { param1, param2, param3 });
+        SortListParam commonParam = new SortListParam(a.meState == eGuildBattleGarrisonState.eCommon, b.meState == eGuildBattleGarrisonState.eCommon);
+        SortListParam fightingParam = new SortListParam(a.meState == eGuildBattleGarrisonState.eFighting, b.meState == eGuildBattleGarrisonState.eFighting);
+        SortListParam emptyParam = new SortListParam(a.mbEmpty, b.mbEmpty, true);
+        return UICommon.SortList(new SortListParam[] { commonParam, fightingParam, emptyParam });
     }
 
     protected virtual int GetEmptyMonsterLevel()
