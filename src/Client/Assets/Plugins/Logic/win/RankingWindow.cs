@@ -257,9 +257,9 @@ public class RankingWindow : tWindow
         if (mbGuild)
         {
             tNetEvent reqEvent = Net.StartEvent("CS_GuildRank") as tNetEvent;
-            reqEvent.mOnResponseCallBack = delegate(tEvent lhs1, tEvent lhs2)
+            reqEvent.mOnResponseCallBack = delegate(tEvent response, tEvent request)
             {
-                if (IsOpen()) { Refresh(lhs1); }
+                if (IsOpen()) { Refresh(response); }
             };
             reqEvent.set("RANKING_FIELD", field);
             reqEvent.Start();
@@ -553,7 +553,7 @@ public class RankingWindow : tWindow
             return;
         }
         int smallLevel = 0;
-        int bigLevel = WorldBattleWindow.ToWorldBattleLevel((int)star, out smallLevel);
+        int bigLevel = WorldBattleWindow.ToWorldBattleLevel(star, out smallLevel);
         GameCommon.SetUISprite(obj, "big_stage_icon", "CrossServerWarAtlas", string.Format("dw3_{0}", bigLevel));
         GameCommon.SetUIText(obj, "small_stage", smallLevel.ToString());
     }
