@@ -216,7 +216,7 @@ public class BattleWinWindow : tWindow {
             {
                 //公会副本
                 descLabelY = 125f;
-                string color1 = GameCommon.GetStrColorByRGB(240, 30, 50);
+                string completedColor = GameCommon.GetStrColorByRGB(240, 30, 50);
                 int circleType = CharacterGameData.Self.mPeriodQuotas.GetQuotaPeriod(PERIOD_QUOTA.GUILD_STAGE_QUOTA);
                 string dayType = (circleType == 2) ? GameCommon.Translate("本周") : GameCommon.Translate("今日");
                 string actName = GameCommon.Translate("公会副本");
@@ -228,7 +228,7 @@ public class BattleWinWindow : tWindow {
                 int count = (int)settlementData.get("ACT_COUNT");
                 if (haveCompleted)
                 {
-                    descStr += string.Format("[-]{0}", color1);
+                    descStr += string.Format("[-]{0}", completedColor);
                 }
                 descStr += string.Format("{0}/{1}", quota, quotaAll);
                 if (haveCompleted)
@@ -248,8 +248,8 @@ public class BattleWinWindow : tWindow {
                 {
                     //试炼之塔
                     int towerId = (int)GameScene.Self.mConfig["ACTIVITY_SMALL_ID"];
-                    string color1 = GameCommon.GetStrColorByRGB(103, 233, 92); //浅绿色
-                    descStr += string.Format(GameCommon.Translate("试炼之塔[-] {0}{1}[-]{2}层"), color1, towerId, color);
+                    string lightGreenColor = GameCommon.GetStrColorByRGB(103, 233, 92); //浅绿色
+                    descStr += string.Format(GameCommon.Translate("试炼之塔[-] {0}{1}[-]{2}层"), lightGreenColor, towerId, color);
                 }
                 else
                 {
@@ -257,7 +257,7 @@ public class BattleWinWindow : tWindow {
                     ActivityDataEntry entry = CharacterGameData.Self.mActivityData.GetActivityEntry(actId);
                     if (entry != null)
                     {
-                        string color1 = GameCommon.GetStrColorByRGB(240, 30, 50);
+                        string completedColor = GameCommon.GetStrColorByRGB(240, 30, 50);
                         int circleType = (int)entry.mActivityConfigRecord["CIRCLE_TYPE"];
                         string dayType = (circleType == 2) ? GameCommon.Translate("本周") : GameCommon.Translate("今日");
                         string activityName = (string)entry.mActivityConfigRecord["NAME"];
@@ -266,7 +266,7 @@ public class BattleWinWindow : tWindow {
                         int count = (int)settlementData.get("ACT_COUNT");
                         if (haveCompleted)
                         {
-                            descStr += string.Format("[-]{0}", color1);
+                            descStr += string.Format("[-]{0}", completedColor);
                         }
                         if (entry.TotalCount > 0)
                         {
@@ -285,7 +285,7 @@ public class BattleWinWindow : tWindow {
 
                         if (haveCompleted)
                         {
-                            descStr += string.Format(GameCommon.Translate("[-]\n{0}{1}已完成{2}"), color1, dayType, activityName);
+                            descStr += string.Format(GameCommon.Translate("[-]\n{0}{1}已完成{2}"), completedColor, dayType, activityName);
                         }
                     }
                 }
@@ -321,8 +321,8 @@ public class BattleWinWindow : tWindow {
                     var bLeader = (bool)settlementData["IS_LEADER"];
                     string role = bLeader ? GameCommon.Translate("队长") : GameCommon.Translate("队员");
                     string roleColor = bLeader ? GameCommon.GetStrColorByRGB(15, 255, 75) : GameCommon.GetStrColorByRGB(255, 120, 15);
-                    string color1 = GameCommon.GetStrColorByRGB(255, 215, 15);
-                    string str = string.Format(GameCommon.Translate("{0}{1}[-]{2}专属奖励"), roleColor, role, color1);
+                    string rewardTextColor = GameCommon.GetStrColorByRGB(255, 215, 15);
+                    string str = string.Format(GameCommon.Translate("{0}{1}[-]{2}专属奖励"), roleColor, role, rewardTextColor);
                     GameCommon.SetUIText(ta, "king_suins_reward_text", str);
                     specList.Add(new ResourceData
                     {
@@ -355,8 +355,8 @@ public class BattleWinWindow : tWindow {
                 string lightGrayColor = GameCommon.GetStrColorByRGB(210, 210, 210);
                 for (int i = 1; i < 4; ++i)
                 {
-                    var starObj1 = GameCommon.FindObject(starObj, "star_" + i);
-                    if (starObj1 == null)
+                    var starItemObj = GameCommon.FindObject(starObj, "star_" + i);
+                    if (starItemObj == null)
                     {
                         continue;
                     }
@@ -365,14 +365,14 @@ public class BattleWinWindow : tWindow {
                     {
                         ++starCount;
                     }
-                    UICommon.SetUISpriteGrayState(starObj1, "star_icon", !reachText);
-                    UILabel desLabel = GameCommon.FindComponent<UILabel>(starObj1, "des");
+                    UICommon.SetUISpriteGrayState(starItemObj, "star_icon", !reachText);
+                    UILabel desLabel = GameCommon.FindComponent<UILabel>(starItemObj, "des");
                     desLabel.effectColor = reachText ? orangeOut : Color.black;
 
                     var desText = (string)starData["SHOW_TEXT_" + i];
                     desLabel.text = (reachText ? orangeColor : lightGrayColor) + desText;
 
-                    ShowTweenIntoScreenFromRight(starObj1, 0.2f + 0.1f * i);
+                    ShowTweenIntoScreenFromRight(starItemObj, 0.2f + 0.1f * i);
                 }
             }
             ShowStarEffect(starData != null, starCount);
@@ -413,23 +413,23 @@ public class BattleWinWindow : tWindow {
 
         mItemList.Clear();
 
-        int mGuildFunds = (int)settlementData.get("GUILD_FUNDS");
-        if (mGuildFunds > 0)
+        int guildFunds = (int)settlementData.get("GUILD_FUNDS");
+        if (guildFunds > 0)
         {
             mItemList.Add(new ResourceData
             {
                 mIndex = 0,
-                mNum = mGuildFunds,
+                mNum = guildFunds,
                 meType = RESOURCE_TYPE.RESOURCE_GUILD_FUNDS
             });
         }
-        int mGuildExp = (int)settlementData.get("GUILD_EXP");
-        if (mGuildExp > 0)
+        int guildExp = (int)settlementData.get("GUILD_EXP");
+        if (guildExp > 0)
         {
             mItemList.Add(new ResourceData
             {
                 mIndex = 0,
-                mNum = mGuildExp,
+                mNum = guildExp,
                 meType = RESOURCE_TYPE.RESOURCE_GUILD_EXP
             });
         }
@@ -473,8 +473,8 @@ public class BattleWinWindow : tWindow {
         ShowAward(grid, mItemList, firstAwardCount);
 
         //如果为队伍 && 不为队长 则设置不可点击左下角的按钮
-        bool tj = CharacterGameData.Self.mRoleTroopData != null && CharacterGameData.Self.mRoleTroopData.HaveTroop() && !CharacterGameData.Self.mRoleTroopData.mbIsLeader;
-        EnableReturnButton(!tj);
+        bool isTroopFollower = CharacterGameData.Self.mRoleTroopData != null && CharacterGameData.Self.mRoleTroopData.HaveTroop() && !CharacterGameData.Self.mRoleTroopData.mbIsLeader;
+        EnableReturnButton(!isTroopFollower);
 
         return true;
     }
@@ -758,31 +758,31 @@ public class BattleWinWindow : tWindow {
     /// <param name="isEnable"></param>
     public void EnableReturnButton(bool isEnable)
     {
-        GameObject mb = GetSub("win_goto_town_button");
-        GameObject mb1 = GetSub("fight_again_and_goto_town_button");
+        GameObject gotoTownButton = GetSub("win_goto_town_button");
+        GameObject fightAgainAndGotoTownObj = GetSub("fight_again_and_goto_town_button");
         int retry = (int)GameScene.Self.mConfig["RETRY"];
         if (retry <= 0)
         {
-            if (mb1 != null)
+            if (fightAgainAndGotoTownObj != null)
             {
-                GameObjectExt.SetActiveBetter(mb1, false);
+                GameObjectExt.SetActiveBetter(fightAgainAndGotoTownObj, false);
             }
-            if (mb != null)
+            if (gotoTownButton != null)
             {
-                GameObjectExt.SetActiveBetter(mb, true);
+                GameObjectExt.SetActiveBetter(gotoTownButton, true);
                 eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
-                UICommon.SetButtonInfo(mb, olc, isEnable);
+                UICommon.SetButtonInfo(gotoTownButton, olc, isEnable);
             }
         }
         else
         {
-            if (mb != null)
+            if (gotoTownButton != null)
             {
-                GameObjectExt.SetActiveBetter(mb, false);
+                GameObjectExt.SetActiveBetter(gotoTownButton, false);
             }
-            if (mb1 != null)
+            if (fightAgainAndGotoTownObj != null)
             {
-                GameObjectExt.SetActiveBetter(mb1, true);
+                GameObjectExt.SetActiveBetter(fightAgainAndGotoTownObj, true);
 
                 var okButton = GetSub("win_fight_again");
                 if (okButton != null)
@@ -791,11 +791,11 @@ public class BattleWinWindow : tWindow {
                     UICommon.SetButtonInfo(okButton, olc, isEnable);
                 }
 
-                var okButton1 = GetSub("fight_again_goto_town_button");
-                if (okButton1 != null)
+                var fightAgainGotoTownButton = GetSub("fight_again_goto_town_button");
+                if (fightAgainGotoTownButton != null)
                 {
                     eButtonLabelOutlineColor olc = isEnable ? eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
-                    UICommon.SetButtonInfo(okButton1, olc, isEnable);
+                    UICommon.SetButtonInfo(fightAgainGotoTownButton, olc, isEnable);
                 }
             }
         }
@@ -903,7 +903,7 @@ public class BattleWinWindow : tWindow {
             return;
         }
         var le = Net.StartEvent("CS_RequestEnterStage");
-        le.set("SCENE_INDEX", (int)GameScene.Self.mConfigID);
+        le.set("SCENE_INDEX", GameScene.Self.mConfigID);
         le.Start();
     }
 
