@@ -703,17 +703,17 @@ public class WelfareWindow : tWindow
             this.StopCoroutine(mTweenWrapContent);
             mTweenWrapContent = null;
         }
-        mTweenWrapContent = this.StartCoroutine(UICommon.TweenWrapContent(wrapContent, nNum, (lhs1, lhs2) =>
+        mTweenWrapContent = this.StartCoroutine(UICommon.TweenWrapContent(wrapContent, nNum, (rowObj, rowIndex) =>
         {
-            UIGrid smallGrid = GameCommon.FindComponent<UIGrid>(lhs1, "limit_small_grid");
-            int nSmallCount = Math.Min(nColumnCount, list.Count - lhs2 * nColumnCount);
+            UIGrid smallGrid = GameCommon.FindComponent<UIGrid>(rowObj, "limit_small_grid");
+            int nSmallCount = Math.Min(nColumnCount, list.Count - rowIndex * nColumnCount);
             smallGrid.MaxCount = nSmallCount;
 
             List<Transform> childList = smallGrid.GetChildList();
             for (int i = 0; i < nSmallCount; ++i)
             {
                 GameObject obj = childList[i].gameObject;
-                WelfareActivity single = list[Math.Max(0, lhs2) * nColumnCount + i];
+                WelfareActivity single = list[Math.Max(0, rowIndex) * nColumnCount + i];
                 if (single == null || single.mResRewardList == null || single.mResRewardList.Count <= 0)
                 {
                     continue;
