@@ -1215,15 +1215,15 @@ public class RoleFashionWindow : tWindow
         wrapContent.minIndex = 1 - wrapMaxCount;
         wrapContent.maxIndex = 0;
 
-        wrapContent.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        wrapContent.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < wrapMaxCount)
+            if (-realIndex >= 0 && -realIndex < wrapMaxCount)
             {
-                lhs1.SetActiveBetter(true);
+                go.SetActiveBetter(true);
                 int i;
                 int vis_count = 4;
 
-                UIGrid grid = GameCommon.FindComponent<UIGrid>(lhs1, "fuwen_bag_grid");
+                UIGrid grid = GameCommon.FindComponent<UIGrid>(go, "fuwen_bag_grid");
                 grid.MaxCount = vis_count;
                 List<Transform> itemList = grid.GetChildList();
 
@@ -1231,7 +1231,7 @@ public class RoleFashionWindow : tWindow
                 {
                     GameObject obj = itemList[i].gameObject;
 
-                    int index = (i) + (-lhs3) * vis_count;
+                    int index = (i) + (-realIndex) * vis_count;
                     bool bHaveItem = (index < dataList.Count);
                     GameCommon.SetUIVisiable(obj, "fuwen_bag_icon_button", bHaveItem);
 
@@ -1260,7 +1260,7 @@ public class RoleFashionWindow : tWindow
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
 
