@@ -2868,19 +2868,19 @@ public class UICommon
         wrap.cullContent = false;
         wrap.minIndex = 1 - maxCount;
         wrap.maxIndex = 0;
-        wrap.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        wrap.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < maxCount)
+            if (-realIndex >= 0 && -realIndex < maxCount)
             {
-                lhs1.SetActiveBetter(true);
+                go.SetActiveBetter(true);
                 if (action != null)
                 {
-                    action(lhs1, -lhs3);
+                    action(go, -realIndex);
                 }
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
 
