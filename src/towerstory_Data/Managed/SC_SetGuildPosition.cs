@@ -9,69 +9,69 @@ internal class SC_SetGuildPosition : CEvent
 	public override bool _DoEvent()
 	{
 		int oldLeaderId = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mID;
-		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent lhs1, tEvent lhs2) => {
-			int num = (int)base.get("ID");
-			int num1 = (int)base.get("POSITION");
-			string str = (string)base.get("NAME");
-			string str1 = CharacterGameData.Self.mRoleGuildData.mName;
-			bool mDBID = CharacterGameData.Self.mRoleBaseData.mDBID == num;
-			bool flag = num1 == 2;
-			bool flag1 = num1 == 1;
-			bool flag2 = false;
-			if (mDBID)
+		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent response, tEvent request) => {
+			int memberId = (int)base.get("ID");
+			int position = (int)base.get("POSITION");
+			string memberName = (string)base.get("NAME");
+			string guildName = CharacterGameData.Self.mRoleGuildData.mName;
+			bool isSelf = CharacterGameData.Self.mRoleBaseData.mDBID == memberId;
+			bool isLeader = position == (int)GUILD_POSTION.LEADER;
+			bool isViceLeader = position == (int)GUILD_POSTION.ELDER;
+			bool leaderChanged = false;
+			if (isSelf)
 			{
-				if (!flag)
+				if (!isLeader)
 				{
-					if (!flag1)
+					if (!isViceLeader)
 					{
-						UI.ShowTopMessage(string.Format(GameCommon.Translate("您被免去 {0} 公会副会长"), str1));
+						UI.ShowTopMessage(string.Format(GameCommon.Translate("您被免去 {0} 公会副会长"), guildName));
 					}
 					else
 					{
-						UI.ShowTopMessage(string.Format(GameCommon.Translate("您已成为 {0} 公会副会长"), str1));
+						UI.ShowTopMessage(string.Format(GameCommon.Translate("您已成为 {0} 公会副会长"), guildName));
 					}
 				}
 				else
 				{
-					flag2 = true;
-					UI.ShowTopMessage(string.Format(GameCommon.Translate("您已成为 {0} 公会会长"), str1));
+					leaderChanged = true;
+					UI.ShowTopMessage(string.Format(GameCommon.Translate("您已成为 {0} 公会会长"), guildName));
 				}
 			}
-			else if (oldLeaderId != num)
+			else if (oldLeaderId != memberId)
 			{
-				if (!flag)
+				if (!isLeader)
 				{
-					if (!flag1)
+					if (!isViceLeader)
 					{
-						UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 被免去副会长职务"), str));
+						UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 被免去副会长职务"), memberName));
 					}
 					else
 					{
-						UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 成为公会副会长"), str));
+						UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 成为公会副会长"), memberName));
 					}
 				}
 				else
 				{
-					UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 成为公会会长"), str));
+					UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 成为公会会长"), memberName));
 				}
 			}
-			else if (!flag)
+			else if (!isLeader)
 			{
-				if (!flag1)
+				if (!isViceLeader)
 				{
-					UI.ShowTopMessage(string.Format(GameCommon.Translate("成功免去 {0} 的副会长职务"), str));
+					UI.ShowTopMessage(string.Format(GameCommon.Translate("成功免去 {0} 的副会长职务"), memberName));
 				}
 				else
 				{
-					UI.ShowTopMessage(string.Format(GameCommon.Translate("成功设置 {0} 为副会长"), str));
+					UI.ShowTopMessage(string.Format(GameCommon.Translate("成功设置 {0} 为副会长"), memberName));
 				}
 			}
 			else
 			{
-				flag2 = true;
-				UI.ShowTopMessage(string.Format(GameCommon.Translate("成功转移 {0} 为会长"), str));
+				leaderChanged = true;
+				UI.ShowTopMessage(string.Format(GameCommon.Translate("成功转移 {0} 为会长"), memberName));
 			}
-			if (flag2)
+			if (leaderChanged)
 			{
 				MyGuildWindow window = UI.GetWindow("MyGuildWindow") as MyGuildWindow;
 				if (window != null && window.IsOpen())
