@@ -8,13 +8,13 @@ internal class SC_ImpeachGuild : CEvent
 
 	public override bool _DoEvent()
 	{
-		int num = (int)base.get("ID");
-		string str = (string)base.get("NAME");
-		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent lhs1, tEvent lhs2) => {
-			bool mDBID = CharacterGameData.Self.mRoleBaseData.mDBID == num;
-			if (!mDBID)
+		int impeacherId = (int)base.get("ID");
+		string impeacherName = (string)base.get("NAME");
+		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent response, tEvent request) => {
+			bool isSelf = CharacterGameData.Self.mRoleBaseData.mDBID == impeacherId;
+			if (!isSelf)
 			{
-				UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 请求弹劾会长"), str));
+				UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家 {0} 请求弹劾会长"), impeacherName));
 			}
 			else
 			{
