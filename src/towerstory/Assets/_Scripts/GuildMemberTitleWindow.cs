@@ -27,16 +27,16 @@ public class GuildMemberTitleWindow : tWindow
 		uIGrid.MaxCount = count;
 		List<Transform> childList = uIGrid.GetChildList();
 		GameObject gameObject = null;
-		string str = string.Empty;
+		string title = string.Empty;
 		for (int i = 0; i < count; i++)
 		{
 			gameObject = childList[i].gameObject;
-			str = titles[i];
-			int num = i + 1;
-			GameCommon.SetUIText(gameObject, "name", str);
-			GameCommon.SetUIText(gameObject, "level", string.Format("Lv.{0}", num));
-			GameCommon.GetButtonData(gameObject, "member_title_modify_button").@set("LEVEL", num);
-			GameCommon.SetUIVisiable(gameObject, "bg", num % 2 == 0);
+			title = titles[i];
+			int level = i + 1;
+			GameCommon.SetUIText(gameObject, "name", title);
+			GameCommon.SetUIText(gameObject, "level", string.Format("Lv.{0}", level));
+			GameCommon.GetButtonData(gameObject, "member_title_modify_button").@set("LEVEL", level);
+			GameCommon.SetUIVisiable(gameObject, "bg", level % 2 == 0);
 		}
 		if (bResetPosition)
 		{
@@ -50,17 +50,17 @@ public class GuildMemberTitleWindow : tWindow
 
 	public override bool Refresh(object param)
 	{
-		bool flag = false;
+		bool resetPosition = false;
 		if (param.GetType() == typeof(bool))
 		{
-			flag = (bool)param;
+			resetPosition = (bool)param;
 		}
 		CharacterGameData.Self.mRoleGuildData.GetMemberTitleNameList((List<string> nameList) => {
 			if (!this.IsOpen())
 			{
 				return;
 			}
-			this.RefreshTileNames(nameList, flag);
+			this.RefreshTileNames(nameList, resetPosition);
 		});
 		return true;
 	}
@@ -75,7 +75,7 @@ public class GuildMemberTitleWindow : tWindow
 
 	public void ModifyButton(NiceData data)
 	{
-		int num = (int)data.@get("LEVEL");
-		UI.OpenWindow("GuildMemberTitleModifyWindow", num);
+		int level = (int)data.@get("LEVEL");
+		UI.OpenWindow("GuildMemberTitleModifyWindow", level);
 	}
 }
