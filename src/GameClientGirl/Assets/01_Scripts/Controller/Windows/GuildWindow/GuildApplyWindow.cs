@@ -34,7 +34,7 @@ public class GuildApplyWindow : tWindow
     {
         if (mbNeedRefresGuildApplyData)
         {
-            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((Logic.tEvent lhs1, Logic.tEvent lhs2) =>
+            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((Logic.tEvent response, Logic.tEvent request) =>
                 {
                     RefreshRedPoint();
                 });
@@ -72,17 +72,17 @@ public class GuildApplyWindow : tWindow
         wrap.minIndex = (1 - maxCount);
         wrap.maxIndex = 0;
 
-        wrap.onInitializeItem = (GameObject lhs1, int lhs2, int lhs3) =>
+        wrap.onInitializeItem = (GameObject go, int wrapIndex, int realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < maxCount)
+            if (-realIndex >= 0 && -realIndex < maxCount)
             {
-                GameObject obj = lhs1;
+                GameObject obj = go;
                 obj.SetActiveBetter(true);
-                SetSingleSlotInfo(obj, applyList[-lhs3]);
+                SetSingleSlotInfo(obj, applyList[-realIndex]);
             }
             else
             {
-                GameObject obj = lhs1;
+                GameObject obj = go;
                 obj.SetActiveBetter(false);
             }
         };
