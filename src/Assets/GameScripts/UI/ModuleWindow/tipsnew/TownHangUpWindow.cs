@@ -105,34 +105,34 @@ public class TownHangUpWindow : tWindow
         {
             if (isOk)
             {
-                int num = 0;
-                int num1 = 0;
+                int bonfireActivityId = 0;
+                int fallbackActivityId = 0;
                 IEnumerator<DataTable.DataRecord> enumerator = DataCenter.mTeamConfig.GetAllRecord().Values.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     DataTable.DataRecord current = enumerator.Current;
-                    int num2 = (int)current["TYPE_1"];
-                    if (num2 == 1)
+                    int type1 = (int)current["TYPE_1"];
+                    if (type1 == 1)
                     {
-                        num1 = (int)current["ACTIVITY_ID"];
+                        fallbackActivityId = (int)current["ACTIVITY_ID"];
                     }
-                    if (num2 != 2)
-                    {
-                        continue;
-                    }
-                    int num3 = (int)current["TYPE_2"];
-                    if (num3 != 17)
+                    if (type1 != 2)
                     {
                         continue;
                     }
-                    num = (int)current["ACTIVITY_ID"];
+                    int type2 = (int)current["TYPE_2"];
+                    if (type2 != 17)
+                    {
+                        continue;
+                    }
+                    bonfireActivityId = (int)current["ACTIVITY_ID"];
                 }
-                if (num <= 0)
+                if (bonfireActivityId <= 0)
                 {
                     LOG.logError("队伍表中未配置篝火活动！");
-                    num = num1;
+                    bonfireActivityId = fallbackActivityId;
                 }
-                CharacterGameData.Self.mRoleTroopData.StartMatch(num);
+                CharacterGameData.Self.mRoleTroopData.StartMatch(bonfireActivityId);
             }
         });
         TownHangUpWindow.msHadShowTroopPrompt = true;
@@ -153,51 +153,51 @@ public class TownHangUpWindow : tWindow
     private void InitStageTimeList()
     {
         this.mStageTimeList.Clear();
-        int num = 17;
-        DateTime dateTime = new DateTime();
-        DateTime dateTime1 = new DateTime();
+        int activityType = (int)ACTIVITY_TYPE.HANG_UP;
+        DateTime startTime = new DateTime();
+        DateTime endTime = new DateTime();
         DateTime now = GameCommon.NowServerDateTime();
-        DateTime dateTime2 = new DateTime(now.Year, now.Month, now.Day);
+        DateTime today = new DateTime(now.Year, now.Month, now.Day);
         IEnumerator<DataTable.DataRecord> enumerator = DataCenter.mActivetyConfig.GetAllRecord().Values.GetEnumerator();
         while (enumerator.MoveNext())
         {
             DataTable.DataRecord current = enumerator.Current;
-            if (num != (int)current["TYPE"])
+            if (activityType != (int)current["TYPE"])
             {
                 continue;
             }
-            int num1 = (int)current["BEGIN_HOUR"];
-            int num2 = (int)current["BEGIN_MINUTE"];
-            int num3 = (int)current["END_HOUR"];
-            int num4 = (int)current["END_MINUTE"];
-            if (num1 > 0 && num3 > 0 && now >= dateTime2.AddMinutes((double)(num1 * 60 + num2)) && now <= dateTime2.AddMinutes((double)(num3 * 60 + num4)))
+            int beginHour = (int)current["BEGIN_HOUR"];
+            int beginMinute = (int)current["BEGIN_MINUTE"];
+            int endHour = (int)current["END_HOUR"];
+            int endMinute = (int)current["END_MINUTE"];
+            if (beginHour > 0 && endHour > 0 && now >= today.AddMinutes((double)(beginHour * 60 + beginMinute)) && now <= today.AddMinutes((double)(endHour * 60 + endMinute)))
             {
                 this.mTodayActivityTimes = 1;
-                dateTime = dateTime2.AddMinutes((double)(num1 * 60 + num2));
-                dateTime1 = dateTime2.AddMinutes((double)(num3 * 60 + num4));
+                startTime = today.AddMinutes((double)(beginHour * 60 + beginMinute));
+                endTime = today.AddMinutes((double)(endHour * 60 + endMinute));
                 break;
             }
-            num1 = (int)current["BEGIN_HOUR2"];
-            num2 = (int)current["BEGIN_MINUTE2"];
-            num3 = (int)current["END_HOUR2"];
-            num4 = (int)current["END_MINUTE2"];
-            if (num1 > 0 && num3 > 0 && now >= dateTime2.AddMinutes((double)(num1 * 60 + num2)) && now <= dateTime2.AddMinutes((double)(num3 * 60 + num4)))
+            beginHour = (int)current["BEGIN_HOUR2"];
+            beginMinute = (int)current["BEGIN_MINUTE2"];
+            endHour = (int)current["END_HOUR2"];
+            endMinute = (int)current["END_MINUTE2"];
+            if (beginHour > 0 && endHour > 0 && now >= today.AddMinutes((double)(beginHour * 60 + beginMinute)) && now <= today.AddMinutes((double)(endHour * 60 + endMinute)))
             {
                 this.mTodayActivityTimes = 2;
-                dateTime = dateTime2.AddMinutes((double)(num1 * 60 + num2));
-                dateTime1 = dateTime2.AddMinutes((double)(num3 * 60 + num4));
+                startTime = today.AddMinutes((double)(beginHour * 60 + beginMinute));
+                endTime = today.AddMinutes((double)(endHour * 60 + endMinute));
                 break;
             }
         }
-        TimeSpan timeSpan = dateTime1 - dateTime;
+        TimeSpan timeSpan = endTime - startTime;
         int totalMinutes = (int)timeSpan.TotalMinutes;
-        int num5 = totalMinutes / 3;
-        this.mStageTimeList.Add(dateTime);
+        int stageMinutes = totalMinutes / 3;
+        this.mStageTimeList.Add(startTime);
         for (int i = 1; i < 3; i++)
         {
-            this.mStageTimeList.Add(dateTime.AddMinutes((double)(num5 * i)));
+            this.mStageTimeList.Add(startTime.AddMinutes((double)(stageMinutes * i)));
         }
-        this.mStageTimeList.Add(dateTime1);
+        this.mStageTimeList.Add(endTime);
     }
 
     private void InitStage()
@@ -223,9 +223,9 @@ public class TownHangUpWindow : tWindow
         if (Time.time > this.mUpdateTime + this.mUpdateSpace)
         {
             this.mUpdateTime = Time.time;
-            int num = this.mStage;
+            int lastStage = this.mStage;
             this.InitStage();
-            if (num != this.mStage)
+            if (lastStage != this.mStage)
             {
                 this.ShowBaseMultiple();
                 this.ShowStageInfo();
@@ -239,19 +239,19 @@ public class TownHangUpWindow : tWindow
     private void ShowTime()
     {
         DateTime now = GameCommon.NowServerDateTime();
-        DateTime dateTime = new DateTime(now.Year, now.Month, now.Day);
+        DateTime endTime = new DateTime(now.Year, now.Month, now.Day);
         IEnumerator<DateTime> enumerator = this.mStageTimeList.GetEnumerator();
         while (enumerator.MoveNext())
         {
             DateTime current = enumerator.Current;
-            if (dateTime >= current)
+            if (endTime >= current)
             {
                 continue;
             }
-            dateTime = current;
+            endTime = current;
         }
-        long num = GameCommon.DateTime2TotalSeconds(dateTime);
-        base.SetCountdownTime("time", num, new CallBack(this, "TimeOver", null));
+        long endSeconds = GameCommon.DateTime2TotalSeconds(endTime);
+        base.SetCountdownTime("time", endSeconds, new CallBack(this, "TimeOver", null));
     }
 
     public void TimeOver(object obj)
@@ -262,23 +262,23 @@ public class TownHangUpWindow : tWindow
 
     private void ShowBaseMultiple()
     {
-        string str;
+        string spriteName;
         if (this.mStage == 1)
         {
-            str = "zc3_gj2";
+            spriteName = "zc3_gj2";
         }
         else if (this.mStage != 2)
         {
-            str = "zc3_gj4";
+            spriteName = "zc3_gj4";
         }
         else
         {
-            str = "zc3_gj3";
+            spriteName = "zc3_gj3";
         }
         UISprite uISprite = this.GetComponent<UISprite>("base_multiple_sprite");
         if (uISprite != null)
         {
-            uISprite.spriteName = str;
+            uISprite.spriteName = spriteName;
         }
     }
 
@@ -286,24 +286,24 @@ public class TownHangUpWindow : tWindow
     {
         for (int i = 1; i < 4; i++)
         {
-            bool flag = i <= this.mStage;
-            this.SetVisible(flag, new string[] { string.Concat("stage_", i.ToString()) });
+            bool reached = i <= this.mStage;
+            this.SetVisible(reached, new string[] { string.Concat("stage_", i.ToString()) });
         }
     }
 
     private void ShowTroopPlus()
     {
-        string empty = string.Empty;
+        string memberCountText = string.Empty;
         float troopPlus = this.GetTroopPlus();
         if (CharacterGameData.Self.mRoleTroopData.HaveTroop())
         {
-            int num = CharacterGameData.Self.mRoleTroopData.mTroopData.mMemberCount;
-            if (num > 1)
+            int memberCount = CharacterGameData.Self.mRoleTroopData.mTroopData.mMemberCount;
+            if (memberCount > 1)
             {
-                empty = string.Format(GameCommon.Translate("({0}人)"), num);
+                memberCountText = string.Format(GameCommon.Translate("({0}人)"), memberCount);
             }
         }
-        this.SetText("troop_plus_num", string.Format("{0}{1}%[-]  {2}", GameCommon.GetStrColorByRGB(157, 255, 17), troopPlus, empty));
+        this.SetText("troop_plus_num", string.Format("{0}{1}%[-]  {2}", GameCommon.GetStrColorByRGB(157, 255, 17), troopPlus, memberCountText));
     }
 
     private void ShowWoodPlus()
@@ -323,24 +323,24 @@ public class TownHangUpWindow : tWindow
 
     private float GetTroopPlus()
     {
-        float single = 0f;
+        float troopPlus = 0f;
         if (CharacterGameData.Self.mRoleTroopData.HaveTroop())
         {
-            int num = CharacterGameData.Self.mRoleTroopData.mTroopData.mMemberCount;
-            if (num == 1)
+            int memberCount = CharacterGameData.Self.mRoleTroopData.mTroopData.mMemberCount;
+            if (memberCount == 1)
             {
-                num = 0;
+                memberCount = 0;
             }
-            float single1 = 10f;
-            single = single1 * (float)num;
+            float plusPerMember = 10f;
+            troopPlus = plusPerMember * (float)memberCount;
         }
-        return single;
+        return troopPlus;
     }
 
     private float GetWoodPlus()
     {
         ActivityDataEntry activityDataEntry = null;
-        CharacterGameData.Self.mActivityData.GetActivityEntryByType(17, ref activityDataEntry);
+        CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)ACTIVITY_TYPE.HANG_UP, ref activityDataEntry);
         if (activityDataEntry != null)
         {
             if (this.mTodayActivityTimes != 1)
@@ -352,9 +352,9 @@ public class TownHangUpWindow : tWindow
                 this.mPutWoodNum = activityDataEntry.mActivityContext1;
             }
         }
-        float single = 20f;
-        float single1 = (float)this.mPutWoodNum * single;
-        return single1;
+        float plusPerWood = 20f;
+        float woodPlus = (float)this.mPutWoodNum * plusPerWood;
+        return woodPlus;
     }
 
     private float GetFinalMultiple()
@@ -362,8 +362,8 @@ public class TownHangUpWindow : tWindow
         float troopPlus = this.GetTroopPlus();
         float woodPlus = this.GetWoodPlus();
         float baseMultiple = (float)this.GetBaseMultiple() * 100f;
-        float single = troopPlus + woodPlus + baseMultiple;
-        return single;
+        float finalMultiple = troopPlus + woodPlus + baseMultiple;
+        return finalMultiple;
     }
 
     public void TroopChange()
@@ -389,8 +389,8 @@ public class TownHangUpWindow : tWindow
 
     private void AddWood()
     {
-        int num = (int)DataCenter.mGlobalConfig.GetData("ONLINE_BOT_FIRE_ID", "VALUE");
-        if (UICommon.EnoughResource(RESOURCE_TYPE.RESOURCE_ITEM, num, 1, true))
+        int fireItemId = (int)DataCenter.mGlobalConfig.GetData("ONLINE_BOT_FIRE_ID", "VALUE");
+        if (UICommon.EnoughResource(RESOURCE_TYPE.RESOURCE_ITEM, fireItemId, 1, true))
         {
             PutWoodWindow window = UI.OpenWindow("PutWoodWindow", this.mPutWoodNum) as PutWoodWindow;
             if (window != null)
@@ -407,7 +407,7 @@ public class TownHangUpWindow : tWindow
                 ResourceData resourceDatum = new ResourceData()
                 {
                     meType = RESOURCE_TYPE.RESOURCE_ITEM,
-                    mIndex = num
+                    mIndex = fireItemId
                 };
                 windows.Open(resourceDatum);
             }
