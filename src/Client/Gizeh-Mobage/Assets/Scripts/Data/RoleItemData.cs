@@ -181,11 +181,11 @@ public class RoleItemData
 		bool canComposeA = a.CanCompose();
 		bool canComposeB = b.CanCompose();
 
-		SortListParam param1 = new SortListParam(canComposeA, canComposeB, false);
-		SortListParam param2 = new SortListParam(a.GetQuality(), b.GetQuality(), false);
-		SortListParam param3 = new SortListParam(a.mType, b.mType);
-		SortListParam param4 = new SortListParam(a.mIndex, b.mIndex);
-		return UICommon.SortList(new SortListParam[] { param1, param2, param3, param4});
+		SortListParam composeParam = new SortListParam(canComposeA, canComposeB, false);
+		SortListParam qualityParam = new SortListParam(a.GetQuality(), b.GetQuality(), false);
+		SortListParam typeParam = new SortListParam(a.mType, b.mType);
+		SortListParam indexParam = new SortListParam(a.mIndex, b.mIndex);
+		return UICommon.SortList(new SortListParam[] { composeParam, qualityParam, typeParam, indexParam});
 	}
 
 	public bool HaveEquipFrangmentCanCompose()
