@@ -92,7 +92,7 @@ public class FrangmentFashionTipsWindow : FrangmentTipsWindow
 
         // 新加个评分
         SetText("score", GameCommon.Translate("评分: ") + mCurData.mScore.ToString());
-        UICommon.SetResSprite(GetSub("icon"), 6, mCurData.mIndex);
+        UICommon.SetResSprite(GetSub("icon"), (int)RESOURCE_TYPE.RESOURCE_EQUIP, mCurData.mIndex);
         UICommon.SetResFrameSpriteWithQuality(mGameObjUI, "frame_icon", mCurData.mQuality, false);
     }
 
@@ -131,24 +131,24 @@ public class FrangmentFashionTipsWindow : FrangmentTipsWindow
             else
                 count = CharacterGameData.Self.mRoleEquipData.GetUsingSuitCount(GROUPID);
 
-            DataTable.DataRecord record1 = DataCenter.mEquipGroup.GetRecord(GROUPID);
-            suitNameBG.gameObject.SetActiveBetter(record1 != null);
-            if (record1 != null)
+            DataTable.DataRecord groupRecord = DataCenter.mEquipGroup.GetRecord(GROUPID);
+            suitNameBG.gameObject.SetActiveBetter(groupRecord != null);
+            if (groupRecord != null)
             {
                 suitNameBG.transform.localPosition = new Vector3(suitNameBGPos.x, -addHeight, suitNameBGPos.z);
-                SetText("suit_name", string.Format("【{0}】", (string)record1["NAME"]));
+                SetText("suit_name", string.Format("【{0}】", (string)groupRecord["NAME"]));
                 addHeight += mLabelWhitLineHeight + mSpace;
                 for (int i = 1; i <= mMaxSuitAttrCount; i++)
                 {
-                    int num = (int)record1["ACTIVE_NUM_" + i.ToString()];
-                    if (num != 0)
+                    int activeNum = (int)groupRecord["ACTIVE_NUM_" + i.ToString()];
+                    if (activeNum != 0)
                     {
-                        int attributeType = (int)record1["ATTR_TYPE_" + i.ToString()];
-                        float attributeNum = (float)record1["ATTR_NUM_" + i.ToString()];
-                        string str = UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum);
-                        str += string.Format("  ({0}/{1})", count, num);
-                        string colorStr = count >= num ? GameCommon.GetStrColorByRGB(200, 175, 220) : GameCommon.GetStrColorByRGB(145, 145, 145);
-                        mListLabelInfos.Add(new labelInfos() { mText = colorStr + str, mSize = mFontSize, mPositionY = -addHeight });
+                        int attributeType = (int)groupRecord["ATTR_TYPE_" + i.ToString()];
+                        float attributeNum = (float)groupRecord["ATTR_NUM_" + i.ToString()];
+                        string attrText = UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum);
+                        attrText += string.Format("  ({0}/{1})", count, activeNum);
+                        string colorStr = count >= activeNum ? GameCommon.GetStrColorByRGB(200, 175, 220) : GameCommon.GetStrColorByRGB(145, 145, 145);
+                        mListLabelInfos.Add(new labelInfos() { mText = colorStr + attrText, mSize = mFontSize, mPositionY = -addHeight });
                         addHeight += mFontSize + mSpace;
                     }
                 }
