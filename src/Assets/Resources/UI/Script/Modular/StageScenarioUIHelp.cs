@@ -372,9 +372,9 @@ public class StageScenarioUIHelp
             mCurrentKilled += increments;           
             if (mHintTextId > 0)
             {
-                string str = (string)DataCenter.mStringList.GetData(mHintTextId, "DESCRIBE");
-                str = string.Format(str, mCurrentKilled, (mCurrentKilled < mTotalMonsters) ? (mTotalMonsters - mCurrentKilled) : 0);
-                UI.ShowTopMessage(str);
+                string hintText = (string)DataCenter.mStringList.GetData(mHintTextId, "DESCRIBE");
+                hintText = string.Format(hintText, mCurrentKilled, (mCurrentKilled < mTotalMonsters) ? (mTotalMonsters - mCurrentKilled) : 0);
+                UI.ShowTopMessage(hintText);
             }
         }
     }
