@@ -279,20 +279,20 @@ public class TaskTroopWindow : tWindow
         SetType(obj, task.mType);
         SetInfo(obj, data, step, defautHeight, out col);
 
-        int h = 84;
+        int bgHeight = 84;
 
         if (col > 2)
         {
-            h += (col - 2) * step;
+            bgHeight += (col - 2) * step;
         }
 
         SetCount(obj, data, task.mNumInfo);
-        SetEffect(obj, data, h);
+        SetEffect(obj, data, bgHeight);
 
         UISprite bg = GameCommon.FindComponent<UISprite>(obj, "bg");
         if (bg != null)
         {
-            bg.height = h;
+            bg.height = bgHeight;
         }
 
         GameObject btnObj = GameCommon.FindObject(obj, "btn");
@@ -301,7 +301,7 @@ public class TaskTroopWindow : tWindow
             BoxCollider2D boxCollider = btnObj.GetComponent<BoxCollider2D>();
             if (boxCollider != null)
             {
-                boxCollider.size = new Vector2(198, h);
+                boxCollider.size = new Vector2(198, bgHeight);
             }
 
             NiceData btnData = GameCommon.GetButtonData(btnObj);
@@ -403,7 +403,7 @@ public class TaskTroopWindow : tWindow
             LOG.logError("one slot can not find obj: count ");
             return;
         }
-        string s = string.Empty;
+        string countText = string.Empty;
         bool visiable = false;
 
         int max = 0;
@@ -412,18 +412,18 @@ public class TaskTroopWindow : tWindow
         {
             visiable = true;
             int current = data.getInt("CURRENT_COUNT");
-            s = string.Format("（{0}/{1}）", current, max);
+            countText = string.Format("（{0}/{1}）", current, max);
         }
         else
         {
             visiable = !string.IsNullOrEmpty(taskNumInfo);
-            s = string.Format("（{0}）", taskNumInfo);
+            countText = string.Format("（{0}）", taskNumInfo);
         }
 
         countLb.enabled = visiable;
         if (visiable)
         {
-            countLb.text = s;
+            countLb.text = countText;
         }
     }
 
