@@ -147,16 +147,16 @@ public class GuildDonateFrangmentWindow : tWindow
         wrap.cullContent = false;
         wrap.minIndex = 1 - maxCount;
         wrap.maxIndex = 0;
-        wrap.onInitializeItem = (GameObject lhs1, int lhs2, int lhs3) => 
+        wrap.onInitializeItem = (GameObject go, int wrapIndex, int realIndex) => 
         {
-            if ((-lhs3) >= 0 && (-lhs3) < maxCount)
+            if ((-realIndex) >= 0 && (-realIndex) < maxCount)
             {
-                lhs1.SetActiveBetter(true);
-                SetSingleDonateInfo(lhs1, mAllDonateList[(-lhs3)], handleInfo);
+                go.SetActiveBetter(true);
+                SetSingleDonateInfo(go, mAllDonateList[(-realIndex)], handleInfo);
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
         wrap.SortAlphabetically();
@@ -270,9 +270,8 @@ public class GuildDonateFrangmentWindow : tWindow
             mbSelfRequestDonating = true;
         }
         GameCommon.SetUIText(obj, "name", owner_name);
-        float lenPercent = (float)((float)(info.mGainCount) / (float)(info.mRequestCount));
-        UISlider bar = null;
-        bar = GameCommon.FindComponent<UISlider>(obj, "progress_bar");
+        float lenPercent = (float)(info.mGainCount) / (float)(info.mRequestCount);
+        UISlider bar = GameCommon.FindComponent<UISlider>(obj, "progress_bar");
         if (null != bar)
         {
             if (null != tweenBarInfo && tweenBarInfo.mID == info.mID)
@@ -306,9 +305,9 @@ public class GuildDonateFrangmentWindow : tWindow
         {
             eButtonLabelOutlineColor color = haveCount > 0?eButtonLabelOutlineColor.eGreen:eButtonLabelOutlineColor.eGray;
             UICommon.SetButtonInfo(selfDonate, color);
-            NiceData m_data = GameCommon.GetButtonData(selfDonate);
-            m_data.set("INFO", info);
-            m_data.set("PARENT", info.mItemIndex);
+            NiceData buttonData = GameCommon.GetButtonData(selfDonate);
+            buttonData.set("INFO", info);
+            buttonData.set("PARENT", info.mItemIndex);
         }
     }
 
