@@ -187,8 +187,8 @@ public class WaiZhuanWindow : tWindow
             {
                 try
                 {
-                    int temp = int.Parse(arrWeek[i]);
-                    weekDayList.Add(temp);
+                    int openWeekDay = int.Parse(arrWeek[i]);
+                    weekDayList.Add(openWeekDay);
                 }
                 catch
                 {
