@@ -243,10 +243,10 @@ public class Character : RoleObject
                     continue;
                 }
 
-                float num = (float)r["ATTR_NUM_" + i.ToString()];
-                if (num > 0)
+                float bufferIndex = (float)r["ATTR_NUM_" + i.ToString()];
+                if (bufferIndex > 0)
                 {
-                    AffectBuffer buffer = GameBuffer.CreateBuffer((int)num, 0) as AffectBuffer; // bufferadd
+                    AffectBuffer buffer = GameBuffer.CreateBuffer((int)bufferIndex, 0) as AffectBuffer; // bufferadd
                     if (buffer != null)
                     {
                         buffer.mOwner = this;
@@ -273,10 +273,10 @@ public class Character : RoleObject
             int type = (int)DataCenter.mEquipConfig.GetData(equipIndex, "ATTR_TYPE");
             if (type == 75)
             {
-                int num = (int)DataCenter.mEquipConfig.GetData(equipIndex, "ATTR_NUM");
-                if (num > 0)
+                int bufferIndex = (int)DataCenter.mEquipConfig.GetData(equipIndex, "ATTR_NUM");
+                if (bufferIndex > 0)
                 {
-                    AffectBuffer buffer = GameBuffer.CreateBuffer(num, 0) as AffectBuffer; // bufferadd
+                    AffectBuffer buffer = GameBuffer.CreateBuffer(bufferIndex, 0) as AffectBuffer; // bufferadd
                     if (buffer != null)
                     {
                         buffer.mOwner = this;
@@ -295,10 +295,10 @@ public class Character : RoleObject
                 int type2 = (int)DataCenter.mEquipConfig.GetData(equipIndex, "EXTRA_ATTR_" + i);
                 if (type2 == 75)
                 {
-                    int num = (int)DataCenter.mEquipConfig.GetData(equipIndex, "EXTRA_ATTR_NUM_" + i);
-                    if (num > 0)
+                    int bufferIndex = (int)DataCenter.mEquipConfig.GetData(equipIndex, "EXTRA_ATTR_NUM_" + i);
+                    if (bufferIndex > 0)
                     {
-                        AffectBuffer buffer = GameBuffer.CreateBuffer(num, 0) as AffectBuffer; // bufferadd
+                        AffectBuffer buffer = GameBuffer.CreateBuffer(bufferIndex, 0) as AffectBuffer; // bufferadd
                         if (buffer != null)
                         {
                             buffer.mOwner = this;
@@ -318,10 +318,10 @@ public class Character : RoleObject
                 int type2 = (int)DataCenter.mEquipConfig.GetData(equipIndex, "WEAPON_ATTR_" + i);
                 if (type2 == 75)
                 {
-                    int num = (int)DataCenter.mEquipConfig.GetData(equipIndex, "WEAPON_ATTR_NUM_" + i);
-                    if (num > 0)
+                    int bufferIndex = (int)DataCenter.mEquipConfig.GetData(equipIndex, "WEAPON_ATTR_NUM_" + i);
+                    if (bufferIndex > 0)
                     {
-                        AffectBuffer buffer = GameBuffer.CreateBuffer(num, 0) as AffectBuffer; // bufferadd
+                        AffectBuffer buffer = GameBuffer.CreateBuffer(bufferIndex, 0) as AffectBuffer; // bufferadd
                         if (buffer != null)
                         {
                             buffer.mOwner = this;
