@@ -679,8 +679,8 @@ public class PetWindow : tWindow
 
             tempAttr.mInitNum = (float)petRecord["ATTR_INITIAL_" + i];
 
-            string str = (string)petRecord[string.Format("ATTR_LEVEL_{0}_CAL", i)];
-            tempAttr.mGrowUpCal = str;
+            string growUpCal = (string)petRecord[string.Format("ATTR_LEVEL_{0}_CAL", i)];
+            tempAttr.mGrowUpCal = growUpCal;
 
             tempAttr.mAttrLevel = (float)petRecord["ATTR_LEVEL_" + i];
 
@@ -1899,8 +1899,8 @@ public class PetWindow : tWindow
         int get_exp = (int)DataCenter.mItemConfig.GetData(item_index, "VALUE");
         int exp_num = count * get_exp * critical;
         string strColor_1 = GameCommon.GetStrColorByRGB(255, 220, 0);
-        string str = strColor_1 + GameCommon.Translate("经验+") + exp_num;
-        ShowPetMessage(str, 0);
+        string expMessage = strColor_1 + GameCommon.Translate("经验+") + exp_num;
+        ShowPetMessage(expMessage, 0);
 
         GameObject effectObj_1 = GameCommon.FindObject(mFeedParentObj, "feed_effect");
         if (effectObj_1)
@@ -1985,8 +1985,8 @@ public class PetWindow : tWindow
                 if (attrNumInt > 0)
                 {
                     string strColor_0 = GameCommon.GetStrColorByRGB(115, 220, 65);
-                    string str = strColor_0 + attrName + "+" + attrNumInt;
-                    ShowPetMessage(str, showTips * 0.5f);
+                    string attrMessage = strColor_0 + attrName + "+" + attrNumInt;
+                    ShowPetMessage(attrMessage, showTips * 0.5f);
                     showTips++;
                 }
             }
@@ -2349,10 +2349,10 @@ public class PetWindow : tWindow
         }
 
         GainWayWindow window = UI.GetWindow("GainWayWindow") as GainWayWindow;
-        window.mCallBack = (bool lhs) =>
+        window.mCallBack = (bool bBack) =>
         {
             tWindow winObj = UI.GetWindow("PetWindow");
-            if (lhs)
+            if (bBack)
             {
                 winObj.Open(petIndex);
             }
@@ -2602,10 +2602,10 @@ public class PetWindow : tWindow
 
 
                 int petIndex = mCurPetData.mIndex;
-                window.mCallBack = (bool lhs) =>
+                window.mCallBack = (bool bBack) =>
                 {
                     tWindow winObj = UI.GetWindow("PetWindow");
-                    if (lhs)
+                    if (bBack)
                     {
                         winObj.Open(petIndex);
 
