@@ -144,29 +144,29 @@ public class GameFunctionRegistry
 				{
 					continue;
 				}
-				int num = (int)dataRecord["INDEX"];
-				string str = (string)dataRecord["FUNC_ENTRY"];
-				if (num <= 0)
+				int funcCode = (int)dataRecord["INDEX"];
+				string funcEntry = (string)dataRecord["FUNC_ENTRY"];
+				if (funcCode <= 0)
 				{
 				}
 				else
 				{
-					if (string.IsNullOrEmpty(str))
+					if (string.IsNullOrEmpty(funcEntry))
 					{
-						Debug.LogError(string.Format("An invalid game function of code [{0}] without name provided", num));
+						Debug.LogError(string.Format("An invalid game function of code [{0}] without name provided", funcCode));
 					}
-					else if (!GameFunctionRegistry.mGameFuncCodeRegs.ContainsKey(str))
+					else if (!GameFunctionRegistry.mGameFuncCodeRegs.ContainsKey(funcEntry))
 					{
-						GameFunctionRegistry.mGameFuncCodeRegs.Add(str, num);
-						if (GameFunctionRegistry.mGameFunctionRegs.ContainsKey(str))
+						GameFunctionRegistry.mGameFuncCodeRegs.Add(funcEntry, funcCode);
+						if (GameFunctionRegistry.mGameFunctionRegs.ContainsKey(funcEntry))
 						{
-							GameFunction item = GameFunctionRegistry.mGameFunctionRegs[str];
-							item.Init(num, dataRecord);
+							GameFunction gameFunction = GameFunctionRegistry.mGameFunctionRegs[funcEntry];
+							gameFunction.Init(funcCode, dataRecord);
 						}
 					}
 					else
 					{
-						Debug.LogError(string.Format("A duplicated game function<{0}> with diffrent cond found: {1} => {2}", str, GameFunctionRegistry.mGameFuncCodeRegs[str], num));
+						Debug.LogError(string.Format("A duplicated game function<{0}> with diffrent cond found: {1} => {2}", funcEntry, GameFunctionRegistry.mGameFuncCodeRegs[funcEntry], funcCode));
 					}
 				}
 			}
@@ -199,19 +199,19 @@ public class GameFunctionRegistry
 			{
 				GameFunctionRegistry.mGameFunctionRegs.Add(name, (GameFunction)null);
 			}
-			T t = Activator.CreateInstance<T>();
-			GameFunctionRegistry.mGameFunctionRegs[name] = t;
+			T gameFunction = Activator.CreateInstance<T>();
+			GameFunctionRegistry.mGameFunctionRegs[name] = gameFunction;
 			if (GameFunctionRegistry.mGameFuncCodeRegs.ContainsKey(name))
 			{
-				int num = GameFunctionRegistry.mGameFuncCodeRegs[name];
-				DataTable.DataRecord record = DataCenter.mGameFunctionsConfig.GetRecord(num);
+				int funcCode = GameFunctionRegistry.mGameFuncCodeRegs[name];
+				DataTable.DataRecord record = DataCenter.mGameFunctionsConfig.GetRecord(funcCode);
 				if (record != null)
 				{
-					t.Init(num, record);
+					gameFunction.Init(funcCode, record);
 				}
 				else
 				{
-					Debug.LogError(string.Format("game function[{0}] <{1}>  config record NOT found!!", num, name));
+					Debug.LogError(string.Format("game function[{0}] <{1}>  config record NOT found!!", funcCode, name));
 				}
 			}
 		}
@@ -282,12 +282,12 @@ public abstract class GameFunction : IWatchable
 	{
 		if (watch.mWatherId < this.mStateWatchers.Count && this.mStateWatchers[watch.mWatherId] == watch)
 		{
-			int num = watch.mWatherId;
-			while (num < this.mStateWatchers.Count - 1)
+			int index = watch.mWatherId;
+			while (index < this.mStateWatchers.Count - 1)
 			{
-				this.mStateWatchers[num] = this.mStateWatchers[num + 1];
-				this.mStateWatchers[num].mWatherId = num;
-				num++;
+				this.mStateWatchers[index] = this.mStateWatchers[index + 1];
+				this.mStateWatchers[index].mWatherId = index;
+				index++;
 			}
 			this.mStateWatchers.RemoveAt(this.mStateWatchers.Count - 1);
 		}
@@ -299,17 +299,17 @@ public abstract class GameFunction : IWatchable
 	{
 		if (this.mStateWatchers != null)
 		{
-			int num = 0;
-			while (num < this.mStateWatchers.Count)
+			int i = 0;
+			while (i < this.mStateWatchers.Count)
 			{
-				if (this.mStateWatchers[num].OnStateChanged != null)
+				if (this.mStateWatchers[i].OnStateChanged != null)
 				{
-					this.mStateWatchers[num].mFastOldState = oldeState;
-					this.mStateWatchers[num].mFastNewState = newState;
-					this.mStateWatchers[num].mOtherStateData = otherParam;
-					this.mStateWatchers[num].OnStateChanged();
+					this.mStateWatchers[i].mFastOldState = oldeState;
+					this.mStateWatchers[i].mFastNewState = newState;
+					this.mStateWatchers[i].mOtherStateData = otherParam;
+					this.mStateWatchers[i].OnStateChanged();
 				}
-				num++;
+				i++;
 			}
 		}
 	}
@@ -602,45 +602,45 @@ namespace GuildFunctions
 		public override GameFunctionUIData GetUIData()
 		{
 			GameFunctionUIData uIData = base.GetUIData();
-			bool flag = CharacterGameData.Self.mRoleGuildData.JudgeBattleIsFighting();
-			if (flag || CharacterGameData.Self.mRoleGuildData.mbTodayBattle)
+			bool isFighting = CharacterGameData.Self.mRoleGuildData.JudgeBattleIsFighting();
+			if (isFighting || CharacterGameData.Self.mRoleGuildData.mbTodayBattle)
 			{
 				if (this.IsHaveRunQuota())
 				{
-					long num = 0L;
+					long battleTimeSeconds = 0L;
 					GuildBattleTime battleTime = CharacterGameData.Self.mRoleGuildData.GetBattleTime();
 					if (battleTime != null)
 					{
-						num = battleTime.GetTime();
+						battleTimeSeconds = battleTime.GetTime();
 					}
-					if (num > 0L)
+					if (battleTimeSeconds > 0L)
 					{
-						long num2 = 0L;
-						int num3 = (int)DataCenter.mGlobalConfig.GetData("GUILD_BATTLE_TIME", "VALUE");
-						if (flag)
+						long startTime = 0L;
+						int battleMinutes = (int)DataCenter.mGlobalConfig.GetData("GUILD_BATTLE_TIME", "VALUE");
+						if (isFighting)
 						{
-							num2 = num - (long)(num3 * 60);
+							startTime = battleTimeSeconds - (long)(battleMinutes * 60);
 						}
 						else
 						{
-							num2 = num;
+							startTime = battleTimeSeconds;
 						}
-						System.DateTime dateTime = GameCommon.TotalSeconds2DateTime(num2);
-						System.DateTime dateTime2 = GameCommon.TotalSeconds2DateTime(num2 + (long)(num3 * 60));
+						System.DateTime startDateTime = GameCommon.TotalSeconds2DateTime(startTime);
+						System.DateTime endDateTime = GameCommon.TotalSeconds2DateTime(startTime + (long)(battleMinutes * 60));
 						uIData.TimeRangeDesc = string.Format("{0}:{1:D2}-{2}:{3:D2}", new object[]
 						{
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime2.Hour,
-							dateTime2.Minute
+							startDateTime.Hour,
+							startDateTime.Minute,
+							endDateTime.Hour,
+							endDateTime.Minute
 						});
 					}
 				}
 			}
-			bool flag2 = CharacterGameData.Self.mRoleGuildData.JudgeJoinBattle();
-			if (flag2)
+			bool isJoinedBattle = CharacterGameData.Self.mRoleGuildData.JudgeJoinBattle();
+			if (isJoinedBattle)
 			{
-				if (flag)
+				if (isFighting)
 				{
 					int mBattleCount = CharacterGameData.Self.mRoleGuildData.mBattleCount;
 					int maxBattleCount = CharacterGameData.Self.mRoleGuildData.GetMaxBattleCount();
