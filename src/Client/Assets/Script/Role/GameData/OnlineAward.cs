@@ -54,10 +54,10 @@ public class OnlineAward
 	public int GetNextAwardTimeIndex()
 	{
 		int step = 0;
-		int num = mAwardAcceptedFlag;
-		while (num > 0)
+		int flagBits = mAwardAcceptedFlag;
+		while (flagBits > 0)
 		{
-			num >>= 1;
+			flagBits >>= 1;
 			++step;
 		}
 
@@ -116,11 +116,11 @@ public class OnlineAward
             int result = (int)resp["RESULT"];
             if (result > 0)
             {
-                int flag = (int)resp["AWARD_FLAG"];
+                int awardFlag = (int)resp["AWARD_FLAG"];
                 long startTime = (long)resp["AWARD_START_TINE"];
                 var self = CharacterGameData.Self;
                 
-				self.mOnline.SetOnlineAwardFlag(flag);
+				self.mOnline.SetOnlineAwardFlag(awardFlag);
 				
 				//幅度不超过1秒的同步调整 略过
 				long datalta = startTime - self.mOnline.CountStartServerTime;
@@ -146,13 +146,13 @@ public class OnlineAward
         thisRequest.set("STEP", GetNextAwardTimeIndex());
 		thisRequest.Start((Logic.tEvent resp) =>
 		{
-		    int flag = (int)resp["RESULT"];
-		    if (flag == (int)ERROR_CODE.SUCCESS)
+		    int result = (int)resp["RESULT"];
+		    if (result == (int)ERROR_CODE.SUCCESS)
 		    {
 		        mAwardAcceptedFlag = (int) resp["FLAG"];
 		        CountStartServerTime = (long) resp["COUNT_START"];
 		    }
-		    else if (flag == (int) ERROR_CODE.FREECOUNT_NOT_ENOUGH)
+		    else if (result == (int) ERROR_CODE.FREECOUNT_NOT_ENOUGH)
 		    {
                 CountStartServerTime = (long) resp["TIME_REAL"];
 		    }
