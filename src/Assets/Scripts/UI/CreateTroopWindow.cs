@@ -839,16 +839,16 @@ public class CreateTroopWindow : tWindow
         iwc.cullContent = false;
         iwc.minIndex = 1 - troopCount;
         iwc.maxIndex = 0;
-        iwc.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        iwc.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < troopCount)
+            if (-realIndex >= 0 && -realIndex < troopCount)
             {
-                lhs1.SetActiveBetter(true);
-                SetTroopInfo(lhs1, troopList[-lhs3]);
+                go.SetActiveBetter(true);
+                SetTroopInfo(go, troopList[-realIndex]);
             }
             else
             {
-                lhs1.SetActiveBetter(false);    
+                go.SetActiveBetter(false);    
             }
         };
 
@@ -1254,9 +1254,9 @@ public class CreateTroopWindow : tWindow
         UIGrid leftGrid = GameCommon.FindComponent<UIGrid>(toggleCreateObj, LeftOrRight + "_grid");
 
         UICenterOnChild center = leftGrid.GetComponent<UICenterOnChild>();
-        center.onCenter = (lhs) =>
+        center.onCenter = (centeredObject) =>
         {
-            CenterCallBack(lhs, bIsleft);
+            CenterCallBack(centeredObject, bIsleft);
         };
 
         UIScrollView sv = leftGrid.transform.parent.GetComponent<UIScrollView>();
@@ -1276,11 +1276,11 @@ public class CreateTroopWindow : tWindow
                 continue;
             }
 
-            int num = minLevel + i * step;
+            int level = minLevel + i * step;
 
-            if (num >= maxLevel)
+            if (level >= maxLevel)
             {
-                num = maxLevel;
+                level = maxLevel;
                 bIsLast = true;
 
                 bool bNeedCenter = true;
@@ -1302,7 +1302,7 @@ public class CreateTroopWindow : tWindow
                 {
                     int oldLevel = bIsleft ? mOldMinLevel : mOldMaxLevel;
 
-                    if (num == oldLevel)
+                    if (level == oldLevel)
                     {
                         this.StartCoroutine(CenterOn(center, obj.transform));
                     }
@@ -1313,7 +1313,7 @@ public class CreateTroopWindow : tWindow
                 }
             }
 
-            GameCommon.SetAllLabelText(obj, num.ToString());
+            GameCommon.SetAllLabelText(obj, level.ToString());
             VisibleSelectLabel(obj, false);
         }
 
