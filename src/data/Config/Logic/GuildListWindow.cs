@@ -137,7 +137,7 @@ public class GuildListWindow : tWindow
     public override void Open(object param)
     {
         tNetEvent global = Net.StartEvent("CS_GuildList") as tNetEvent;
-        global.mOnResponseCallBack = (tEvent respEvt, tEvent lhs2) =>
+        global.mOnResponseCallBack = (tEvent respEvt, tEvent requestEvt) =>
         {
             base.Open(param);
 
@@ -362,7 +362,7 @@ public class GuildListWindow : tWindow
         GameCommon.SetUIText(obj,"member_count",string.Format("{0}{1}/{2}",digit,data.mMemberCount,data.mMaxMemberCount));
 
         //申请
-        GameObject info1 = GameCommon.FindObject(obj,"apply_jion_guild_button");
+        GameObject applyButton = GameCommon.FindObject(obj,"apply_jion_guild_button");
 
         string btnText = GameCommon.Translate("申请");
         bool bUesd = true;
@@ -379,10 +379,10 @@ public class GuildListWindow : tWindow
                 bUesd = false;
             }
         }
-        GameCommon.SetAllLabelText(info1,btnText);
+        GameCommon.SetAllLabelText(applyButton,btnText);
         eButtonLabelOutlineColor btnColor = bUesd ? eButtonLabelOutlineColor.eGreen : eButtonLabelOutlineColor.eGray;
-        UICommon.SetButtonInfo(info1,btnColor,bUesd);
-        GameCommon.GetButtonData(info1).set("GUILD_ID",data.mID);
+        UICommon.SetButtonInfo(applyButton,btnColor,bUesd);
+        GameCommon.GetButtonData(applyButton).set("GUILD_ID",data.mID);
     }
 
     void InitLabel()
@@ -511,24 +511,24 @@ public class GuildListWindow : tWindow
 
         tNetEvent joinEvent = Net.StartEvent("CS_ApplyGuild") as tNetEvent;
         joinEvent.set("GUILD_ID",guildID);
-        joinEvent.mOnResponseCallBack = (lhs1,lhs2) =>{
+        joinEvent.mOnResponseCallBack = (respEvt,requestEvt) =>{
 
             if(!IsOpen())
             {
                 return;
             }
 
-            foreach(var item in mGuildDataList)
+            foreach(var guild in mGuildDataList)
             {
-                if(item.mID == guildID)
+                if(guild.mID == guildID)
                 {
-                    item.mbAlreadyApplied = true;
+                    guild.mbAlreadyApplied = true;
 
-                    foreach(var item1 in mObjDic)
+                    foreach(var objPair in mObjDic)
                     {
-                        if(item1.Value == guildID)
+                        if(objPair.Value == guildID)
                         {
-                            SetGuildInfo(item1.Key,item);
+                            SetGuildInfo(objPair.Key,guild);
                             return;
                         }
                     }
@@ -712,10 +712,10 @@ class CD_RequestGuildDefenceArrangementInfo : tNetEvent
             CharacterGameData.Self.mRoleGuildData.InitBattleData(data);
 
             //防守信息
-            NiceData nice1 = respEvent.getNice("SELF_STATE");
-            if(null != nice1)
+            NiceData selfState = respEvent.getNice("SELF_STATE");
+            if(null != selfState)
             {
-                CharacterGameData.Self.mRoleGuildData.InitBattleGarrisonState(nice1);
+                CharacterGameData.Self.mRoleGuildData.InitBattleGarrisonState(selfState);
             }
         }
         else if (errCode == ERROR_CODE.ERROR_GUILD_ONT_IN_BATTLE)//没有参加
@@ -773,7 +773,7 @@ class SC_ApplyGuild : CEvent
         UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’申请加入公会"),name));
 
         //服务器端公会申请列表和成员列表添加了新的成员信息,所以要重新请求发送刷新数据
-        CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((lhs1,lhs2) => {
+        CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((respEvt,requestEvt) => {
 
             tWindow apply = UI.GetWindow("GuildApplyWindow");
             if (null != apply && apply.IsOpen())
@@ -809,7 +809,7 @@ class SC_AddGuildMember : CEvent
         bool bSelf = guildID == CharacterGameData.Self.mRoleBaseData.mDBID;
 
         //刷新数据
-        CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((lhs1,lhs2) => {
+        CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((respEvt,requestEvt) => {
 
             if (bSelf)
             {//自己加入公会
