@@ -90,18 +90,18 @@ public class ActivetyWindow : tWindow
         List<ActivityDataEntry> list = new List<ActivityDataEntry>();
         if (type == ACTIVETY_PAGE.eCommon)
         {
-            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry lhs) =>
+            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry entry) =>
                 {
-                    return lhs.mbOperate == false && lhs.HaveEnoughLevel();
+                    return entry.mbOperate == false && entry.HaveEnoughLevel();
                 }).ToList();
 
             list.Sort(SortActivity);
         }
         else if (type == ACTIVETY_PAGE.eSoonOpen)
         {
-            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry lhs) =>
+            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry entry) =>
                 {
-                    return lhs.HaveEnoughLevel() == false;
+                    return entry.HaveEnoughLevel() == false;
                 }).ToList();
             
             list.Sort(SortSoonActivity);
@@ -109,9 +109,9 @@ public class ActivetyWindow : tWindow
         }
         else if (type == ACTIVETY_PAGE.eOperate)
         { 
-            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry lhs) =>
+            list = CharacterGameData.Self.mActivityData.mCurrentActivities.Values.Where((ActivityDataEntry entry) =>
             {
-                return lhs.mbOperate == true && lhs.HaveEnoughLevel();
+                return entry.mbOperate == true && entry.HaveEnoughLevel();
             }).ToList();
 
             list.Sort(SortActivity);
@@ -225,13 +225,13 @@ public class ActivetyWindow : tWindow
             { 
                 // 等式时间段亮点赠送体力 
                 DataRecord phyPowerGiftRecord = DataCenter.mGlobalConfig.GetRecord("PHY_POWER_GIFT");
-                int num = 0;
+                int giftPower = 0;
                 if (phyPowerGiftRecord != null)
                 {
-                    num = (int)phyPowerGiftRecord["VALUE"];
+                    giftPower = (int)phyPowerGiftRecord["VALUE"];
                 }
 
-                GameCommon.SetUIText(resObj, "num", string.Format("x{0}", num));
+                GameCommon.SetUIText(resObj, "num", string.Format("x{0}", giftPower));
             }                        
         }
 
@@ -317,7 +317,7 @@ public class ActivetyWindow : tWindow
         int getRewardFlag = CharacterGameData.Self.mActivityData.mActivityPointAwardFlag;
         int currentActivityPoint = CharacterGameData.Self.mActivityData.mActivityPoint;
         int recordCount = DataCenter.mActivityPointConfig.GetRecordCount();
-        float gridWidth = wholeWidth / (float)recordCount;
+        float gridWidth = wholeWidth / recordCount;
         UIGrid grid = this.GetComponent<UIGrid>("point_grid");
         grid.cellWidth = gridWidth;
         grid.MaxCount = recordCount;
@@ -401,7 +401,7 @@ public class ActivetyWindow : tWindow
         }
         
         UISlider slider = this.GetComponent<UISlider>("degree_bar");
-        float currentValue = (float)currentActivityPoint / (float)maxNeedPoint;
+        float currentValue = (float)currentActivityPoint / maxNeedPoint;
         slider.thumb.gameObject.SetActiveBetter(currentValue != 0);
         slider.value = currentValue;
 
