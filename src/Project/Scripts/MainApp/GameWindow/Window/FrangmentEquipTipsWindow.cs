@@ -109,8 +109,8 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
         {
             int attrNum = (int)record["ATTR_NUM"];
             string prefix = string.Format("[-]{0}{1}", strGreen, attrNum < 0 ? string.Empty : "+");
-            string str = UICommon.GetStrengthenAttrInfoByIndex(equipData.mIndex, attrNum, prefix);
-            string attckDescribeString = strPurple + str;
+            string baseAttrText = UICommon.GetStrengthenAttrInfoByIndex(equipData.mIndex, attrNum, prefix);
+            string attckDescribeString = strPurple + baseAttrText;
             float addAttckDescrible = UICommon.TotalStrengthenAttrFloatInfoByLevel(equipData.mIndex, equipData.mStrengthenLevel) - attrNum;
             if (addAttckDescrible != 0)
             {
@@ -189,13 +189,13 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
                 int index = extraAttributeIndexList[i];
                 int attributeType = (int)record["EXTRA_ATTR_" + index.ToString()];
                 float attributeNum = (float)record["EXTRA_ATTR_NUM_" + index.ToString()];
-                string str = strDardYellow + UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum, strGreen);
+                string attrText = strDardYellow + UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum, strGreen);
 
                 string name = extraDesName_Base + (i + 1).ToString();
                 UILabel label = GetComponent<UILabel>(name);
                 if (label != null)
                 {
-                    label.text = str;
+                    label.text = attrText;
                     SetLocalPosition(label.gameObject, mAddSpace);
                     mAddSpace += GetUILabelAddHeight(label);
                 }
@@ -247,7 +247,7 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
 
                 int attributeType = (int)datarecord["ATTR_TYPE"];
                 float attributeNum = (float)datarecord["ATTR_NUM"];
-                string str = strDardYellow + UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum, strGreen);
+                string attrText = strDardYellow + UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum, strGreen);
 
                 string name = randomDesName_Base + (i + 1).ToString();
                 UILabel label = GetComponent<UILabel>(name);
@@ -263,7 +263,7 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
                         quality_spr.spriteName = spr_name;
                     }
 
-                    label.text = str;
+                    label.text = attrText;
                     SetLocalPosition(label.gameObject, mAddSpace);
                     mAddSpace += GetUILabelAddHeight(label);
                 }
@@ -341,22 +341,22 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
             int maxViewCount = 1;
             for (int i = 1; i < suitAttributeCount + 1; i++)
             {
-                int num = (int)dr["ACTIVE_NUM_" + i.ToString()];
+                int activeNum = (int)dr["ACTIVE_NUM_" + i.ToString()];
                 string desName = "suit_attribute_describe_" + i.ToString();
-                SetVisible(desName, num != 0);
-                if (num != 0)
+                SetVisible(desName, activeNum != 0);
+                if (activeNum != 0)
                 {
                     maxViewCount = i;
                     int attributeType = (int)dr["ATTR_TYPE_" + i.ToString()];
                     float attributeNum = (float)dr["ATTR_NUM_" + i.ToString()];
-                    string str = UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum);
-                    str += string.Format("  ({0}/{1})", CurEquipCount, num);
-                    string strColor = CurEquipCount >= num ? strGreen : GameCommon.GetStrColorByRGB(145, 145, 145);
+                    string attrText = UICommon.GetAttrTextByTypeAndNum(attributeType, attributeNum);
+                    attrText += string.Format("  ({0}/{1})", CurEquipCount, activeNum);
+                    string strColor = CurEquipCount >= activeNum ? strGreen : GameCommon.GetStrColorByRGB(145, 145, 145);
 
                     UILabel suitDescribe = GetComponent<UILabel>(desName);
                     if (suitDescribe != null)
                     {
-                        suitDescribe.text = strColor + str;
+                        suitDescribe.text = strColor + attrText;
                         SetLocalPosition(suitDescribe.gameObject, mAddSpace);
                         mAddSpace += GetUILabelAddHeight(suitDescribe);
                     }
@@ -438,10 +438,10 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
 
         UIPanel scrollView = GetComponent<UIPanel>("scroll_view");
 
-        Bounds b = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform);
+        Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform);
 
         Vector4 clip = scrollView.baseClipRegion;
-        mAddSpace = (int)(mMaxViewY - b.size.y);
+        mAddSpace = (int)(mMaxViewY - bounds.size.y);
         if (mAddSpace < 0)
         {
             mAddSpace = 0;
@@ -450,10 +450,10 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
         scrollView.SetRect(clip.x, clip.y + mAddSpace / 2f, clip.z, mMaxViewY - mAddSpace);
 
         BoxCollider2D content = GetComponent<BoxCollider2D>("labels_parent");
-        Vector2 ff = content.offset;
-        content.offset = new Vector2(ff.x, ff.y + mAddSpace / 2f);
-        Vector2 ss = content.size;
-        content.size = new Vector2(ss.x, ss.y - mAddSpace);
+        Vector2 oldOffset = content.offset;
+        content.offset = new Vector2(oldOffset.x, oldOffset.y + mAddSpace / 2f);
+        Vector2 oldSize = content.size;
+        content.size = new Vector2(oldSize.x, oldSize.y - mAddSpace);
 
         GameObject downLabelsBGObj = GetSub("center_background");
         Vector3 pos = downLabelsBGObj.transform.localPosition;
@@ -465,9 +465,8 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
 
     int GetUILabelAddHeight(UILabel label)
     {
-        int delete = 1;
-        delete = label.height / label.fontSize;
-        return (1 - delete) * label.fontSize;
+        int lineCount = label.height / label.fontSize;
+        return (1 - lineCount) * label.fontSize;
     }
 
     void SetLocalPosition(GameObject obj, int addSpace)
@@ -477,7 +476,7 @@ public class FrangmentEquipTipsWindow : FrangmentTipsWindow
             return;
         }
 
-        Vector3 dd = obj.transform.localPosition;
-        obj.transform.localPosition = new Vector3(dd.x, dd.y + addSpace, dd.z);
+        Vector3 localPos = obj.transform.localPosition;
+        obj.transform.localPosition = new Vector3(localPos.x, localPos.y + addSpace, localPos.z);
     }
 }
