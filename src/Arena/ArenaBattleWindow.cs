@@ -142,11 +142,11 @@ public class ArenaBattleWindow : tWindow
 		for (int i = 1; i <= 4; ++i)
 		{
 			int resourceType = (int)msgData[name[0] + i.ToString() ];
-			int arg1 = (int)msgData[name[1] + i.ToString() ];
-			int num = (int)msgData[name[2] + i.ToString() ];
-			if (resourceType > 0 && num > 0)
+			int resourceId = (int)msgData[name[1] + i.ToString() ];
+			int resourceNum = (int)msgData[name[2] + i.ToString() ];
+			if (resourceType > 0 && resourceNum > 0)
 			{
-				list.Add(new ResourceReward(arg1, resourceType, num));
+				list.Add(new ResourceReward(resourceId, resourceType, resourceNum));
 			}
 		}
 
