@@ -64,7 +64,7 @@ public class GuildSelectIconWindow : tWindow
             }
         }
 
-        int rowCount    = (int)Mathf.CeilToInt(iconList.Count / 4.0f);
+        int rowCount    = Mathf.CeilToInt(iconList.Count / 4.0f);
         int maxRowCount = Mathf.Max(3, rowCount);
 
         UIWrapContent w_c   = GetComponent<UIWrapContent>("wrap_content");
@@ -77,16 +77,16 @@ public class GuildSelectIconWindow : tWindow
                 if (-realIndex >= 0 && -realIndex < maxRowCount)
                 {
                     go.SetActiveBetter(true);
-                    int num = 4;
+                    int iconsPerRow = 4;
 
                     UIGrid u_g      = GameCommon.FindComponent<UIGrid>(go, "bag_grid");
-                    u_g.MaxCount    = num;
+                    u_g.MaxCount    = iconsPerRow;
                     List<Transform>     child           = u_g.GetChildList();
 
-                    for (int i = 0 ; i < num; ++i)
+                    for (int i = 0 ; i < iconsPerRow; ++i)
                     {
                         GameObject  node            = child[i].gameObject;
-                        int         index           = i + (-realIndex) * num;
+                        int         index           = i + (-realIndex) * iconsPerRow;
 
                         bool        hasData         = (index < iconList.Count);
 
