@@ -8,10 +8,10 @@ internal class SC_FragmentDonated : CEvent
 
 	public override bool _DoEvent()
 	{
-		int num = (int)base.get("FRAGMENT_INDEX");
-		int num1 = (int)base.get("OWNER_ID");
-		int num2 = (int)base.get("NOW_COUNT");
-		GuildDonateFrangmentWindow.OnDonated(num, num1, num2);
+		int fragmentIndex = (int)base.get("FRAGMENT_INDEX");
+		int ownerId = (int)base.get("OWNER_ID");
+		int nowCount = (int)base.get("NOW_COUNT");
+		GuildDonateFrangmentWindow.OnDonated(fragmentIndex, ownerId, nowCount);
 		return true;
 	}
 }
