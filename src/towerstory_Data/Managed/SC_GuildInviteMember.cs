@@ -8,23 +8,22 @@ internal class SC_GuildInviteMember : CEvent
 
 	public override bool _DoEvent()
 	{
-		string str = (string)base.get("PLAYER_NAME");
+		string playerName = (string)base.get("PLAYER_NAME");
 		if (CharacterGameData.Self.mRoleGuildData.HaveGuild() || !(GameScene.Self is TownScene))
 		{
-			UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’邀请你加入公会"), str));
+			UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’邀请你加入公会"), playerName));
 		}
 		else
 		{
-			int num = (int)base.get("PLAYER_ID");
-			int num1 = (int)base.get("LEVEL");
-			int num2 = (int)base.get("OCCUPATION");
-			int num3 = (int)base.get("HEAD");
-			string professionNameByEnum = UICommon.GetProfessionNameByEnum((CHAR_PROFESSION)num2);
+			int playerId = (int)base.get("PLAYER_ID");
+			int level = (int)base.get("LEVEL");
+			int occupation = (int)base.get("OCCUPATION");
+			int headIndex = (int)base.get("HEAD");
+			string professionNameByEnum = UICommon.GetProfessionNameByEnum((CHAR_PROFESSION)occupation);
 			string strColorByRGB = GameCommon.GetStrColorByRGB(245, 175, 15);
-			object obj = num1;
-			strColorByRGB = string.Concat(strColorByRGB, string.Format("Lv.{0} {1}", obj, professionNameByEnum));
-			string str1 = string.Format(GameCommon.Translate("玩家‘{0}’邀请你加入公会"), str);
-			UI.OpenAutoTweenMessageWindow((CHAR_PROFESSION)num2, (bool isOk) => this.RefuseJoinTroop(!isOk, num), eAutoTweenType.eInviteTeam, num3, new string[] { str, strColorByRGB, str1 });
+			strColorByRGB = string.Concat(strColorByRGB, string.Format("Lv.{0} {1}", level, professionNameByEnum));
+			string inviteText = string.Format(GameCommon.Translate("玩家‘{0}’邀请你加入公会"), playerName);
+			UI.OpenAutoTweenMessageWindow((CHAR_PROFESSION)occupation, (bool isOk) => this.RefuseJoinTroop(!isOk, playerId), eAutoTweenType.eInviteTeam, headIndex, new string[] { playerName, strColorByRGB, inviteText });
 		}
 		return true;
 	}
@@ -35,8 +34,8 @@ internal class SC_GuildInviteMember : CEvent
 		tNetEvent.mOnResponseCallBack = (tEvent responseEvt, tEvent evt) => {
 			if (!isRefuse)
 			{
-				int num = (int)responseEvt.get("GUILD_ID");
-				if (num <= 0)
+				int guildId = (int)responseEvt.get("GUILD_ID");
+				if (guildId <= 0)
 				{
 					UI.ShowTopMessage(GameCommon.Translate("申请成功,等待队长同意"));
 				}
