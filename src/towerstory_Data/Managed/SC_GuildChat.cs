@@ -14,14 +14,14 @@ internal class SC_GuildChat : CEvent
 		{
 			return false;
 		}
-		int num = (int)base.get("ID");
-		GuildMemberData memberData = CharacterGameData.Self.mRoleGuildData.GetMemberData(num);
+		int senderId = (int)base.get("ID");
+		GuildMemberData memberData = CharacterGameData.Self.mRoleGuildData.GetMemberData(senderId);
 		if (memberData == null)
 		{
 			return false;
 		}
-		string str = (string)base.get("CONTEXT");
-		ChatMessage chatMessage = new ChatMessage(CHAT_CHANNEL.CHAT_GUILD, (ulong)num)
+		string content = (string)base.get("CONTEXT");
+		ChatMessage chatMessage = new ChatMessage(CHAT_CHANNEL.CHAT_GUILD, (ulong)senderId)
 		{
 			SenderName = memberData.mName,
 			SenderLevel = memberData.mLevel,
@@ -30,7 +30,7 @@ internal class SC_GuildChat : CEvent
 			SenderGender = (CHAR_GENDER)((memberData.mProfession / 100 == 1 ? 1 : 2)),
 			FashionHeadIndex = memberData.mHeadIconIndex
 		};
-		chatMessage.AddText(str);
+		chatMessage.AddText(content);
 		DataBuffer dataBuffer = new DataBuffer();
 		try
 		{
@@ -42,10 +42,10 @@ internal class SC_GuildChat : CEvent
 			LOG.logError(string.Concat("Error message data serialization : ", exception.Message));
 			return false;
 		}
-		ulong num1 = (ulong)CommonParam.NowServerTime();
-		ChatMessage chatMessage1 = Chatter.Instance.MessageReceive(num, memberData.mName, memberData.mLevel, memberData.mVipLevel, (int)CHAT_CHANNEL.CHAT_GUILD, memberData.mProfession, dataBuffer, num1, memberData.mHeadIconIndex);
-		bool flag = CharacterGameData.Self.mRoleGuildData.AddUnreadMessageCount();
-		if (flag)
+		ulong serverTime = (ulong)CommonParam.NowServerTime();
+		ChatMessage receivedMessage = Chatter.Instance.MessageReceive(senderId, memberData.mName, memberData.mLevel, memberData.mVipLevel, (int)CHAT_CHANNEL.CHAT_GUILD, memberData.mProfession, dataBuffer, serverTime, memberData.mHeadIconIndex);
+		bool hasNewUnread = CharacterGameData.Self.mRoleGuildData.AddUnreadMessageCount();
+		if (hasNewUnread)
 		{
 			MainWindow window = UI.GetWindow("MainWindow") as MainWindow;
 			if (window != null && window.IsOpen())
@@ -71,23 +71,23 @@ internal class SC_GuildChat : CEvent
 		}
 		if (GameScene.Self is TownScene)
 		{
-			ChatSmallWindow window1 = UI.GetWindow("ChatSmallWindow") as ChatSmallWindow;
-			if (!window1.IsOpen())
+			ChatSmallWindow chatSmallWindow = UI.GetWindow("ChatSmallWindow") as ChatSmallWindow;
+			if (!chatSmallWindow.IsOpen())
 			{
 				UI.RunActive("ChatWindow", "JudgeOpenChatSmallWindow", true);
 			}
 			else
 			{
-				window1.GetMessageFromServer();
+				chatSmallWindow.GetMessageFromServer();
 			}
 		}
-		BaseObject baseObject = ObjectManager.Self.FindObjectByDBID(num);
+		BaseObject baseObject = ObjectManager.Self.FindObjectByDBID(senderId);
 		if (baseObject != null && baseObject is RoleObject)
 		{
 			RoleObject roleObject = baseObject as RoleObject;
-			string str1 = chatMessage1.ToString();
-			UICommon.CheckSensitiveCharacter(ref str1);
-			roleObject.Say(str1);
+			string sayText = receivedMessage.ToString();
+			UICommon.CheckSensitiveCharacter(ref sayText);
+			roleObject.Say(sayText);
 		}
 		return true;
 	}
