@@ -50,28 +50,28 @@ public class GuildMemberTitleGuideWindow : tWindow
 
 	private int DefaultSort(DailyMissionDataItem a, DailyMissionDataItem b)
 	{
-		SortListParam sortListParam = new SortListParam(a.IsComplete(), b.IsComplete(), true);
-		SortListParam sortListParam1 = new SortListParam(a.mOrder, b.mOrder, true);
-		return UICommon.SortList(new SortListParam[] { sortListParam, sortListParam1 });
+		SortListParam completeParam = new SortListParam(a.IsComplete(), b.IsComplete(), true);
+		SortListParam orderParam = new SortListParam(a.mOrder, b.mOrder, true);
+		return UICommon.SortList(new SortListParam[] { completeParam, orderParam });
 	}
 
 	private void ShowSelfInfo()
 	{
 		GameObject sub = this.GetSub("info");
 		UICommon.SetRoleSelfHeadIcon(sub, "head_icon", false);
-		GuildMemberData mSelfMemberData = CharacterGameData.Self.mRoleGuildData.mSelfMemberData;
-		GameCommon.SetUIText(sub, "name", mSelfMemberData.mName);
-		GameCommon.SetUIText(sub, "position", string.Format(GameCommon.Translate("职位: {0}"), mSelfMemberData.GetMemberPositionDes()));
-		GameCommon.SetUIText(sub, "member_title", mSelfMemberData.mTitleLevel.ToString());
-		int num = mSelfMemberData.mTitleLevelExp;
-		int needExp = this.GetNeedExp(mSelfMemberData.mTitleLevel);
-		float single = (float)num / (float)needExp;
-		single = Mathf.Clamp01(single);
-		UISlider component = GameCommon.FindComponent<UISlider>(sub, "exp_bar");
-		component.value = single;
-		GameObject gameObject = component.thumb.gameObject;
-		gameObject.SetActiveBetter(!(component.value == 0f));
-		GameCommon.SetUIText(sub, "exp_count", string.Format("{0}/{1}", num, needExp));
+		GuildMemberData selfMemberData = CharacterGameData.Self.mRoleGuildData.mSelfMemberData;
+		GameCommon.SetUIText(sub, "name", selfMemberData.mName);
+		GameCommon.SetUIText(sub, "position", string.Format(GameCommon.Translate("职位: {0}"), selfMemberData.GetMemberPositionDes()));
+		GameCommon.SetUIText(sub, "member_title", selfMemberData.mTitleLevel.ToString());
+		int titleExp = selfMemberData.mTitleLevelExp;
+		int needExp = this.GetNeedExp(selfMemberData.mTitleLevel);
+		float progress = (float)titleExp / needExp;
+		progress = Mathf.Clamp01(progress);
+		UISlider expBar = GameCommon.FindComponent<UISlider>(sub, "exp_bar");
+		expBar.value = progress;
+		GameObject thumbObject = expBar.thumb.gameObject;
+		thumbObject.SetActiveBetter(!(expBar.value == 0f));
+		GameCommon.SetUIText(sub, "exp_count", string.Format("{0}/{1}", titleExp, needExp));
 	}
 
 	private int GetNeedExp(int curLevel)
@@ -79,13 +79,13 @@ public class GuildMemberTitleGuideWindow : tWindow
 		DataRecord dataRecord = DataCenter.mGuildMemberLevelConfig.GetRecord(curLevel);
 		if (dataRecord == null)
 		{
-			int num = 1;
-			foreach (DataRecord value in DataCenter.mGuildMemberLevelConfig.GetAllRecord().Values)
+			int maxPoint = 1;
+			foreach (DataRecord record in DataCenter.mGuildMemberLevelConfig.GetAllRecord().Values)
 			{
-				num = Mathf.Max(num, (int)value["POINT"]);
+				maxPoint = Mathf.Max(maxPoint, (int)record["POINT"]);
 			}
 			LOG.logError(string.Concat("GuildMemberLevelConfig DataRecord is null >>> ", curLevel.ToString()));
-			return num;
+			return maxPoint;
 		}
 		return (int)dataRecord["POINT"];
 	}
@@ -93,65 +93,65 @@ public class GuildMemberTitleGuideWindow : tWindow
 	private void ShowGuideInfo()
 	{
 		int count = this.mDailyMissions.Count;
-		UIGrid uIGrid = this.GetComponent<UIGrid>("grid");
-		uIGrid.MaxCount = count;
-		List<Transform> childList = uIGrid.GetChildList();
-		GameObject gameObject = null;
+		UIGrid grid = this.GetComponent<UIGrid>("grid");
+		grid.MaxCount = count;
+		List<Transform> childList = grid.GetChildList();
+		GameObject itemObject = null;
 		DailyMissionDataItem dailyMissionDataItem = null;
 		for (int i = 0; i < count; i++)
 		{
-			gameObject = childList[i].gameObject;
+			itemObject = childList[i].gameObject;
 			dailyMissionDataItem = this.mDailyMissions[i];
-			if (gameObject != null && dailyMissionDataItem != null)
+			if (itemObject != null && dailyMissionDataItem != null)
 			{
-				string str = (string)dailyMissionDataItem.mRecord["DES"];
+				string desText = (string)dailyMissionDataItem.mRecord["DES"];
 				if ((string)dailyMissionDataItem.mRecord["MISSION_TYPE"] != "GuildMemberGrowingPoint")
 				{
-					int num = (int)dailyMissionDataItem.mRecord["REPEAT_COUNT"];
-					int num1 = (int)dailyMissionDataItem.mRecord["MISSION_PARAM"];
-					str = string.Concat(str, string.Format(GameCommon.Translate(" (上限{0}/{1}点)"), Mathf.Min(dailyMissionDataItem.mProgress, num) * num1, num * num1));
+					int repeatCount = (int)dailyMissionDataItem.mRecord["REPEAT_COUNT"];
+					int missionParam = (int)dailyMissionDataItem.mRecord["MISSION_PARAM"];
+					desText = string.Concat(desText, string.Format(GameCommon.Translate(" (上限{0}/{1}点)"), Mathf.Min(dailyMissionDataItem.mProgress, repeatCount) * missionParam, repeatCount * missionParam));
 				}
 				else
 				{
-					string str1 = string.Empty;
-					int mPosition = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mPosition;
-					if (mPosition == 2)
+					string pointColumn = string.Empty;
+					int position = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mPosition;
+					if (position == (int)GUILD_POSTION.LEADER)
 					{
-						str1 = "LEADER_BASE_POINT";
+						pointColumn = "LEADER_BASE_POINT";
 					}
-					else if (mPosition != 1)
+					else if (position != (int)GUILD_POSTION.ELDER)
 					{
-						str1 = "BASE_POINT";
+						pointColumn = "BASE_POINT";
 					}
 					else
 					{
-						str1 = "CO_LEADER_BASE_POINT";
+						pointColumn = "CO_LEADER_BASE_POINT";
 					}
-					int num2 = 10;
-					foreach (DataRecord value in DataCenter.mGuildMemberLevelConfig.GetAllRecord().Values)
+					int basePoint = 10;
+					foreach (DataRecord record in DataCenter.mGuildMemberLevelConfig.GetAllRecord().Values)
 					{
-						if (value == null)
+						if (record == null)
 						{
 							continue;
 						}
-						if ((int)value["LEVEL"] != CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mTitleLevel)
+						if ((int)record["LEVEL"] != CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mTitleLevel)
 						{
 							continue;
 						}
-						num2 = (int)value[str1];
+						basePoint = (int)record[pointColumn];
 						break;
 					}
-					string str2 = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.GetMemberPositionDes();
-					str = string.Format(str, str2, num2);
+					string positionDes = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.GetMemberPositionDes();
+					desText = string.Format(desText, positionDes, basePoint);
 				}
-				GameCommon.SetUIText(gameObject, "des", str);
-				GameCommon.SetUISprite(gameObject, "icon", (string)dailyMissionDataItem.mRecord["ATLAS"], (string)dailyMissionDataItem.mRecord["ICON"]);
-				GameCommon.SetUISpriteEx(gameObject, "name_sprite", (string)dailyMissionDataItem.mRecord["NAME_ICON"], true);
-				GameCommon.SetUIVisiable(gameObject, "already_receive_icon", dailyMissionDataItem.IsAlreadyReceive());
-				bool flag = (bool)dailyMissionDataItem.mRecord["SHOW_TYTPE"];
-				GameObject obj = GameCommon.FindObject(gameObject, "member_title_guide_button");
-				obj.SetActiveBetter(!flag && !dailyMissionDataItem.IsComplete());
-				GameCommon.GetButtonData(obj).@set("RECORD", dailyMissionDataItem.mRecord);
+				GameCommon.SetUIText(itemObject, "des", desText);
+				GameCommon.SetUISprite(itemObject, "icon", (string)dailyMissionDataItem.mRecord["ATLAS"], (string)dailyMissionDataItem.mRecord["ICON"]);
+				GameCommon.SetUISpriteEx(itemObject, "name_sprite", (string)dailyMissionDataItem.mRecord["NAME_ICON"], true);
+				GameCommon.SetUIVisiable(itemObject, "already_receive_icon", dailyMissionDataItem.IsAlreadyReceive());
+				bool showType = (bool)dailyMissionDataItem.mRecord["SHOW_TYTPE"];
+				GameObject guideButton = GameCommon.FindObject(itemObject, "member_title_guide_button");
+				guideButton.SetActiveBetter(!showType && !dailyMissionDataItem.IsComplete());
+				GameCommon.GetButtonData(guideButton).@set("RECORD", dailyMissionDataItem.mRecord);
 			}
 		}
 	}
@@ -169,9 +169,9 @@ public class GuildMemberTitleGuideWindow : tWindow
 			LOG.logError("DataRecord is null");
 			return;
 		}
-		int item = (int)sysData["GOTO_WINDOW_INDEX"];
-		tWindow tWindow = UICommon.GotoWindow(item);
-		if (tWindow != null)
+		int windowIndex = (int)sysData["GOTO_WINDOW_INDEX"];
+		tWindow window = UICommon.GotoWindow(windowIndex);
+		if (window != null)
 		{
 			this.TweenClose();
 		}
