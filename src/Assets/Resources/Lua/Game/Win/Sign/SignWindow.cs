@@ -251,29 +251,29 @@ public class SignWindow : tWindow
         UIGrid grid = GetComponent<UIGrid>("grid");
         grid.MaxCount = msMaxDaysInTomonth;
 
-        int num = 0;
+        int day = 0;
         MonthlySignUIDayItem uiDayItem = new MonthlySignUIDayItem(null);
         foreach(var trans in grid.GetChildList())
         {
-            if (num + 1 > msMaxDaysInTomonth)
+            if (day + 1 > msMaxDaysInTomonth)
             {
                 break;
             }
 
-            num++;
+            day++;
             uiDayItem.SetUIGameObject(trans.gameObject);
             NiceData data = uiDayItem.GetItemData();
-            data.set("DAY", num);
+            data.set("DAY", day);
 
-            MonthlySignDayInfo dayInfo = msMonthlySignInfo[num - 1];
+            MonthlySignDayInfo dayInfo = msMonthlySignInfo[day - 1];
             if (dayInfo.mIndex < 0)
             {
-                LOG.logError(String.Format("monthly sign config of {0} NOT set!!!", num));
+                LOG.logError(String.Format("monthly sign config of {0} NOT set!!!", day));
                 uiDayItem.Enable(false);
                 continue;
             }
 
-            uiDayItem.SetGameItemInfoView(dayInfo, num);
+            uiDayItem.SetGameItemInfoView(dayInfo, day);
         }
 
         // 设置月份
@@ -283,12 +283,12 @@ public class SignWindow : tWindow
         GameObject rightTitleObj = GameCommon.FindObject(mGameObjUI, "right_title_name");
         if (msHalfSignInfo1.mNum > 0)
         {
-            GameObject go1 = GameCommon.FindObject(rightTitleObj, "half_info_1");
-            go1 = GameCommon.FindObject(go1, "icon");
-            UISprite icon = go1.GetComponent<UISprite>();
-            UICommon.SetResSprite(go1, msHalfSignInfo1.mType, msHalfSignInfo1.mIndex);
+            GameObject iconObj = GameCommon.FindObject(rightTitleObj, "half_info_1");
+            iconObj = GameCommon.FindObject(iconObj, "icon");
+            UISprite icon = iconObj.GetComponent<UISprite>();
+            UICommon.SetResSprite(iconObj, msHalfSignInfo1.mType, msHalfSignInfo1.mIndex);
 
-            NiceData btnData = GameCommon.GetButtonData(go1.transform.parent.gameObject);
+            NiceData btnData = GameCommon.GetButtonData(iconObj.transform.parent.gameObject);
             if (btnData != null)
             {
                 btnData.set("TYPE", msHalfSignInfo1.mType);
@@ -297,12 +297,12 @@ public class SignWindow : tWindow
         }
         if (msHalfSignInfo2.mNum > 0)
         {
-            GameObject go1 = GameCommon.FindObject(rightTitleObj, "half_info_2");
-            go1 = GameCommon.FindObject(go1, "icon");
-            UISprite icon = go1.GetComponent<UISprite>();
-            UICommon.SetResSprite(go1, msHalfSignInfo2.mType, msHalfSignInfo2.mIndex);
+            GameObject iconObj = GameCommon.FindObject(rightTitleObj, "half_info_2");
+            iconObj = GameCommon.FindObject(iconObj, "icon");
+            UISprite icon = iconObj.GetComponent<UISprite>();
+            UICommon.SetResSprite(iconObj, msHalfSignInfo2.mType, msHalfSignInfo2.mIndex);
 
-            NiceData btnData = GameCommon.GetButtonData(go1.transform.parent.gameObject);
+            NiceData btnData = GameCommon.GetButtonData(iconObj.transform.parent.gameObject);
             if (btnData != null)
             {
                 btnData.set("TYPE", msHalfSignInfo2.mType);
@@ -313,12 +313,12 @@ public class SignWindow : tWindow
         // 全勤图标
         if (msFullSignInfo1.mNum > 0)
         {
-            GameObject go1 = GameCommon.FindObject(rightTitleObj, "whole_info_1");
-            go1 = GameCommon.FindObject(go1, "icon");
-            UISprite icon = go1.GetComponent<UISprite>();
-            UICommon.SetResSprite(go1, msFullSignInfo1.mType, msFullSignInfo1.mIndex);
+            GameObject iconObj = GameCommon.FindObject(rightTitleObj, "whole_info_1");
+            iconObj = GameCommon.FindObject(iconObj, "icon");
+            UISprite icon = iconObj.GetComponent<UISprite>();
+            UICommon.SetResSprite(iconObj, msFullSignInfo1.mType, msFullSignInfo1.mIndex);
 
-            NiceData btnData = GameCommon.GetButtonData(go1.transform.parent.gameObject);
+            NiceData btnData = GameCommon.GetButtonData(iconObj.transform.parent.gameObject);
             if (btnData != null)
             {
                 btnData.set("TYPE", msFullSignInfo1.mType);
@@ -327,12 +327,12 @@ public class SignWindow : tWindow
         }
         if (msFullSignInfo2.mNum > 0)
         {
-            GameObject go1 = GameCommon.FindObject(rightTitleObj, "whole_info_2");
-            go1 = GameCommon.FindObject(go1, "icon");
-            UISprite icon = go1.GetComponent<UISprite>();
-            UICommon.SetResSprite(go1, msFullSignInfo2.mType, msFullSignInfo2.mIndex);
+            GameObject iconObj = GameCommon.FindObject(rightTitleObj, "whole_info_2");
+            iconObj = GameCommon.FindObject(iconObj, "icon");
+            UISprite icon = iconObj.GetComponent<UISprite>();
+            UICommon.SetResSprite(iconObj, msFullSignInfo2.mType, msFullSignInfo2.mIndex);
 
-            NiceData btnData = GameCommon.GetButtonData(go1.transform.parent.gameObject);
+            NiceData btnData = GameCommon.GetButtonData(iconObj.transform.parent.gameObject);
             if (btnData != null)
             {
                 btnData.set("TYPE", msFullSignInfo2.mType);
@@ -352,13 +352,13 @@ public class SignWindow : tWindow
         int num = 0;
         foreach (var trans in grid.GetChildList())
         {
-            GameObject go1 = trans.gameObject;
-            if (!go1.activeSelf)
+            GameObject dayObj = trans.gameObject;
+            if (!dayObj.activeSelf)
             {
                 continue;
             }
 
-            uiDayItem.SetUIGameObject(go1);
+            uiDayItem.SetUIGameObject(dayObj);
             NiceData data = uiDayItem.GetItemData();
             int day = (int)data.get("DAY");
             if (day <= 0 || day > msMonthlySignInfo.Count)
