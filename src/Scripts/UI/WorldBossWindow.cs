@@ -138,22 +138,22 @@ public class WorldBossWindow : tWindow
     int GetSurplusCost()
     {
         float cd = GetSurplusCd();
-        float fTmp = 0f;
+        float cdRatio = 0f;
         if (mTotalTime > 0)
         {
-            fTmp = (float)(cd / mTotalTime);
+            cdRatio = cd / mTotalTime;
         } 
-        int nTmp = (int)(fTmp * mTotalCost);
-        if (nTmp < 0)
-        { nTmp = 1; }
+        int cost = (int)(cdRatio * mTotalCost);
+        if (cost < 0)
+        { cost = 1; }
 
-        return nTmp;
+        return cost;
     }
 	
 	void RequestDamagetList()
 	{
 		CS_RequestDamageList start = Net.Start("CS_RequestDamageList") as CS_RequestDamageList;
-		start.set("MAX_NUM", (int)50);
+		start.set("MAX_NUM", 50);
 		
 		start.Start(resp  => {
                     ERROR_CODE errorCode = (ERROR_CODE)((int)resp.get("RESULT"));
@@ -178,10 +178,10 @@ public class WorldBossWindow : tWindow
 		GameObject boss = GetSub("boss_info");
 		
 		float percent = hp / maxHP * 100;  
-        int nTmpfHP = (int)percent;
-        string str = nTmpfHP == percent ? percent.ToString() : percent.ToString("f2");
-        str += "%";
-        GameCommon.SetUIText(boss, "surplus_hp", str);
+        int wholePercent = (int)percent;
+        string percentText = wholePercent == percent ? percent.ToString() : percent.ToString("f2");
+        percentText += "%";
+        GameCommon.SetUIText(boss, "surplus_hp", percentText);
 
         long serverTime = CommonParam.NowServerTime();
         bAwary = UICommon.IsWorldBossAwary(ref serverTime);
@@ -212,10 +212,10 @@ public class WorldBossWindow : tWindow
 		GameCommon.SetUIText(self, "damage_num", selfHP.ToString());
 		
 		percent = selfHP / maxHP * 100; 
-        nTmpfHP = (int)percent;
-        str = nTmpfHP == percent ? percent.ToString() : percent.ToString("f2");
-        str += "%";
-        GameCommon.SetUIText(self, "damage_percent_num", str);
+        wholePercent = (int)percent;
+        percentText = wholePercent == percent ? percent.ToString() : percent.ToString("f2");
+        percentText += "%";
+        GameCommon.SetUIText(self, "damage_percent_num", percentText);
 	}
 	
 	void ResetPositionView()
@@ -230,9 +230,9 @@ public class WorldBossWindow : tWindow
     void SetFightButtonActive(bool bActive)
     {
         GameObject buttonRoot = GetSub("world_boss_fight_button");
-        eButtonLabelOutlineColor e = bActive ? 
+        eButtonLabelOutlineColor color = bActive ? 
             eButtonLabelOutlineColor.eYellow : eButtonLabelOutlineColor.eGray;
-        UICommon.SetButtonInfo(buttonRoot, e);
+        UICommon.SetButtonInfo(buttonRoot, color);
     }
 
     private void ShowFightButtonInfo(ActivityDataEntry data, bool bDie, bool bAwary)
@@ -372,12 +372,12 @@ public class WorldBossWindow : tWindow
 		wrapContent.cullContent = false; 
 		wrapContent.minIndex = 1 - maxCount;
 		wrapContent.maxIndex = 0;
-		wrapContent.onInitializeItem = delegate(GameObject item, int id, int reald) 
+		wrapContent.onInitializeItem = delegate(GameObject item, int wrapIndex, int realIndex) 
 		{   
-			if( -reald >= 0 && -reald < maxCount )
+			if( -realIndex >= 0 && -realIndex < maxCount )
 			{
 				item.SetActiveBetter(true);
-				SetDamageInfo(item, dataList[-reald], -reald, bossMaxHp); 
+				SetDamageInfo(item, dataList[-realIndex], -realIndex, bossMaxHp); 
 			}
 			else
 			{
@@ -438,10 +438,10 @@ public class WorldBossWindow : tWindow
 		GameCommon.SetUIText(obj, "name", info.mName);
 		GameCommon.SetUIText(obj, "damage", info.mHP.ToString());
 		float percent = info.mHP / bossMaxHp * 100;  
-        int nTmpfHP = (int)percent;
-        string str = nTmpfHP == percent ? percent.ToString() : percent.ToString("f2"); 
-        str += "%";
-        GameCommon.SetUIText(obj, "damage_percent", str);
+        int wholePercent = (int)percent;
+        string percentText = wholePercent == percent ? percent.ToString() : percent.ToString("f2"); 
+        percentText += "%";
+        GameCommon.SetUIText(obj, "damage_percent", percentText);
 	}
 	
 	int SortRank(DataTable.DataRecord a, DataTable.DataRecord b)
@@ -486,9 +486,9 @@ public class WorldBossWindow : tWindow
             int min_rank = (int)(normalRecord["MIN_RANK"]);
             int max_rank = (int)(normalRecord["MAX_RANK"]);
             bool bSingle = (min_rank == max_rank);
-            string str = bSingle == true ? string.Format("#{0}%", min_rank) : string.Format("{0}-{1}%", min_rank, max_rank);
+            string rankText = bSingle == true ? string.Format("#{0}%", min_rank) : string.Format("{0}-{1}%", min_rank, max_rank);
             UILabel rankLabel = GameCommon.FindComponent<UILabel>(go, "ranking_num");
-            rankLabel.text = str;
+            rankLabel.text = rankText;
             rankLabel.spacingX = bSingle ? 10 : 0;
             InitSingleAwardInfo(go, normalRecord);
         }
