@@ -59,9 +59,9 @@ public class PetData
 		//技能初始化
 		List<DataTable.DataRecord> petEvolveRecords = DataCenter.mPetEvolve.GetAllRecord().Values.ToList().Where
 		(
-			(lhs) =>
+			(evolveConfig) =>
 			{
-				return (int)lhs["INDEX"] / 100 == mIndex;
+				return (int)evolveConfig["INDEX"] / 100 == mIndex;
 			}
 		).ToList();
 		foreach (var evolveRecord in petEvolveRecords)
@@ -171,9 +171,9 @@ public class PetData
 	{
 		List<DataTable.DataRecord> petEvolveRecords = DataCenter.mPetEvolve.GetAllRecord().Values.ToList().Where
 		(
-			(lhs) =>
+			(evolveConfig) =>
 			{
-				return (int)lhs["INDEX"] / 100 == mIndex;
+				return (int)evolveConfig["INDEX"] / 100 == mIndex;
 			}
 		).ToList();
 		foreach (var record in petEvolveRecords)
@@ -505,15 +505,15 @@ public class RolePetData
 		}
 
 		//初始化没有拥有的宠物
-		foreach (DataTable.DataRecord v in DataCenter.mPetConfig.GetAllRecord().Values)
+		foreach (DataTable.DataRecord configRecord in DataCenter.mPetConfig.GetAllRecord().Values)
 		{
-			bool bOpen = (bool)v["OPEN"];
+			bool bOpen = (bool)configRecord["OPEN"];
 			if (!bOpen)
 			{
 				continue;
 			}
 
-			int index = (int)v["INDEX"];
+			int index = (int)configRecord["INDEX"];
 			if (HaveByIndex(index))
 			{
 				continue;
@@ -523,7 +523,7 @@ public class RolePetData
 			data.mbHave = false;
 
 			//初始化默认宠物问候语
-			InitPetDataGreetingFromConfig(v, data);
+			InitPetDataGreetingFromConfig(configRecord, data);
 			data.InitEvolveMaxLevel();
 
 			mRolePetList.Add(data);
@@ -603,11 +603,11 @@ public class RolePetData
 		int groupID = (int)v["TALK"];
 		string des = string.Empty;
 
-		foreach (DataTable.DataRecord subv in DataCenter.mMonsterChat.GetAllRecord().Values)
+		foreach (DataTable.DataRecord chatRecord in DataCenter.mMonsterChat.GetAllRecord().Values)
 		{
-			if ((int)subv["GROUP_ID"] == groupID)
+			if ((int)chatRecord["GROUP_ID"] == groupID)
 			{
-				des = (string)subv["CHAT_TEXT"];
+				des = (string)chatRecord["CHAT_TEXT"];
 				break; //只取第一个
 			}
 		}
@@ -624,9 +624,9 @@ public class RolePetData
 	//判断是否拥有此宠物
 	private bool HaveByIndex(int index)
 	{
-		foreach (PetData v in mRolePetList)
+		foreach (PetData petData in mRolePetList)
 		{
-			if (v.mIndex == index)
+			if (petData.mIndex == index)
 			{
 				return true;
 			}
@@ -637,11 +637,11 @@ public class RolePetData
 	//宠物列表根据宠物索引查找列表数据
 	public PetData GetPetDataByIndex(int index)
 	{
-		foreach (PetData v in mRolePetList)
+		foreach (PetData petData in mRolePetList)
 		{
-			if (v.mIndex == index)
+			if (petData.mIndex == index)
 			{
-				return v;
+				return petData;
 			}
 		}
 		return null;
@@ -650,11 +650,11 @@ public class RolePetData
 	//通过宠物Id查找宠物数据
 	public PetData GetPetDataByID(int ID)
 	{
-		foreach (PetData v in mRolePetList)
+		foreach (PetData petData in mRolePetList)
 		{
-			if (v.mID == ID)
+			if (petData.mID == ID)
 			{
-				return v;
+				return petData;
 			}
 		}
 		return null;
@@ -703,9 +703,9 @@ public class RolePetData
 	/// <returns></returns>
 	public bool CanCompose()
 	{
-		foreach (var v in mRolePetList)
+		foreach (var petData in mRolePetList)
 		{
-			if (v.CanCompose())
+			if (petData.CanCompose())
 			{
 				return true;
 			}
@@ -719,9 +719,9 @@ public class RolePetData
 	/// <returns></returns>
 	public bool CanRisingStar()
 	{
-		foreach (var v in mRolePetList)
+		foreach (var petData in mRolePetList)
 		{
-			if (v.CanRisingStar())
+			if (petData.CanRisingStar())
 			{
 				return true;
 			}
