@@ -185,11 +185,11 @@ public class RoleGuildData : GuildData
 	public void RefershGuildDataFromServer(Action<Logic.tEvent, Logic.tEvent> callBack)
 	{
 		CS_GuildInfo rqst = Net.StartEvent("CS_GuildInfo") as CS_GuildInfo;
-		rqst.mOnResponseCallBack = (Logic.tEvent lhs1, Logic.tEvent lhs2) =>
+		rqst.mOnResponseCallBack = (Logic.tEvent response, Logic.tEvent request) =>
 		{
 			if (callBack != null)
 			{
-				callBack(lhs1, lhs2);
+				callBack(response, request);
 			}
 		};
 		rqst.Start();
@@ -212,8 +212,8 @@ public class RoleGuildData : GuildData
 		this.mNotice = (string)t.get("INFO");
 
 		this.mbFightStateOpen = (bool)t.get("WAR");
-		int flag = (int)t.get("WAR_PAY");
-		this.mbFightStateShutDown = ( flag & 0x1 ) > 0;
+		int warPayFlags = (int)t.get("WAR_PAY");
+		this.mbFightStateShutDown = ( warPayFlags & 0x1 ) > 0;
 
 		int money = (int)t.get("MONEY");
 		this.mCapitalCount = (uint)money;
