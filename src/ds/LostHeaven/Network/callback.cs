@@ -142,8 +142,8 @@ class SC_DropItems: tArrayDataNetEvent
             foreach (KeyValuePair<int, DataRecord> tempKvp in drop_table.GetAllRecord())
             {
                 DataRecord dr = tempKvp.Value;
-                float yaa = UnityEngine.Random.Range(DropValuePool.Self.mDropMinX, DropValuePool.Self.mDropMaxX);
-                float end_x = xx + (is_left ? -yaa : yaa);
+                float offsetX = UnityEngine.Random.Range(DropValuePool.Self.mDropMinX, DropValuePool.Self.mDropMaxX);
+                float end_x = xx + (is_left ? -offsetX : offsetX);
 
                 is_left = !is_left;
 
@@ -973,7 +973,7 @@ public class SC_AddEquip : CEvent
             }
         }
 
-        UICommon.AddCharacterItemAndEquipBag((RESOURCE_TYPE)RESOURCE_TYPE.RESOURCE_EQUIP, get("DBID"), get("EQUIP_INDEX"), 1, true, attri);
+        UICommon.AddCharacterItemAndEquipBag(RESOURCE_TYPE.RESOURCE_EQUIP, get("DBID"), get("EQUIP_INDEX"), 1, true, attri);
         
         return true;
     }
@@ -983,7 +983,7 @@ public class SC_RemoveEquip : CEvent
 {
     public override bool _DoEvent()
     {
-        UICommon.ReduceCharacterItemAndEquipBag((RESOURCE_TYPE)RESOURCE_TYPE.RESOURCE_EQUIP, get("DBID"), 0, 0, true);
+        UICommon.ReduceCharacterItemAndEquipBag(RESOURCE_TYPE.RESOURCE_EQUIP, get("DBID"), 0, 0, true);
         return true;
     }
 }
