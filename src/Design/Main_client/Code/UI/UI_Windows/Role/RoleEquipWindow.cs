@@ -752,7 +752,7 @@ public class RoleEquipWindow : tWindow
 			GameCommon.SetUIVisiable(obj, true, "empty");
 		}
 
-		int temp = 6 * ((int)meCurPage - 1);
+		int pageSlotOffset = 6 * ((int)meCurPage - 1);
 
         Dictionary<int, List<EquipData>> suits = RoleEquipData.GetEquipGroups(CharacterGameData.Self.mRoleEquipData.mRoleIsUsingEquipDataList);
 
@@ -763,11 +763,11 @@ public class RoleEquipWindow : tWindow
 			DataTable.DataRecord record = data.mConfigRecord;
 			if (record == null)
 				continue;
-			int temp1			= data.mType;
-			temp1				-= temp;
+			int slot			= data.mType;
+			slot				-= pageSlotOffset;
 
-			GameObject obj		= childTran[temp1 - 1].gameObject;
-            obj.name = string.Format("use_parent_{0}", temp1 - 1);
+			GameObject obj		= childTran[slot - 1].gameObject;
+            obj.name = string.Format("use_parent_{0}", slot - 1);
 			GameObject button	= GameCommon.FindObject(obj, "using_icon_button");   
 			button.SetActiveBetter(true);
 			GameCommon.SetUIVisiable(obj, false, "empty", "wear_effect");
@@ -807,10 +807,10 @@ public class RoleEquipWindow : tWindow
 		UIGrid grid	= GameCommon.FindComponent<UIGrid>(mUsingIconParentObj, "using_icon_grid");
 		grid.MaxCount = maxCount;
 		List<Transform> children = grid.GetChildList();
-		int temp1 = data.mType - 6 * ((int)meCurPage - 1);
-		if (temp1 <= maxCount)
+		int slot = data.mType - 6 * ((int)meCurPage - 1);
+		if (slot <= maxCount)
 		{
-			GameObject obj = GameCommon.FindObject(children[temp1 - 1].gameObject, "wear_effect");
+			GameObject obj = GameCommon.FindObject(children[slot - 1].gameObject, "wear_effect");
 			if (obj != null)
 				obj.SetActiveBetter(true);
 		}
@@ -1098,8 +1098,8 @@ public class RoleEquipWindow : tWindow
 	}
 	private void ShowSoldAllSuccessWindow(bool visible)
 	{
-		string str = string.Format(GameCommon.Translate("[cdbef0]成功出售[-][f5d73c]{0}[-][cdbef0]件装备!"), mSoldCount);
-		ShowSoldAllSuccessWindow(visible, str);
+		string soldText = string.Format(GameCommon.Translate("[cdbef0]成功出售[-][f5d73c]{0}[-][cdbef0]件装备!"), mSoldCount);
+		ShowSoldAllSuccessWindow(visible, soldText);
 	}
 	private void ShowSoldAllSuccessWindow(bool bVisible, string strText)
 	{
@@ -1251,7 +1251,7 @@ public class RoleEquipWindow : tWindow
         mSoldTotalGoldCount = 0;
 
 		List<EquipData> tempList = CharacterGameData.Self.mRoleEquipData.GetEquipDataNotUsed((eEquipType)meCurPage);
-		tempList = tempList.Where((lhs) => { return mSelectQualityList.Contains(lhs.mQuality) && lhs.mbCanSold; }).ToList();
+		tempList = tempList.Where((equipData) => { return mSelectQualityList.Contains(equipData.mQuality) && equipData.mbCanSold; }).ToList();
 		bool bHaveHighQuality = false;
 		foreach (int q in mSelectQualityList)
 		{
@@ -1265,17 +1265,17 @@ public class RoleEquipWindow : tWindow
 		if(bHaveHighQuality)
 		{
 			// 要出售的装备中是否包含高层次物品
-			bool something = false;
+			bool hasHighQualityEquip = false;
 			foreach(EquipData equip in tempList)
 			{
 				if (equip.mQuality >= 4)
 				{
-					something = true;
+					hasHighQualityEquip = true;
 					break;
 				}
 			}
 
-			if (something)
+			if (hasHighQualityEquip)
 			{
 				UI.OpenMessageWindow(GameCommon.Translate("您出售的道具中包含了高品质道具，确认出售吗？"), GameCommon.Translate("确定"), GameCommon.Translate("取消"), (bool isSure) =>
 				{
@@ -1461,8 +1461,8 @@ public class RoleEquipWindow : tWindow
 					mSoldCount = num;
 					mSoldTotalGoldCount = price;
 
-					string str = string.Format(GameCommon.Translate("[cdbef0]成功出售[-][f5d73c]{0}[-][cdbef0]件道具!"), mSoldCount);
-					ShowSoldAllSuccessWindow(true, str);
+					string soldText = string.Format(GameCommon.Translate("[cdbef0]成功出售[-][f5d73c]{0}[-][cdbef0]件道具!"), mSoldCount);
+					ShowSoldAllSuccessWindow(true, soldText);
 					SetBagsIcon();
 				};
 				w.Open(itemData.mIndex);
