@@ -301,9 +301,9 @@ public class MainWindow : tWindow
         data.set ("ON_LINE", true);
         data.set ("HEAD_INDEX", CharacterGameData.Self.mRoleEquipData.GetUsingFashionHeadIndex ());
         this.SetCurRoleLevel ();
-        float num = ((float) CharacterGameData.Self.mRoleBaseData.mLevelExp) / ((float) CharacterGameData.Self.mRoleBaseData.mCurNeedExp);
+        float expPercent = ((float) CharacterGameData.Self.mRoleBaseData.mLevelExp) / CharacterGameData.Self.mRoleBaseData.mCurNeedExp;
         if (this.mExpBar != null) {
-            this.mExpBar.value = num;
+            this.mExpBar.value = expPercent;
         }
     }
 
@@ -321,8 +321,8 @@ public class MainWindow : tWindow
             return;
         }
         float currentValue = this.mExpBar.value;
-        float percent = ((float) CharacterGameData.Self.mRoleBaseData.mLevelExp) / ((float) CharacterGameData.Self.mRoleBaseData.mCurNeedExp);
-        float tweenAimValue = (percent > currentValue) ? percent : ((float) 1);
+        float percent = ((float) CharacterGameData.Self.mRoleBaseData.mLevelExp) / CharacterGameData.Self.mRoleBaseData.mCurNeedExp;
+        float tweenAimValue = (percent > currentValue) ? percent : 1f;
         this.mExpBar.value = tweenAimValue;
         UnityEngine.GameObject go = this.mExpBar.foregroundWidget.gameObject;
         var tween = go.GetComponent<TweenAlpha> ();
@@ -356,22 +356,22 @@ public class MainWindow : tWindow
         UnityEngine.GameObject sub = this.GetSub ("no_troop_infos");
         GameCommon.SetUIText (sub, "fighting_num", Character.Self.mAttributeData.mFightPower.ToString ());
         GameCommon.SetUIText (sub, "role_name", CharacterGameData.Self.mRoleBaseData.mName);
-        int mVipLevel = CharacterGameData.Self.mRoleBaseData.mVipLevel;
-        UILabel component = GameCommon.FindComponent<UILabel> (sub, "vip_level");
-        component.gameObject.SetActiveBetter (mVipLevel > 0);
-        if (mVipLevel > 0) {
-            component.text = string.Format ("V{0}", mVipLevel);
+        int vipLevel = CharacterGameData.Self.mRoleBaseData.mVipLevel;
+        UILabel vipLabel = GameCommon.FindComponent<UILabel> (sub, "vip_level");
+        vipLabel.gameObject.SetActiveBetter (vipLevel > 0);
+        if (vipLevel > 0) {
+            vipLabel.text = string.Format ("V{0}", vipLevel);
         }
     }
 
     public void RefreshRoleWealth ()
     {
         this.SetText ("diamond_num", CharacterGameData.Self.mRoleBaseData.mDiamond.ToString ());
-        int mGold = CharacterGameData.Self.mRoleBaseData.mGold;
-        string text = mGold.ToString ();
-        if (mGold >= 0x2710) {
-            mGold /= 0x2710;
-            text = string.Format (GameCommon.Translate ("{0}万"), mGold);
+        int gold = CharacterGameData.Self.mRoleBaseData.mGold;
+        string text = gold.ToString ();
+        if (gold >= 0x2710) {
+            gold /= 0x2710;
+            text = string.Format (GameCommon.Translate ("{0}万"), gold);
         }
         this.SetText ("gold_num", text);
     }
@@ -408,28 +408,27 @@ public class MainWindow : tWindow
     {
         DateTime now = DateTime.Now;
         if (now.Minute != this.mTimeMinute) {
-            string str = string.Format ("{0:D2}:{1:D2}", now.Hour, now.Minute);
+            string timeText = string.Format ("{0:D2}:{1:D2}", now.Hour, now.Minute);
             this.mTimeMinute = now.Minute;
-            this.mTimeLabel.text = str;
+            this.mTimeLabel.text = timeText;
         }
     }
 
     private void ShowBatteryPower ()
     {
-        int num = 100;
-        num = this.GetAndroidBatteryLevel ();
-        float num2 = ((float) num) / 100f;
-        string spriteName = (num2 > 0.2f) ? "zc3_dc_4" : "zc3_dc_5";
-        this.mBatteryBar.value = num2;
+        int batteryLevel = this.GetAndroidBatteryLevel ();
+        float batteryPercent = batteryLevel / 100f;
+        string spriteName = (batteryPercent > 0.2f) ? "zc3_dc_4" : "zc3_dc_5";
+        this.mBatteryBar.value = batteryPercent;
         this.mBatteryForeground.spriteName = spriteName;
     }
 
     private int GetAndroidBatteryLevel ()
     {
         try {
-            string s = System.IO.File.ReadAllText ("/sys/class/power_supply/battery/capacity");
+            string capacityText = System.IO.File.ReadAllText ("/sys/class/power_supply/battery/capacity");
             int result = 0;
-            int.TryParse (s, out result);
+            int.TryParse (capacityText, out result);
             return result;
         } catch (Exception e) {
             LOG.log ("Failed to read battery power, " + e.Message);
@@ -489,83 +488,83 @@ public class MainWindow : tWindow
 
     private void SetLaunchShrinkBg (UnityEngine.GameObject tweenButtonObj = null)
     {
-        List<eFunctionIndex> list = new List<eFunctionIndex> ();
-        list.Add (eFunctionIndex.eEquip);
-        list.Add (eFunctionIndex.eCultivate);
-        list.Add (eFunctionIndex.eSkill);
-        list.Add (eFunctionIndex.eFashion);
-        list.Add (eFunctionIndex.ePet);
-        list.Add (eFunctionIndex.eTalent);
-        list.Add (eFunctionIndex.eTitle);
-        bool flag = true;
-        foreach (eFunctionIndex e in list) {
-            if (!OpenFunction.FunctionIsOpen (e)) {
-                flag = false;
+        List<eFunctionIndex> functionList = new List<eFunctionIndex> ();
+        functionList.Add (eFunctionIndex.eEquip);
+        functionList.Add (eFunctionIndex.eCultivate);
+        functionList.Add (eFunctionIndex.eSkill);
+        functionList.Add (eFunctionIndex.eFashion);
+        functionList.Add (eFunctionIndex.ePet);
+        functionList.Add (eFunctionIndex.eTalent);
+        functionList.Add (eFunctionIndex.eTitle);
+        bool allOpen = true;
+        foreach (eFunctionIndex functionIndex in functionList) {
+            if (!OpenFunction.FunctionIsOpen (functionIndex)) {
+                allOpen = false;
                 break;
             }
         }
-        if (flag) {
+        if (allOpen) {
             return;
         }
-        List<string> list2 = new List<string> ();
+        List<string> buttonNameList = new List<string> ();
         string buttonName = string.Empty;
-        for (int i = 0; i < list.Count; i++) {
-            buttonName = this.GetButtonName (list [i]);
+        for (int i = 0; i < functionList.Count; i++) {
+            buttonName = this.GetButtonName (functionList [i]);
             if (!string.IsNullOrEmpty (buttonName)) {
-                list2.Add (buttonName);
+                buttonNameList.Add (buttonName);
             }
         }
-        UnityEngine.GameObject obj2 = null;
-        if ((tweenButtonObj != null) && list2.Contains (tweenButtonObj.name)) {
-            obj2 = tweenButtonObj;
+        UnityEngine.GameObject leftmostButton = null;
+        if ((tweenButtonObj != null) && buttonNameList.Contains (tweenButtonObj.name)) {
+            leftmostButton = tweenButtonObj;
         } else {
-            for (int j = 0; j < list2.Count; j++) {
-                string aimName = list2 [j];
+            for (int j = 0; j < buttonNameList.Count; j++) {
+                string aimName = buttonNameList [j];
                 UnityEngine.GameObject sub = this.GetSub (aimName);
                 if (sub != null) {
-                    if (!sub.activeSelf && !OpenFunction.FunctionIsOpen (list [j])) {
+                    if (!sub.activeSelf && !OpenFunction.FunctionIsOpen (functionList [j])) {
                         continue;
                     }
-                    if ((obj2 != null) && (sub.transform.localPosition.x >= obj2.transform.localPosition.x)) {
+                    if ((leftmostButton != null) && (sub.transform.localPosition.x >= leftmostButton.transform.localPosition.x)) {
                         continue;
                     }
-                    obj2 = sub;
+                    leftmostButton = sub;
                 }
             }
         }
         UnityEngine.GameObject go = this.GetSub ("main_window_tween_position");
-        go.SetActiveBetter (obj2 != null);
-        if (obj2 == null) {
+        go.SetActiveBetter (leftmostButton != null);
+        if (leftmostButton == null) {
             return;
         }
-        UnityEngine.GameObject obj4 = GameCommon.FindObject (go, "launch_shrink_button");
-        if (obj4 != null) {
-            UnityEngine.Vector3 localPosition = obj4.transform.localPosition;
-            obj4.transform.localPosition = new UnityEngine.Vector3 ((obj2.transform.localPosition.x - 75f), localPosition.y, localPosition.z);
+        UnityEngine.GameObject launchShrinkButton = GameCommon.FindObject (go, "launch_shrink_button");
+        if (launchShrinkButton != null) {
+            UnityEngine.Vector3 localPosition = launchShrinkButton.transform.localPosition;
+            launchShrinkButton.transform.localPosition = new UnityEngine.Vector3 ((leftmostButton.transform.localPosition.x - 75f), localPosition.y, localPosition.z);
         }
         UISprite sprite = GameCommon.FindComponent<UISprite> (go, "tween_bg");
-        sprite.width = 0x1fe - ((int) obj2.transform.localPosition.x);
+        sprite.width = 0x1fe - ((int) leftmostButton.transform.localPosition.x);
     }
 
     private string GetButtonName (eFunctionIndex eType)
     {
-        string str = string.Empty;
+        string buttonName = string.Empty;
         if (eType == eFunctionIndex.eEquip) {
-            str = "role_equip_button";
+            buttonName = "role_equip_button";
         } else if (eType == eFunctionIndex.eCultivate) {
-            str = "role_cultivate_button";
+            buttonName = "role_cultivate_button";
         } else if (eType == eFunctionIndex.eSkill) {
-            str = "role_skill_button";
+            buttonName = "role_skill_button";
         } else if (eType == eFunctionIndex.eFashion) {
-            str = "role_fashion_button";
+            buttonName = "role_fashion_button";
         } else if (eType == eFunctionIndex.ePet) {
-            str = "pet_button";
+            buttonName = "pet_button";
         } else if (eType == eFunctionIndex.eTalent) {
-            str = "talent_button";
+            buttonName = "talent_button";
         } else if (eType == eFunctionIndex.eTitle) {
-            str = "title_button";
+            buttonName = "title_button";
         }
-        return str;
+        return buttonName;
     }
 
     public void NeedTroopPrompt (object obj)
@@ -591,7 +590,7 @@ public class MainWindow : tWindow
                         DataTable.DataRecord record = DataCenter.mSceneConfig.GetRecord (sceneID);
                         if (record != null) {
                             int type = (int)record ["TYPE"];
-                            if (type == 0x65) {
+                            if (type == (int)eSceneType.eTownScene) {
                                 int line = CharacterGameData.Self.mRoleTroopData.mTroopData.mLeaderLine;
                                 key = string.Format (GameCommon.Translate ("即将前往{0}线并到达队长身边,请做好准备"), line);
                             } else {
@@ -599,15 +598,15 @@ public class MainWindow : tWindow
                                 if (activityID == 0) {
                                     int order = (int)record ["STAGE_ORDER"];
                                     int stageID = (int)record ["ACT"];
-                                    string str5 = GameCommon.Translate ("普通");
+                                    string stageTypeName = GameCommon.Translate ("普通");
                                     if (stageID >= 0x1f5) {
-                                        str5 = GameCommon.Translate ("公会");
+                                        stageTypeName = GameCommon.Translate ("公会");
                                         stageID -= 500;
                                     } else if (stageID >= 0x65) {
-                                        str5 = GameCommon.Translate ("精英");
+                                        stageTypeName = GameCommon.Translate ("精英");
                                         stageID -= 100;
                                     }
-                                    key = string.Format (GameCommon.Translate ("即将传送到{0}副本“{1}-{2}并到达队长身边”,请做好战斗准备"), new object[] { str5, stageID, order });
+                                    key = string.Format (GameCommon.Translate ("即将传送到{0}副本“{1}-{2}并到达队长身边”,请做好战斗准备"), new object[] { stageTypeName, stageID, order });
                                 } else {
                                     DataTable.DataRecord activetyRecord = DataCenter.mActivetyConfig.GetRecord (activityID);
                                     if (activetyRecord != null) {
@@ -640,53 +639,53 @@ public class MainWindow : tWindow
     public void SetMemeberInfo ()
     {
         UnityEngine.GameObject sub = this.GetSub ("role_infos");
-        bool flag = CharacterGameData.Self.mRoleTroopData.HaveTroop ();
-        GameCommon.SetUIVisiable (sub, flag, new string[] {
+        bool haveTroop = CharacterGameData.Self.mRoleTroopData.HaveTroop ();
+        GameCommon.SetUIVisiable (sub, haveTroop, new string[] {
             "troop_content"
         });
-        GameCommon.SetUIVisiable (sub, !flag, new string[] {
+        GameCommon.SetUIVisiable (sub, !haveTroop, new string[] {
             "no_troop_infos"
         });
-        bool flag2 = false;
-        if (flag) {
-            flag2 = CharacterGameData.Self.mRoleTroopData.mbIsLeader;
+        bool isLeader = false;
+        if (haveTroop) {
+            isLeader = CharacterGameData.Self.mRoleTroopData.mbIsLeader;
         } else {
             this.SetNoTroopInfo ();
         }
-        GameCommon.SetUIVisiable (sub, flag2, new string[] {
+        GameCommon.SetUIVisiable (sub, isLeader, new string[] {
             "role_captain_icon"
         });
-        UIGrid component = this.GetComponent<UIGrid> ("member_grid");
-        if (!flag) {
-            component.gameObject.SetActiveBetter (false);
+        UIGrid memberGrid = this.GetComponent<UIGrid> ("member_grid");
+        if (!haveTroop) {
+            memberGrid.gameObject.SetActiveBetter (false);
         } else {
             List<TroopMemberData> memberDataExcludeMy = CharacterGameData.Self.mRoleTroopData.mTroopData.GetMemberDataExcludeMy ();
-            component.gameObject.SetActiveBetter (true);
+            memberGrid.gameObject.SetActiveBetter (true);
             int count = memberDataExcludeMy.Count;
-            component.MaxCount = count;
-            List<UnityEngine.Transform> childList = component.GetChildList ();
+            memberGrid.MaxCount = count;
+            List<UnityEngine.Transform> childList = memberGrid.GetChildList ();
             for (int i = 0; i < count; i++) {
-                UnityEngine.GameObject obj = childList [i].gameObject;
+                UnityEngine.GameObject memberObj = childList [i].gameObject;
                 TroopMemberData memberData = memberDataExcludeMy [i];
-                GameCommon.SetUIVisiable (obj, memberData.mbIsleader, new string[] {
+                GameCommon.SetUIVisiable (memberObj, memberData.mbIsleader, new string[] {
                     "captain_icon"
                 });
-                GameCommon.SetUIText (obj, "level", string.Format ("Lv.{0}", memberData.mLevel));
-                UICommon.SetRoleHeadIcon (obj, "head_icon", memberData.mProfession, memberData.GetUsingFashionHeadIndex (), false);
-                UICommon.SetUISpriteGrayState (obj, "head_icon", !memberData.mbOnLine);
-                NiceData data = GameCommon.GetButtonData (obj, "player_head_icon_button");
+                GameCommon.SetUIText (memberObj, "level", string.Format ("Lv.{0}", memberData.mLevel));
+                UICommon.SetRoleHeadIcon (memberObj, "head_icon", memberData.mProfession, memberData.GetUsingFashionHeadIndex (), false);
+                UICommon.SetUISpriteGrayState (memberObj, "head_icon", !memberData.mbOnLine);
+                NiceData data = GameCommon.GetButtonData (memberObj, "player_head_icon_button");
                 data.set ("ID", memberData.mDBID);
                 data.set ("LEVEL", memberData.mLevel);
                 data.set ("PLAYER_NAME", memberData.mName);
                 data.set ("PROFESSION", (int)memberData.mProfession);
                 data.set ("GENDER", (int)memberData.mGender);
                 Action onAction = delegate {
-                    GameCommon.SetUIVisiable (obj, true, new string[] {
+                    GameCommon.SetUIVisiable (memberObj, true, new string[] {
                         "select_bg"
                     });
                 };
                 Action onCloseAction = delegate {
-                    GameCommon.SetUIVisiable (obj, false, new string[] {
+                    GameCommon.SetUIVisiable (memberObj, false, new string[] {
                         "select_bg"
                     });
                 };
@@ -723,8 +722,8 @@ public class MainWindow : tWindow
         if (fCoundDown < 0f) {
             fCoundDown = 0f;
         }
-        int num = ((int)fCoundDown) + 1;
-        this.mMatchTimeLabel.text = num.ToString () + "s";
+        int seconds = ((int)fCoundDown) + 1;
+        this.mMatchTimeLabel.text = seconds.ToString () + "s";
     }
 
     public void ShowAllNewIcon ()
@@ -748,20 +747,20 @@ public class MainWindow : tWindow
 
     public void EquipNewIcon ()
     {
-        bool flag = CharacterGameData.Self.mRoleEquipData.HaveHighestQualityLevelNoWear ();
-        this.VisibleNewIcon ("role_equip_button", flag);
+        bool haveBetterEquip = CharacterGameData.Self.mRoleEquipData.HaveHighestQualityLevelNoWear ();
+        this.VisibleNewIcon ("role_equip_button", haveBetterEquip);
     }
 
     public void TroopNewIcon ()
     {
-        bool flag = CharacterGameData.Self.mRoleTroopData.HaveTroop () && (CharacterGameData.Self.mRoleTroopData.mTroopData.mApplyList.Count > 0);
-        this.VisibleNewIcon ("troop_button", flag);
+        bool haveApply = CharacterGameData.Self.mRoleTroopData.HaveTroop () && (CharacterGameData.Self.mRoleTroopData.mTroopData.mApplyList.Count > 0);
+        this.VisibleNewIcon ("troop_button", haveApply);
     }
 
     public void CultivateNewIcon ()
     {
-        bool flag = CharacterGameData.Self.mRoleEquipData.HaveNewCultivate ();
-        this.VisibleNewIcon ("role_cultivate_button", flag);
+        bool haveNewCultivate = CharacterGameData.Self.mRoleEquipData.HaveNewCultivate ();
+        this.VisibleNewIcon ("role_cultivate_button", haveNewCultivate);
     }
 
     public void TalentNewIcon ()
@@ -788,15 +787,15 @@ public class MainWindow : tWindow
 
     public void StageNewIcon ()
     {
-        bool flag = false;
-        this.VisibleNewIcon ("stage_button", flag);
+        bool haveNew = false;
+        this.VisibleNewIcon ("stage_button", haveNew);
     }
 
     public void LuckDrawNewIcon (object obj)
     {
-        bool flag = CharacterGameData.Self.mRoleLuckDrawData.HaveNewIcon ();
-        this.VisibleNewIcon ("luck_draw_button", flag);
-        if (!flag) {
+        bool haveNewIcon = CharacterGameData.Self.mRoleLuckDrawData.HaveNewIcon ();
+        this.VisibleNewIcon ("luck_draw_button", haveNewIcon);
+        if (!haveNewIcon) {
             int minOverTime = CharacterGameData.Self.mRoleLuckDrawData.GetMinOverTime ();
             this.SetCountdownTime ("luck_draw_button_cd_label", (long)minOverTime, new CallBack (this, "LuckDrawNewIcon", null));
         }
@@ -804,17 +803,17 @@ public class MainWindow : tWindow
 
     public void SignNewIcon ()
     {
-        bool flag = !SignWindow.IsTodaySigned ();
-        this.VisibleNewIcon ("sign_button", flag);
+        bool notSignedToday = !SignWindow.IsTodaySigned ();
+        this.VisibleNewIcon ("sign_button", notSignedToday);
     }
 
     public void TitleNewIcon ()
     {
-        bool flag = false;
+        bool haveEmptySlot = false;
         if (CharacterGameData.Self.mRoleTitleData != null) {
-            flag = CharacterGameData.Self.mRoleTitleData.HaveEmptySoltAndNotUseTitle ();
+            haveEmptySlot = CharacterGameData.Self.mRoleTitleData.HaveEmptySoltAndNotUseTitle ();
         }
-        bool visible = flag;
+        bool visible = haveEmptySlot;
         this.VisibleNewIcon ("title_button", visible);
     }
 
@@ -840,8 +839,8 @@ public class MainWindow : tWindow
 
     public void DailyMissionsNewIcon ()
     {
-        bool flag = CharacterGameData.Self.mDailyMission.HaveDailyMissionNoAccept ();
-        this.VisibleNewIcon ("daily_mission_button", flag);
+        bool haveNoAcceptMission = CharacterGameData.Self.mDailyMission.HaveDailyMissionNoAccept ();
+        this.VisibleNewIcon ("daily_mission_button", haveNoAcceptMission);
     }
 
     private void VisibleNewIcon (string parentName, bool bVisible)
@@ -899,34 +898,33 @@ public class MainWindow : tWindow
         if (!this.IsOpen ()) {
             return;
         }
-        int num = CharacterGameData.Self.mWelfareData.HaveWelfareCanGet (0);
-        bool flag = CharacterGameData.Self.mWelfareData.HaveWelfareCanBuy (0) && WelfareWindow.mFirstRefreshed;
+        int canGetCount = CharacterGameData.Self.mWelfareData.HaveWelfareCanGet (0);
+        bool canBuy = CharacterGameData.Self.mWelfareData.HaveWelfareCanBuy (0) && WelfareWindow.mFirstRefreshed;
         UnityEngine.GameObject go = this.GetSub ("welfare_button");
-        UnityEngine.GameObject obj3 = GameCommon.FindObject (go, "label_new_icon");
-        if ((num > 0) || flag) {
-            obj3.SetActiveBetter (true);
-            UILabel component = obj3.GetComponent<UILabel> ();
-            if (component != null) {
-                component.enabled = num > 0;
-                if (num > 0) {
-                    component.text = num.ToString ();
+        UnityEngine.GameObject newIconObj = GameCommon.FindObject (go, "label_new_icon");
+        if ((canGetCount > 0) || canBuy) {
+            newIconObj.SetActiveBetter (true);
+            UILabel countLabel = newIconObj.GetComponent<UILabel> ();
+            if (countLabel != null) {
+                countLabel.enabled = canGetCount > 0;
+                if (canGetCount > 0) {
+                    countLabel.text = canGetCount.ToString ();
                 }
             }
-            UISprite sprite = GameCommon.FindComponent<UISprite> (obj3, "new_icon");
+            UISprite sprite = GameCommon.FindComponent<UISprite> (newIconObj, "new_icon");
             if (sprite != null) {
-                sprite.spriteName = (num > 0) ? "hongdiantishi_2" : "hongdiantishi";
+                sprite.spriteName = (canGetCount > 0) ? "hongdiantishi_2" : "hongdiantishi";
                 sprite.MakePixelPerfect ();
             }
         } else {
-            obj3.SetActiveBetter (false);
+            newIconObj.SetActiveBetter (false);
         }
     }
 
     public void RefreshMailBtnRedpoint ()
     {
-        bool flag = false;
-        flag = CharacterGameData.Self.mMailData.HaveUnReadMail;
-        this.VisibleNewIcon ("mail_tip_btn", flag);
+        bool haveUnReadMail = CharacterGameData.Self.mMailData.HaveUnReadMail;
+        this.VisibleNewIcon ("mail_tip_btn", haveUnReadMail);
     }
 
     public void ShowAllFriendshipTip ()
@@ -942,15 +940,15 @@ public class MainWindow : tWindow
 
     public void ShowDrawPhyPowerTips ()
     {
-        UnityEngine.GameObject gameObject = this.GetSub ("activety_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        UnityEngine.GameObject activityButton = this.GetSub ("activety_button");
+        if (activityButton != null) {
+            this.VisibleFriendshipTip (activityButton, false, string.Empty);
         }
         if (CharacterGameData.Self.mActivityData == null) {
             return;
         }
         this.mTempActivities.Clear ();
-        int result = CharacterGameData.Self.mActivityData.GetActivityEntryByType (7, ref this.mTempActivities);
+        int result = CharacterGameData.Self.mActivityData.GetActivityEntryByType ((int)ACTIVITY_TYPE.DRAW_PHY_POWER, ref this.mTempActivities);
         if (result <= 0) { 
             EditorLOG.logWarn ("体力领取活动没有配置");
             return;
@@ -965,8 +963,8 @@ public class MainWindow : tWindow
 
     private void ShowDrawPhyPowerTips (ActivityDataEntry activity)
     {
-        UnityEngine.GameObject gameObject = this.GetSub ("activety_button");
-        this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        UnityEngine.GameObject activityButton = this.GetSub ("activety_button");
+        this.VisibleFriendshipTip (activityButton, false, string.Empty);
         if (!activity.HaveEnoughLevel ()) {
             return;
         }
@@ -983,7 +981,7 @@ public class MainWindow : tWindow
                 this.ShowDrawPhyPowerTips (activity);
             });
         } else {
-            VisibleFriendshipTip (gameObject, true, GameCommon.Translate ("当前可领取体力"));
+            VisibleFriendshipTip (activityButton, true, GameCommon.Translate ("当前可领取体力"));
         }
     }
 
@@ -991,54 +989,54 @@ public class MainWindow : tWindow
     {
         bool tipVisible = false;
         string text = string.Empty;
-        UnityEngine.GameObject gameObject = this.GetSub ("role_equip_button");
-        NiceData buttonData = GameCommon.GetButtonData (gameObject);
+        UnityEngine.GameObject equipButton = this.GetSub ("role_equip_button");
+        NiceData buttonData = GameCommon.GetButtonData (equipButton);
         if (buttonData != null) {
             buttonData.set ("EQUIP_TYPE", 1);
         }
-        bool flag = CharacterGameData.Self.mRoleItemData.HaveEquipFrangmentCanCompose ();
-        if (MainWindow.msbShowNewComposeEquip && flag) {
+        bool canComposeEquip = CharacterGameData.Self.mRoleItemData.HaveEquipFrangmentCanCompose ();
+        if (MainWindow.msbShowNewComposeEquip && canComposeEquip) {
             tipVisible = true;
             text = GameCommon.Translate ("有新的装备可合成");
             if (buttonData != null) {
                 buttonData.set ("EQUIP_TYPE", 4);
             }
         } else {
-            bool flag2 = CharacterGameData.Self.mRoleEquipData.HaveHighestQualityLevelNoWear ();
-            if (MainWindow.msbShowNewBetterEquip && flag2) {
+            bool haveBetterEquip = CharacterGameData.Self.mRoleEquipData.HaveHighestQualityLevelNoWear ();
+            if (MainWindow.msbShowNewBetterEquip && haveBetterEquip) {
                 tipVisible = true;
                 text = GameCommon.Translate ("有更好的装备可穿戴");
             }
         }
-        this.VisibleFriendshipTip (gameObject, tipVisible && this.mbOpenLaunchAndShrink, text);
+        this.VisibleFriendshipTip (equipButton, tipVisible && this.mbOpenLaunchAndShrink, text);
     }
 
     public void ShowFashionFriendshipTip ()
     {
         bool tipVisible = !(CharacterGameData.Self.mRoleEquipData.GetNewFashion () == null);
         string text = GameCommon.Translate ("获得了新的时装");
-        UnityEngine.GameObject gameObject = this.GetSub ("role_fashion_button");
-        this.VisibleFriendshipTip (gameObject, tipVisible && this.mbOpenLaunchAndShrink, text);
+        UnityEngine.GameObject fashionButton = this.GetSub ("role_fashion_button");
+        this.VisibleFriendshipTip (fashionButton, tipVisible && this.mbOpenLaunchAndShrink, text);
     }
 
     public void ShowTitleFriendShipTip ()
     {
-        UnityEngine.GameObject gameObject = this.GetSub ("title_button");
+        UnityEngine.GameObject titleButton = this.GetSub ("title_button");
         bool tipVisible = false;
         if (CharacterGameData.Self.mRoleTitleData != null) {
             tipVisible = CharacterGameData.Self.mRoleTitleData.HaveEmptySoltAndNotUseTitle ();
         }
-        this.VisibleFriendshipTip (gameObject, tipVisible, GameCommon.Translate ("有可穿戴的称号啊!"));
+        this.VisibleFriendshipTip (titleButton, tipVisible, GameCommon.Translate ("有可穿戴的称号啊!"));
     }
 
     public void ShowPetFriendShipTip ()
     {
-        UnityEngine.GameObject gameObject = this.GetSub ("pet_button");
+        UnityEngine.GameObject petButton = this.GetSub ("pet_button");
         bool tipVisible = false;
         if (CharacterGameData.Self.mRolePetData != null) {
             tipVisible = CharacterGameData.Self.mRolePetData.CanCompose ();
         }
-        this.VisibleFriendshipTip (gameObject, tipVisible && this.mbOpenLaunchAndShrink, GameCommon.Translate ("有新的宠物可合成啊!"));
+        this.VisibleFriendshipTip (petButton, tipVisible && this.mbOpenLaunchAndShrink, GameCommon.Translate ("有新的宠物可合成啊!"));
     }
 
     private void VisibleFriendshipTip (UnityEngine.GameObject parentObj, bool bVisible, string text)
@@ -1057,25 +1055,25 @@ public class MainWindow : tWindow
         if (!this.IsOpen ()) {
             return;
         }
-        UnityEngine.GameObject gameObject = this.GetSub ("activety_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        UnityEngine.GameObject buttonObj = this.GetSub ("activety_button");
+        if (buttonObj != null) {
+            this.VisibleFriendshipTip (buttonObj, false, string.Empty);
         }
-        gameObject = this.GetSub ("role_equip_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        buttonObj = this.GetSub ("role_equip_button");
+        if (buttonObj != null) {
+            this.VisibleFriendshipTip (buttonObj, false, string.Empty);
         }
-        gameObject = this.GetSub ("role_fashion_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        buttonObj = this.GetSub ("role_fashion_button");
+        if (buttonObj != null) {
+            this.VisibleFriendshipTip (buttonObj, false, string.Empty);
         }
-        gameObject = this.GetSub ("title_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        buttonObj = this.GetSub ("title_button");
+        if (buttonObj != null) {
+            this.VisibleFriendshipTip (buttonObj, false, string.Empty);
         }
-        gameObject = this.GetSub ("pet_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, false, string.Empty);
+        buttonObj = this.GetSub ("pet_button");
+        if (buttonObj != null) {
+            this.VisibleFriendshipTip (buttonObj, false, string.Empty);
         }
     }
 
@@ -1089,9 +1087,9 @@ public class MainWindow : tWindow
 
     public void ShowLearnNewSkillFriendshipTip ()
     {
-        UnityEngine.GameObject gameObject = this.GetSub ("role_skill_button");
-        if (gameObject != null) {
-            this.VisibleFriendshipTip (gameObject, MainWindow.msbShowLearnNewSkill, GameCommon.Translate ("学习到新技能!快去看看吧"));
+        UnityEngine.GameObject skillButton = this.GetSub ("role_skill_button");
+        if (skillButton != null) {
+            this.VisibleFriendshipTip (skillButton, MainWindow.msbShowLearnNewSkill, GameCommon.Translate ("学习到新技能!快去看看吧"));
         }
     }
 
@@ -1129,7 +1127,7 @@ public class MainWindow : tWindow
     private void InitActivityTimeInfo (DateTime today)
     {
         foreach (DataTable.DataRecord record in DataCenter.mActivetyConfig.GetAllRecord().Values) {
-            int item = (int)record ["TYPE"];
+            int activityType = (int)record ["TYPE"];
             int beginHour = (int)record ["BEGIN_HOUR"];
             int beginMinute = (int)record ["BEGIN_MINUTE"];
             int endHour = (int)record ["END_HOUR"];
@@ -1137,7 +1135,7 @@ public class MainWindow : tWindow
             PromptTimeInfo promotInfo = null;
             if ((beginHour > 0) && (endHour > 0)) {
                 promotInfo = new PromptTimeInfo ();
-                promotInfo.mType = item;
+                promotInfo.mType = activityType;
                 promotInfo.AddTimeInfo (today, beginHour, beginMinute, endHour, endMinute);
             }
             beginHour = (int)record ["BEGIN_HOUR2"];
@@ -1147,7 +1145,7 @@ public class MainWindow : tWindow
             if ((beginHour > 0) && (endHour > 0)) {
                 if (promotInfo == null) {
                     promotInfo = new PromptTimeInfo ();
-                    promotInfo.mType = item;
+                    promotInfo.mType = activityType;
                 }
                 promotInfo.AddTimeInfo (today, beginHour, beginMinute, endHour, endMinute);
             }
@@ -1194,7 +1192,7 @@ public class MainWindow : tWindow
                 if ((beginHour > 0) && (endHour > 0)) {
                     if (info == null) {
                         info = new PromptTimeInfo ();
-                        info.mType = 0x12;
+                        info.mType = (int)ePromptTimeInfoType.eGuildBattle;
                     }
                     info.AddTimeInfo (today, beginHour, beginMinute, endHour, endMinute);
                 }
@@ -1228,20 +1226,20 @@ public class MainWindow : tWindow
             return;
         }
         DateTime now = GameCommon.NowServerDateTime ();
-        foreach (PromptTimeInfo obj2 in this.mPromptTimeList) {
-            if (!obj2.mbTodayActivityOver && !obj2.mbShowing) {
-                if (CharacterGameData.Self.mRoleBaseData.mLevel >= obj2.mNeedLevel) {
-                    foreach (KeyValuePair<DateTime, DateTime> pair in obj2.mTimeInfo) {
+        foreach (PromptTimeInfo promptInfo in this.mPromptTimeList) {
+            if (!promptInfo.mbTodayActivityOver && !promptInfo.mbShowing) {
+                if (CharacterGameData.Self.mRoleBaseData.mLevel >= promptInfo.mNeedLevel) {
+                    foreach (KeyValuePair<DateTime, DateTime> pair in promptInfo.mTimeInfo) {
                         if ((now >= pair.Key) && (now <= pair.Value)) {
-                            if (obj2.mType == 5) {
-                                UI.OpenWindow ("ActivityPromptWindow", 5);
-                            } else if (obj2.mType == 0x11) {
+                            if (promptInfo.mType == (int)ePromptTimeInfoType.eCityWar) {
+                                UI.OpenWindow ("ActivityPromptWindow", (int)ACTIVITY_TYPE.CITY_WAR);
+                            } else if (promptInfo.mType == (int)ePromptTimeInfoType.eHangUp) {
                                 UI.OpenWindow ("TownHangUpWindow");
-                            } else if ((obj2.mType == 0x12) && (!MainWindow.msbHadGuildBattlePrompt && CharacterGameData.Self.mRoleGuildData.HaveGuild ())) {
+                            } else if ((promptInfo.mType == (int)ePromptTimeInfoType.eGuildBattle) && (!MainWindow.msbHadGuildBattlePrompt && CharacterGameData.Self.mRoleGuildData.HaveGuild ())) {
                                 MainWindow.msbHadGuildBattlePrompt = true;
                                 UI.OpenWindow ("GuildBattlePromptWindow");
                             }
-                            obj2.mbShowing = true;
+                            promptInfo.mbShowing = true;
                             break;
                         }
                     }
@@ -1256,7 +1254,7 @@ public class MainWindow : tWindow
             long time = 0L;
             bool worldBossOpening = UICommon.IsWorldBossAwary (ref time);
             if (!worldBossOpening) {
-                UI.OpenWindow ("ActivityPromptWindow", 9);
+                UI.OpenWindow ("ActivityPromptWindow", (int)ACTIVITY_TYPE.WORLD_BOSS);
                 MainWindow.msbHadWorldBossPrompt = true;
             }
         }
@@ -1272,9 +1270,9 @@ public class MainWindow : tWindow
         this.Close ();
         tWindow window = UI.GetWindow ("RoleEquipWindow");
         if (window != null) {
-            int num;
-            if (data.get ("EQUIP_TYPE", out num)) {
-                window.set ("EQUIP_TYPE", num);
+            int equipType;
+            if (data.get ("EQUIP_TYPE", out equipType)) {
+                window.set ("EQUIP_TYPE", equipType);
             }
             window.Open (true);
         }
@@ -1389,25 +1387,25 @@ public class MainWindow : tWindow
         UIInput input_equipid = this.GetComponent<UIInput> ("equip_id_input");
         UIInput input_num = this.GetComponent<UIInput> ("item_num_input");
         if (input_itemId.value == "pet_equip") {
-            int num = int.Parse(input_num.value);
+            int itemCount = int.Parse(input_num.value);
             foreach (DataTable.DataRecord record in DataCenter.mItemConfig.GetAllRecord().Values) {
                 if ((string)record ["DES_TYPE"] == GameCommon.Translate ("宠物装备")) {
-                    int item = (int)record ["ID"];
-                    tEvent event3 = Net.StartEvent ("CS_GM_AddItem");
-                    event3.set ("ID", item);
-                    event3.set ("COUNT", num);
-                    event3.Start ();
+                    int itemId = (int)record ["ID"];
+                    tEvent addItemEvent = Net.StartEvent ("CS_GM_AddItem");
+                    addItemEvent.set ("ID", itemId);
+                    addItemEvent.set ("COUNT", itemCount);
+                    addItemEvent.Start ();
                 }
             }
         } else if (input_itemId.value.ToLower () == "all") {
-            foreach (DataTable.DataRecord record2 in DataCenter.mEquipConfig.GetAllRecord().Values) {
-                int num4 = (int)record2 ["ID"];
-                tEvent event2 = Net.StartEvent ("CS_GM_AddEquip");
-                event2.set ("ID", num4);
-                event2.Start ();
+            foreach (DataTable.DataRecord equipRecord in DataCenter.mEquipConfig.GetAllRecord().Values) {
+                int equipId = (int)equipRecord ["ID"];
+                tEvent addEquipEvent = Net.StartEvent ("CS_GM_AddEquip");
+                addEquipEvent.set ("ID", equipId);
+                addEquipEvent.Start ();
             }
-            foreach (DataTable.DataRecord record3 in DataCenter.mItemConfig.GetAllRecord().Values) {
-                int id = (int)record3 ["ID"];
+            foreach (DataTable.DataRecord itemRecord in DataCenter.mItemConfig.GetAllRecord().Values) {
+                int id = (int)itemRecord ["ID"];
                 tEvent event_addItem = Net.StartEvent ("CS_GM_AddItem");
                 event_addItem.set ("ID", id);
                 event_addItem.set ("COUNT", 10);
@@ -1415,13 +1413,13 @@ public class MainWindow : tWindow
             }
         } else {
             if (!string.IsNullOrEmpty (input_equipid.value)) {
-                string[] array = input_equipid.value.Split (new char[] { '.' });
+                string[] equipIds = input_equipid.value.Split (new char[] { '.' });
                 int count = 0;
                 int.TryParse (input_num.value, out count);
-                foreach (string str2 in array) {
-                    int key = int.Parse (str2);
-                    bool flag2 = DataCenter.mEquipConfig.GetRecord (key) != null;
-                    if (flag2 && (count != 0)) {
+                foreach (string equipIdText in equipIds) {
+                    int key = int.Parse (equipIdText);
+                    bool isEquip = DataCenter.mEquipConfig.GetRecord (key) != null;
+                    if (isEquip && (count != 0)) {
                         tEvent eqp = Net.StartEvent ("CS_GM_AddEquip");
                         eqp.set ("ID", key);
                         eqp.set ("COUNT", count);
@@ -1433,15 +1431,15 @@ public class MainWindow : tWindow
                 return;
             }
             if (!string.IsNullOrEmpty (input_itemId.value)) {
-                string[] strArray2 = input_itemId.value.Split (new char[] { '.' });
-                int num3 = int.Parse (input_num.value);
-                foreach (string str3 in strArray2) {
-                    int num5 = int.Parse (str3);
-                    bool flag3 = DataCenter.mItemConfig.GetRecord (num5) != null;
-                    if (flag3 && (num3 != 0)) {
+                string[] itemIds = input_itemId.value.Split (new char[] { '.' });
+                int itemCount = int.Parse (input_num.value);
+                foreach (string itemIdText in itemIds) {
+                    int itemId = int.Parse (itemIdText);
+                    bool isItem = DataCenter.mItemConfig.GetRecord (itemId) != null;
+                    if (isItem && (itemCount != 0)) {
                         tEvent event_item = Net.StartEvent ("CS_GM_AddItem");
-                        event_item.set ("ID", num5);
-                        event_item.set ("COUNT", num3);
+                        event_item.set ("ID", itemId);
+                        event_item.set ("COUNT", itemCount);
                         event_item.Start ();
                     }
                 }
@@ -1506,8 +1504,8 @@ public class MainWindow : tWindow
 
     public void OpenFestivalActivityWindow (NiceData data)
     {
-        int mTopic = (int)data.get ("TOPIC");
-        UICommon.OpenWindowByName ("FestivalActivityWindow", mTopic);
+        int topic = (int)data.get ("TOPIC");
+        UICommon.OpenWindowByName ("FestivalActivityWindow", topic);
     }
 
     public void LaunchAndShrinkButton (NiceData n)
@@ -1592,16 +1590,16 @@ public class MainWindow : tWindow
         }
         string name = parentObj.name;
         bool activitiesDataNonEmpty = false;
-        int mTopic = -1;
+        int topic = -1;
         foreach (KeyValuePair<int, DataTable.DataRecord> record in DataCenter.mWelfareSubjects.GetAllRecord()) {
             if ((string)record.Value ["BUTTON_NAME"] == name) {
                 activitiesDataNonEmpty = CharacterGameData.Self.mWelfareData.CheckActivitiesDataNonEmpty (record.Key);
-                mTopic = record.Key;
+                topic = record.Key;
                 break;
             }
         }
         parentObj.SetActiveBetter (activitiesDataNonEmpty);
-        GameCommon.GetButtonData (parentObj).set ("TOPIC", mTopic);
+        GameCommon.GetButtonData (parentObj).set ("TOPIC", topic);
     }
 
     public void OnFinishTask (ClientTask task)
@@ -1610,29 +1608,29 @@ public class MainWindow : tWindow
             if (!Guide.msMainGuide.mbNowOpen) {
                 string[] fileName = task.mFileName.Split (new char[] { '_' });
                 if ((fileName != null) && (fileName.Length > 1)) {
-                    int num2;
-                    int.TryParse (fileName [1], out num2);
-                    if (num2 > 0) {
-                        DataTable.DataRecord record = DataCenter.mTaskConfig.GetRecord (num2);
+                    int taskId;
+                    int.TryParse (fileName [1], out taskId);
+                    if (taskId > 0) {
+                        DataTable.DataRecord record = DataCenter.mTaskConfig.GetRecord (taskId);
                         if (record != null) {
                             List<ResourceReward> rewardList = new List<ResourceReward> ();
-                            bool flag = false;
+                            bool haveReward = false;
                             for (int i = 1; i < 4; i++) {
-                                int num4 = (int)record ["REWARD_TYPE_" + i];
-                                int num5 = (int)record ["REWARD_COUNT_" + i];
-                                int num6 = (int)record ["REWARD_ID_" + i];
-                                if ((num4 > 0) && (num5 > 0)) {
-                                    ResourceReward item = new ResourceReward ();
-                                    item.mRewardID = num6;
-                                    item.mRewardCount = num5;
-                                    item.mRewardType = num4;
-                                    rewardList.Add (item);
-                                    if (!flag) {
-                                        flag = true;
+                                int rewardType = (int)record ["REWARD_TYPE_" + i];
+                                int rewardCount = (int)record ["REWARD_COUNT_" + i];
+                                int rewardId = (int)record ["REWARD_ID_" + i];
+                                if ((rewardType > 0) && (rewardCount > 0)) {
+                                    ResourceReward reward = new ResourceReward ();
+                                    reward.mRewardID = rewardId;
+                                    reward.mRewardCount = rewardCount;
+                                    reward.mRewardType = rewardType;
+                                    rewardList.Add (reward);
+                                    if (!haveReward) {
+                                        haveReward = true;
                                     }
                                 }
                             }
-                            if (flag) {
+                            if (haveReward) {
                                 GainRewardWindow window = UI.GetWindow ("GainRewardWindow") as GainRewardWindow;
                                 if (window != null) {
                                     if (window.IsOpen ()) {
@@ -1641,8 +1639,8 @@ public class MainWindow : tWindow
                                     window.mRewardList = rewardList;
                                     window.mTitleName = task.mName;
                                     window.Open (true);
-                                    int num7 = (int)DataCenter.mGlobalConfig.GetData ("FinishTask", "VALUE");
-                                    Sound.PlayAudioInMainCamera (num7, "_FinishTask", 0f, true);
+                                    int soundId = (int)DataCenter.mGlobalConfig.GetData ("FinishTask", "VALUE");
+                                    Sound.PlayAudioInMainCamera (soundId, "_FinishTask", 0f, true);
                                 }
                                 CharacterGameData.Self.mClientTaskData.FinishedTask = null;
                             }
