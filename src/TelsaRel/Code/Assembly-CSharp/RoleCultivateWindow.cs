@@ -557,8 +557,8 @@ public class RoleCultivateWindow : tWindow
                     if (!bHighlight)
                     {
                         strengthenLabel.effectStyle = UILabel.Effect.None;
-                        string str = data.mID == mCurData.mID ? GetStrColorByRGB(140, 95, 0) : GetStrColorByRGB(80, 40, 110);
-                        strengthenLabel.text = string.Format(GameCommon.Translate("{0}橙色装备可附魔"), str);
+                        string hintColor = data.mID == mCurData.mID ? GetStrColorByRGB(140, 95, 0) : GetStrColorByRGB(80, 40, 110);
+                        strengthenLabel.text = string.Format(GameCommon.Translate("{0}橙色装备可附魔"), hintColor);
                     }
                     else
                     {
@@ -591,23 +591,23 @@ public class RoleCultivateWindow : tWindow
                 if (bSlot)
                 {
                     UIGrid gemIDGrid = gemGrid.GetComponent<UIGrid>();
-                    List<int> temp = new List<int>();
+                    List<int> gemIdList = new List<int>();
                     foreach (int id in data.mGemIDlist)
                     {
                         if (id > 0)
                         {
-                            temp.Add(id);
+                            gemIdList.Add(id);
                         }
                     }
 
-                    int count2 = temp.Count;
-                    gemIDGrid.MaxCount = count2;
-                    List<Transform> trans2 = gemIDGrid.GetChildList();
-                    for (int index2 = 0; index2 < count2; index2++)
+                    int gemCount = gemIdList.Count;
+                    gemIDGrid.MaxCount = gemCount;
+                    List<Transform> gemTrans = gemIDGrid.GetChildList();
+                    for (int gemIndex = 0; gemIndex < gemCount; gemIndex++)
                     {
-                        GameObject gemIconObj = trans2[index2].gameObject;
-                        UICommon.SetResSprite(gemIconObj, "gem_icon", RESOURCE_TYPE.RESOURCE_ITEM, temp[index2]);
-                        UICommon.SetResFrameSprite(gemIconObj, "gem_frame_icon", RESOURCE_TYPE.RESOURCE_ITEM, temp[index2]);
+                        GameObject gemIconObj = gemTrans[gemIndex].gameObject;
+                        UICommon.SetResSprite(gemIconObj, "gem_icon", RESOURCE_TYPE.RESOURCE_ITEM, gemIdList[gemIndex]);
+                        UICommon.SetResFrameSprite(gemIconObj, "gem_frame_icon", RESOURCE_TYPE.RESOURCE_ITEM, gemIdList[gemIndex]);
                     }
                 }
             }
@@ -1528,10 +1528,10 @@ public class RoleCultivateWindow : tWindow
         this.StartCoroutine(mPreviewAnimCoroutine);
 
         //深拷贝一份
-        Dictionary<int, ResourceData> temp = new Dictionary<int, ResourceData>();
+        Dictionary<int, ResourceData> selectDataCopy = new Dictionary<int, ResourceData>();
         foreach (KeyValuePair<int, ResourceData> kv in mSelectDataDic)
         {
-            temp.Add(kv.Key, kv.Value);
+            selectDataCopy.Add(kv.Key, kv.Value);
         }
         mSelectDataDic.Clear();
 
@@ -1542,7 +1542,7 @@ public class RoleCultivateWindow : tWindow
         ShowNewIcon();
         ShowStrengthenDynamicInfo();
         ShowStrengthenSuccessEffect(true);
-        ShowConsumeDisappearEffect(true, temp);
+        ShowConsumeDisappearEffect(true, selectDataCopy);
 
         int effectID = (int)DataCenter.mGlobalConfig.GetData("EquipIntensify", "VALUE");
         Sound.PlayAudioInMainCamera(effectID, "_EquipIntensify", 0, true);
@@ -1664,10 +1664,10 @@ public class RoleCultivateWindow : tWindow
         for (int index = 0; index < count; index++)
         {
             GameObject costItem = trans[index].gameObject;
-            string str = resTypeIndexList[index].ToString();
-            int resType = (int)record["RES_TYPE_" + str];
-            int needNum = (int)record["RES_NUM_" + str];
-            int resIndex = (int)record["RES_ID_" + str];
+            string tableIndex = resTypeIndexList[index].ToString();
+            int resType = (int)record["RES_TYPE_" + tableIndex];
+            int needNum = (int)record["RES_NUM_" + tableIndex];
+            int resIndex = (int)record["RES_ID_" + tableIndex];
             int curNum = UICommon.GetResourceLastCount((RESOURCE_TYPE)resType, resIndex);
             bool bIsEnough = curNum >= needNum;
             //添加物资引导
@@ -2502,24 +2502,24 @@ public class RoleCultivateWindow : tWindow
         wrap.cullContent = false;
         wrap.minIndex = -(wrapMaxCount - 1);
         wrap.maxIndex = 0;
-        wrap.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        wrap.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < wrapMaxCount)
+            if (-realIndex >= 0 && -realIndex < wrapMaxCount)
             {
-                lhs1.SetActiveBetter(true);
+                go.SetActiveBetter(true);
                 int gridMaxCount = 5;
-                UIGrid grid = GameCommon.FindComponent<UIGrid>(lhs1, "item_grid");
+                UIGrid grid = GameCommon.FindComponent<UIGrid>(go, "item_grid");
                 grid.MaxCount = gridMaxCount;
 
                 List<Transform> trans = grid.GetChildList();
                 for (int index = 0; index < gridMaxCount; index++)
                 {
                     GameObject itemObj = trans[index].gameObject;
-                    if(lhs3 == 0 && index == 0)
+                    if(realIndex == 0 && index == 0)
                     {
                         guideParentObj = itemObj;
                     }
-                    int pos = index + (-lhs3) * gridMaxCount;
+                    int pos = index + (-realIndex) * gridMaxCount;
                     bool bShow = pos < mEnchtmentTotalConsume.Count;
                     GameCommon.SetUIVisiable(itemObj, "mask_bg", bShowMask);
                     GameCommon.SetUIVisiable(itemObj, "info", bShow);
@@ -2532,7 +2532,7 @@ public class RoleCultivateWindow : tWindow
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
         wrap.SortAlphabetically();
@@ -2563,8 +2563,8 @@ public class RoleCultivateWindow : tWindow
     void ShowEnchantmentSingleChangeInfo(GameObject obj, EnchantmentConsume dataFromTotal)
     {
         EnchantmentConsume dataFromSelect = GetEnchantmentConsume(dataFromTotal.mPos, mEnchantmentSelectConsume);
-        int num = dataFromTotal.mNum - dataFromSelect.mNum;
-        bool bHave = num > 0;
+        int surplusNum = dataFromTotal.mNum - dataFromSelect.mNum;
+        bool bHave = surplusNum > 0;
 
         UISprite spriteObj = GameCommon.FindComponent<UISprite>(obj, "icon");
         if (spriteObj != null)
@@ -2591,7 +2591,7 @@ public class RoleCultivateWindow : tWindow
         lableObj = GameCommon.FindComponent<UILabel>(obj, "num");
         if (lableObj != null)
         {
-            lableObj.text = num.ToString();
+            lableObj.text = surplusNum.ToString();
             lableObj.gameObject.SetActiveBetter(bHave);
         }
 
@@ -2616,7 +2616,7 @@ public class RoleCultivateWindow : tWindow
             if (data != null)
             {
                 data.set("POS", dataFromTotal.mPos);
-                data.set("SURPLUSE",num);
+                data.set("SURPLUSE",surplusNum);
                 data.set("PARENT",obj);
             }
         }
@@ -3120,16 +3120,16 @@ public class RoleCultivateWindow : tWindow
         UILabel describe = GameCommon.FindComponent<UILabel>(parentObj, "attck_describe");
         if(describe != null)
         {
-            int num = (int)record["ATTR_NUM"];
-            string strColor4 = string.Format("[-]{0}{1}", strColor2,(num < 0 ? string.Empty : "+"));
-            string attrText = strColor1 + UICommon.GetStrengthenAttrInfoByIndex(attrIndex, num, strColor4);
+            int baseAttrNum = (int)record["ATTR_NUM"];
+            string strColor4 = string.Format("[-]{0}{1}", strColor2,(baseAttrNum < 0 ? string.Empty : "+"));
+            string attrText = strColor1 + UICommon.GetStrengthenAttrInfoByIndex(attrIndex, baseAttrNum, strColor4);
 
             describe.text = attrText;
             if (compareRecord != null)
             {
                 int compareNum = (int)compareRecord["ATTR_NUM"];
 
-                ShowIncreaseFlag(describe, compareNum < num);
+                ShowIncreaseFlag(describe, compareNum < baseAttrNum);
             }
             else
             {
@@ -3494,20 +3494,20 @@ public class RoleCultivateWindow : tWindow
         if (selectData != null)
         {
             int index = -1;
-            EquipData temp = null;
+            EquipData selectedEquip = null;
             for (int i = 0; i < equipList.Count; i++)
             {
                 if (equipList[i].mID == selectData.mID)
                 {
-                    temp = equipList[i];
+                    selectedEquip = equipList[i];
                     index = i;
                     break;
                 }
             }
-            if (temp != null)
+            if (selectedEquip != null)
             {
                 equipList.RemoveAt(index);
-                equipList.Insert(0, temp);
+                equipList.Insert(0, selectedEquip);
             }
         }
 
@@ -3517,20 +3517,20 @@ public class RoleCultivateWindow : tWindow
         wrap.cullContent = false;
         wrap.minIndex = -(wrapMaxCount - 1);
         wrap.maxIndex = 0;
-        wrap.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        wrap.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < wrapMaxCount)
+            if (-realIndex >= 0 && -realIndex < wrapMaxCount)
             {
-                lhs1.SetActiveBetter(true);
+                go.SetActiveBetter(true);
                 int gridMaxCount = 4;
-                UIGrid grid = GameCommon.FindComponent<UIGrid>(lhs1, "awake_bag_grid");
+                UIGrid grid = GameCommon.FindComponent<UIGrid>(go, "awake_bag_grid");
                 grid.MaxCount = gridMaxCount;
 
                 List<Transform> trans = grid.GetChildList();
                 for (int index = 0; index < gridMaxCount; index++)
                 {
                     GameObject itemObj = trans[index].gameObject;
-                    int pos = index + (-lhs3) * gridMaxCount;
+                    int pos = index + (-realIndex) * gridMaxCount;
                     bool bShow = pos < equipList.Count;
                     GameObject buttonObj = GameCommon.FindObject(itemObj, "cultivate_awake_bag_icon_button");
                     buttonObj.SetActiveBetter(bShow);
@@ -3559,14 +3559,14 @@ public class RoleCultivateWindow : tWindow
                             int starRest = starCount % 3;//皇冠个数整除余数
                             int count = crownCount + starRest;
                             stars.MaxCount = count;
-                            List<Transform> trans2 = stars.GetChildList();
-                            for (int index2 = 0; index2 < count; index2++)
+                            List<Transform> starTrans = stars.GetChildList();
+                            for (int starIndex = 0; starIndex < count; starIndex++)
                             {
-                                GameObject itemObj2 = trans2[index2].gameObject;
+                                GameObject starObj = starTrans[starIndex].gameObject;
 
-                                bool bShowCrown = index2 < crownCount;
-                                GameCommon.SetUIVisiable(itemObj2, bShowCrown, new string[] { "crown" });
-                                GameCommon.SetUIVisiable(itemObj2, !bShowCrown, new string[] { "star" });
+                                bool bShowCrown = starIndex < crownCount;
+                                GameCommon.SetUIVisiable(starObj, bShowCrown, new string[] { "crown" });
+                                GameCommon.SetUIVisiable(starObj, !bShowCrown, new string[] { "star" });
                             }
                         }
 
@@ -3576,7 +3576,7 @@ public class RoleCultivateWindow : tWindow
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
 
@@ -3693,7 +3693,7 @@ public class RoleCultivateWindow : tWindow
             CharacterGameData.Self.mRoleEquipData.SortRoleEuiqpDataForConsume();
             eEquipType equipType = cultivateType == eCultivatePage.eJewelryStengthen ? eEquipType.eJewelry : eEquipType.eEquip;
             List<EquipData> equips = CharacterGameData.Self.mRoleEquipData.GetEquipDataNotUsed(equipType);
-            equips = equips.Where(lhs => !IsConsumeDataContainEquipData(lhs.mID)).ToList();
+            equips = equips.Where(equip => !IsConsumeDataContainEquipData(equip.mID)).ToList();
             if (equips.Contains(mCurData))
             {
                 equips.Remove(mCurData);
@@ -3718,11 +3718,11 @@ public class RoleCultivateWindow : tWindow
                     }
                     int num = data.mNum;
                     int hadNum = 0;
-                    foreach (ResourceData temp in mSelectDataDic.Values)
+                    foreach (ResourceData selectedData in mSelectDataDic.Values)
                     {
-                        if (temp.mIndex == data.mIndex)
+                        if (selectedData.mIndex == data.mIndex)
                         {
-                            hadNum += temp.mNum;
+                            hadNum += selectedData.mNum;
                         }
                     }
 
@@ -3753,20 +3753,20 @@ public class RoleCultivateWindow : tWindow
         wrap.cullContent = false;
         wrap.minIndex = -(wrapMaxCount - 1);
         wrap.maxIndex = 0;
-        wrap.onInitializeItem = (lhs1, lhs2, lhs3) =>
+        wrap.onInitializeItem = (go, wrapIndex, realIndex) =>
         {
-            if (-lhs3 >= 0 && -lhs3 < wrapMaxCount)
+            if (-realIndex >= 0 && -realIndex < wrapMaxCount)
             {
-                lhs1.SetActiveBetter(true);
+                go.SetActiveBetter(true);
                 int gridMaxCount = 4;
-                UIGrid grid = GameCommon.FindComponent<UIGrid>(lhs1,"bag_grid");
+                UIGrid grid = GameCommon.FindComponent<UIGrid>(go,"bag_grid");
                 grid.MaxCount = gridMaxCount;
 
                 List<Transform> trans = grid.GetChildList();
                 for (int index = 0; index < gridMaxCount; index++)
                 {
                     GameObject itemObj = trans[index].gameObject;
-                    int pos = index +(- lhs3) * gridMaxCount;
+                    int pos = index +(- realIndex) * gridMaxCount;
                     bool bShow = pos < tempLists.Count;
                     GameObject buttonObj = GameCommon.FindObject(itemObj, "cultivate_bag_icon_button");
                     buttonObj.SetActiveBetter(bShow);
@@ -3823,7 +3823,7 @@ public class RoleCultivateWindow : tWindow
             }
             else
             {
-                lhs1.SetActiveBetter(false);
+                go.SetActiveBetter(false);
             }
         };
 
@@ -4041,13 +4041,13 @@ public class RoleCultivateWindow : tWindow
         {
             int equipCount = 0;
             int itemCount = 0;
-            foreach (ResourceData temp in mSelectDataDic.Values)
+            foreach (ResourceData selectedData in mSelectDataDic.Values)
             {
-                if (temp.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
+                if (selectedData.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
                 {
                     equipCount++;
                 }
-                else if (temp.meType == RESOURCE_TYPE.RESOURCE_ITEM)
+                else if (selectedData.meType == RESOURCE_TYPE.RESOURCE_ITEM)
                 {
                     itemCount++;
                 }
@@ -4055,20 +4055,20 @@ public class RoleCultivateWindow : tWindow
 
             DataBuffer buffer = new DataBuffer(64);
             buffer.write(equipCount);
-            foreach (ResourceData temp in mSelectDataDic.Values)
+            foreach (ResourceData selectedData in mSelectDataDic.Values)
             {
-                if (temp.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
+                if (selectedData.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
                 {
-                    buffer.write(temp.mDBID);
+                    buffer.write(selectedData.mDBID);
                 }
             }
 
             buffer.write(itemCount);
-            foreach (ResourceData temp in mSelectDataDic.Values)
+            foreach (ResourceData selectedData in mSelectDataDic.Values)
             {
-                if (temp.meType == RESOURCE_TYPE.RESOURCE_ITEM)
+                if (selectedData.meType == RESOURCE_TYPE.RESOURCE_ITEM)
                 {
-                    buffer.write(temp.mIndex);
+                    buffer.write(selectedData.mIndex);
                 }
             }
 
@@ -4325,13 +4325,13 @@ public class RoleCultivateWindow : tWindow
 
         int itemCount = 0;
         int equipCount = 0;
-        foreach (EnchantmentConsume temp in mEnchantmentSelectConsume)
+        foreach (EnchantmentConsume consume in mEnchantmentSelectConsume)
         {
-            if (temp.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
+            if (consume.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
             {
                 equipCount++;
             }
-            else if (temp.meType == RESOURCE_TYPE.RESOURCE_ITEM)
+            else if (consume.meType == RESOURCE_TYPE.RESOURCE_ITEM)
             {
                 itemCount++;
             }
@@ -4339,22 +4339,22 @@ public class RoleCultivateWindow : tWindow
 
         DataBuffer buffer = new DataBuffer(64);
         buffer.write(equipCount);
-        foreach (EnchantmentConsume temp in mEnchantmentSelectConsume)
+        foreach (EnchantmentConsume consume in mEnchantmentSelectConsume)
         {
-            if (temp.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
+            if (consume.meType == RESOURCE_TYPE.RESOURCE_EQUIP)
             {
-                buffer.write(temp.mID);
+                buffer.write(consume.mID);
             }
             
         }
 
         buffer.write(itemCount);
-        foreach (EnchantmentConsume temp in mEnchantmentSelectConsume)
+        foreach (EnchantmentConsume consume in mEnchantmentSelectConsume)
         {
-            if (temp.meType == RESOURCE_TYPE.RESOURCE_ITEM)
+            if (consume.meType == RESOURCE_TYPE.RESOURCE_ITEM)
             {
-                buffer.write(temp.mIndex);
-                buffer.write(temp.mNum);
+                buffer.write(consume.mIndex);
+                buffer.write(consume.mNum);
             }
         }
         int equipID = mCurData.mID;
