@@ -388,7 +388,9 @@ public class WelfareTests : IDisposable
         Assert.NotNull(mGame.WaitFor("describe label \"每天升级宝石3次可获得20点活跃度\"", 2f));
         UI.CloseWindow("ActivityCommonWindow", true);
 
-        // the city war ends at 20:30: before, the count-down to it and the role's kills; after it, its end
+        // the city war ends at 20:30: before, the count-down to it and the role's kills; after it, its end (as in a
+        // session that has not yet shown the war's start: once shown, msbCityWarStartPrompt hides the prompt's place)
+        ActivityPromptWindow.msbCityWarStartPrompt = false;
         UI.OpenWindow("ActivityPromptWindow", (int)ACTIVITY_TYPE.CITY_WAR);
         bool bRunning = DateTime.UtcNow.TimeOfDay < new TimeSpan(20, 30, 0);
         screen = mGame.WaitFor(bRunning ? "private_count label \"0击杀\"" : "本次攻城活动无任何服务器奖励", 2f);
