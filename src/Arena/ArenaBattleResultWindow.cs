@@ -60,8 +60,8 @@ public class tBattleResultWindow : tWindow
 		this.SetVisible("fail", !win);
 
 		int type = (int)msgEvt["REWARD_TYPE"];
-		int arg1 = (int)msgEvt["REWARD_ID"];
-		int num = (int)msgEvt["REWARD_NUM"];
+		int rewardID = (int)msgEvt["REWARD_ID"];
+		int rewardNum = (int)msgEvt["REWARD_NUM"];
 
 		GameObject reward = null;
 
@@ -76,11 +76,11 @@ public class tBattleResultWindow : tWindow
 
 		if (reward != null)
 		{
-			if (type > 0 && num > 0)
+			if (type > 0 && rewardNum > 0)
 			{
 				reward.SetActive(true);
-				UICommon.SetResSprite(reward, "award_icon", type, arg1);
-				GameCommon.SetUIText(reward, "award_count", "+" + num.ToString());
+				UICommon.SetResSprite(reward, "award_icon", type, rewardID);
+				GameCommon.SetUIText(reward, "award_count", "+" + rewardNum.ToString());
 			}
 			else
 			{
@@ -201,8 +201,8 @@ public class ArenaDefenseResultWindow : tBattleResultWindow
 
 			if (grid != null)
 			{
-				int results = (int)msgEvt["FLAME_COUNT"];
-                if (results >= 0 && results <= 5)
+				int flameCount = (int)msgEvt["FLAME_COUNT"];
+                if (flameCount >= 0 && flameCount <= 5)
 				        grid.MaxCount = (int)msgEvt["FLAME_COUNT"];
 			}
 
