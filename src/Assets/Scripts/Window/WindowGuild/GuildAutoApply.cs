@@ -114,7 +114,7 @@ public class GuildAutoApplyWindow : tWindow
             tNetEvent request = Net.StartEvent("CS_ModifyGuild") as tNetEvent;
             request.set("AUTO_APPLY", mbAutoApply);
             request.set("APPLY_LEVEL", mCurLevel);
-            request.mOnResponseCallBack = delegate(tEvent lhs1, tEvent lhs2)
+            request.mOnResponseCallBack = delegate(tEvent respEvent, tEvent requestEvent)
             {
                 CharacterGameData.Self.mRoleGuildData.mbAutopApply = mbAutoApply;
                 CharacterGameData.Self.mRoleGuildData.mAutoApplyLevel = mCurLevel;
