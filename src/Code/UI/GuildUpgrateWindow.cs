@@ -80,7 +80,7 @@ public class GuildUpgrateWindow : tWindow
         }
         
         tNetEvent evt = Net.StartEvent( "CS_GuildLevelUp" ) as tNetEvent;
-        evt.mOnResponseCallBack = ( respEvt, lhs2 ) =>
+        evt.mOnResponseCallBack = ( respEvt, requestEvt ) =>
             {
                 UI.ShowTopMessage( GameCommon.Translate( "升级成功" ) );
 
