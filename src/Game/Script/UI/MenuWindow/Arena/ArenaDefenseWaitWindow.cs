@@ -138,14 +138,14 @@ public class ArenaDefenseWaitWindow : tWindow
         if (IsOpen())
         {
             SetVisible("flame_goto_fire", false);
-            int num = (int)p;
-            GameObject target = GetSub("flame_" + num.ToString());
+            int flameCount = (int)p;
+            GameObject target = GetSub("flame_" + flameCount.ToString());
             if (target != null)
             {
                 GameCommon.SetUIVisiable(target, "light", true);
                 GameCommon.SetUIVisiable(target, "effect", false);
             }
-            EventCenter.WaitAction(this, "OnLightFlame", num, 0.8f);         
+            EventCenter.WaitAction(this, "OnLightFlame", flameCount, 0.8f);         
         }
         return true;
     }
@@ -190,7 +190,7 @@ public class ArenaDefenseWaitWindow : tWindow
         {
             mUpdateWaitEvent.Finish();
         }
-        mStartWaitTime = (float)(EventCenter.Self.mTimeEventManager.GetNowTime() + 60);
+        mStartWaitTime = EventCenter.Self.mTimeEventManager.GetNowTime() + 60;
         mUpdateWaitEvent = EventCenter.WaitUpdate(this, "UpdateWaitDownTime", null, 0.1f);
         SetText("count_down", "60");
         SetVisible("flame_goto_fire", false);
