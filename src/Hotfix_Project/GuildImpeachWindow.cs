@@ -61,20 +61,20 @@ public class GuildImpeachWindow : tWindow
 
         GameObject tButtonOpp = GetSub("guild_impeach_opposition_button");
         UILabel[] tLabels = tButtonOpp.GetComponentsInChildren<UILabel>();
-        foreach (UILabel label1 in tLabels)
+        foreach (UILabel label in tLabels)
         {
-            label1.text = tOppoStr;
-            label1.spacingX = (label1.text.Length > 2) ? 0 : 10;
+            label.text = tOppoStr;
+            label.spacingX = (label.text.Length > 2) ? 0 : 10;
         }
         GameCommon.GetButtonData(tButtonOpp).set("AGREE", false);
         GameCommon.GetButtonData(tButtonOpp).set("MESSAGE", tErrorMessage);
 
         tButtonOpp = GetSub("guild_impeach_agree_button");
         tLabels = tButtonOpp.GetComponentsInChildren<UILabel>();
-        foreach (UILabel label1 in tLabels)
+        foreach (UILabel label in tLabels)
         {
-            label1.text = tAgreeStr;
-            label1.spacingX = (label1.text.Length > 2) ? 0 : 10;
+            label.text = tAgreeStr;
+            label.spacingX = (label.text.Length > 2) ? 0 : 10;
         }
         GameCommon.GetButtonData(tButtonOpp).set("AGREE", true);
         GameCommon.GetButtonData(tButtonOpp).set("MESSAGE", tErrorMessage);
@@ -103,9 +103,9 @@ public class GuildImpeachWindow : tWindow
 
         tNetEvent rEvt = Net.StartEvent("CS_AcceptImpeach") as tNetEvent;
         rEvt.set("IS_AGREE", tbAgree);
-        rEvt.mOnResponseCallBack = ((tEvent lhs1, tEvent lhs2)=>
+        rEvt.mOnResponseCallBack = ((tEvent response, tEvent request)=>
         {
-            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent respEvt, tEvent tEvt)=>
+            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent respEvt, tEvent requestEvt)=>
             {
                 UI.ShowTopMessage(GameCommon.Translate("投票成功"));
                 Refresh();
