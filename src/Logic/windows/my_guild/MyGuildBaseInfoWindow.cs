@@ -231,7 +231,7 @@ public class MyGuildBaseInfoWindow : tWindow
         if (!bVisible)
             return;
         List<eGuildGovernFunc> tmpList = new List<eGuildGovernFunc>() { eGuildGovernFunc.eAutoApply, eGuildGovernFunc.eChangeIcon, eGuildGovernFunc.eEditNotice };
-        if (CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mPosition == 1)
+        if (CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mPosition == (int)GUILD_POSTION.ELDER)
             tmpList.Remove(eGuildGovernFunc.eTransferLeader);
         int showCount = tmpList.Count;
         UIGrid tmpGrid = GameCommon.FindComponent<UIGrid>(tmpObj, "govern_grid");
@@ -350,12 +350,12 @@ public class MyGuildBaseInfoWindow : tWindow
             return;
         }
         tNetEvent netEvent = Net.StartEvent("CS_RequestGuildSign") as tNetEvent;                
-        netEvent.mOnResponseCallBack = (lhs1, lhs2) =>
+        netEvent.mOnResponseCallBack = (response, request) =>
         {
             CharacterGameData.Self.mRoleBaseData.mbGuildSign = true;
             UI.ShowTopMessage(GameCommon.Translate("签到成功"));
             int guildLevel = CharacterGameData.Self.mRoleGuildData.mLevel;
-            guildLevel = (int)lhs1.get("GUILD_LEVEL");
+            guildLevel = (int)response.get("GUILD_LEVEL");
             DataTable.DataRecord guildRecord = null;
             foreach(DataTable.DataRecord record in DataCenter.mGuildBaseConfig.GetAllRecord().Values)
             {
