@@ -70,7 +70,7 @@ public class GuildEditNoticeWindow: tWindow
 
         tNetEvent hd = Net.StartEvent("CS_ModifyGuild") as tNetEvent;
         hd.set("INFO", notice);
-        hd.mOnResponseCallBack = delegate(tEvent lhs1, tEvent lhs2)
+        hd.mOnResponseCallBack = delegate(tEvent response, tEvent request)
         {
             UI.ShowTopMessage(GameCommon.Translate("修改成功"));
             CharacterGameData.Self.mRoleGuildData.mNotice = notice;
