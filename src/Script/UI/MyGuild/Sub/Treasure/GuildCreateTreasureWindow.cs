@@ -77,9 +77,9 @@ public class GuildCreateTreasureWindow : tWindow
             GameCommon.SetUIText(obj, "title_name", string.Format(GameCommon.Translate("{0}寻宝"), treasureName));
 
             int itemPerLine = grid.maxPerLine;
-            int num2 = (itemPerLine != 0) ? ((maxCount - 1) / itemPerLine) : 1;
+            int extraLineCount = (itemPerLine != 0) ? ((maxCount - 1) / itemPerLine) : 1;
             UISprite grid_bg = GameCommon.FindComponent<UISprite>(obj, "bg");
-            grid_bg.height = 133 + (int)(num2 * grid.cellHeight);
+            grid_bg.height = 133 + (int)(extraLineCount * grid.cellHeight);
         }
 
         return true;
