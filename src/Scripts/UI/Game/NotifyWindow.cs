@@ -117,7 +117,7 @@ public class NotifyWindow : tWindow
             int labelWidth = mTextLabel.width;
             if(labelWidth > mScrollViewWight)
             {
-                float duration = ((float)labelWidth - mScrollViewWight) / 100f;
+                float duration = (labelWidth - mScrollViewWight) / 100f;
 
                 TweenPosition tweenPos = mTextLabel.transform.parent.GetComponent<TweenPosition>();
                 if(tweenPos == null)
@@ -230,8 +230,8 @@ public class NotifyWindow : tWindow
 			break;
 		case NOTICE_TYPE.NOTICE_EQUIP_INTENSIFY:
 			strResName = GetNameByIndexAndType (resultIndex, (int)RESOURCE_TYPE.RESOURCE_EQUIP, ref quality);
-			int param1 = (int)record["PARAM1"];
-			strParam2 = UICommon.GetStrengthenNameAndLevelWithColor (param1);
+			int strengthenLevel = (int)record["PARAM1"];
+			strParam2 = UICommon.GetStrengthenNameAndLevelWithColor (strengthenLevel);
 			strParam2 += "[-]";
 			break;
         case NOTICE_TYPE.NOTICE_GM:
