@@ -8,10 +8,10 @@ internal class SC_LeaveGuild : CEvent
 
 	public override bool _DoEvent()
 	{
-		int num = (int)base.get("ID");
-		string str = (string)base.get("NAME");
-		UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’离开公会"), str));
-		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent lhs1, tEvent lhs2) => {
+		int playerID = (int)base.get("ID");
+		string playerName = (string)base.get("NAME");
+		UI.ShowTopMessage(string.Format(GameCommon.Translate("玩家‘{0}’离开公会"), playerName));
+		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent response, tEvent request) => {
 			tWindow window = UI.GetWindow("MyGuildMemberInfoWindow");
 			if (window != null && window.IsOpen())
 			{
