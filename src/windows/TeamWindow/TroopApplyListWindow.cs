@@ -35,7 +35,7 @@ public class TroopApplyListWindow : tWindow
 	public void RequestFirendData()
 	{
 		tNetEvent kEvent = Net.StartEvent("CS_RequestFriendList") as tNetEvent;
-		kEvent.mOnResponseCallBack = delegate(tEvent param1, tEvent param2)
+		kEvent.mOnResponseCallBack = delegate(tEvent response, tEvent request)
 		{
 			Refresh(true);
 		};
