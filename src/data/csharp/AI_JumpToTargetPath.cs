@@ -19,10 +19,10 @@ internal class AI_JumpToTargetPath : ObjectAI
     {
         ActiveObject active = this.GetActive();
         active.SetPosition(new Vector3(this.jumpX, this.jumpY));
-        float num = 60f;
+        float jumpHeight = 60f;
         if (this.dropY > this.jumpY)
         {
-            num += this.dropY - this.jumpY;
+            jumpHeight += this.dropY - this.jumpY;
         }
         float speedMetal;
         if (Mathf.Abs(this.dropX - this.jumpX) > 0.001f)
@@ -34,7 +34,7 @@ internal class AI_JumpToTargetPath : ObjectAI
             speedMetal = -1;
         }
         float ViewTop = (this.dropX - this.jumpX) * 0.5f;
-        active.mMoveComponent.StartJump(active, num, ViewTop, active.mJumpSpeed, active.mJumpDropSpeed, this.mTargetLine, this.dropX, speedMetal, 0f);
+        active.mMoveComponent.StartJump(active, jumpHeight, ViewTop, active.mJumpSpeed, active.mJumpDropSpeed, this.mTargetLine, this.dropX, speedMetal, 0f);
         if (this.mTime > 0.001f)
         {
             this.WaitTime(this.mTime);
