@@ -15,8 +15,8 @@ internal class SC_NotifyGuildPVPResult : CEvent
 
 	public override void _OnTimeOver()
 	{
-		bool flag = (bool)base.get("WIN");
-		if (!flag)
+		bool isWin = (bool)base.get("WIN");
+		if (!isWin)
 		{
 			UI.OpenWindow("GuildBattleSingleFailWindow", this);
 		}
