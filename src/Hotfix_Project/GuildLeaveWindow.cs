@@ -81,7 +81,7 @@ public class GuildLeaveWindow : tWindow
         }
 
         tNetEvent rEvt = Net.StartEvent("CS_LeaveGuild") as tNetEvent;
-        rEvt.mOnResponseCallBack = ((tEvent lhs1, tEvent lhs2)=>
+        rEvt.mOnResponseCallBack = ((tEvent response, tEvent request)=>
         {
             CharacterGameData.Self.mRoleBaseData.mLastLeaveGuildTime = (int)CommonParam.NowServerTime();
             CharacterGameData.Self.mRoleGuildData.LeaveSuccess();
