@@ -65,10 +65,10 @@ public class GuildTreasureNotJoinWindow : tWindow
             mTweenWrapContent = null;
         }
 
-        mTweenWrapContent = this.StartCoroutine(UICommon.TweenWrapContent(warp, list.Count, (lhs1, lhs2) =>
+        mTweenWrapContent = this.StartCoroutine(UICommon.TweenWrapContent(warp, list.Count, (obj, index) =>
         {
             // warp content renderer
-            ShowSingleTreasureInfo(lhs1, list[lhs2]);
+            ShowSingleTreasureInfo(obj, list[index]);
         }));
 
         return true;
