@@ -75,8 +75,8 @@ public class ActivityPromptWindow : tWindow
             GameCommon.SetUIVisiable(subGameObject, false, new string[] { "city_war_result" });
             subGameObject = GameCommon.FindObject(subGameObject, "city_war_start");
             subGameObject.SetActiveBetter(true);
-            string text = GameCommon.Translate("大量怪物涌进城镇!\n请除掉城镇内怪物,保卫家园!");
-            this.ShowActivityPrompt(subGameObject, ACTIVITY_TYPE.CITY_WAR, text);
+            string promptStr = GameCommon.Translate("大量怪物涌进城镇!\n请除掉城镇内怪物,保卫家园!");
+            this.ShowActivityPrompt(subGameObject, ACTIVITY_TYPE.CITY_WAR, promptStr);
         }
     }
 
@@ -84,22 +84,22 @@ public class ActivityPromptWindow : tWindow
     {
         GameObject parentObj = GetSub("city_war_info");
         GameCommon.SetUIVisiable(parentObj, false, new string[] { "city_war_start" });
-        TweenAlpha component = parentObj.GetComponent<TweenAlpha>();
-        if (component == null)
+        TweenAlpha tweenAlpha = parentObj.GetComponent<TweenAlpha>();
+        if (tweenAlpha == null)
         {
             parentObj.GetComponent<UIWidget>().alpha = 1f;
-            component = TweenAlpha.Begin(parentObj, 3f, 0f);
-            component.delay = 2f;
-            component.AddOnFinished(new EventDelegate(delegate
+            tweenAlpha = TweenAlpha.Begin(parentObj, 3f, 0f);
+            tweenAlpha.delay = 2f;
+            tweenAlpha.AddOnFinished(new EventDelegate(delegate
             {
                 parentObj.SetActiveBetter(false);
             }));
         }
         else
         {
-            component.ResetToBeginning();
+            tweenAlpha.ResetToBeginning();
         }
-        component.PlayForward();
+        tweenAlpha.PlayForward();
         parentObj = GameCommon.FindObject(parentObj, "city_war_result");
         parentObj.SetActiveBetter(true);
         bool bWin = awardLevel > 0;
@@ -123,7 +123,7 @@ public class ActivityPromptWindow : tWindow
         GameObject parentObj = GetSub("attack_city_detail");
         GameCommon.SetUIText(parentObj, "title_text", GameCommon.Translate("怪物攻城"));
         GameCommon.SetUIText(parentObj, "private_text", GameCommon.Translate("个人："));
-        int iCityWarActivityType = 5;
+        int iCityWarActivityType = (int)ACTIVITY_TYPE.CITY_WAR;
         DataTable.DataRecord recordActivity = null;
         foreach (DataTable.DataRecord record in DataCenter.mActivetyConfig.GetAllRecord().Values)
         {
@@ -157,7 +157,7 @@ public class ActivityPromptWindow : tWindow
     {
         int dmgNum = 0;
         ActivityDataEntry activityData = null;
-        CharacterGameData.Self.mActivityData.GetActivityEntryByType(5, ref activityData);
+        CharacterGameData.Self.mActivityData.GetActivityEntryByType((int)ACTIVITY_TYPE.CITY_WAR, ref activityData);
         if (activityData != null)
         {
             dmgNum = activityData.mActivityContext1;
@@ -183,15 +183,15 @@ public class ActivityPromptWindow : tWindow
             }
         }
         SetText("private_count", string.Format(GameCommon.Translate("{0}击杀"), dmgNum));
-        UISlider component = this.GetComponent<UISlider>("private_progress_bar");
-        float progressValuePerSlice = 1f / ((float)countList.Count);
+        UISlider progressBar = this.GetComponent<UISlider>("private_progress_bar");
+        float progressValuePerSlice = 1f / countList.Count;
         float progressRate = progressValuePerSlice * (foregroundColor - 1);
         float progressSliceRate = countList[foregroundColor - 1] - iDammageNum;
         progressRate += (((float)dmgNum) - ((float)iDammageNum)) / progressSliceRate * progressValuePerSlice;
         progressRate = Mathf.Clamp01(progressRate);
-        component.value = progressRate;
+        progressBar.value = progressRate;
         int nEndColor = Mathf.Clamp(foregroundColor, 1, 3);
-        component.foregroundWidget.GetComponent<UISprite>().spriteName = "gwgc3_gnts_" + (nEndColor + 3);
+        progressBar.foregroundWidget.GetComponent<UISprite>().spriteName = "gwgc3_gnts_" + (nEndColor + 3);
         if ((foregroundColor > 1) && (((msCityWarSuccessPromptFlag >> (foregroundColor - 1)) & 1) == 0))
         {
             msCityWarSuccessPromptFlag |= 1 << (foregroundColor - 1);
@@ -256,8 +256,8 @@ public class ActivityPromptWindow : tWindow
             string levelPrompt = string.Format(GameCommon.Translate("等级{0}级以上的玩家才可参加"), iLevelOpen);
             GameCommon.SetUIText(parentObj, "prompt_text", levelPrompt);
             GameCommon.SetUIText(parentObj, "des", des);
-            TweenAlpha component = parentObj.GetComponent<TweenAlpha>();
-            if (component == null)
+            TweenAlpha tweenAlpha = parentObj.GetComponent<TweenAlpha>();
+            if (tweenAlpha == null)
             {
                 UIWidget widget = parentObj.GetComponent<UIWidget>();
                 if (widget == null)
@@ -266,20 +266,20 @@ public class ActivityPromptWindow : tWindow
                     parentObj = widget.transform.gameObject;
                 }
                 widget.alpha = 1f;
-                component = TweenAlpha.Begin(parentObj, 3f, 0f);
-                component.delay = 2f;
+                tweenAlpha = TweenAlpha.Begin(parentObj, 3f, 0f);
+                tweenAlpha.delay = 2f;
             }
             else
             {
-                component.duration = 3f;
-                component.delay = 2f;
-                component.ResetToBeginning();
+                tweenAlpha.duration = 3f;
+                tweenAlpha.delay = 2f;
+                tweenAlpha.ResetToBeginning();
             }
-            component.AddOnFinished(new EventDelegate(delegate
+            tweenAlpha.AddOnFinished(new EventDelegate(delegate
             {
                 parentObj.SetActiveBetter(false);
             }));
-            component.PlayForward();
+            tweenAlpha.PlayForward();
         }
     }
 }
