@@ -157,9 +157,9 @@ public class CS_RequestRoleData : tNetEvent
             CharacterGameData.Self.mRoleGuildData.mID = (int)evt["GUILD_ID"];
             if (guildID > 0)
             {
-                CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((lhs1, lhs2) =>
+                CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((response, request) =>
                 {
-                    CharacterGameData.Self.mRoleGuildData.InitGuildChat(lhs1);
+                    CharacterGameData.Self.mRoleGuildData.InitGuildChat(response);
                 });
             }
 
@@ -169,7 +169,7 @@ public class CS_RequestRoleData : tNetEvent
 
             tNetEvent cashDataReq = Net.StartEvent("CS_RequestCashData") as tNetEvent;
             cashDataReq.mOnResponseCallBack =
-                (tEvent evt1, tEvent evt2) =>
+                (tEvent response, tEvent request) =>
                 {
                     MainWindow w = UI.GetWindow("MainWindow") as MainWindow;
                     if (w != null && w.IsOpen())
