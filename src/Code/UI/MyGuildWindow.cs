@@ -64,7 +64,7 @@ public class MyGuildWindow : tWindow
         else
         {
             // 刷新公会信息
-            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer( ( respEvt, lhs2 ) =>
+            CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer( ( respEvt, requestEvt ) =>
             {
                 // 请求了，可能已经关了界面
                 if( IsOpen() )
