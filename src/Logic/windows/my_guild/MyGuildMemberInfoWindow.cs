@@ -71,12 +71,12 @@ public class MyGuildMemberInfoWindow : tWindow
 
     public void ShowApplyButtonNewIcon()
     {
-        GameObject obj = GetSub("guild_apply_button");
-        if (obj == null)
+        GameObject applyButton = GetSub("guild_apply_button");
+        if (applyButton == null)
             return;
         bool bCanShow = CharacterGameData.Self.mRoleGuildData.mApplyDic.Count > 0;
         bool bNormal = CharacterGameData.Self.mRoleGuildData.IsNormalMember();
-        GameCommon.SetUIVisiable(obj, "new_icon", bCanShow && !bNormal);
+        GameCommon.SetUIVisiable(applyButton, "new_icon", bCanShow && !bNormal);
     }
 
     void InitShowData()
@@ -167,8 +167,8 @@ public class MyGuildMemberInfoWindow : tWindow
         }
         else
         {
-            string str = data.mVipLevel > 0 ? string.Format("V{0}", data.mVipLevel) : string.Empty;
-            GameCommon.SetUIText(obj, "vip_level", str);
+            string vipLevelStr = data.mVipLevel > 0 ? string.Format("V{0}", data.mVipLevel) : string.Empty;
+            GameCommon.SetUIText(obj, "vip_level", vipLevelStr);
             GameCommon.SetUIText(obj, "name", data.mName);
             GameCommon.SetUIText(obj, "level", string.Format("Lv.{0}", data.mLevel));
             string professionStr = UICommon.GetProfessionNameByEnum((CHAR_PROFESSION)data.mProfession);
