@@ -125,7 +125,7 @@ public class MyGuildChatInfoWindow : tWindow
 
         UIWrapContent wrap = GetComponent<UIWrapContent>("member_wrap");
         wrap.cullContent = false;
-        wrap.minIndex = 1 - (int)maxCount;
+        wrap.minIndex = 1 - maxCount;
         wrap.maxIndex = 0;
         wrap.onInitializeItem = delegate(GameObject obj, int wrapIndex, int realIndex)
         {
@@ -189,9 +189,9 @@ public class MyGuildChatInfoWindow : tWindow
     /// <returns></returns>
     int DefaultSort(GuildMemberData a, GuildMemberData b)
     {
-        SortListParam param1 = new SortListParam(a.mbOnLine, b.mbOnLine);
-        SortListParam param2 = new SortListParam(a.mPosition, b.mPosition);
-        return UICommon.SortList(param1, param2);
+        SortListParam onLineParam = new SortListParam(a.mbOnLine, b.mbOnLine);
+        SortListParam positionParam = new SortListParam(a.mPosition, b.mPosition);
+        return UICommon.SortList(onLineParam, positionParam);
     }
 
     void SetMemberInfo(GameObject obj, GuildMemberData data)
