@@ -349,7 +349,7 @@ public class GainWayWindow : tWindow
                 {
                     GameCommon.SetAllLabelText(cellObj, "progress_bar", string.Format("{0}/{1}", curNum, needNum));
                     UISlider slider = GameCommon.FindComponent<UISlider>(cellObj, "progress_bar");
-                    float progressValue = (float)curNum / (float)needNum;
+                    float progressValue = (float)curNum / needNum;
                     slider.value = progressValue;
                 }
                 else
@@ -642,7 +642,7 @@ public class GainWayWindow : tWindow
                     sdCS_UseEquip.set("EQUIP", !bWear);
                     sdCS_UseEquip.set("DBID", equipData.mID);
                     sdCS_UseEquip.set("WINDOW_NAME", "GainWayWindow");
-                    sdCS_UseEquip.mOnResponseCallBack = delegate (Logic.tEvent lhs1, Logic.tEvent lhs2)
+                    sdCS_UseEquip.mOnResponseCallBack = delegate (Logic.tEvent response, Logic.tEvent request)
                     {
                         UI.CloseWindow("TipsWindow");
                         UI.CloseWindow("FashionTipsWindow");
