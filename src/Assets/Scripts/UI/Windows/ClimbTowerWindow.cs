@@ -381,12 +381,12 @@ public class ClimbTowerWindow : tWindow
             GameObject obj = child_list[i].gameObject;
             ResourceData resource_data = award_resource_data[i];
             int award_type = (int)resource_data.meType;
-            int award_id = (int)resource_data.mIndex;
-            int award_num = (int)resource_data.mNum;
+            int award_id = resource_data.mIndex;
+            int award_num = resource_data.mNum;
             UICommon.SetResSprite(obj, "res_icon", award_type, award_id);
 
-            GameCommon.GetButtonData(obj, "small_tips_button").set("TYPE", (int)award_type);
-            GameCommon.GetButtonData(obj, "small_tips_button").set("INDEX", (int)award_id);
+            GameCommon.GetButtonData(obj, "small_tips_button").set("TYPE", award_type);
+            GameCommon.GetButtonData(obj, "small_tips_button").set("INDEX", award_id);
 
             GameCommon.SetUIText(obj, "res_num", award_num.ToString());
             UICommon.SetResFrameSprite(obj, "frame_icon", award_type, award_id, award_num);
@@ -511,7 +511,7 @@ public class ClimbTowerWindow : tWindow
 
     public void RankingButton(NiceData data)
     {
-        UI.OpenWindow("RankingWindow", 6);
+        UI.OpenWindow("RankingWindow", (int)RankingWindow.eRankType.eClimbTower);
     }
 }
 
@@ -693,8 +693,8 @@ public class ClimbTowerSweepResultWindow : tWindow
                         continue;
                     }
                     int resource_type = (int)resource.meType;
-                    int resource_index = (int)resource.mIndex;
-                    int resource_num = (int)resource.mNum;
+                    int resource_index = resource.mIndex;
+                    int resource_num = resource.mNum;
 
                     GameObject icon_button = GameCommon.FindObject(child, "small_tips_button");
                     UICommon.SetResSprite(icon_button, "res_icon", resource.meType, resource_index);
