@@ -97,7 +97,7 @@ public class RoleStageData
         {
             mServerMaxStageChpaterDic.Clear();
         }
-        mServerMaxStageChpaterDic.Add(eStageType.eCommon, 1);
+        mServerMaxStageChpaterDic.Add(eStageType.eCommon, RoleStageData.MIN_COMMON_CHAPTER);
         mServerMaxStageChpaterDic.Add(eStageType.eElite, RoleStageData.MIN_ELITE_CHAPTER);
         mServerMaxStageChpaterDic.Add(eStageType.eHero, RoleStageData.MIN_HERO_CHAPTER);
     }
@@ -158,11 +158,11 @@ public class RoleStageData
             ChapterData chapterData = new ChapterData();
             chapterData.mID = (int)record["ID"];
             int awardCount = (int)record["AWARD_COUNT"];
-            for(int num = 1; num < 4; num++)
+            for(int awardIndex = 1; awardIndex < 4; awardIndex++)
             {
-                if((awardCount & (1 << num - 1)) > 0)
+                if((awardCount & (1 << awardIndex - 1)) > 0)
                 {
-                    chapterData.mGainAwardList.Add(num);
+                    chapterData.mGainAwardList.Add(awardIndex);
                 }
             }
             mChapterData.Add(chapterData);
@@ -194,13 +194,13 @@ public class RoleStageData
             data.mNeedLevel = (int)record["OPEN_LEVEL"];
             if (data.mOpenSkillSlot != 0)   //关卡开启对应槽位
             {
-                int n = data.mOpenSkillSlot - 1;
-                if (n >= 0 && n < mSkillSlotStageData.Length)
+                int slotIndex = data.mOpenSkillSlot - 1;
+                if (slotIndex >= 0 && slotIndex < mSkillSlotStageData.Length)
                 {
-                    mSkillSlotStageData[n] = data;  //该槽位开启首关卡
+                    mSkillSlotStageData[slotIndex] = data;  //该槽位开启首关卡
                 }
             }
-            if (data.mChapter == 1 || data.mChapter == MIN_ELITE_CHAPTER)      //首章第一关、精英第一章第一关默认开启
+            if (data.mChapter == MIN_COMMON_CHAPTER || data.mChapter == MIN_ELITE_CHAPTER)      //首章第一关、精英第一章第一关默认开启
             {
                 if (data.mStageOrder == 1)
                 {
@@ -263,10 +263,10 @@ public class RoleStageData
 			}
             if (data.mOpenSkillSlot != 0 && data.mStar != 0)   //关卡开启对应槽位
             {
-                int n = data.mOpenSkillSlot - 1;
-                if (n >= 0 && n < mHadOpenSkillSlot.Length)
+                int slotIndex = data.mOpenSkillSlot - 1;
+                if (slotIndex >= 0 && slotIndex < mHadOpenSkillSlot.Length)
                 {
-                    mHadOpenSkillSlot[n] = true;  //该槽位已开启
+                    mHadOpenSkillSlot[slotIndex] = true;  //该槽位已开启
                 }
             }
             //设置最大章节数
@@ -288,7 +288,7 @@ public class RoleStageData
                 data.mbUnlock = true;
             }
         }
-        JudgeNextChapterUnlock(1);
+        JudgeNextChapterUnlock(MIN_COMMON_CHAPTER);
         JudgeNextChapterUnlock(MIN_ELITE_CHAPTER);
         JudgeNextChapterUnlock(MIN_HERO_CHAPTER);
         Dictionary<int, List<StageData>> sortStageDic = new Dictionary<int, List<StageData>>();
@@ -539,7 +539,7 @@ public class RoleStageData
                             if (curChapterData.mChapter == chapter && !curChapterData.mbMysterious && curChapterData.mbUnlock)    //当前章节&必要关卡&已解锁 新字显示
                             {
                                 UI.RunActive("StageInfoWindow", "AddNewUnlock", curChapterData);
-                                foreach (var newData in mStageDataDic[chapter].Where(lhs => lhs.mbMysterious))
+                                foreach (var newData in mStageDataDic[chapter].Where(stage => stage.mbMysterious))
                                 {
                                     if (newData.mPreStageIndex == curChapterData.mIndex)
                                     {
