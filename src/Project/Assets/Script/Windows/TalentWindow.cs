@@ -160,10 +160,10 @@ public class TalentWindow : tWindow
                 }
 
                 GameCommon.SetUIText(iconObj, "level", string.Format("Lv.{0}", data.mLevel));
-                for (int i1 = 0; i1 < 3; ++i1)
+                for (int lineIndex = 0; lineIndex < 3; ++lineIndex)
                 {
-                    GameObject lightline = GameCommon.FindObject(iconObj, "line_active_" + (i1 + 1));
-                    GameObject blackline = GameCommon.FindObject(iconObj, "line_" + (i1 + 1));
+                    GameObject lightline = GameCommon.FindObject(iconObj, "line_active_" + (lineIndex + 1));
+                    GameObject blackline = GameCommon.FindObject(iconObj, "line_" + (lineIndex + 1));
                     if (lightline != null)
                     {
                         lightline.SetActiveBetter(false);
@@ -202,7 +202,7 @@ public class TalentWindow : tWindow
                 }
                 else
                 {
-                    scrollView.SetDragAmount((float)page / (float)maxCount, 0f, false);
+                    scrollView.SetDragAmount((float)page / maxCount, 0f, false);
                 }
             }
         }
@@ -434,17 +434,17 @@ public class TalentWindow : tWindow
             nameSprite.MakePixelPerfect();
         }
         //玩家本身
-        int id1 = (int)-530 - occData.mLevel;
+        int uiRoleId = -530 - occData.mLevel;
         if (mUIRole != null)
         {
             mUIRole.SetVisible(false);
         }
-        mUIRole = ObjectManager.Self.GetObject(id1) as RoleObject;
+        mUIRole = ObjectManager.Self.GetObject(uiRoleId) as RoleObject;
         if (mUIRole == null)
         {
             GameObject rolePoint = GameCommon.FindObject(parentObj, "role_point");
             UIPanel roleUIPanel = NGUITools.FindInParents<UIPanel>(rolePoint);
-            mUIRole = UICommon.CreatUIRoleObject(occData.mID, id1, Character.Self, rolePoint, roleUIPanel.sortingOrder + 1);
+            mUIRole = UICommon.CreatUIRoleObject(occData.mID, uiRoleId, Character.Self, rolePoint, roleUIPanel.sortingOrder + 1);
             mUIRole.mMainObject.transform.localScale = Vector3.one * 120f;
         }
         else
@@ -637,10 +637,10 @@ public class TalentWindow : tWindow
         bool bEnoughTalentPoint = CharacterGameData.Self.mRoleBaseData.mTalentPoint >= data.GetNeedTalentPointForUpgrade();
         bool bCanUpgrade = (data.mbActive && (bEnoughTalentPoint || !data.mbUnlock));
         UILabel[] buttonLabels = buttonObj.GetComponentsInChildren<UILabel>(true);
-        foreach (UILabel temp in buttonLabels)
+        foreach (UILabel buttonLabel in buttonLabels)
         {
-            temp.spacingX = spaceX;
-            temp.text = upgradeStr;
+            buttonLabel.spacingX = spaceX;
+            buttonLabel.text = upgradeStr;
         }
         eButtonLabelOutlineColor color = bCanUpgrade ? eButtonLabelOutlineColor.eGreen : eButtonLabelOutlineColor.eGray;
         UICommon.SetButtonInfo(buttonObj, color);
