@@ -332,10 +332,10 @@ public class GameMonster : ActiveObject
         }
 
         // 出生特效
-        int edi = (int)mConfigRecord["BIRTH_EFFECT"];
-        if (edi > 0)
+        int birthEffectIndex = (int)mConfigRecord["BIRTH_EFFECT"];
+        if (birthEffectIndex > 0)
         {
-            BaseEffect be = PlayEffect(edi);
+            BaseEffect be = PlayEffect(birthEffectIndex);
             if (be != null && be.IsOk())
             {
                 float scale = (float)DataCenter.mGlobalConfig.GetData("EffectScale", "VALUE");
@@ -622,8 +622,8 @@ public class GameMonster : ActiveObject
         if (mAINode == null)
             return;
 
-        AI_HitFlyStiff ai_1 = mCurrentAI as AI_HitFlyStiff;
-        if (ai_1 != null && ai_1.mbDead && !ai_1.mbCanBreak)
+        AI_HitFlyStiff currentHitFlyAI = mCurrentAI as AI_HitFlyStiff;
+        if (currentHitFlyAI != null && currentHitFlyAI.mbDead && !currentHitFlyAI.mbCanBreak)
             return;
 
         if (mCurrentAI != null && !mCurrentAI.GetFinished())
@@ -661,9 +661,9 @@ public class GameMonster : ActiveObject
         BaseEffect be = PlayEffect(20000);
         if (be != null)
         {
-            Vector3 gg = GetPosition();
-            gg.y += 60f;
-            be.SetPosition(gg);
+            Vector3 effectPos = GetPosition();
+            effectPos.y += 60f;
+            be.SetPosition(effectPos);
         }
 
 
@@ -671,8 +671,8 @@ public class GameMonster : ActiveObject
 
         if (NeedDeadBeat())
         {
-            AI_HitFlyStiff ai_1 = mCurrentAI as AI_HitFlyStiff;
-            if (ai_1 == null || !ai_1.mbDead)
+            AI_HitFlyStiff currentHitFlyAI = mCurrentAI as AI_HitFlyStiff;
+            if (currentHitFlyAI == null || !currentHitFlyAI.mbDead)
             {
                 if (mCurrentAI == null ||
                     mCurrentAI.GetFinished() ||
