@@ -33,7 +33,6 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get { return materials; }
-            set { materials = value; }
         }
 
         public Bounds bounds
@@ -58,7 +57,6 @@ namespace UnityEngine
         public Mesh sharedMesh
         {
             get { return mesh; }
-            set { mesh = value; }
         }
     }
 
