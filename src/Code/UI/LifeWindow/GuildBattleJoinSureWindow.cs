@@ -58,8 +58,8 @@ public class GuildBattleJoinSureWindow : tWindow
                 string error = (string)resp.get("ERROR");
                 if (!string.IsNullOrEmpty(error)) {
                     UI.ShowTopMessage(error);
-                    return;
                 }
+                return;
             }
             CharacterGameData.Self.mRoleGuildData.JoinBattleSuccess(resp);
             this.JoinBattleSuccess();
