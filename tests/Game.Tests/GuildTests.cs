@@ -270,7 +270,7 @@ public class GuildTests : IDisposable
             Host.Click("member_item(Clone)/member_info/player_head_icon_button#2");
             Assert.Contains("popup_guild_kick_button", mGame.WaitFor("popup_guild_elder_button", 1f));
             Host.Click("popup_guild_elder_button");
-            Assert.NotNull(mGame.WaitFor(member.mName + " 成为公会副会长\"", 3f));
+            Assert.NotNull(mGame.WaitFor("成功设置 " + member.mName + " 为副会长\"", 3f));
             Assert.Contains("您已成为 " + guildName + " 公会副会长", second.Run("wait 2", "show"));
             Assert.Contains("\"现在不能弹劾会长\"", second.Run("click guild_member_button", "wait 2", "click guild_impeachment_president_button",
                 "wait 2", "click guild_impeach_start_button", "wait 2", "show"));

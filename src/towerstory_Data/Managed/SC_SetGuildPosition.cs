@@ -8,7 +8,7 @@ internal class SC_SetGuildPosition : CEvent
 
 	public override bool _DoEvent()
 	{
-		int oldLeaderId = CharacterGameData.Self.mRoleGuildData.mSelfMemberData.mID;
+		bool wasLeader = CharacterGameData.Self.mRoleGuildData.IsLeader();
 		CharacterGameData.Self.mRoleGuildData.RefershGuildDataFromServer((tEvent response, tEvent request) => {
 			int memberId = (int)base.get("ID");
 			int position = (int)base.get("POSITION");
@@ -37,7 +37,7 @@ internal class SC_SetGuildPosition : CEvent
 					UI.ShowTopMessage(string.Format(GameCommon.Translate("您已成为 {0} 公会会长"), guildName));
 				}
 			}
-			else if (oldLeaderId != memberId)
+			else if (!wasLeader)
 			{
 				if (!isLeader)
 				{
