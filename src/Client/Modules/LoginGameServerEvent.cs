@@ -675,6 +675,7 @@ public class RequestServerList : Logic.CEvent
         uncompress.seek(0);
         if (SVRLTable.restore(ref uncompress))
         {
+            LoginProcess.mServerInfoTable = SVRLTable;
             LOG.log("Succeed load server list table");
         }
         else
